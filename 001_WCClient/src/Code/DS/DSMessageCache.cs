@@ -1,0 +1,7 @@
+namespace WCClient.Code.DS {
+    
+    
+    public partial class DSMessageCache
+    {
+    }
+}

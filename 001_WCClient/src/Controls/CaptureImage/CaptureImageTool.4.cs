@@ -1,0 +1,376 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace WCClient.Controls.CaptureImage
+{
+    public partial class CaptureImageTool : Form
+    {
+        static CaptureImageTool()
+        {
+            // A static constructor runs once per AppDomain, before the first instance or static
+            // member is used, and LoadResources runs before either static field is set.
+            LoadResources();
+            // This font is created once for the type, so every window shares the same instance.
+            boldFont = new Font("宋体", 12f, FontStyle.Bold, GraphicsUnit.Point, 0);
+            lookupText = (string)zQ1gB9yQRey2MKqkv6kR(57408);
+        }
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            // ONdsqERSYM is the container that owns toolTip and contextMenu, so disposing it also
+            // disposes them.
+            if (disposing && (ONdsqERSYM != null))
+            {
+                ONdsqERSYM.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        /// <summary> 
+        /// Required method for Designer support - do not modify 
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.ONdsqERSYM = new System.ComponentModel.Container();
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CaptureImageTool));
+            this.toolTip = new System.Windows.Forms.ToolTip(this.ONdsqERSYM);
+            this.ToolMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.drawTools = new WCClient.Controls.CaptureImage.DrawToolsControl();
+            this.contextMenu = new System.Windows.Forms.ContextMenuStrip(this.ONdsqERSYM);
+            this.LAisd8y5E4 = new System.Windows.Forms.ToolStripMenuItem();
+            this.EditMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.FirstSeparator = new System.Windows.Forms.ToolStripSeparator();
+            this.FontMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.SecondSeparator = new System.Windows.Forms.ToolStripSeparator();
+            this.a9msenevnD = new System.Windows.Forms.ToolStripMenuItem();
+            this.saveDialog = new System.Windows.Forms.SaveFileDialog();
+            this.colorSelector = new WCClient.Controls.CaptureImage.ColorSelector();
+            this.textEditor = new System.Windows.Forms.TextBox();
+            this.contextMenu.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // drawTools
+            // 
+            this.drawTools.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            resources.ApplyResources(this.drawTools, "JH8s22udJs");
+            nbpfb8yrLBpGjGZsKeQT(this.drawTools, false);
+            this.drawTools.Name = "JH8s22udJs";
+            // 
+            // contextMenu
+            // 
+            this.contextMenu.ImageScalingSize = new System.Drawing.Size(20, 20);
+            this.contextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.LAisd8y5E4,
+            this.EditMenuItem,
+            this.FirstSeparator,
+            this.ToolMenuItem,
+            this.FontMenuItem,
+            this.SecondSeparator,
+            this.a9msenevnD});
+            this.contextMenu.Name = "wthsHUmwBV";
+            resources.ApplyResources(this.contextMenu, "wthsHUmwBV");
+            // 
+            // LAisd8y5E4
+            // 
+            this.LAisd8y5E4.Name = "LAisd8y5E4";
+            resources.ApplyResources(this.LAisd8y5E4, "LAisd8y5E4");
+            // 
+            // EditMenuItem
+            // 
+            this.EditMenuItem.Name = "Se6sUJ4nLb";
+            resources.ApplyResources(this.EditMenuItem, "Se6sUJ4nLb");
+            // 
+            // FirstSeparator
+            // 
+            this.FirstSeparator.Name = "vUxsVf03WY";
+            resources.ApplyResources(this.FirstSeparator, "vUxsVf03WY");
+            // 
+            // ToolMenuItem
+            // 
+            this.ToolMenuItem.Name = "CPqsxdxml3";
+            resources.ApplyResources(this.ToolMenuItem, "CPqsxdxml3");
+            // 
+            // FontMenuItem
+            // 
+            this.FontMenuItem.Name = "dSSs9Xv75j";
+            resources.ApplyResources(this.FontMenuItem, "dSSs9Xv75j");
+            // 
+            // SecondSeparator
+            // 
+            this.SecondSeparator.Name = "L6QsN3qXa1";
+            resources.ApplyResources(this.SecondSeparator, "L6QsN3qXa1");
+            // 
+            // a9msenevnD
+            // 
+            this.a9msenevnD.Name = "a9msenevnD";
+            resources.ApplyResources(this.a9msenevnD, "a9msenevnD");
+            // 
+            // saveDialog
+            // 
+            eXfBRvyr9Fv2a53iNVJk(this.saveDialog, zQ1gB9yQRey2MKqkv6kR(57230));
+            resources.ApplyResources(this.saveDialog, (string)zQ1gB9yQRey2MKqkv6kR(57240));
+            // 
+            // colorSelector
+            // 
+            this.colorSelector.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            resources.ApplyResources(this.colorSelector, "avOsbNk4js");
+            this.colorSelector.Name = "avOsbNk4js";
+            // 
+            // textEditor
+            // 
+            this.textEditor.BorderStyle = System.Windows.Forms.BorderStyle.None;
+            resources.ApplyResources(this.textEditor, "VRXsWtXKuE");
+            this.textEditor.Name = "VRXsWtXKuE";
+            // 
+            // CaptureImageTool
+            // 
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
+            resources.ApplyResources(this, "$this");
+            this.Controls.Add(this.textEditor);
+            this.Controls.Add(this.colorSelector);
+            this.Controls.Add(this.drawTools);
+            this.Name = "CaptureImageTool";
+            fhPWkpyraC2xoNwWwxnm(this, new System.EventHandler(this.IgnoreEvent));
+            this.contextMenu.ResumeLayout(false);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// 根据当前绘图工具添加图形
+        /// </summary>
+        /// <param name="posMouse">鼠标当前的位置</param>
+        private void DrawShape(System.Drawing.Point posMouse)
+        {
+            Color penColor;
+            bool isDot;
+            //获取截图框的坐标
+            Rectangle rect = NcNoQwIoYs();
+            Point[] points;
+            //判断是否超出截图范围
+            isDot = !rect.Contains(startPoint);
+            if (isDot)
+            {
+                return;
+            }
+            //设置图片编辑工具条的各项参数
+            penColor = Vm6ofqjRfQ();
+            DrawStyle drawStyle = wXco6Y5jUO();
+            switch (drawStyle)
+            {
+                case DrawStyle.Rectangle:
+                    QxlmAqyrs6nIBywyoWsE(MTto5PEBoZ(), ItemKind.Rectangle, penColor, ClampRectangle(YYuZKfyQ5cirOvsvM2UE(startPoint.X, startPoint.Y, posMouse.X, posMouse.Y)));
+                    break;
+                case DrawStyle.Ellipse:
+                    QxlmAqyrs6nIBywyoWsE(MTto5PEBoZ(), ItemKind.Ellipse, penColor, ClampRectangle(YYuZKfyQ5cirOvsvM2UE(startPoint.X, startPoint.Y, posMouse.X, posMouse.Y)));
+                    break;
+                // Arrow points are passed without ClampRectangle, so posMouse may lie outside the
+                // selection even though startPoint is inside.
+                case DrawStyle.Arrow:
+                    points = new Point[] { startPoint, posMouse };
+                    QxlmAqyrs6nIBywyoWsE(MTto5PEBoZ(), ItemKind.Arrow, penColor, points);
+                    break;
+                case DrawStyle.Text:
+                    // The editor is sized from startPoint and endPoint, while the text item's area
+                    // below uses posMouse.
+                    EditText();
+                    Rectangle area = ClampRectangle(YYuZKfyQ5cirOvsvM2UE(startPoint.X, startPoint.Y, posMouse.X, posMouse.Y));
+                    //创建一个编辑文本对象，放到列表中
+                    var obj = new TextItem(string.Empty, (Font)olmwKZyryb8DgF9VFFRe(this), area);
+                    QxlmAqyrs6nIBywyoWsE(MTto5PEBoZ(), ItemKind.Text, penColor, obj);
+                    break;
+                case DrawStyle.Line:
+                    // Below 2, the Line case neither adds an item nor calls BUn91tyQaHZ3cqBNnBqI
+                    // on AO1oKlWUZ1().
+                    var tooFewPoints = Utxm2cyQZRNCqa2Xk3v9(AO1oKlWUZ1()) < 2;
+                    if (tooFewPoints)
+                    {
+                        return;
+                    }
+                    QxlmAqyrs6nIBywyoWsE(MTto5PEBoZ(), ItemKind.Line, penColor, yV2VfJyQGKLMq1CdB4N7(AO1oKlWUZ1()));
+                    BUn91tyQaHZ3cqBNnBqI(AO1oKlWUZ1());
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 重新初始化
+        /// </summary>
+        private void HideTextBox()
+        {
+            textEditor.Visible = false;
+            // Clearing the text as well as hiding the box means the next EditText starts empty.
+            textEditor.Text = string.Empty;
+        }
+
+        /// <summary>
+        /// 显示文本编辑框
+        /// </summary>
+        private void EditText()
+        {
+            Rectangle rectArea = NcNoQwIoYs();
+
+            var isTextArea = rectArea.Contains(startPoint);
+
+            if (!isTextArea)
+            {
+                return;
+            }
+
+            var rectangle = ClampRectangle(YYuZKfyQ5cirOvsvM2UE(startPoint.X, startPoint.Y, endPoint.X, endPoint.Y));
+            // This shrinks the area by one pixel on every side, e.g. (10,10,100,40) becomes
+            // (11,11,98,38), keeping the borderless editor inside the clamped area.
+            rectangle.Inflate(-1, -1);
+            bP3qx6yeTUqSo8xD1yue(textEditor, rectangle);
+            LuRU7vyeYdjo3DXruYCH(textEditor, "");
+            aEi02EyQkFdQpGxxZAcQ(textEditor, Vm6ofqjRfQ());
+            // The family is kept and only the size changes, taken from BekoTgF3qI().
+            textEditor.Font = new Font(textEditor.Font.FontFamily, BekoTgF3qI());
+            AxGs29yevJMgaan6IMbc(textEditor, true);
+            t87i94yez7dfKJZAxPVV(textEditor);
+        }
+
+        /// <summary>
+        /// 截取屏幕
+        /// </summary>
+        private void CaptureScreen(bool isShowMessage)
+        {
+            Rectangle rect;
+            // When isShowMessage is true, the rectangle comes from G81hy0yQxEnMKDwdkGyM(this)
+            // instead of the selection from NcNoQwIoYs().
+            if (isShowMessage)
+            {
+                rect = G81hy0yQxEnMKDwdkGyM(this);
+            }
+            else
+            {
+                rect = NcNoQwIoYs();
+            }
+            var screenshot = new NativeMethods.ScreenCapture(rect);
+            NativeMethods.CcBDi2L24O(ref screenshot);
+        }
+
+        /// <summary>
+        /// 忽略事件
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void IgnoreEvent(object sender, EventArgs e)
+        {
+        }
+
+        internal static void LoadResources()
+        {
+            Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+        }
+
+        #region 和鼠标指针形状相关的函数
+
+        /// <summary>
+        /// 默认鼠标指针形状
+        /// </summary>
+        internal static object GetDefaultCursor()
+        {
+            return Cursors.Default;
+        }
+
+        /// <summary>
+        /// 十字鼠标指针形状
+        /// </summary>
+        internal static object GetCrossCursor()
+        {
+            return Cursors.Cross;
+        }
+
+        #endregion
+
+        internal static object GetSelectedFont()
+        {
+            return WCClient.Code.Config.SelectFont();
+        }
+
+        /// <summary>
+        /// These helpers take object and cast it, so an argument of the wrong type throws
+        /// InvalidCastException.
+        /// </summary>
+        internal static void SetControlFont(object control, object font)
+        {
+            ((Control)control).Font = (Font)font;
+        }
+
+        internal static void InvalidateControl(object control)
+        {
+            ((Control)control).Invalidate();
+        }
+
+        internal static DrawStyle GetDrawStyle(object tools)
+        {
+            return ((DrawToolsControl)tools).DrawStyle;
+        }
+
+        internal static Color GetSelectedColor(object selector)
+        {
+            return ((ColorSelector)selector).SelectedColor;
+        }
+
+        internal static int GetFontSize(object selector)
+        {
+            return ((ColorSelector)selector).FontSize;
+        }
+
+        internal static void SetToolTipText(object toolTip, object control, object text)
+        {
+            ((ToolTip)toolTip).SetToolTip((Control)control, (string)text);
+        }
+
+        internal static void SetCursor(object control, object cursor)
+        {
+            ((Control)control).Cursor = (Cursor)cursor;
+        }
+
+        internal static bool IsVisible(object control)
+        {
+            return ((Control)control).Visible;
+        }
+
+        /// <summary>
+        /// e must be a MouseEventArgs, because a plain EventArgs fails the cast.
+        /// </summary>
+        internal static Point GetMouseLocation(object e)
+        {
+            return ((MouseEventArgs)e).Location;
+        }
+
+        internal static MouseButtons GetMouseButton(object e)
+        {
+            return ((MouseEventArgs)e).Button;
+        }
+
+        internal static object GetText(object control)
+        {
+            return ((Control)control).Text;
+        }
+
+        internal static object GetFont(object control)
+        {
+            return ((Control)control).Font;
+        }
+
+        internal static Color GetForeColor(object control)
+        {
+            return ((Control)control).ForeColor;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Microsoft.DirectX.DirectSound;
+
+namespace WCClient.Controls.SoundCapture.Formats
+{
+    public interface ISoundFormat
+    {
+        string FormatClassName { get; }
+        string Description { get; }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Windows.Forms;
+using WCClient.Properties;
+using WCClient.Code.Common;
+using WCClient.Code;
+using WCClient.Code.Parameter;
+using Net.HtmlUI;
+
+namespace WCClient.Forms
+{
+    public partial class frmMain : Net.HtmlUI.Formium
+    {
+    }
+}

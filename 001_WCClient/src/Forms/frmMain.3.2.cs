@@ -1,0 +1,8 @@
+using Net.HtmlUI;
+
+namespace WCClient.Forms
+{
+    public partial class frmMain : Formium
+    {
+    }
+}
