@@ -1,0 +1,1 @@
+namespace PlaceholderHttpHelper { class P {} }

@@ -1,0 +1,1 @@
+namespace PlaceholderMSScriptControl { class P {} }

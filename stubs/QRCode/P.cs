@@ -1,0 +1,1 @@
+namespace PlaceholderQRCode { class P {} }

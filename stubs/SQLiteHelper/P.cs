@@ -1,0 +1,1 @@
+namespace PlaceholderSQLiteHelper { class P {} }
