@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using System.Web;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
-using WCClient.SqliteHelperClass;
 using WCClient.Properties;
 using Chromium.Event;
 using App.SystemMenu;

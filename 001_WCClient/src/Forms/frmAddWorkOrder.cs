@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using ChromeUI;
 using Chromium;
 using Chromium.Event;
 using Chromium.Remote.Event;

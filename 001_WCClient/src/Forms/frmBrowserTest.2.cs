@@ -8,7 +8,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using WCClient.Code.JSObjects;
 using Net.HtmlUI;
-using NetDimension.WinForm;
 
 
 namespace WCClient.Forms

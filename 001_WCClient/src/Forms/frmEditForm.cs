@@ -4,7 +4,6 @@ using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using System;
 using System.Windows.Forms;
-using WCClient.Code.JaltaZo;
 using Net.HtmlUI;
 using WCClient.Code.Common;
 using WCClient.Code;

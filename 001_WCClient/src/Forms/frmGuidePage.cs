@@ -1,6 +1,5 @@
 using Chromium.Event;
 using Chromium.Remote.Event;
-using Localization;
 using Net.HtmlUI;
 using System;
 using System.Drawing;

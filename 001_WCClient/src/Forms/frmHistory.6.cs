@@ -1,6 +1,5 @@
 using Chromium.Event;
 using Chromium.WebBrowser;
-using Chromium.WebBrowser.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -20,6 +19,17 @@ namespace WCClient.Forms
 {
     public partial class frmHistory : Net.HtmlUI.WinFormium
     {
+        public frmHistory()
+        {
+            InitializeComponent();
+            this.LifeSpanHandler.OnBeforePopup += Chromium_OnBeforePopup;
+            this.LoadHandler.OnLoadEnd += Chromium_OnLoadEnd;
+            this.RequestHandler.OnBeforeResourceLoad += Chromium_OnBeforeResourceLoad;
+            this.Chromium.GlobalObject.AddFunction("showDevTools").Execute += JSFunction_Execute;
+            this.Chromium.GlobalObject.Add("JsHistoryObject", new WCClient.Code.JSObjects.JsHistoryObject(this));
+            this.LoadUrl("ui/History/index.html");
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Chromium_OnBeforePopup(object sender, CfxOnBeforePopupEventArgs e)
         {

@@ -1,6 +1,5 @@
 using Chromium;
 using Chromium.Event;
-using Chromium.WebBrowser.Event;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
 using Newtonsoft.Json;
@@ -15,7 +14,6 @@ using System.Drawing;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using System.Web;
-using AppSettingsHost;
 using App.SystemMenu;
 
 namespace WCClient.Forms
@@ -25,6 +23,13 @@ namespace WCClient.Forms
     /// </summary>
     public partial class frmInteractive : WinFormium
     {
+        private System.ComponentModel.IContainer components = null;
+
+        public frmInteractive()
+        {
+            InitializeComponent();
+            LoadModule("chatList");
+        }
 
         /// <summary>
         /// 加载模块

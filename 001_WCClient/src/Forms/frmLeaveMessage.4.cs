@@ -1,4 +1,3 @@
-using ChromeUI;
 using Chromium.Event;
 using Chromium.WebBrowser;
 using System;

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Library;
 
 namespace WCClient.Forms
 {

@@ -4,7 +4,6 @@ using Chromium;
 using Chromium.WebBrowser;
 using WCClient.Code;
 using WCClient.Code.Common;
-using Chromium.WebBrowser.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Web;
@@ -56,7 +55,7 @@ namespace WCClient.Forms
             {
                 // The hotkey is registered only when dev tools are enabled, so WndProc sees it
                 // only then.
-                HotKeyHelper.Register(this);
+                HotKeyHelper.RegisterDevToolsHotKey(this);
             }
         }
 

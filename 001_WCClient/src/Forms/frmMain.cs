@@ -102,10 +102,10 @@ namespace WCClient.Forms
                 this.Chromium.GlobalObjectForFrame(LookupStringById(18344)).Add("backDialogueObj", new JsMainDialogueObject(this));
                 this.Chromium.GlobalObjectForFrame(LookupStringById(18404)).Add("backRightObj", new JsMainRightObject(this));
 
-                this.RequestHandler.OnBeforeResourceLoad += this.OnBrowserBeforeResourceLoad;
+                this.RequestHandler.OnBeforeResourceLoad += this.browser_OnBeforeResourceLoad;
 
                 ////添加消息接收
-                this.LoadHandler.OnLoadEnd += this.OnBrowserLoadEnd;
+                this.LoadHandler.OnLoadEnd += this.browser_OnLoadEnd;
 
                 // Accepting every drag-enter lets items be dropped onto the page.
                 this.DragHandler.OnDragEnter += delegate(object a, CfxOnDragEnterEventArgs b)

@@ -19,11 +19,9 @@ using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using ICSharpCode.SharpZipLib.Zip;
-using WCClient.Code.CustomControls;
 using ThoughtWorks.QRCode.Codec;
 using System.Data.SQLite;
 using System.Media;
-using Microsoft.DirectX.DirectSound;
 using App.SystemMenu;
 
 
@@ -35,6 +33,15 @@ namespace WCClient.Forms
     public partial class frmMarketing : WinFormium
     {
         private IContainer components = null;
+
+        public frmMarketing()
+        {
+            InitializeComponent();
+            this.LoadHandler.OnLoadEnd += frmMarketing_OnLoadEnd;
+            this.DragHandler.OnDragEnter += frmMarketing_OnDragEnter;
+            this.Chromium.GlobalObject.Add("JsMarketingObject", new WCClient.Code.JSObjects.JsMarketingObject(this));
+            this.LoadUrl("ui/Marketing/index.html");
+        }
 
         /// <summary>
         /// 主框架加载完后

@@ -11,6 +11,13 @@ namespace WCClient.Forms
 {
     public partial class frmNews : WinFormium
     {
+        public frmNews()
+        {
+            InitializeComponent();
+            InitializeWebBrower();
+            this.LoadUrl("ui/News/index.html");
+        }
+
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);

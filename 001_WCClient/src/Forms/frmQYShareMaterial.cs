@@ -6,7 +6,6 @@ using System.Net;
 using System.Text;
 using System.Web;
 using System.Windows.Forms;
-using ChromeUI;
 using Chromium;
 using Chromium.Event;
 using Chromium.WebBrowser;

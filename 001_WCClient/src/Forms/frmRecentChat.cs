@@ -22,6 +22,14 @@ namespace WCClient.Forms
 	{
 		private IContainer components = null;
 
+		public frmRecentChat()
+		{
+			InitializeComponent();
+			this.LoadHandler.OnLoadEnd += RecentChatBrowser_LoadEnd;
+			this.Chromium.GlobalObject.Add("JsRecentChatObject", new WCClient.Code.JSObjects.JsRecentChatObject(this));
+			this.LoadUrl("ui/RecentChat/index.html");
+		}
+
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing && (this.components != null))

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.SettingSystem;
 using WCClient.Code.Data.History;
 using Net.HtmlUI;
 using WCClient.Code.Models;
@@ -16,7 +15,6 @@ using Chromium.Remote;
 using Chromium.Remote.Event;
 using Chromium.Event;
 using Chromium.WebBrowser;
-using WCClient.Code.SystemHelper;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -27,6 +25,17 @@ namespace WCClient.Forms
     /// </summary>
     public partial class frmReport : WinFormium
     {
+        private System.ComponentModel.IContainer components = null;
+
+        //报表开始时间
+        public DateTime HistoryStartTime { get; set; }
+
+        //报表结束时间
+        public DateTime HistoryEndTime { get; set; }
+
+        //定义回调方法 执行方法
+        string CallBackJS;
+
         public frmReport()
         {
             this.Icon = Properties.Resources.WCClient;
@@ -446,8 +455,8 @@ namespace WCClient.Forms
             //自定义时间
             if (type == 0)
             {
-                beginTime = CheckData.Check_DateTime(data["dtend"]);
-                endTime = CheckData.Check_DateTime(data["dtbegin"]);
+                beginTime = CheckData.Check_DateTime(data["dtbegin"]);
+                endTime = CheckData.Check_DateTime(data["dtend"]);
                 if (beginTime == DateTime.MinValue || endTime == DateTime.MinValue || endTime < beginTime)
                 {
                     //时间无效时取今天

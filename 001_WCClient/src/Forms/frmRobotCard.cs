@@ -6,7 +6,6 @@ using WCClient.Code.Common;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using NetDimension.WinForm;
 using Net.HtmlUI;
 using Chromium.WebBrowser;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Windows.Forms;
 using Net.HtmlUI;
-using Net.HtmlUI.Controls;
 using Newtonsoft.Json.Linq;
 using Chromium;
 using Newtonsoft.Json;

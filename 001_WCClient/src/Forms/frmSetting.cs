@@ -24,6 +24,18 @@ namespace WCClient.Forms
 {
     public partial class frmSetting : WinFormium
     {
+        private System.ComponentModel.IContainer kuwxmjFe7j = null;
+        private byte[] pXPxF5g7Bk;
+
+        public frmSetting()
+        {
+            InitializeComponent();
+            this.LifeSpanHandler.OnBeforePopup += frmSetting_LoadBeforePopup;
+            this.RequestHandler.OnBeforeResourceLoad += RequestHandler_OnBeforeResourceLoad;
+            this.LoadHandler.OnLoadEnd += LoadHandler_OnLoadEnd;
+            this.LoadUrl("ui/Setting/index.html");
+        }
+
         private void frmSetting_LoadBeforePopup(object sender, CfxOnBeforePopupEventArgs e)
         {
             try

@@ -47,14 +47,11 @@ namespace WCClient.Forms
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.Icon = WCClient.Resources.media;
             this.LoadHandler.OnLoadEnd += new Chromium.Event.CfxOnLoadEndEventHandler(this.Browser_LoadEnd);
-            // Each page-side name is bound to the handler written beside it; the JS name and the
-            // C# handler name do not always match, so look up the binding here before changing
-            // either side.
-            this.Chromium.GlobalObject.AddFunction("ShowDevToolsForce").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.RemoveTransfers_Execute);
+            this.Chromium.GlobalObject.AddFunction("ShowDevToolsForce").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.ShowDevTools_Execute);
             this.Chromium.GlobalObject.AddFunction("AcceptTransferChat").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.AcceptTransfer_Execute);
-            this.Chromium.GlobalObject.AddFunction("StartForward").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.RejectTransfer_Execute);
-            this.Chromium.GlobalObject.AddFunction("RejectTransferChat").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.HideAlert_Execute);
-            this.Chromium.GlobalObject.AddFunction("ChatOut").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.ShowDevTools_Execute);
+            this.Chromium.GlobalObject.AddFunction("StartForward").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.HideAlert_Execute);
+            this.Chromium.GlobalObject.AddFunction("RejectTransferChat").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.RejectTransfer_Execute);
+            this.Chromium.GlobalObject.AddFunction("ChatOut").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.RemoveTransfers_Execute);
             // Handlers are registered before InitializeComponent so they exist before the page can
             // load and call them.
             InitializeComponent();
@@ -73,7 +70,7 @@ namespace WCClient.Forms
             }
             catch (System.Exception ex)
             {
-                WCClient.Code.Common.LogHelper.Log("RejectTransferChat 异常：" + ex.ToString());
+                WCClient.Code.Common.LogHelper.Log("StartForward 异常：" + ex.ToString());
             }
         }
         
@@ -100,7 +97,7 @@ namespace WCClient.Forms
             }
             catch (System.Exception ex)
             {
-                WCClient.Code.Common.LogHelper.Log("StartForward 异常：" + ex.ToString());
+                WCClient.Code.Common.LogHelper.Log("RejectTransferChat 异常：" + ex.ToString());
             }
         }
         
@@ -135,7 +132,7 @@ namespace WCClient.Forms
             }
             catch (System.Exception ex)
             {
-                WCClient.Code.Common.LogHelper.Log("ShowDevToolsForce 异常：" + ex.ToString());
+                WCClient.Code.Common.LogHelper.Log("ChatOut 异常：" + ex.ToString());
             }
         }
         

@@ -5,15 +5,11 @@ using Chromium.Remote.Event;
 using Chromium;
 using Chromium.Event;
 using Net.HtmlUI;
-using NetDimension.WinForm;
-using ChromeUI;
 using System.Web;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Models.RecentForward;
 using Newtonsoft.Json;
-using Chromium.WebBrowser.Event;
 
 namespace WCClient.Forms
 {

@@ -12,7 +12,6 @@ using WCClient.Code.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
-using WCClient.Code.CgiCore;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Data.SQLite;
 using System.Data.OleDb;

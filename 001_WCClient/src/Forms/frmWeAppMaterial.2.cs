@@ -15,6 +15,17 @@ namespace WCClient.Forms
 {
     public partial class frmWeAppMaterial : WinFormium
     {
+        private System.ComponentModel.IContainer components = null;
+
+        public frmWeAppMaterial()
+        {
+            InitializeComponent();
+            this.LoadHandler.OnLoadEnd += LoadHandler_OnLoadEnd;
+            this.DragHandler.OnDragEnter += DragHandler_OnDragEnter;
+            this.Chromium.GlobalObject.Add("JsWeAppMaterialObject", new WCClient.Code.JSObjects.JsWeAppMaterialObject(this));
+            this.LoadUrl("ui/WeAppMaterial/index.html");
+        }
+
         public string AppID { get; set; }
         public string Content { get; set; }
         public int Contenttype { get; set; }

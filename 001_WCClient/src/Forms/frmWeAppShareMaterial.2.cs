@@ -15,6 +15,13 @@ namespace WCClient.Forms
 {
     public partial class frmWeAppShareMaterial : WinFormium
     {
+        public frmWeAppShareMaterial()
+        {
+            InitializeComponent();
+            this.LoadHandler.OnLoadEnd += Chromium_OnLoadEnd;
+            this.Chromium.GlobalObject.Add("JsWeAppShareMaterialObject", new WCClient.Code.JSObjects.JsWeAppShareMaterialObject(this));
+            this.LoadUrl("ui/WeAppShareMaterial/index.html");
+        }
 
         /// <summary>
         /// AppID小程序ID

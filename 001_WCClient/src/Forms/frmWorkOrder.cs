@@ -16,6 +16,9 @@ namespace WCClient.Forms
 {
     public partial class frmWorkOrder : WinFormium
     {
+        /// <summary>工单id the page selects on load (set by frmMain.ShowWorkOrder).</summary>
+        public long Selected { get; set; }
+
         public frmWorkOrder()
             : base(null, new System.Drawing.Size(1000, 0))
         {

@@ -37,7 +37,7 @@ namespace ScreenShot.CaptureImage
 
                     Invalidate();
 
-                    if (GetDrawStyle() != DrawMode.None)
+                    if (GetDrawStyle() != DrawStyle.None)
                     {
                         ApplySelectionMode(true);
                         FinishDrawing(e.Location);
@@ -206,7 +206,7 @@ namespace ScreenShot.CaptureImage
             // or moving/resizing it with a handle.
             if (isDragging && (!GetDrawingEnabled() || GetSelectedObject() != CaptureHandles.DrawObject.None))
             {
-                using (SolidBrush brush = new SolidBrush(Color.FromArgb(90, cit.BlendInfo)))
+                using (SolidBrush brush = new SolidBrush(Color.FromArgb(90, cit.MaskColor)))
                 {
                     g.FillRectangle(brush, selection);
                 }
@@ -214,11 +214,11 @@ namespace ScreenShot.CaptureImage
                 DrawSizeLabel(g, selection);
             }
 
-            using (Pen pen = new Pen(cit.Border))
+            using (Pen pen = new Pen(cit.CaptureFormBorder))
             {
                 g.DrawRectangle(pen, selection);
 
-                using (SolidBrush brush = new SolidBrush(cit.Info))
+                using (SolidBrush brush = new SolidBrush(cit.DrawFrameColor))
                 {
                     foreach (Rectangle anchor in GetObjectBounds().Values)
                     {
@@ -229,7 +229,7 @@ namespace ScreenShot.CaptureImage
 
             DrawShapes(g);
 
-            if (GetDrawStyle() != DrawMode.None)
+            if (GetDrawStyle() != DrawStyle.None)
             {
                 DrawPreview(g, currentPoint);
             }

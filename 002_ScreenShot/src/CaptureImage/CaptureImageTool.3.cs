@@ -72,9 +72,9 @@ namespace ScreenShot.CaptureImage
 					PositionColorSelector();
 					// Switching tools drops any selected object, so the new style does not act on
 					// it.
-					if(GetSelectedObject() != DrawMode.DrawObject.None)
+					if(GetSelectedObject() != CaptureHandles.DrawObject.None)
 					{
-						SetSelectedObject(DrawMode.DrawObject.None);
+						SetSelectedObject(CaptureHandles.DrawObject.None);
 					}
 					break;
 				case DrawStyle.None:
@@ -84,11 +84,11 @@ namespace ScreenShot.CaptureImage
 				case DrawStyle.Ellipse:
 				case DrawStyle.Arrow:
 				case DrawStyle.Line:
-					colorSelector.ChangeToPenStyle();
+					colorSelector.ChangeToLineStyle();
 					PositionColorSelector();
-					if(GetSelectedObject() != DrawMode.DrawObject.None)
+					if(GetSelectedObject() != CaptureHandles.DrawObject.None)
 					{
-						SetSelectedObject(DrawMode.DrawObject.None);
+						SetSelectedObject(CaptureHandles.DrawObject.None);
 					}
 					break;
 			}
@@ -143,7 +143,7 @@ namespace ScreenShot.CaptureImage
 				// Only the newest object can be an uncommitted text box. Older entries are never
 				// edited here.
 				StrokeStyles.StrokeStyle last = GetObjectList().ToArray()[GetObjectList().Count - 1];
-				if(last.Operation == AnnotationKind.DrawOperation.Text)
+				if(last.Operation == HitTestKind.DrawOperation.Text)
 				{
 					AnnotationModel.TextAnnotation annotation = last.Annotation as AnnotationModel.TextAnnotation;
 					if(!annotation.IsCommitted)
@@ -183,11 +183,11 @@ namespace ScreenShot.CaptureImage
 			this.Cursor = SelectCursor;
 			this.textInput.Leave += new System.EventHandler(OnTextInputChanged);
 			this.colorSelector.ColorChanged += new System.EventHandler(OnColorSelectorChanged);
-			this.drawTools.ExitClick += new System.EventHandler(OnExitClick);
-			this.drawTools.FinishClick += new System.EventHandler(OnFinishClick);
+			this.drawTools.CancelClick += new System.EventHandler(OnExitClick);
+			this.drawTools.OkClick += new System.EventHandler(OnSendCapture);
 			this.drawTools.SaveClick += new System.EventHandler(OnSaveImageClick);
 			this.drawTools.UndoClick += new System.EventHandler(OnDrawToolsMouseUp);
-			this.drawTools.DrawStyleChanged += new System.EventHandler(OnDrawStyleChanged);
+			this.drawTools.ToolChanged += new System.EventHandler(OnDrawStyleChanged);
 			this.drawTools.Enter += new System.EventHandler(OnDrawToolsEnter);
 		}
 

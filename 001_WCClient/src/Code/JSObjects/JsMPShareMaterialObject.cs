@@ -7,8 +7,6 @@ using Chromium.WebBrowser;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using Net.HtmlUI;
-using Net.HtmlUI.CSharp;
-using Net.HtmlUI.JavaScript;
 
 
 using SQLControl.SQLite;
@@ -20,7 +18,6 @@ using System.Net.Cache;
 
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.Config;
 using WCClient.Code.Models;
 using WCClient.Code.Models.ApiRoot;
 using WCClient.Code.Models.MP;

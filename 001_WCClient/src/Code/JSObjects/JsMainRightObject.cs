@@ -137,9 +137,9 @@ namespace WCClient.Code.JSObjects
                         return;
                     }
                     worker.visitorid = (string)data["visitorid"];
-                    // Convert.ToString takes the session id whether the page sends it as a number
+                    // Convert.ToInt64 takes the session id whether the page sends it as a number
                     // or as a string.
-                    worker.sessionid = Convert.ToString(data["sessionid"]);
+                    worker.sessionid = Convert.ToInt64(data["sessionid"]);
                     worker.evaluateid = Convert.ToInt32(data["evaluationid"]);
                     // The remark and rating are URL-encoded here, before the worker gets them. A
                     // missing value stays null. For example, "a b" becomes "a+b".

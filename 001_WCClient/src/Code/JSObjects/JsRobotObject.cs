@@ -8,7 +8,6 @@ using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
-using WCClient.Code.JsCallQt;
 using WCClient.Code.Models;
 using WCClient.Forms;
 using WCClient.Properties;

@@ -7,7 +7,6 @@ using WCClient.Code.Common;
 using WCClient.Code.Models;
 using System.Windows.Forms;
 using WCClient.Forms;
-using WCClient.Code.Interface;
 
 namespace WCClient.Code.JSObjects
 {

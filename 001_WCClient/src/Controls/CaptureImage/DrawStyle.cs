@@ -1,6 +1,4 @@
 using System.Drawing;
-using WCClient.Resources;
-using WCClient.Controls.CaptureImage.ToolBars;
 
 namespace WCClient.Controls.CaptureImage
 {

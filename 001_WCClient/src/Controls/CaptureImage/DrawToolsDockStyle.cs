@@ -1,5 +1,3 @@
-using WCClient.Resources;
-using WCClient.Controls.CaptureImage.ToolBars;
 
 namespace WCClient.Controls.CaptureImage
 {

@@ -1,0 +1,78 @@
+using Chromium.Remote.Event;
+using Newtonsoft.Json.Linq;
+using WCClient.Forms;
+
+namespace WCClient.Code.JSObjects
+{
+    // Members JsMainRightObject.cs and JsMainRightObject.2.cs call and no copy holds; no file carries
+    // their bodies, so each only logs the call (the page gets no answer, as on the other failures).
+    public partial class JsMainRightObject
+    {
+        private void CefGetTimeSession(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            LogHelper.LogText("getGroupedSessions: no handler body in the code");
+        }
+
+        private void CefShowFormVisitorInviteOperator(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            LogHelper.LogText("showFormVisitorInviteOperator: no handler body in the code");
+        }
+
+        private void CefActiveVisitor(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            LogHelper.LogText("AppointmentactiveVisitor: no handler body in the code");
+        }
+
+        private void CefLookoverVisitor(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            LogHelper.LogText("AppointmentlookoverVisitor: no handler body in the code");
+        }
+
+        private void CefGetAppointmentInfo(object sender, CfrV8HandlerExecuteEventArgs e)
+        {
+            LogHelper.LogText("AppointmentgetAppointmentInfo: no handler body in the code");
+        }
+
+        // UI-thread callbacks of the group sync: an unreadable answer, a token to reset, another failure.
+        private void u810qMlfOV6()
+        {
+            LogHelper.LogText("getServerInfo: unreadable answer");
+        }
+
+        private void BWL0qPeUIoG()
+        {
+            LogHelper.LogText("getServerInfo: token reset");
+        }
+
+        private void i7a0qa0Jr7p()
+        {
+            LogHelper.LogText("getServerInfo: request failed");
+        }
+
+        private sealed class AppointmentInviteContext
+        {
+            public JsMainRightObject Owner;
+            public frmAppointmentInvite frm;
+        }
+
+        private sealed partial class AppointmentInviteData
+        {
+            internal void SubmitInvite()
+            {
+                LogHelper.LogText("AppointmentsendAppointment: no submit body in the code");
+            }
+        }
+
+        private sealed class SessionDataState
+        {
+            public JsMainRightObject Owner;
+            public string id;
+            public JObject jdata;
+
+            internal void SendSessionData()
+            {
+                LogHelper.LogText("AppointmentchatVisitor: no send body in the code");
+            }
+        }
+    }
+}

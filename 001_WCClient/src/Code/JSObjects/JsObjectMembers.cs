@@ -1,0 +1,65 @@
+using WCClient.Forms;
+
+namespace WCClient.Code.JSObjects
+{
+    // Members the built copies use and no copy declares (written from their callers).
+
+    /// <summary>Language tag of a setting; every caller asks for the language-neutral one.</summary>
+    public enum EnumLng
+    {
+        none
+    }
+
+    /// <summary>Server paths of the material calls.</summary>
+    public static class WOSUrls
+    {
+        public static string WOS_WeChat { get { return Config.WeChatHost + "/"; } }
+    }
+
+    /// <summary>Keys of the material page's arguments.</summary>
+    public static class CommonString
+    {
+        public const string xtype = "xtype";
+    }
+
+    /// <summary>Texts the CRM page shows; the code hides them, so each answers a placeholder.</summary>
+    internal static class ConfigStore
+    {
+        internal static class ConfigAccess
+        {
+            internal static object GetExportFileName() { return "#ExportFileName"; }
+            internal static object GetSaveSuccessText() { return "#SaveSuccessText"; }
+            internal static object GetUpdateSuccessText() { return "#UpdateSuccessText"; }
+            internal static object GetLoadFailedText() { return "#LoadFailedText"; }
+        }
+    }
+
+    public partial class JsCrmObject
+    {
+        private frmCRM crmForm;
+    }
+
+    public partial class JsInviteObject
+    {
+        private frmSetting frm;
+    }
+
+    public partial class JsSelfMenuObject
+    {
+        private frmSetting m_frm;
+    }
+
+    public partial class JsWorkTimeObject
+    {
+        private frmSetting SettingForm;
+    }
+
+    public partial class JsWeAppShareMaterialObject
+    {
+        private frmWeAppShareMaterial WI00Bul7QTr;
+
+        private static void ViCQnEdQt13JHLE4oWv5(object obj)
+        {
+        }
+    }
+}

@@ -1,1 +1,0 @@
-namespace Net.HtmlUI { class P {} }

@@ -1,1 +1,0 @@
-namespace PlaceholderHttpHelper { class P {} }

@@ -1,1 +1,0 @@
-namespace PlaceholderMSScriptControl { class P {} }

@@ -1,1 +1,0 @@
-namespace PlaceholderSQLiteHelper { class P {} }
