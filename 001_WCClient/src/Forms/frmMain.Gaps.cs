@@ -218,6 +218,99 @@ namespace WCClient.Forms
         {
         }
 
+        // frmMain2.cs's UpdateTransferCount (moved into frmMain.Joined.cs) hands the count to the
+        // page through this window object.
+        private PageWindow webWindow
+        {
+            get { return new PageWindow { owner = this }; }
+        }
+
+        private sealed class PageWindow
+        {
+            public frmMain owner;
+
+            internal void ExecJsFunc(string function, object arg)
+            {
+                owner.ExecuteJavascript(function + "(" + Newtonsoft.Json.JsonConvert.SerializeObject(arg) + ")");
+            }
+        }
+
+        /// <summary>
+        /// Called by frmPersonalSetting after the screenshot hotkey changes; registering a system
+        /// hotkey is in no file.
+        /// </summary>
+        public void HotKeyScreenShot_Reg(bool register)
+        {
+        }
+
+        private void OpenChat()
+        {
+            ActivateMainWindow();
+        }
+
+        private void SetScreenMsg()
+        {
+        }
+
+        // frmMain.6.3.cs
+        private Button m_btn = new Button();
+
+        private bool IsMaxSize()
+        {
+            return this.WindowState == FormWindowState.Maximized;
+        }
+
+        private bool CreateShortCut()
+        {
+            return false;
+        }
+
+        private void SetShortCutState(bool created)
+        {
+        }
+
+        private void ShowFrmInPanel(Form form)
+        {
+            form.Show(this);
+        }
+
+        private void LoadDialogueList()
+        {
+        }
+
+        private void LoadRightTabContent()
+        {
+        }
+
+        private void LoadWorkOrders(string visitorid)
+        {
+        }
+
+        private void ReloadApepNews()
+        {
+        }
+
+        // frmMain.6.6.cs
+        private void ShowCustomInfo(CustomItem customerItem)
+        {
+        }
+
+        private void ShowSessions(System.Collections.Generic.List<SessionItem> sessions, SessionItem selected)
+        {
+        }
+
+        private void ShowNotAssignedItems(object result)
+        {
+        }
+
+        private void UpdateSessionItem(SessionItem item)
+        {
+        }
+
+        private void RefreshRobotSessions(MessageItem message)
+        {
+        }
+
         private sealed class PushContext2
         {
             public frmMain owner;

@@ -9,7 +9,8 @@ namespace WCClient.Forms
 {
 // Members moved here with their lines from copies that are not built, because a built file of
 // frmMain calls them: SessionSyncContext (from frmMain.10.cs, called by frmMain.8.cs);
-// IsAppWindowActive, HasActiveChildForm, ActivateMainWindow (from frmMain.3.cs, called by frmMain.8.cs).
+// IsAppWindowActive, HasActiveChildForm, ActivateMainWindow (from frmMain.3.cs, called by frmMain.8.cs);
+// UpdateTransferCount (from frmMain2.cs, called by frmMain.8.cs and frmTransferAlert).
 public partial class frmMain : Formium
 {
 private sealed class SessionSyncContext
@@ -198,6 +199,12 @@ internal static void StartSync(object a, bool start)
             }
 
             this.Activate();
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void UpdateTransferCount()
+        {
+            int count = SessionCacheManager.GetCacheCount<TransferItem>(null);
+            this.webWindow.ExecJsFunc(@"window.setWaiting", count);
         }
 }
 }

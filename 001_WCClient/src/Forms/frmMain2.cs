@@ -30,13 +30,6 @@ namespace WCClient.Forms
         
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void UpdateTransferCount()
-        {
-            int count = SessionCacheManager.GetCacheCount<TransferItem>(null);
-            this.webWindow.ExecJsFunc(@"window.setWaiting", count);
-        }
-
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnRecvEventProcCustomMsgNotice(MessageItem msg)
         {
             try

@@ -10,6 +10,16 @@ namespace WCClient.Code.JSObjects
         none
     }
 
+    /// <summary>Start-up hook the obfuscated copies call before their first use; nothing to start here.</summary>
+    internal static class InitHost
+    {
+        internal static class InitRunner
+        {
+            internal static void Initialize() { }
+            internal static void KGtgL2vzuA8h6() { }
+        }
+    }
+
     /// <summary>Server paths of the material calls.</summary>
     public static class WOSUrls
     {

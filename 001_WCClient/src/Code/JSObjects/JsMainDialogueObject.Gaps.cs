@@ -1,0 +1,52 @@
+using System;
+using System.Net;
+using WCClient.Code.Models;
+using WCClient.Forms;
+
+namespace WCClient.Code.JSObjects
+{
+    // No copy of JsMainDialogueObject has a constructor or declares the host field; these are the
+    // members the built copies (JsMainDialogueObject.cs, .5.cs, .6.cs) call and no file holds.
+    public partial class JsMainDialogueObject
+    {
+        private frmMain mainForm;
+
+        internal JsMainDialogueObject(frmMain frm)
+        {
+            this.mainForm = frm;
+            // No copy names the page functions; the message menu command is offered under its handler's name.
+            SubscribeFunctionExecuted(AddJsFunction(this, "Execute"), new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(Execute));
+        }
+
+        private void SaveImageFromUrl(string url, string savepath)
+        {
+            DownloadFile(url, savepath);
+        }
+
+        private void SaveFileAs(string url, string savepath)
+        {
+            DownloadFile(url, savepath);
+        }
+
+        private void SubmitWorkOrder(string sessionKey, int kind, string content)
+        {
+            LogHelper.Log("SubmitWorkOrder: no body in the code " + sessionKey);
+        }
+
+        private static object GetPrimaryScriptArg() { return string.Empty; }
+        private static object GetSecondaryScriptArg() { return string.Empty; }
+        private static object GetTertiaryScriptArg() { return string.Empty; }
+
+        private sealed class MessageContext
+        {
+            public JsMainDialogueObject Owner;
+            public MessageItem Message2;
+            public bool ismore;
+
+            internal void drt()
+            {
+                Owner.OnSetMessageToHtml(Message2);
+            }
+        }
+    }
+}
