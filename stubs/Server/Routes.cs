@@ -20,7 +20,11 @@ namespace Server
             ["/oauth"] = SignIn,
             ["/visitor/send"] = VisitorSend,
             ["/visitor/messages"] = q => new JArray(Store.All("msgs", Program.AccountId(q)).Where(m => (string)m["visitorid"] == q.P("visitorid"))),
-            ["/files/*"] = q => File.ReadAllBytes(Path.Combine(Store.Dir, "files", Path.GetFileName(Uri.UnescapeDataString(q.Seg[1])))),
+            // uploaded files; the client shows them as Config.UploadURL (default ServerURL/upload.ashx) + the path it was given
+            ["/files/*"] = q => KeptFile(q.Seg[1]),
+            ["/upload.ashx/files/*"] = q => KeptFile(q.Seg[2]),
+            // Forms/frmMain.8.cs FetchRemoteData (its act is a hidden string): the kept operators and their state
+            ["/checkserverstate.ashx"] = q => new JObject { ["result"] = true, ["operators"] = new JArray(Store.All("operators", Program.AccountId(q))) },
             // licence check, frmMain.18.cs CheckAccountAuth: always refused
             ["/530b7a2871.aspx"] = q => "-1",
             // message polling, Code/SynchData.cs DoWork
@@ -64,6 +68,8 @@ namespace Server
             ["/api/v3/open/client"] = ActStore,     // frmCRM.4 WeChat_Token_HttpRequest (MPHost)
             ["/cgi-bin/token/*/*/*"] = ActStore,    // frmSCRM.2 WeChat_Token_HttpRequest (MPHost)
             ["/*/*"] = ActStore,                    // frmSCRM.2 WeChatHttpRequest ServerURL/{accountid}/{ticks}
+            ["/mp/answer.ashx"] = ActStore,         // frmInteractive WeChat_Token_HttpRequest (MPHost + Config.MPPath)
+            ["/iplatform/*"] = ActStore,            // frmInteractive Inter_Token_HttpRequest (IPlatformHost + Config.Path + api)
             ["/cgi-bin/webwx"] = ActStore,          // frmMPTemplate (MPHost)
             ["/uri"] = ActStore,                    // frmWeAppMaterial.2 (MPHost)
             ["/cgi-bin/productapi"] = ActStore,     // frmWeAppShareMaterial.2 (MPHost)
@@ -330,6 +336,12 @@ namespace Server
             if (f == null) throw new Exception("no file posted");
             var rec = Store.Put("files", new JObject { ["accountid"] = Program.AccountId(q), ["name"] = f.Item2, ["path"] = Store.SaveFile(q, f.Item2, f.Item3), ["size"] = f.Item3.Length });
             return (string)rec["path"];
+        }
+
+        static byte[] KeptFile(string name)
+        {
+            string f = Path.Combine(Store.Dir, "files", Path.GetFileName(Uri.UnescapeDataString(name)));
+            return File.Exists(f) ? File.ReadAllBytes(f) : null;
         }
 
         static JObject Ok(string flag, bool value, JToken data)

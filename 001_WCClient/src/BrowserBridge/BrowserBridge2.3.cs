@@ -184,9 +184,9 @@ namespace BrowserBridge {
                     if (CompareStrings(ResolveText(25788), response) == 0) {
                         return;
                     }
-                    JObject result = HrujlKQusstQuue1Xc11(response) as JObject;
+                    JObject result = ParseJson(response) as JObject;
                     if (result == null) {
-                        InvokeOnControl(Owner.browserHost, new Action(Owner.NUM0w5tUucK));
+                        InvokeOnControl(Owner.browserHost, new Action(Owner.SyncAccountOne));
                         return;
                     }
                     bool failed = !AsBool(result[ResolveText(25814)]);
@@ -202,7 +202,7 @@ namespace BrowserBridge {
                     }
                     // This parse is reached only when the status check fails; the payload comes
                     // from a nested field that holds JSON text.
-                    JObject payload = HrujlKQusstQuue1Xc11(result[ResolveText(25868)].ToString()) as JObject;
+                    JObject payload = ParseJson(result[ResolveText(25868)].ToString()) as JObject;
                     // A nested value that is not a JSON object leaves both the cache and the page
                     // untouched.
                     if (payload == null) {

@@ -17,7 +17,7 @@ namespace BrowserBridge
     /// </summary>
     internal partial class BrowserBridge2 : JSObject
     {
-        private sealed partial class PageStateWorker
+        private sealed partial class JsonLoadState
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal void PushResultToPage() {

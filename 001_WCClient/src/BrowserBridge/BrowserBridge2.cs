@@ -4,10 +4,8 @@ using System.IO;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
-using Utility;
 using Chromium.WebBrowser;
 using Chromium.Remote.Event;
-using PowerERP;
 using Chromium.Event;
 using Newtonsoft.Json;
 using BrowserBridge;
@@ -298,7 +296,7 @@ namespace BrowserBridge
                     {
                         // The refusal goes back as a script call: a fixed prefix, a configuration
                         // value and a fixed suffix. No upload is queued.
-                        this.ExecuteScript(GetBrowserCore(this.browserHost), LookupString(40680) + GetAppConfig() + LookupString(7358));
+                        ExecuteScript(GetBrowserCore(this.browserHost), (string)LookupString(40680) + GetAppConfig() + LookupString(7358));
                         return;
                     }
                 }
@@ -306,7 +304,7 @@ namespace BrowserBridge
                 {
                     // This uses the same script prefix and suffix as the branch above, but a
                     // different value in the middle.
-                    this.ExecuteScript(GetBrowserCore(this.browserHost), LookupString(40680) + GetBrowserSetting() + LookupString(7358));
+                    ExecuteScript(GetBrowserCore(this.browserHost), (string)LookupString(40680) + GetBrowserSetting() + LookupString(7358));
                     return;
                 }
                 // The upload runs only after every check has passed. The context holds the chosen
@@ -324,19 +322,19 @@ namespace BrowserBridge
         {
             // Each status report sends the page one script string in the form prefix + value +
             // suffix. The value is put between them without any escaping in this method.
-            this.ExecuteScript(GetBrowserCore(this.browserHost), LookupString(40680) + GetSessionName() + LookupString(7358));
+            ExecuteScript(GetBrowserCore(this.browserHost), (string)LookupString(40680) + GetSessionName() + LookupString(7358));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReportStatusUpdate()
         {
-            this.ExecuteScript(GetBrowserCore(this.browserHost), LookupString(40680) + GetSessionName() + LookupString(7358));
+            ExecuteScript(GetBrowserCore(this.browserHost), (string)LookupString(40680) + GetSessionName() + LookupString(7358));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReportUploadStatus()
         {
-            this.ExecuteScript(GetBrowserCore(this.browserHost), LookupString(40680) + GetSessionName() + LookupString(7358));
+            ExecuteScript(GetBrowserCore(this.browserHost), (string)LookupString(40680) + GetSessionName() + LookupString(7358));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -344,13 +342,13 @@ namespace BrowserBridge
         {
             // This is the only report that uses a different prefix and a different value from the
             // other status calls.
-            this.ExecuteScript(GetBrowserCore(this.browserHost), LookupString(135962) + GetSessionValue() + LookupString(7358));
+            ExecuteScript(GetBrowserCore(this.browserHost), (string)LookupString(135962) + GetSessionValue() + LookupString(7358));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReportConnectionStatus()
         {
-            this.ExecuteScript(GetBrowserCore(this.browserHost), LookupString(40680) + GetSessionName() + LookupString(7358));
+            ExecuteScript(GetBrowserCore(this.browserHost), (string)LookupString(40680) + GetSessionName() + LookupString(7358));
         }
     }
 }

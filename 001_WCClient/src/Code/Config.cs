@@ -20,7 +20,7 @@ namespace WCClient.Code
             return string.IsNullOrEmpty(value) ? defaultValue : value;
         }
 
-        private static readonly string Sep = Path.DirectorySeparatorChar.ToString();
+        private static readonly string Sep = System.IO.Path.DirectorySeparatorChar.ToString();
 
         //服务器地址------------------------------------------------
         public static string ServerURL = AppSetting("ServerURL", string.Empty);
@@ -208,6 +208,14 @@ namespace WCClient.Code
         public static string ImagePath { get { return CacheImageDir; } }
         public static string Download_Dir { get { return Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments); } }
         public static string Get_LocalFolder { get { return Download_Dir; } }
+        public static string MaterialDirectory { get { return AccountCacheDir + "material" + Sep; } }
+        public static string ResourceAppPath = "http://voicecache.example/";
+        public static string ResourceServerPath = "http://videocache.example/";
+        public static string CDNUrl = StaticHost;
+        public static string SettingDialogUrl = "about:blank";
+        public static string CAHCE_MESSAGE_KEY = "Message_";
+        public static string Encoding = "utf-8";
+        public static string Language { get { return WCClient.Properties.Settings.Default.Language; } }
 
         //文件限制------------------------------------------------
         public static long Pic_Size_Max = 10 * 1024 * 1024;
@@ -236,6 +244,8 @@ namespace WCClient.Code
         public static string File_Filter = "*.*|*.*";
         public static string FileFilter = File_Filter;
         public static string Upload_Filter = File_Filter;
+        public static string Send_Pic_Filter = Pic_Filter;
+        public static string Send_File_Filter = File_Filter;
         public static string Voice_Choice = "Sound|*.wav;*.mp3";
         public static string Help_Save = "Save";
         public static string Export_Text = "Export";

@@ -13,7 +13,7 @@ namespace WCClient.Code
     /// request before returning, and reports failure as the text "requesterror" or "Fileerror"
     /// instead of a reply body.
     /// </summary>
-    public class RequestCommon
+    public partial class RequestCommon
     {
         /// <summary>
         /// 采用新方式访问获取动态内容

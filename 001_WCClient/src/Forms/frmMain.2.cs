@@ -8,7 +8,6 @@ using System.Xml;
 using WCClient.Resources;
 using Chromium.Event;
 using System.IO;
-using WCClient.Helper;
 using Chromium.WebBrowser;
 
 namespace WCClient.Forms

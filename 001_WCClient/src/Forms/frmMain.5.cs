@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Models;
 using WCClient.Code.Services;
-using WCClient.Code.Threads;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
 

@@ -1,6 +1,3 @@
-using ChromeUI;
-using ChromeUI.COMMON;
-using ChromeUI.TABS;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -10,8 +7,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using WCClient.Code;
-using WCClient.Code.Args;
-using WCClient.Code.BLL;
 using WCClient.Code.Common;
 using WCClient.Code.Enums;
 using WCClient.Code.Models;

@@ -1,19 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Net.HtmlUI.Controls;
 
 
-using WCClient.Images;
 using WCClient.Code;
-using Code.HttpServer;
 using WCClient.Code.Models;
-using WCClient.Code.Util;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.SQLite;
 using System.Media;
-using Microsoft.DirectX.DirectSound;
-using WCClient.Code.AutoInvitation;
 
 namespace WCClient.Forms
 {

@@ -7,14 +7,8 @@ using System.Web;
 using System.Media;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Services;
-using WCClient.Code.FM;
 using System.IO;
-using WCClient.Code.Socket;
 using Net.HtmlUI;
-using WCClient.Code.Response;
-using WCClient.Code.Models.Common;
-using WCClient.Code.Models.Requests;
 
 namespace WCClient.Forms
 {

@@ -1,4 +1,3 @@
-using Microsoft.DirectX.DirectSound;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

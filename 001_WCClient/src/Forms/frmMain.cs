@@ -6,7 +6,6 @@ using WCClient.Code.JSObjects;
 using System.Diagnostics;
 using Chromium.Event;
 using WCClient.Resources;
-using WCClient.Code.Tools;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using ICSharpCode.SharpZipLib.Core;
@@ -14,17 +13,9 @@ using ICSharpCode.SharpZipLib.Zip;
 using System.Timers;
 using System.Data.SQLite;
 using System.Security.AccessControl;
-using WCClient.Controls.HotkeyAccept;
-using WCClient.Model.Account;
-using WCClient.General.RongYaoQ.BaiBaoXiang;
-using WCClient.Code.Tooltip;
 using System.Collections.Concurrent;
 using System.Web.Caching;
 using Newtonsoft.Json;
-using WCClient.Controls.Restart;
-using WCClient.Code.Expand;
-using WCClient.Model.SqliteTable;
-using Net.Tools.IO;
 
 
 namespace WCClient.Forms

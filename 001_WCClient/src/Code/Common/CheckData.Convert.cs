@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -304,6 +305,23 @@ namespace WCClient.Code.Common
             if ((mod & 1) != 0) text += "Alt+";
             if ((mod & 4) != 0) text += "Shift+";
             return text + ((System.Windows.Forms.Keys)key).ToString();
+        }
+
+        /// <summary>
+        /// 是否为搜索引擎的结果跳转链接
+        /// </summary>
+        private static bool IsSearchResultUrl(string url)
+        {
+            return url.IndexOf("so.com/link?m=") > 0 || url.IndexOf("baidu.com/link?url=") > 0 || url.IndexOf("sogou.com/link?url=") > 0;
+        }
+
+        /// <summary>
+        /// 取链接中名为 name 的参数值（不解码），没有时为空
+        /// </summary>
+        public static string GetBaiDuParam(string name, string url)
+        {
+            Match m = Regex.Match(url, "(?<=[?&]" + Regex.Escape(name) + "=)[^&]*", RegexOptions.IgnoreCase);
+            return m.Success ? m.Value : string.Empty;
         }
     }
 }

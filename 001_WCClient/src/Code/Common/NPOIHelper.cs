@@ -7,7 +7,6 @@ using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.Util;
-using WCDataBase;
 using System.Runtime.CompilerServices;
 
 namespace WCClient.Code.Common

@@ -325,7 +325,7 @@ namespace WCClient.Code.Common
             {
                 strDirectory += Path.DirectorySeparatorChar;
             }
-            ICSharpCode.SharpZipLib.Checksums.Crc32 crc = new ICSharpCode.SharpZipLib.Checksums.Crc32();
+            ICSharpCode.SharpZipLib.Checksum.Crc32 crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
 
             string[] filenames = Directory.GetFileSystemEntries(strDirectory);
             foreach (string file in filenames)// 遍历所有的文件和目录

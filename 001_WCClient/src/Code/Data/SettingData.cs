@@ -164,11 +164,11 @@ namespace WCClient.Code.Data
         /// 获取配置项
         /// </summary>
         /// <returns></returns>
-        public SettingItem GetSettingItem()
+        public UserSetting GetSettingItem()
         {
             // Created before the connection check, so callers always get a non-null item, left
             // with its defaults when the file is missing or the read fails.
-            SettingItem item = new SettingItem();
+            UserSetting item = new UserSetting();
             if (string.IsNullOrEmpty(_ConnectionString))
             {
                 WCClient.Code.Common.LogHelper.Log("error no database file");
@@ -199,7 +199,7 @@ namespace WCClient.Code.Data
                                         // Each row's NAME picks the SettingItem member that
                                         // receives its VALUE. Rows are applied in table order, so
                                         // a repeated name ends with its last value.
-                                        CheckData.SetField<SettingItem>(item, dr["NAME"].ToString(), dr["VALUE"]);
+                                        CheckData.SetField<UserSetting>(item, dr["NAME"].ToString(), dr["VALUE"]);
                                     }
                                 }
                             }

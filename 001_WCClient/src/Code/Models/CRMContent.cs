@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using WCClient.ui;
 
-using WCClient.uExtended;
 
 namespace WCClient.Code.Models
 {

@@ -29,13 +29,13 @@ namespace WCClient.Controls.CaptureImage
             ImageFormat imageFormat;
             if (!HasSelection())
                 return;
-            ok = f3SsuIk07J.ShowDialog() == DialogResult.OK;
+            ok = saveDialog.ShowDialog() == DialogResult.OK;
             if (ok)
             {
                 // Pending text in the input box is committed first, so it becomes part of the
                 // saved image.
                 CommitText();
-                fileName = f3SsuIk07J.FileName;
+                fileName = saveDialog.FileName;
                 index = fileName.LastIndexOf('.');
                 // 获取后缀名并转换为小写
                 ext = fileName.Substring(index + 1, fileName.Length - index - 1);
@@ -67,7 +67,7 @@ namespace WCClient.Controls.CaptureImage
 
                 Image img = Image;
 
-                img.Save(f3SsuIk07J.FileName, imageFormat);
+                img.Save(saveDialog.FileName, imageFormat);
                 // The form is closed with Cancel after saving, so the caller does not also take
                 // the picture as a confirmed capture.
                 this.DialogResult = DialogResult.Cancel;
@@ -90,6 +90,7 @@ namespace WCClient.Controls.CaptureImage
             }
             // Pending text is committed before OK, so the result includes it.
             CommitText();
+            CaptureSelectionImage();
             this.DialogResult = DialogResult.OK;
         }
 
@@ -104,7 +105,7 @@ namespace WCClient.Controls.CaptureImage
             bool noOwner = this.Owner == null;
             if (noOwner)
                 return;
-            ClearSelection();
+            ResetSelection();
             // The overlay is made invisible and its old background dropped before the new capture,
             // so the old frame is not captured into itself.
             this.Opacity = 0;
@@ -112,7 +113,7 @@ namespace WCClient.Controls.CaptureImage
             // Recapture relies on the owner being the main form; a form with no owner returns
             // early.
             frmMain mainForm = (frmMain)this.Owner;
-            mainForm.SetOpacity(JH8s22udJs.HideMainWindow ? 0 : 100);
+            mainForm.SetOpacity(drawTools.HideMainWindow ? 0 : 100);
             // The pending opacity changes are processed here so the overlay and the main window
             // have repainted before the desktop is grabbed. Otherwise they could show up in the
             // new capture.
@@ -148,7 +149,7 @@ namespace WCClient.Controls.CaptureImage
             bool hasSelection = HasSelection();
             if (!hasSelection)
                 return;
-            ClearSelection();
+            ResetSelection();
         }
 
         /// <summary>
@@ -165,13 +166,13 @@ namespace WCClient.Controls.CaptureImage
             DrawItem actDraw;
             TextItem drawTxt;
             // Leave can fire while the box is already hidden; there is nothing to commit then.
-            if (!VRXsWtXKuE.Visible)
+            if (!textEditor.Visible)
                 return;
             // Text, font and colour are read before HideTextBox, so the values the user entered
             // are kept.
-            textStr = VRXsWtXKuE.Text;
-            font = VRXsWtXKuE.Font;
-            color = VRXsWtXKuE.ForeColor;
+            textStr = textEditor.Text;
+            font = textEditor.Font;
+            color = textEditor.ForeColor;
             HideTextBox();
             if (GetHistory().Count > 0)
             {
@@ -211,9 +212,9 @@ namespace WCClient.Controls.CaptureImage
             // All painting happens in WM_PAINT with double buffering, which avoids flicker while
             // the selection is redrawn over the captured background.
             this.SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);//防闪烁双缓冲绘制
-            JH8s22udJs.Visible = false;
-            avOsbNk4js.Visible = false;
-            VRXsWtXKuE.Visible = false;
+            drawTools.Visible = false;
+            colorSelector.Visible = false;
+            textEditor.Visible = false;
             // The form sees keystrokes before its child controls do.
             this.KeyPreview = true;
             this.ShowInTaskbar = false;
@@ -223,14 +224,14 @@ namespace WCClient.Controls.CaptureImage
             this.BackgroundImage = CaptureDesktop();
             this.Cursor = this.SelectCursor;
 
-            this.VRXsWtXKuE.Leave += new EventHandler(textBox_Leave);
-            this.avOsbNk4js.ColorChanged += new EventHandler(colorSelector_ColorChanged);
-            this.JH8s22udJs.CancelClick += new EventHandler(drawTools_CancelClick);
-            this.JH8s22udJs.OkClick += new EventHandler(drawTools_OkClick);
-            this.JH8s22udJs.SaveClick += new EventHandler(drawTools_SaveClick);
-            this.JH8s22udJs.UndoClick += new EventHandler(drawTools_UndoClick);
-            this.JH8s22udJs.ToolChanged += new EventHandler(drawTools_ToolChanged);
-            this.JH8s22udJs.RecaptureClick += new EventHandler(drawTools_RecaptureClick);
+            this.textEditor.Leave += new EventHandler(textBox_Leave);
+            this.colorSelector.ColorChanged += new EventHandler(colorSelector_ColorChanged);
+            this.drawTools.CancelClick += new EventHandler(drawTools_CancelClick);
+            this.drawTools.OkClick += new EventHandler(drawTools_OkClick);
+            this.drawTools.SaveClick += new EventHandler(drawTools_SaveClick);
+            this.drawTools.UndoClick += new EventHandler(drawTools_UndoClick);
+            this.drawTools.ToolChanged += new EventHandler(drawTools_ToolChanged);
+            this.drawTools.RecaptureClick += new EventHandler(drawTools_RecaptureClick);
         }
 
         /// <summary>

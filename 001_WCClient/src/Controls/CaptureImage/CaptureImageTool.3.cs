@@ -275,7 +275,7 @@ namespace WCClient.Controls.CaptureImage
                 HideTextBox();
             }
 
-            GetActionList().Clear();
+            GetHistory().Clear();
 
             this.Invalidate();
         }

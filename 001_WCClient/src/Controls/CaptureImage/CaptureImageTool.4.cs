@@ -14,7 +14,7 @@ namespace WCClient.Controls.CaptureImage
             LoadResources();
             // This font is created once for the type, so every window shares the same instance.
             boldFont = new Font("宋体", 12f, FontStyle.Bold, GraphicsUnit.Point, 0);
-            lookupText = (string)zQ1gB9yQRey2MKqkv6kR(57408);
+            lookupText = (string)GetString(57408);
         }
 
         /// <summary> 
@@ -61,7 +61,7 @@ namespace WCClient.Controls.CaptureImage
             // 
             this.drawTools.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.drawTools, "JH8s22udJs");
-            nbpfb8yrLBpGjGZsKeQT(this.drawTools, false);
+            this.drawTools.HideMainWindow = false;
             this.drawTools.Name = "JH8s22udJs";
             // 
             // contextMenu
@@ -115,8 +115,8 @@ namespace WCClient.Controls.CaptureImage
             // 
             // saveDialog
             // 
-            eXfBRvyr9Fv2a53iNVJk(this.saveDialog, zQ1gB9yQRey2MKqkv6kR(57230));
-            resources.ApplyResources(this.saveDialog, (string)zQ1gB9yQRey2MKqkv6kR(57240));
+            SetSaveDialogProperty(this.saveDialog, GetString(57230));
+            resources.ApplyResources(this.saveDialog, (string)GetString(57240));
             // 
             // colorSelector
             // 
@@ -138,7 +138,7 @@ namespace WCClient.Controls.CaptureImage
             this.Controls.Add(this.colorSelector);
             this.Controls.Add(this.drawTools);
             this.Name = "CaptureImageTool";
-            fhPWkpyraC2xoNwWwxnm(this, new System.EventHandler(this.IgnoreEvent));
+            this.Load += new System.EventHandler(this.IgnoreEvent);
             this.contextMenu.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -155,7 +155,7 @@ namespace WCClient.Controls.CaptureImage
             Color penColor;
             bool isDot;
             //获取截图框的坐标
-            Rectangle rect = NcNoQwIoYs();
+            Rectangle rect = GetSelectionRectangle();
             Point[] points;
             //判断是否超出截图范围
             isDot = !rect.Contains(startPoint);
@@ -164,41 +164,40 @@ namespace WCClient.Controls.CaptureImage
                 return;
             }
             //设置图片编辑工具条的各项参数
-            penColor = Vm6ofqjRfQ();
-            DrawStyle drawStyle = wXco6Y5jUO();
+            penColor = GetSelectedColor();
+            DrawStyle drawStyle = GetDrawStyle();
             switch (drawStyle)
             {
                 case DrawStyle.Rectangle:
-                    QxlmAqyrs6nIBywyoWsE(MTto5PEBoZ(), ItemKind.Rectangle, penColor, ClampRectangle(YYuZKfyQ5cirOvsvM2UE(startPoint.X, startPoint.Y, posMouse.X, posMouse.Y)));
+                    AddDrawItem(GetHistory(), ItemKind.Rectangle, penColor, ClampRectangle(Rectangle.FromLTRB(startPoint.X, startPoint.Y, posMouse.X, posMouse.Y)));
                     break;
                 case DrawStyle.Ellipse:
-                    QxlmAqyrs6nIBywyoWsE(MTto5PEBoZ(), ItemKind.Ellipse, penColor, ClampRectangle(YYuZKfyQ5cirOvsvM2UE(startPoint.X, startPoint.Y, posMouse.X, posMouse.Y)));
+                    AddDrawItem(GetHistory(), ItemKind.Ellipse, penColor, ClampRectangle(Rectangle.FromLTRB(startPoint.X, startPoint.Y, posMouse.X, posMouse.Y)));
                     break;
                 // Arrow points are passed without ClampRectangle, so posMouse may lie outside the
                 // selection even though startPoint is inside.
                 case DrawStyle.Arrow:
                     points = new Point[] { startPoint, posMouse };
-                    QxlmAqyrs6nIBywyoWsE(MTto5PEBoZ(), ItemKind.Arrow, penColor, points);
+                    AddDrawItem(GetHistory(), ItemKind.Arrow, penColor, points);
                     break;
                 case DrawStyle.Text:
                     // The editor is sized from startPoint and endPoint, while the text item's area
                     // below uses posMouse.
                     EditText();
-                    Rectangle area = ClampRectangle(YYuZKfyQ5cirOvsvM2UE(startPoint.X, startPoint.Y, posMouse.X, posMouse.Y));
+                    Rectangle area = ClampRectangle(Rectangle.FromLTRB(startPoint.X, startPoint.Y, posMouse.X, posMouse.Y));
                     //创建一个编辑文本对象，放到列表中
-                    var obj = new TextItem(string.Empty, (Font)olmwKZyryb8DgF9VFFRe(this), area);
-                    QxlmAqyrs6nIBywyoWsE(MTto5PEBoZ(), ItemKind.Text, penColor, obj);
+                    var obj = new TextItem(string.Empty, (Font)GetFont(this), area);
+                    AddDrawItem(GetHistory(), ItemKind.Text, penColor, obj);
                     break;
                 case DrawStyle.Line:
-                    // Below 2, the Line case neither adds an item nor calls BUn91tyQaHZ3cqBNnBqI
-                    // on AO1oKlWUZ1().
-                    var tooFewPoints = Utxm2cyQZRNCqa2Xk3v9(AO1oKlWUZ1()) < 2;
+                    // Below 2, the Line case neither adds an item nor clears the path points.
+                    var tooFewPoints = GetPathPoints().Count < 2;
                     if (tooFewPoints)
                     {
                         return;
                     }
-                    QxlmAqyrs6nIBywyoWsE(MTto5PEBoZ(), ItemKind.Line, penColor, yV2VfJyQGKLMq1CdB4N7(AO1oKlWUZ1()));
-                    BUn91tyQaHZ3cqBNnBqI(AO1oKlWUZ1());
+                    AddDrawItem(GetHistory(), ItemKind.Line, penColor, GetPathPoints().ToArray());
+                    GetPathPoints().Clear();
                     break;
                 default:
                     break;
@@ -220,7 +219,7 @@ namespace WCClient.Controls.CaptureImage
         /// </summary>
         private void EditText()
         {
-            Rectangle rectArea = NcNoQwIoYs();
+            Rectangle rectArea = GetSelectionRectangle();
 
             var isTextArea = rectArea.Contains(startPoint);
 
@@ -229,17 +228,17 @@ namespace WCClient.Controls.CaptureImage
                 return;
             }
 
-            var rectangle = ClampRectangle(YYuZKfyQ5cirOvsvM2UE(startPoint.X, startPoint.Y, endPoint.X, endPoint.Y));
+            var rectangle = ClampRectangle(Rectangle.FromLTRB(startPoint.X, startPoint.Y, endPoint.X, endPoint.Y));
             // This shrinks the area by one pixel on every side, e.g. (10,10,100,40) becomes
             // (11,11,98,38), keeping the borderless editor inside the clamped area.
             rectangle.Inflate(-1, -1);
-            bP3qx6yeTUqSo8xD1yue(textEditor, rectangle);
-            LuRU7vyeYdjo3DXruYCH(textEditor, "");
-            aEi02EyQkFdQpGxxZAcQ(textEditor, Vm6ofqjRfQ());
-            // The family is kept and only the size changes, taken from BekoTgF3qI().
-            textEditor.Font = new Font(textEditor.Font.FontFamily, BekoTgF3qI());
-            AxGs29yevJMgaan6IMbc(textEditor, true);
-            t87i94yez7dfKJZAxPVV(textEditor);
+            textEditor.Bounds = rectangle;
+            textEditor.Text = "";
+            textEditor.ForeColor = GetSelectedColor();
+            // The family is kept and only the size changes, taken from GetFontSize(colorSelector).
+            textEditor.Font = new Font(textEditor.Font.FontFamily, GetFontSize(colorSelector));
+            textEditor.Visible = true;
+            textEditor.Focus();
         }
 
         /// <summary>
@@ -248,18 +247,18 @@ namespace WCClient.Controls.CaptureImage
         private void CaptureScreen(bool isShowMessage)
         {
             Rectangle rect;
-            // When isShowMessage is true, the rectangle comes from G81hy0yQxEnMKDwdkGyM(this)
-            // instead of the selection from NcNoQwIoYs().
+            // When isShowMessage is true, the rectangle comes from this.ClientRectangle
+            // instead of the selection from GetSelectionRectangle().
             if (isShowMessage)
             {
-                rect = G81hy0yQxEnMKDwdkGyM(this);
+                rect = this.ClientRectangle;
             }
             else
             {
-                rect = NcNoQwIoYs();
+                rect = GetSelectionRectangle();
             }
             var screenshot = new NativeMethods.ScreenCapture(rect);
-            NativeMethods.CcBDi2L24O(ref screenshot);
+            NativeMethods.ClipCursor(ref screenshot);
         }
 
         /// <summary>

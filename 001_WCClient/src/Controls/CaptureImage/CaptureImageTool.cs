@@ -23,7 +23,7 @@ namespace WCClient.Controls.CaptureImage
                     if (!rectangle.IsEmpty)
                     {
                         this.SetHasSelection(true);
-                        this.ShowDrawToolBar();
+                        this.PositionDrawTools();
                     }
                 }
                 else
@@ -42,7 +42,7 @@ namespace WCClient.Controls.CaptureImage
                         // The resize is over, so currentRectangle takes the new bounds and the
                         // toolbar is shown again for them.
                         this.currentRectangle = this.GetSelectionRectangle();
-                        this.ShowDrawToolBar();
+                        this.PositionDrawTools();
                         this.SetHandlePosition(SelectionHandles.HandlePosition.None);
                     }
                 }
@@ -64,13 +64,13 @@ namespace WCClient.Controls.CaptureImage
                 return;
             }
             this.SetHandlePosition(SelectionHandles.HandlePosition.None);
-            this.HideDrawToolBar();
+            this.HideToolPanels();
             if (this.textEditor.Visible)
             {
                 this.HideTextBox();
             }
             // The undo history belongs to the selection being cleared, so it is emptied with it.
-            this.GetImageHistory().Clear();
+            this.GetHistory().Clear();
             this.SetSelectionRectangle(Rectangle.Empty);
             base.Invalidate();
             this.Cursor = this.SelectCursor;
@@ -139,7 +139,7 @@ namespace WCClient.Controls.CaptureImage
                 SolidBrush handleBrush = new SolidBrush(colorTable.DrawFrameColor);
                 try
                 {
-                    foreach (Rectangle r2 in this.GetHandleRects().Values)
+                    foreach (Rectangle r2 in this.GetHandleRectangles().Values)
                         graphics.FillRectangle(handleBrush, r2);
                 }
                 finally
@@ -254,7 +254,7 @@ namespace WCClient.Controls.CaptureImage
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnTextEditorStateChanged(object sender, EventArgs e)
+        private void colorSelector_ColorChanged(object sender, EventArgs e)
         {
             // The editor is recoloured only while the text tool is active and the editor is shown.
             if (this.GetDrawStyle() != DrawStyle.Text || !this.textEditor.Visible)
@@ -264,7 +264,7 @@ namespace WCClient.Controls.CaptureImage
             this.textEditor.ForeColor = this.GetSelectedColor();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnDrawStyleSelected(object sender, EventArgs e)
+        private void drawTools_ToolChanged(object sender, EventArgs e)
         {
             DrawStyle drawStyle = this.GetDrawStyle();
             switch (drawStyle)
@@ -295,13 +295,13 @@ namespace WCClient.Controls.CaptureImage
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnSaveClicked(object sender, EventArgs e)
+        private void drawTools_UndoClick(object sender, EventArgs e)
         {
             // Each click undoes one step by popping the newest history entry. Only when the
             // history is empty does a click clear the selection itself.
-            if (this.GetImageHistory().Count > 0)
+            if (this.GetHistory().Count > 0)
             {
-                this.GetImageHistory().Pop();
+                this.GetHistory().Undo();
                 base.Invalidate();
                 return;
             }

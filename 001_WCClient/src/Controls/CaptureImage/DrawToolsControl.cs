@@ -38,6 +38,9 @@ namespace WCClient.Controls.CaptureImage
         /// <summary>Where the bar sits against the selection; the colour selector is placed by it.</summary>
         public DrawToolsDockStyle DockStyle { get; set; }
 
+        /// <summary>Whether a new capture hides the main window first (read by the client's copy when it captures again).</summary>
+        public bool HideMainWindow { get; set; }
+
         public void Reset()
         {
             DrawStyle = DrawStyle.None;

@@ -1,0 +1,17 @@
+using System;
+
+namespace WCClient.Code.Common
+{
+    /// <summary>
+    /// The client's callers name LogHelper in this namespace; the logger itself is the screenshot
+    /// program's (002_ScreenShot/src/Code/LogHelper.cs, compiled into the client too), whose static
+    /// Log methods this class inherits.
+    /// </summary>
+    public class LogHelper : ScreenShot.Code.LogHelper
+    {
+        public static void Error(string message, Exception ex)
+        {
+            Log(message + ex);
+        }
+    }
+}
