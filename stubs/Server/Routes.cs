@@ -1,5 +1,5 @@
 // Stand-in for the servers the client talks to: the routing table (path -> handler) and the handlers.
-// Each route names the client file/method that calls it. Paths are matched lower-case, "*" matches one segment.
+// Each route names the client file/method that calls it. Paths are matched lower-case, "*" matches one segment, "#" a number.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,7 +47,7 @@ namespace Server
             // operator password: Forms/frmSettingEditOperator.cs
             ["/client/operator/changepassword"] = ChangePassword,
             // quick phrases: Code/JSObjects/JsWorkOrderSettingObject.cs (acts as that file names them: CallSaveKJYList loads,
-            // CallDeteKJYList adds, CallUpdateKJYList updates, CallAddKJyList deletes the id in "Content")
+            // CallDeteKJYList adds, CallUpdateKJYList updates, CallAddKJyList deletes the dictid in "Content")
             ["/content.ashx"] = QuickPhrases,
             // Forms/frmMain.13.cs: SessionFetcher2.FetchAndReport (undo a message: sessionid, clientmsgid) and
             // EvaluationSaver.SyncEvaluationData (sessionid, visitorid, evaluateid, evaluate, remark); {success:false} = done
@@ -67,7 +67,7 @@ namespace Server
             ["/account/*/weixinforward"] = ActStore,// frmMarketing (MPHost)
             ["/api/v3/open/client"] = ActStore,     // frmCRM.4 WeChat_Token_HttpRequest (MPHost)
             ["/cgi-bin/token/*/*/*"] = ActStore,    // frmSCRM.2 WeChat_Token_HttpRequest (MPHost)
-            ["/*/*"] = ActStore,                    // frmSCRM.2 WeChatHttpRequest ServerURL/{accountid}/{ticks}
+            ["/#/#"] = ActStore,                    // frmSCRM.2 WeChatHttpRequest ServerURL/{accountid}/{ticks}
             ["/mp/answer.ashx"] = ActStore,         // frmInteractive WeChat_Token_HttpRequest (MPHost + Config.MPPath)
             ["/iplatform/*"] = ActStore,            // frmInteractive Inter_Token_HttpRequest (IPlatformHost + Config.Path + api)
             ["/cgi-bin/webwx"] = ActStore,          // frmMPTemplate (MPHost)
@@ -84,8 +84,8 @@ namespace Server
             if (table.TryGetValue(q.Path, out h)) return h(q);
             // the pattern with the fewest "*" that matches every segment
             var best = table.Select(kv => new { kv, ks = kv.Key.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries) })
-                .Where(x => x.ks.Length == q.Seg.Length && x.ks.Select((s, i) => s == "*" || s == q.Seg[i]).All(b => b))
-                .OrderBy(x => x.ks.Count(s => s == "*")).FirstOrDefault();
+                .Where(x => x.ks.Length == q.Seg.Length && x.ks.Select((s, i) => s == "*" || s == q.Seg[i] || (s == "#" && q.Seg[i].All(char.IsDigit))).All(b => b))
+                .OrderBy(x => x.ks.Count(s => s == "*" || s == "#")).FirstOrDefault();
             return best?.kv.Value(q);
         }
 
@@ -255,8 +255,8 @@ namespace Server
             {
                 case "CallSaveKJYList": return Ok("success", false, new JArray(Store.All("quickphrases", Program.AccountId(q))));
                 case "CallDeteKJYList":
-                case "CallUpdateKJYList": return Ok("success", false, Store.Put("quickphrases", Stamp(q, f), "ID"));
-                case "CallAddKJyList": return Store.Remove("quickphrases", "ID", q.P("Content")) ? Ok("success", false, null) : Ok("success", true, "not found");
+                case "CallUpdateKJYList": return Ok("success", false, Store.Put("quickphrases", Stamp(q, f), "dictid"));
+                case "CallAddKJyList": return Store.Remove("quickphrases", "dictid", q.P("Content")) ? Ok("success", false, null) : Ok("success", true, "not found");
             }
             return null;
         }

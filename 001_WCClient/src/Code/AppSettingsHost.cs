@@ -31,5 +31,21 @@ namespace WCClient.Code
         {
             return Properties.Resources._default;
         }
+
+        // The same icon under the other names the windows call it by (frmAbout, frmQuestion, frmRobotCard...).
+        public Icon qKBOcLKqwx()
+        {
+            return GetIcon();
+        }
+
+        public Icon GetAppIcon()
+        {
+            return GetIcon();
+        }
+
+        public Icon logo
+        {
+            get { return GetIcon(); }
+        }
     }
 }

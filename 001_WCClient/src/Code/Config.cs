@@ -185,7 +185,7 @@ namespace WCClient.Code
         public static string QueryLeaveRecords = "QueryLeaveRecords";
 
         //本地目录------------------------------------------------
-        public static string AppStartPath { get { return Application.StartupPath + Sep; } }
+        public static string AppStartPath { get { string dir = AppDomain.CurrentDomain.BaseDirectory; return dir.EndsWith(Sep) ? dir : dir + Sep; } }
         public static string CacheDir { get { return AppStartPath + "cache" + Sep; } }
         public static string AccountCacheDir { get { return CacheDir + AccountID + Sep; } }
         public static string CacheImageDir { get { return AccountCacheDir + "image" + Sep; } }

@@ -22,6 +22,8 @@ internal static class DialogProvider
         internal static object YoV3WIorUi() { return "#YoV3WIorUi"; }
         internal static string b3k3vZRVvx() { return "#b3k3vZRVvx"; }
         internal static object i9l3uj7JW5() { return "#i9l3uj7JW5"; }
+        internal static object iY33z4JygE() { return "#iY33z4JygE"; }
+        internal static object KsDwFPGer6() { return "#KsDwFPGer6"; }
         internal static object n3U3de6xQ1() { return "#n3U3de6xQ1"; }
     }
 }

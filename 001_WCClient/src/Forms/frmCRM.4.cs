@@ -45,7 +45,7 @@ namespace WCClient.Forms
             {
                 JObject jobj = new JObject();
 
-                jobj.Add("AppTitle", AppInfo.AppTitle);
+                jobj.Add("AppTitle", AppSettingsHost.IconProvider.AppTitle);
                 jobj.Add("AccountID", Config.AccountID);
                 jobj.Add("OperatorID", Config.OperatorID);
                 jobj.Add("OperatorName", Config.OperatorName);
@@ -112,7 +112,7 @@ namespace WCClient.Forms
             try
             {
                 InitializeComponent();
-                this.Icon = AppInfo.GetAppIcon();
+                this.Icon = AppSettingsHost.IconProvider.GetIcon();
 
                 this.LoadHandler.OnLoadEnd += Browser_LoadEnd;
                 Chromium.ContextMenuHandler.OnBeforeContextMenu += ContextMenuHandler_OnBeforeContextMenu;

@@ -40,7 +40,7 @@ namespace WCClient.Forms
         private void RenderModels()
         {
             JObject data = new JObject();
-            data.Add("appTitle", TextService.AppTitle);
+            data.Add("appTitle", AppSettingsHost.IconProvider.AppTitle);
             data.Add("accountId", Config.AccountID);
             data.Add("operatorId", Config.OperatorID);
             data.Add("operatorName", Config.OperatorName);

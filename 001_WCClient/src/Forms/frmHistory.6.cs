@@ -59,7 +59,7 @@ namespace WCClient.Forms
             try
             {
                 JObject jObject = new JObject();
-                jObject.Add("appTitle", AppInfo.AppTitle);
+                jObject.Add("appTitle", AppSettingsHost.IconProvider.AppTitle);
                 jObject.Add("accountID", Config.AccountID);
                 jObject.Add("operatorID", Config.OperatorID);
                 jObject.Add("operatorName", Config.OperatorName);

@@ -167,7 +167,7 @@ namespace WCClient.Forms
         {
             var tempArgs = new Newtonsoft.Json.Linq.JObject();
 
-            tempArgs.Add("AppTitle", AppInfo.AppTitle);
+            tempArgs.Add("AppTitle", AppSettingsHost.IconProvider.AppTitle);
             tempArgs.Add("AccountID", Config.AccountID);
             tempArgs.Add("operatorID", Config.OperatorID);
             tempArgs.Add("op", Config.OperatorName);

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Code.Services;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
 

@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
-using WCClient.Code.Enums;
 using WCClient.Code.Models;
 using WCClient.Controls;
 

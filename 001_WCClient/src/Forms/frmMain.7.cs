@@ -10,7 +10,6 @@ using WCClient.Code;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;
-using WCClient.Message;
 
 namespace WCClient.Forms
 {

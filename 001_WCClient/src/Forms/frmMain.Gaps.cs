@@ -14,14 +14,27 @@ namespace WCClient.Forms
 {
     // Members of frmMain that the built files call and that no file of the first commit holds,
     // under this name or another: written from their callers, only what a built line needs.
-    // The bodies of the background closures (the *State classes' Run/Send/Start) are in no file;
-    // they keep their fields and do nothing (the README names the jobs this stops).
+    // The background closures (the *State classes) are in no file. ResendMsgState does its work from
+    // its plain parameters; the others stay empty, each marked with what stops it: a hidden string
+    // (the caller's cache key, URL prefix or path comes from LookupStringById/LookupString), a caller
+    // that nothing built reaches, or a server path that no file holds.
     public partial class frmMain : Formium
     {
         private bool statusMenuOpen;
         private bool mainShown;
         private bool windowActive;
         private FormWindowState lastWindowState = FormWindowState.Maximized;
+
+        // frmMain.cs logs start and popup failures through log.Error.
+        private static readonly FrameLog log = new FrameLog();
+
+        private sealed class FrameLog
+        {
+            internal void Error(string text)
+            {
+                LogHelper.Log(text);
+            }
+        }
 
         private static string LookupStringById(int id)
         {
@@ -210,6 +223,14 @@ namespace WCClient.Forms
             windowActive = false;
         }
 
+        /// <summary>
+        /// Called by the screenshot tool (CaptureImageTool.2) to hide the main window while it captures.
+        /// </summary>
+        public void SetOpacity(int opacity)
+        {
+            this.Opacity = opacity / 100.0;
+        }
+
         private void heartbeatTimer_Tick(object sender, EventArgs e)
         {
         }
@@ -317,6 +338,8 @@ namespace WCClient.Forms
             public MessageItem msg;
             public SessionItem session;
 
+            // Blocked by hidden strings: SendMsg/StoreMessage (frmMain.4) find the session and the ticks by
+            // LookupStringById keys, and no file holds the push's server path.
             internal void Run()
             {
             }
@@ -330,6 +353,7 @@ namespace WCClient.Forms
             public string clientmsgid;
             public SessionItem session;
 
+            // Blocked by hidden strings: RePushMsg reads visitorid/clientmsgid and the cache keys through LookupStringById.
             internal void Run()
             {
             }
@@ -343,6 +367,7 @@ namespace WCClient.Forms
             public int contenttype;
             public string appdata;
 
+            // Blocked: the material push goes the text message's way (PushContext2), whose path is in no file.
             internal void Run()
             {
             }
@@ -354,6 +379,7 @@ namespace WCClient.Forms
             public string visitorid;
             public SessionItem session;
 
+            // Blocked by hidden strings: AcceptChat finds the session by a LookupStringById key.
             internal void Run()
             {
             }
@@ -366,6 +392,7 @@ namespace WCClient.Forms
             public string remark;
             public SessionItem session;
 
+            // Blocked by hidden strings: TransferChat finds the session by a LookupStringById key.
             internal void Run()
             {
             }
@@ -376,6 +403,7 @@ namespace WCClient.Forms
             public frmMain mainForm;
             public string ret;
 
+            // Unreached: FetchRemoteData (frmMain.8), the only caller, is called by no file.
             internal void ApplyServerState()
             {
             }
@@ -394,6 +422,7 @@ namespace WCClient.Forms
             public string msgid;
             public string extension;
 
+            // Blocked by hidden strings: the pseudo-URL prefixes (frmMain.2) and the media download path.
             internal void Download()
             {
             }
@@ -411,6 +440,7 @@ namespace WCClient.Forms
             public string uin;
             public string username;
 
+            // Blocked by hidden strings: the avatar pseudo-URL prefix (frmMain.2); the download path is in no file.
             internal void Download()
             {
             }
@@ -428,6 +458,7 @@ namespace WCClient.Forms
             public string uin;
             public string username;
 
+            // Blocked by hidden strings: the pseudo-URL prefix (frmMain.2); the download path is in no file.
             internal void Download()
             {
             }
@@ -441,6 +472,8 @@ namespace WCClient.Forms
             public string filename;
             public FileInfo fi;
 
+            // Unreached: SendImage (frmMain.6) looks the session up by the key "session.<id>.json", which the
+            // session cache (a DataTable filter) never matches, so it stops at NoSession; the send path is in no file.
             internal void Send()
             {
             }
@@ -455,6 +488,7 @@ namespace WCClient.Forms
             public bool isimage;
             public FileInfo fi;
 
+            // Unreached: as ImageSendState (SendFile's session key "session.<id>.json").
             internal void Send()
             {
             }
@@ -471,6 +505,7 @@ namespace WCClient.Forms
             public InviteScoreState State;
             public SessionItem session;
 
+            // Unreached: as ImageSendState (InviteScore's session key); the invite path is in no file.
             internal void Invite()
             {
             }
@@ -481,6 +516,7 @@ namespace WCClient.Forms
             public frmMain Owner;
             public long receiver;
 
+            // Blocked: no file holds what opening an inner chat does or calls.
             internal void Start()
             {
             }
@@ -491,6 +527,7 @@ namespace WCClient.Forms
             public frmMain Owner;
             public JObject data;
 
+            // Blocked: no file holds what opening WeCom does or calls.
             internal void Start()
             {
             }
@@ -502,8 +539,17 @@ namespace WCClient.Forms
             public long sessionid;
             public string clientmsgid;
 
+            /// <summary>
+            /// Finds the cached message and its session and pushes the message again.
+            /// </summary>
             internal void Resend()
             {
+                MessageItem message = MessageCacheManager.GetCacheModel<MessageItem>("clientmsgid = '" + clientmsgid.Replace("'", "''") + "'", "");
+                SessionItem session = SessionCacheManager.GetCacheModel<SessionItem>("sessionid = " + sessionid, "");
+                if (message != null && session != null)
+                {
+                    Owner.DispatchMessage(session, message, true);
+                }
             }
         }
 
@@ -516,6 +562,7 @@ namespace WCClient.Forms
 
         private sealed partial class SyncResult
         {
+            // Blocked by hidden strings: RemoveVisitorBlack's sync (frmMain.14) takes its path from LookupString.
             internal void bpz()
             {
             }

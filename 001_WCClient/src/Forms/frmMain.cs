@@ -5,7 +5,6 @@ using WCClient.Controls;
 using WCClient.Code.JSObjects;
 using System.Diagnostics;
 using Chromium.Event;
-using WCClient.Resources;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using ICSharpCode.SharpZipLib.Core;

@@ -88,7 +88,7 @@ namespace WCClient.Forms
             // The page path is built from the process working directory, not the executable's
             // folder. Launching from another directory therefore changes which settings page
             // loads.
-            this.LoadAsyncUrl(System.IO.Directory.GetCurrentDirectory() + @"/settings/personalSettings.html");         
+            this.LoadUrl(System.IO.Directory.GetCurrentDirectory() + @"/settings/personalSettings.html");         
             
             // initState is pushed from OnLoadEnd because window.initState exists only once the
             // page has loaded.

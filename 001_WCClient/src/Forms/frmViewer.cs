@@ -19,7 +19,6 @@ using Chromium.WebBrowser;
 using Chromium.Remote.Event;
 using Chromium.Remote;
 using Chromium.Event;
-using Microsoft.Win32;
 namespace WCClient.Forms
 {
     public  class frmViewer : WinFormium

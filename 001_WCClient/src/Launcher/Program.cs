@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Forms;
-using WCClient.Resources;
 using System.Web;
 
 namespace Launcher

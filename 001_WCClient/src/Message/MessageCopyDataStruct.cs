@@ -1,6 +1,6 @@
 using Newtonsoft.Json.Linq;
 
-namespace WCClient.Message
+namespace WCClient.Forms
 {
     /// <summary>
     /// 界面消息 (written from its only caller, frmMain.7.cs LoadDictionaryItems/LoadReplyData, which no

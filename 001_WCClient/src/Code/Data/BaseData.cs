@@ -7,14 +7,14 @@ namespace WCClient.Code.Data
     /// <summary>
     /// 数据库操作基础类
     /// </summary>
-    public class BaseData
+    public partial class BaseData
     {
         public string _ConnectionString;
         public bool UserHistoryPwd;
         public BaseData()
         {
-            _ConnectionString = string.Empty;
             UserHistoryPwd = false;
+            _ConnectionString = GetAccountConnectionString();
         }
         /// <summary>
         /// 获取sqlite数据库文件
@@ -44,9 +44,9 @@ namespace WCClient.Code.Data
                 sqliteFile += filename;
                 if (!File.Exists(sqliteFile))
                 {
-                    // The template is copied only when the database is missing, so an existing
-                    // account database is never overwritten.
-                    File.Copy(Config.AppStartPath + template, sqliteFile);
+                    // The database is created from the schema script only when it is missing, so an
+                    // existing account database is never overwritten.
+                    CreateDatabase(Config.AppStartPath + template, sqliteFile);
                     if (UserHistoryPwd)
                     {
                         // Only a freshly copied template is re-keyed, from the decrypted key to

@@ -9,7 +9,6 @@ using Chromium.Remote.Event;
 using Net.HtmlUI;
 
 
-using SQLControl.SQLite;
 
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
@@ -19,8 +18,6 @@ using System.Net.Cache;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Models.ApiRoot;
-using WCClient.Code.Models.MP;
 
 
 namespace WCClient.Code.JSObjects

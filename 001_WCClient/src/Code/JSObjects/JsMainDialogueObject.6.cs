@@ -1,6 +1,5 @@
 using Chromium;
 using Chromium.WebBrowser;
-using Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -8,12 +7,9 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using WCClient.Code.Common;
-using WCClient.Code.Helper;
 using WCClient.Code.Models;
-using WCClient.Code.WebChat;
-using WCClient.Code.WebChat.V1_0;
 using WCClient.Properties;
-using Config = WCClient.Code.Common.Config;
+using Config = WCClient.Code.Config;
 
 namespace WCClient.Code.JSObjects
 {

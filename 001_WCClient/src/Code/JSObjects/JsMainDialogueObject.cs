@@ -10,8 +10,6 @@ namespace WCClient.Code.JSObjects
     using WCClient.Code;
     using WCClient.Code.Models;
     using WCClient.Forms;
-    using WCClient.Modules;
-    using WCClient.Utils;
 
     public partial class JsMainDialogueObject : JSObject
     {

@@ -4,7 +4,6 @@ using Chromium.WebBrowser;
 using Chromium.Remote.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.BarLocal;
 using WCClient.Code.Models;
 using System.Windows.Forms;
 using WCClient.Forms;

@@ -8,7 +8,6 @@ namespace WCClient.Code.Models
     public class WorkOrderItem
     {
         public string id { get; set; }
-        public string RecordID { get; set; }
         public DateTime createtime { get; set; }
         public int state { get; set; }
         public long typeid { get; set; }

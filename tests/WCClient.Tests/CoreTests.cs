@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using WCClient.Code;
+using WCClient.Code.Common;
+using WCClient.Code.Data;
+using WCClient.Code.Models;
+using Xunit;
+
+namespace WCClient.Tests
+{
+    /// <summary>
+    /// The helper jobs 23-28 through the client's own classes, then the rules they rest on.
+    /// Each data test works under its own account id, so its database is a fresh file made
+    /// from the shipped schema (cache/&lt;account&gt;/WCClient.db beside the assembly).
+    /// </summary>
+    [Collection("Config")]
+    public class CoreTests
+    {
+        private static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "coretests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        private static void UseFreshAccount()
+        {
+            Config.AccountID = 900000 + new Random().Next(99999);
+            if (Directory.Exists(Config.AccountCacheDir)) Directory.Delete(Config.AccountCacheDir, true);
+        }
+
+        // 23. Encryption and CheckData conversions
+        [Fact]
+        public void Encryption_DesRoundTrip()
+        {
+            string cipher = Encryption.Encrypt("账号 100162", "abcdefgh");
+            Assert.NotEqual("账号 100162", cipher);
+            Assert.Equal("账号 100162", Encryption.Decrypt(cipher, "abcdefgh"));
+            Assert.Equal("", Encryption.Decrypt(cipher, "otherkey"));
+            Assert.Equal("", Encryption.Decrypt("AES1", "abcdefgh"));
+        }
+
+        [Fact]
+        public void CheckData_Conversions()
+        {
+            Assert.Equal(12, CheckData.Check_Int("12"));
+            Assert.Equal(0, CheckData.Check_Int(DBNull.Value));
+            Assert.Equal(0, CheckData.Check_Int("x"));
+            Assert.Equal(100162L, CheckData.Check_Long("100162"));
+            Assert.True(CheckData.Check_Bool("1"));
+            Assert.True(CheckData.Check_Bool("true"));
+            Assert.False(CheckData.Check_Bool(null));
+            Assert.Equal("", CheckData.Check_String(null));
+            Assert.Equal(DateTime.MinValue, CheckData.Check_DateTime("not a date"));
+        }
+
+        [Fact]
+        public void CheckData_ShortCutRoundTrip()
+        {
+            int mod = 0, key = 0;
+            Assert.True(CheckData.Check_ShortCut("Ctrl+Alt+A", ref mod, ref key));
+            Assert.Equal("Ctrl+Alt+A", CheckData.HotKeyString(mod + "," + key));
+            Assert.False(CheckData.Check_ShortCut("A", ref mod, ref key));
+        }
+
+        [Fact]
+        public void CheckData_SearchKeyFromBaiduUrl()
+        {
+            Assert.Equal("qyk", CheckData.GetSearchKey("https://www.baidu.com/link?url=DoaZIp7&wd=qyk&eqid=b97"));
+        }
+
+        // 24. ZipHelper (its file methods join paths with a backslash, so they run only with MONO_IOMAP)
+        [Fact]
+        public void ZipHelper_StringCompressRoundTrip()
+        {
+            string text = new string('x', 500) + "尾";
+            string packed = ZipHelper.Compress(text);
+            Assert.True(packed.Length < text.Length);
+            Assert.Equal(text, ZipHelper.DeCompress(packed));
+        }
+
+        // 25. Excel export (NPOIHelper)
+        [Fact]
+        public void NPOIHelper_ExportAndReadBack()
+        {
+            DataTable dt = new DataTable("report");
+            dt.Columns.Add("name");
+            dt.Columns.Add("count", typeof(int));
+            dt.Rows.Add("a", 1);
+            dt.Rows.Add("b", 2);
+            string file = Path.Combine(TempDir(), "r.xls");
+            Assert.True(NPOIHelper.DataTableToExcel(dt, file, true));
+            DataTable back = NPOIHelper.ReadToDataTable(file, 0);
+            Assert.NotNull(back);
+            Assert.Equal(2, back.Rows.Count);
+            Assert.Equal("b", back.Rows[1][0].ToString());
+        }
+
+        // 26. Images
+        [Fact]
+        public void CImageLibrary_ThumbnailHasTargetSize()
+        {
+            string dir = TempDir();
+            string src = Path.Combine(dir, "src.jpg");
+            using (Bitmap bmp = new Bitmap(200, 100))
+            {
+                using (Graphics g = Graphics.FromImage(bmp)) g.Clear(Color.Red);
+                bmp.Save(src, System.Drawing.Imaging.ImageFormat.Jpeg);
+            }
+            string dst = Path.Combine(dir, "dst.jpg");
+            Assert.True(CImageLibrary.Make_ThumbnailImage_FixedWidthHeight_Cut(src, dst, 50, 50));
+            Assert.Equal(new Size(50, 50), CImageLibrary.GetImageSize(dst));
+        }
+
+        [Fact]
+        public void ImageRotate_QuarterTurnSwapsSides()
+        {
+            ImageRotate rotate = new ImageRotate();
+            rotate.IncRotate(1);
+            Assert.True(rotate.HasChanged());
+            Assert.False(rotate.HasChanged());
+            using (Bitmap bmp = new Bitmap(40, 10))
+            {
+                Image result = rotate.apply(bmp);
+                Assert.Equal(new Size(10, 40), result.Size);
+            }
+        }
+
+        // 27. Snowflake ids, Pinyin
+        [Fact]
+        public void Snowflake_IdsIncrease()
+        {
+            Snowflake s = Snowflake.Instance();
+            long a = s.GetId();
+            long b = s.GetId();
+            Assert.True(b > a);
+        }
+
+        [Fact]
+        public void Pinyin_EmptyNameGivesEmpty()
+        {
+            // The pinyin/Chinese tables themselves come from hidden strings, so only the empty
+            // input path can run.
+            Assert.Equal("", PinYinToChina.GetProvince(""));
+            Assert.Equal("", PinYinToChina.GetCity(null));
+        }
+
+        // 28. Local data: the databases are created from the shipped schema
+        [Fact]
+        public void CRMData_SaveAndReadCustomer()
+        {
+            UseFreshAccount();
+            CRMData data = new CRMData();
+            Assert.True(File.Exists(Config.AccountCacheDir + BaseData.DatabaseFile));
+            CustomItem item = new CustomItem { customid = "c1", name = "张三", tel = "13800000000", groupid = 7, ticks = 42, createtime = DateTime.Now, updatetime = DateTime.Now };
+            Assert.True(data.UpdateCustomItem(item));
+            CustomItem back = data.GetCustomItemByID("c1");
+            Assert.Equal("张三", back.name);
+            Assert.Equal(7, back.groupid);
+            // ticks is not saved with the item: the sync sets it, a local save stores 0.
+            Assert.Equal(0, data.GetMaxTicks());
+        }
+
+        [Fact]
+        public void DictionaryData_GroupTagsCounted()
+        {
+            UseFreshAccount();
+            DictionaryData dict = new DictionaryData();
+            Assert.True(dict.UpdateLocalDictionary(new List<DictionaryItem> {
+                new DictionaryItem { dictid = 7, name = "VIP", kind = (int)EnumDictionaryKind.groupTag, ticks = 5 },
+                new DictionaryItem { dictid = 8, name = "gone", kind = (int)EnumDictionaryKind.groupTag, isdel = 1 } }));
+            List<DictionaryItem> tags = dict.GetGroupTagList();
+            Assert.Single(tags);
+            CRMData crm = new CRMData();
+            crm.UpdateCustomItem(new CustomItem { customid = "c2", groupid = 7 });
+            List<DictionaryItem> counted = crm.GetGroupTagCount(tags);
+            Assert.Equal(1, counted[0].num);
+        }
+
+        [Fact]
+        public void WorkOrderData_AddAndCountUntreated()
+        {
+            UseFreshAccount();
+            WorkOrderData data = new WorkOrderData();
+            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = "w1", state = 0, content = "printer", createtime = DateTime.Now }));
+            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = "w2", state = 2, content = "done", createtime = DateTime.Now }));
+            Assert.Equal(1, data.GetUntreatedCount());
+            Assert.False(data.AddWorkOrderItem(new WorkOrderItem { id = "w1" }));
+        }
+
+        [Fact]
+        public void Config_UpdateSettingIsSavedPerAccount()
+        {
+            UseFreshAccount();
+            Config.UpdateSetting("NewMsgSound", "1");
+            Config.UpdateSettings(new Dictionary<string, object> { { "RM005", "/tmp/msg.wav" }, { "NoSuchSetting", 3 } });
+            Assert.Equal(1, Config.UserSetting.NewMsgSound);
+            UserSetting reloaded = new SettingData().GetSettingItem();
+            Assert.Equal(1, reloaded.NewMsgSound);
+            Assert.Equal("/tmp/msg.wav", Config.GetSoundFile(RemindKind.NewMsg));
+            Assert.EndsWith("newchat.wav", Config.GetSoundFile(RemindKind.NewChat));
+        }
+
+        [Fact]
+        public void PermissionHelper_BitsAndNames()
+        {
+            long p = PermissionHelper.AddPermission(0, EnumOperatorPermission.k10);
+            Assert.True(PermissionHelper.CheckPermission(p, EnumOperatorPermission.k10));
+            Assert.False(PermissionHelper.CheckPermission(p, EnumOperatorPermission.k11));
+            Assert.Equal(p, PermissionHelper.GetOperatorPermission(PermissionHelper.GetOperatorPermissionString(p)));
+        }
+    }
+}
