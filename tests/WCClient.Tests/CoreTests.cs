@@ -135,8 +135,8 @@ namespace WCClient.Tests
         public void Snowflake_IdsIncrease()
         {
             Snowflake s = Snowflake.Instance();
-            long a = s.GetId();
-            long b = s.GetId();
+            long a = s.GetId1();
+            long b = s.GetId1();
             Assert.True(b > a);
         }
 

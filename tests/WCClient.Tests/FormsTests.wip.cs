@@ -1,12 +1,8 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using Chromium.Remote;
-using Chromium.Remote.Event;
-using Chromium.WebBrowser;
+using Net.HtmlUI;
 using Newtonsoft.Json.Linq;
 using WCClient.Forms;
 using Xunit;
@@ -14,39 +10,36 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>The other windows (issue 6): each real form is created with the stand-in browser and
-    /// driven through the functions it registers, as its page would.</summary>
+    /// driven through the functions it registers, one calls-file line at a time, as its page would.</summary>
+    [Collection("Config")]
     public class FormsTests
     {
-        // Calls a registered page function ("obj.fn" or "fn") with JSON args; returns what the window printed.
-        static string Call(JSObject root, string path, params string[] jsonArgs)
+        // Runs one calls-file line on the form; js = the scripts the window handed to its page meanwhile.
+        static string Run(Formium form, string line, out string js)
         {
-            var parts = path.Split('.');
-            var get = typeof(JSObject).GetMethod("Get", BindingFlags.Instance | BindingFlags.NonPublic);
-            object o = root;
-            foreach (var p in parts) o = get.Invoke(o, new object[] { p });
-            var fn = (JSFunction)o;
-            Assert.NotNull(fn);
-            var args = jsonArgs.Select(a => new CfrV8Value(a, false)).ToArray();
             var old = Console.Out; var sw = new StringWriter(); Console.SetOut(sw);
-            try
-            {
-                typeof(JSFunction).GetMethod("Raise", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(fn, new object[] { fn, new CfrV8HandlerExecuteEventArgs(parts.Last(), args) });
-            }
-            finally { Console.SetOut(old); }
-            return sw.ToString();
+            try { return PagePart.Call(form, form.GetType().Name + " " + line); }
+            finally { Console.SetOut(old); js = sw.ToString(); }
+        }
+
+        // Pumps the UI until the condition holds (handlers hand work to the pool and back).
+        static bool Wait(Func<bool> done, int ms = 5000)
+        {
+            for (int i = 0; i < ms / 50 && !done(); i++) { Application.DoEvents(); Thread.Sleep(50); }
+            return done();
         }
 
         static string Range(string begin, string end) =>
-            new JObject { ["datetype"] = 0, ["dtbegin"] = begin, ["dtend"] = end, ["cbf"] = "done()" }.ToString();
+            new JObject { ["datetype"] = 0, ["dtbegin"] = begin, ["dtend"] = end, ["cbf"] = "done()" }.ToString(Newtonsoft.Json.Formatting.None);
 
+        // 12. Reports: a custom range over 90 days is refused on the page
         [Fact]
-        public void Report_CustomRangeOverNinetyDays_IsRefusedOnThePage()
+        public void Report_RangeOverNinetyDays_IsRefused()
         {
             using (var report = new frmReport())
             {
-                string js = Call(report.Chromium.GlobalObject, "report.startDownload", Range("2024-01-01 00:00:00", "2024-04-02 00:00:00"));
-                Assert.Contains("alertMessage(", js);
+                Run(report, "report.startDownload [" + Range("2024-01-01 00:00:00", "2024-04-02 00:00:00") + "]", out string js);
+                Assert.Contains("alertMessage('90')", js);
             }
         }
 
@@ -62,25 +55,37 @@ namespace WCClient.Tests
             }
         }
 
+        // 10. Personal settings: a setting the page saves lands in the settings
         [Fact]
-        public void PersonalSetting_SaveSetting_IsStoredInTheSettings()
+        public void PersonalSetting_SaveSetting_IsStored()
         {
             using (var form = new frmPersonalSetting())
             {
                 form.Show();   // its functions are registered on Load
-                Call(form.Chromium.GlobalObject, "save_setting", new JObject { ["paramname"] = "NewChatSound", ["value"] = "0" }.ToString());
-                for (int i = 0; i < 50 && (int)WCClient.Code.Config.UserSetting.NewChatSound != 0; i++) { Application.DoEvents(); Thread.Sleep(100); }
-                Assert.Equal(0, (int)WCClient.Code.Config.UserSetting.NewChatSound);
+                Run(form, "save_setting [" + new JObject { ["paramname"] = "NewChatSound", ["value"] = "0" }.ToString(Newtonsoft.Json.Formatting.None) + "]", out _);
+                Assert.True(Wait(() => (int)WCClient.Code.Config.UserSetting.NewChatSound == 0));
             }
         }
 
         [Fact]
-        public void TransferAlert_PageNamesReachTheirHandlers()
+        public void PersonalSetting_ChatListTimeoutOver2880_FallsBackTo720()
+        {
+            using (var form = new frmPersonalSetting())
+            {
+                form.Show();
+                Run(form, "update_setting [" + new JObject { ["paramname"] = "ChatListTimeout", ["value"] = 3000 }.ToString(Newtonsoft.Json.Formatting.None) + "]", out _);
+                Assert.Equal(720, WCClient.Properties.Settings.Default.ChatListTimeout);
+            }
+        }
+
+        // 4. Transfer alert: the page's names reach the handlers they mean
+        [Fact]
+        public void TransferAlert_StartForward_HidesTheAlert()
         {
             using (var alert = new frmTransferAlert())
             {
                 alert.Show();
-                Call(alert.Chromium.GlobalObject, "StartForward");   // hides the alert
+                Run(alert, "StartForward", out _);
                 Assert.False(alert.Visible);
             }
         }

@@ -23,7 +23,9 @@ namespace WCClient.Code
         private static readonly string Sep = System.IO.Path.DirectorySeparatorChar.ToString();
 
         //服务器地址------------------------------------------------
-        public static string ServerURL = AppSetting("ServerURL", string.Empty);
+        private static string serverURL = string.Empty;
+        /// <summary>服务器地址：程序配置文件里的 ServerURL 优先于代码里赋的值</summary>
+        public static string ServerURL { get { return AppSetting("ServerURL", serverURL); } set { serverURL = value; } }
         public static string ServerDomain = AppSetting("ServerDomain", ServerURL);
         public static string WebURL = AppSetting("WebURL", ServerURL);
         public static string WebHost = AppSetting("WebHost", ServerURL);

@@ -232,12 +232,19 @@ namespace Localization
     public static class StringResources
     {
         public static string LocalizedText09() { return "#LocalizedText09"; }
+        public static string LocalizedText10() { return "#LocalizedText10"; }
+        public static string LocalizedText11() { return "#LocalizedText11"; }
+        public static string LocalizedText13() { return "#LocalizedText13"; }
+        public static string LocalizedText14() { return "#LocalizedText14"; }
         public static string LocalizedText18() { return "#LocalizedText18"; }
         public static string LocalizedText20() { return "#LocalizedText20"; }
         public static string LocalizedText21() { return "#LocalizedText21"; }
         public static string LocalizedText22() { return "#LocalizedText22"; }
+        public static string LocalizedText24() { return "#LocalizedText24"; }
+        public static string LocalizedText25() { return "#LocalizedText25"; }
         public static string LocalizedText26() { return "#LocalizedText26"; }
         public static string LocalizedText28() { return "#LocalizedText28"; }
+        public static string LocalizedText44() { return "#LocalizedText44"; }
         public static string LocalizedText51() { return "#LocalizedText51"; }
         public static string LocalizedText53() { return "#LocalizedText53"; }
         public static string LocalizedText54() { return "#LocalizedText54"; }

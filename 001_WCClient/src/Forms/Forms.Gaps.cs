@@ -1,8 +1,4 @@
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows.Forms;
-using Net.HtmlUI;
-using WCClient.Code.Models;
 
 // Names the built windows use that no file defines, written from their callers (only the members called).
 namespace WCClient.Forms
@@ -31,6 +27,21 @@ namespace WCClient.Forms
         }
     }
 
+    /// <summary>Right-click on the caption that frmHistory's WndProc checks.</summary>
+    internal static class ChromiumCode
+    {
+        internal static class CEF
+        {
+            public const int WM_NCRBUTTONDOWN = 0xA4;
+            public const int HTCAPTION = 2;
+
+            /// <summary>The caption right-click needs no setup; WndProc handles it.</summary>
+            public static void EnableDevTools(Form form)
+            {
+            }
+        }
+    }
+
     /// <summary>Loading texts frmCRM shows; the search text as frmCRM.12 shows it, the loading text is hidden.</summary>
     internal static class LoadingHtml
     {
@@ -51,38 +62,5 @@ namespace WCClient.Forms
     internal static class WCFirmConfig
     {
         public const string WP_TRANSFER_SESSION_OBJECT = "WP_TRANSFER_SESSION_OBJECT";
-    }
-
-    public partial class frmSettingEditCompanyInfo
-    {
-        private static void LoadStartPage(Formium form, string url)
-        {
-            form.LoadUrl(url);
-        }
-    }
-
-    public partial class frmWorkOrder
-    {
-        private IContainer components = null;
-        private Dictionary<long, WorkOrderItem> cachelist = new Dictionary<long, WorkOrderItem>();
-        private Dictionary<long, WorkOrderSourceItem> cachesourcelist = new Dictionary<long, WorkOrderSourceItem>();
-    }
-
-    public partial class frmLeaveMessage
-    {
-        private IContainer components = null;
-    }
-
-    /// <summary>云任务 (opened by frmMain's top bar through FormHelper.OpenForm); its page is ui/CloudTask/index.html.</summary>
-    public class frmCloudTask : WinFormium
-    {
-        public frmCloudTask()
-        {
-            this.Name = "frmCloudTask";
-            this.Text = "frmCloudTask";
-            this.StartPosition = FormStartPosition.CenterScreen;
-            this.ClientSize = new System.Drawing.Size(1000, 700);
-            this.LoadUrl("ui/CloudTask/index.html");
-        }
     }
 }

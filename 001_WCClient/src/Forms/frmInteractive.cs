@@ -98,9 +98,9 @@ namespace WCClient.Forms
                 string Url = "ui/InteractiveModule/index.html#/customQuickSend?filePath=" + HttpUtility.UrlEncode(data);
                 // When the version is not "1", the module URL is replaced by GetLicenseInfo's
                 // result. A null or empty result opens nothing.
-                if ((string)IconProvider.Version != "1")
+                if ((string)AppSettingsHost.IconProvider.Version != "1")
                 {
-                    Url = (string)IconProvider.GetLicenseInfo();
+                    Url = (string)AppSettingsHost.IconProvider.GetLicenseInfo();
                 }
                 if (!string.IsNullOrEmpty(Url))
                 {

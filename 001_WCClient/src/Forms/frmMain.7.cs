@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using WCClient.Code;
+using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Code.WeiXin.Services;

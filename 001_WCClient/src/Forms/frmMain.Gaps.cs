@@ -36,6 +36,36 @@ namespace WCClient.Forms
             }
         }
 
+        // frmMain.6.6 logs through Logger.Instance.LogToFile(tag, text), frmMain.5 through Log4NetHelper.Debug(text).
+        private sealed class Logger
+        {
+            internal static readonly Logger Instance = new Logger();
+
+            internal void LogToFile(string tag, string text)
+            {
+                LogHelper.Log(tag + "|" + text);
+            }
+        }
+
+        private static class Log4NetHelper
+        {
+            internal static void Debug(string text)
+            {
+                LogHelper.Log(text);
+            }
+        }
+
+        // frmMain.5 reads the page's fields by these names (VisitKeys.visitorid.ToString() ...).
+        private enum VisitKeys
+        {
+            visitorid,
+            tagact,
+            tagid,
+            value,
+            enumkind,
+            column
+        }
+
         private static string LookupStringById(int id)
         {
             return (string)StringTable.ResourceLookup.GetString(id);

@@ -155,7 +155,7 @@ namespace WCClient.Forms
                 //智能关键词
                 else if (String.Compare(module, "keyword") == 0)
                 {
-                    Chromium.GlobalObjectForFrame("JsSetting").Add("JsAutoKeywordObject", new JsAutoKeywordObject(this));
+                    Chromium.GlobalObjectForFrame("JsSetting").Add("JsAutoKeywordObject", new WCClient.Forms.JsFunction.MainJsObject(this));
                     LoadJs(GetLocalizedText(39168) + (String.IsNullOrEmpty(parms) ? "" : GetLocalizedText(18730) + parms));
                 }
                 else if (String.Compare(module, "allot") == 0)
@@ -273,7 +273,7 @@ namespace WCClient.Forms
                 {
                     if (PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.Bit38))
                     {
-                        Chromium.GlobalObjectForFrame("JsSetting").Add("WCMessageSettingObject", new JsMessageObject(this));
+                        Chromium.GlobalObjectForFrame("JsSetting").Add("WCMessageSettingObject", new JsWeChatMessageObject(this));
                         LoadJs(GetLocalizedText(40058));
                     }
                     else

@@ -76,7 +76,7 @@ namespace WCClient.Forms
         
         private void ShowDevTools_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            this.ShowDevTools(null);
+            this.ShowDevTools();
         }
         
         private void RejectTransfer_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)

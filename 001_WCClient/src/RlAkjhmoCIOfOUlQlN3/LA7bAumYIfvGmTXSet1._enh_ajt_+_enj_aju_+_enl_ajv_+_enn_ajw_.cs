@@ -1,4 +1,3 @@
-using ChromeUI;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
 using Newtonsoft.Json;
@@ -9,10 +8,8 @@ using System.Linq;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
-using WCClient.Code.Data.Dao;
 using WCClient.Code.Models;
 using WCClient.Forms;
-using WCClient.Resources;
 
 namespace RlAkjhmoCIOfOUlQlN3
 {

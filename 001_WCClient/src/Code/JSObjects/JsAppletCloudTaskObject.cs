@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using WCClient.Code;
 using Chromium.Remote.Event;
-using WCClient.Module;
 using Chromium.Remote;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;

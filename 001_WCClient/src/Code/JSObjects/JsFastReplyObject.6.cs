@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.DS;
-using WCClient.Code.DS.DataImportReplayTableAdapters;
 using Chromium.WebBrowser;
 using Chromium;
 using System.Data.SqlClient;

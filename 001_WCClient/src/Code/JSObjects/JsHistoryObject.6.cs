@@ -7,7 +7,6 @@ using WCClient.Code.Common;
 using Newtonsoft.Json;
 using System.Windows.Forms;
 using System.Data;
-using WCClient.Code.BLL.BLLFitting.WCDB;
 
 namespace WCClient.Code.JSObjects
 {

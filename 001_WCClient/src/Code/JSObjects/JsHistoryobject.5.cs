@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Chromium;
 using Chromium.WebBrowser;
 using System.Windows.Forms;
-using WCClient.Code.BLL;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
 using WCClient.Code.Data;

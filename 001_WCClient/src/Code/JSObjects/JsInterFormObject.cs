@@ -3,7 +3,6 @@ using Chromium.Remote.Event;
 using System;
 using WCClient.Code.Models;
 using Newtonsoft.Json;
-using WCClient.Code.WeChatAPIServices;
 using Chromium.WebBrowser;
 using Newtonsoft.Json.Linq;
 

@@ -5,7 +5,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Forms;
-using WCClient.Win;
 using Chromium;
 using Net.HtmlUI;
 using Newtonsoft.Json;

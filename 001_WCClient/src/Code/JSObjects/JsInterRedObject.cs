@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using WCClient.Code.Redized;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects

@@ -6,8 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using WCClient.Code.Common;
-using WCClient.Code.Datas;
-using WCClient.Code.Model;
 
 namespace WCClient.Code.JSObjects
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using WCClient.Code.Models;
+using WCClient.Code.Common;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects

@@ -1,5 +1,6 @@
 using Chromium.Remote.Event;
 using Newtonsoft.Json.Linq;
+using WCClient.Code.Common;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects

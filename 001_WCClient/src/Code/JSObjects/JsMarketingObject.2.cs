@@ -22,7 +22,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     MarketingRequestState state = new MarketingRequestState();
-                    state.cnn = this;
+                    state.Owner = this;
                     state.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     // A JSON argument of "null" deserializes to null. The call then ends silently
                     // without telling the page.
@@ -33,7 +33,7 @@ namespace WCClient.Code.JSObjects
 
                     // The state's method runs on a thread-pool thread. EndInvoke is never called,
                     // so exceptions thrown there are not caught by this try block.
-                    new Action(state.cno).BeginInvoke(null, null);
+                    new Action(state.LoadPagedData).BeginInvoke(null, null);
                 }
             }
             catch (Exception ex){ LogHelper.Log("JS_PL_FbAccountMsg_Error:" + ex.ToString()); }
@@ -46,7 +46,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     ShareMaterialState state = new ShareMaterialState();
-                    state.cns = this;
+                    state.Owner = this;
                     state.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (state.data == null)
                     {
@@ -69,14 +69,14 @@ namespace WCClient.Code.JSObjects
 
                     // Control.BeginInvoke throws when the form has no handle or is disposed, so
                     // the page may have been closed while the modal dialog was open.
-                    if (!PLB0ipNtQJK.IsHandleCreated || PLB0ipNtQJK.IsDisposed)
+                    if (!marketingForm.IsHandleCreated || marketingForm.IsDisposed)
                     {
                         return;
                     }
 
                     // This queues onto the form's UI thread and returns at once, so the handler
                     // does not wait for the result.
-                    PLB0ipNtQJK.BeginInvoke(new Action(state.cnt));
+                    marketingForm.BeginInvoke(new Action(state.SendShareContent));
                 }
             }
             catch (Exception ex) { LogHelper.Log("JS_AddShareMaterial_SM_Error:" + ex.ToString()); }
@@ -89,7 +89,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     FileUploadState state = new FileUploadState();
-                    state.cnu = this;
+                    state.Owner = this;
                     state.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (state.data == null)
                     {
@@ -102,15 +102,15 @@ namespace WCClient.Code.JSObjects
                         return;
                     }
 
-                    state.ofd = new OpenFileDialog();
-                    state.ofd.Filter = (string)GetFileDialogFilter();
+                    state.FileDialog = new OpenFileDialog();
+                    state.FileDialog.Filter = (string)GetFileDialogFilter();
 
-                    if (state.ofd.ShowDialog() != DialogResult.OK)
+                    if (state.FileDialog.ShowDialog() != DialogResult.OK)
                     {
                         return;
                     }
 
-                    state.filename = (string)state.ofd.FileName;
+                    state.filename = (string)state.FileDialog.FileName;
                     FileInfo fi = new FileInfo(state.filename);
                     // The size limit applies only when appkey ends with ".html". Any other appkey
                     // uploads a file of any size.
@@ -120,12 +120,12 @@ namespace WCClient.Code.JSObjects
                         {
                             // The alert script is built from localized text on either side of the
                             // size-limit text. It runs in the page, and the upload is abandoned.
-                            PLB0ipNtQJK.Chromium.ExecuteJavascript((string)GetLocalizedText(123920) + GduTUuyXOhE0nWhLKiFv() + (string)GetLocalizedText(7358));
+                            marketingForm.Chromium.ExecuteJavascript((string)GetLocalizedText(123920) + GduTUuyXOhE0nWhLKiFv() + (string)GetLocalizedText(7358));
                             return;
                         }
                     }
 
-                    new Action(state.cnv).BeginInvoke(null, null);
+                    new Action(state.RunUpload).BeginInvoke(null, null);
                 }
             }
             catch (Exception ex) { LogHelper.Log("JS_AddShareMaterial_SM_Error:" + ex.ToString()); }
@@ -160,7 +160,7 @@ namespace WCClient.Code.JSObjects
                     // is required.
                     if (fi.Length > Config.Pic_Size_Max)
                     {
-                        PLB0ipNtQJK.Chromium.ExecuteJavascript((string)GetLocalizedText(123920) + eAh1ECyXSwPT446ecQI6() + (string)GetLocalizedText(7358));
+                        marketingForm.Chromium.ExecuteJavascript((string)GetLocalizedText(123920) + eAh1ECyXSwPT446ecQI6() + (string)GetLocalizedText(7358));
                         return;
                     }
 
@@ -172,44 +172,44 @@ namespace WCClient.Code.JSObjects
 
         private void LoadUsedShare()
         { 
-            PLB0ipNtQJK.Chromium.ExecuteJavascript("usedShare(" + this._IfJdJIUngn.GetShareNews() + ");");
+            marketingForm.Chromium.ExecuteJavascript("usedShare(" + this._IfJdJIUngn.GetShareNews() + ");");
             // This runs only after usedShare has received the share list, because scripts execute
             // in the order they are sent.
-            PLB0ipNtQJK.Chromium.ExecuteJavascript("taskEvernden();");
+            marketingForm.Chromium.ExecuteJavascript("taskEvernden();");
         }
         private void LoadAccountProxy()
         { 
             // The returned text is spliced in unquoted, so it must already be a valid JavaScript
             // expression such as a JSON literal.
-            PLB0ipNtQJK.Chromium.ExecuteJavascript("account_proxy_over(" + this._IfJdJIUngn.GetAccountProxy(""+ Config.DownloadURL) + ");");
+            marketingForm.Chromium.ExecuteJavascript("account_proxy_over(" + this._IfJdJIUngn.GetAccountProxy(""+ Config.DownloadURL) + ");");
         }
         private void ShowUserProperty()
         {
-            PLB0ipNtQJK.Chromium.ExecuteJavascript("PageJump('user-property-page'," + this._IfJdJIUngn.GetAccountOne("" + Config.DownloadURL) + ");");
+            marketingForm.Chromium.ExecuteJavascript("PageJump('user-property-page'," + this._IfJdJIUngn.GetAccountOne("" + Config.DownloadURL) + ");");
         }
         private void LoadLicenseSettings()
         {
-            PLB0ipNtQJK.Chromium.ExecuteJavascript("settingLicense(" + this._IfJdJIUngn.GetSetParam("" + Config.DownloadURL) + ");");
+            marketingForm.Chromium.ExecuteJavascript("settingLicense(" + this._IfJdJIUngn.GetSetParam("" + Config.DownloadURL) + ");");
         }
         private void LoadTagGroups()
         {
-            PLB0ipNtQJK.Chromium.ExecuteJavascript("tagGroup(" + this._IfJdJIUngn.getOtherGroup("") + ");");
+            marketingForm.Chromium.ExecuteJavascript("tagGroup(" + this._IfJdJIUngn.getOtherGroup("") + ");");
         }
         private void LoadScheduleTasks()
         {
-            PLB0ipNtQJK.Chromium.ExecuteJavascript("schedule_task_load(" + this._IfJdJIUngn.GetScheduleTask() + ");");
+            marketingForm.Chromium.ExecuteJavascript("schedule_task_load(" + this._IfJdJIUngn.GetScheduleTask() + ");");
         }
         private void ResetMachineCode()
         {
             // The machine code is wrapped in single quotes, so the page receives it as a string
             // literal rather than as parsed JSON.
-            PLB0ipNtQJK.Chromium.ExecuteJavascript("machine_code_reset('" + GlobalClass.Get_Machine_Code() + "');");
+            marketingForm.Chromium.ExecuteJavascript("machine_code_reset('" + GlobalClass.Get_Machine_Code() + "');");
         }
         private void LoadAccountSettings()
         {
             // This is also quoted as a string, unlike the other loaders that pass their data as a
             // bare expression.
-            PLB0ipNtQJK.Chromium.ExecuteJavascript("account_setting('" + this._IfJdJIUngn.getAccountInfor_Setting_js() + "');");
+            marketingForm.Chromium.ExecuteJavascript("account_setting('" + this._IfJdJIUngn.getAccountInfor_Setting_js() + "');");
         }
 
         /// <summary>

@@ -5,10 +5,8 @@ using WCClient.Code.Common;
 using WCClient.Forms;
 using WCClient.Code.Models;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Helpers;
 
 
 namespace WCClient.Code.JSObjects

@@ -56,11 +56,11 @@ namespace WCClient.Code.JSObjects
                 {
                     // When the request failed, only client info is sent. On success, browser info
                     // and then the serialized data go out as two separate scripts, in that order.
-                    RunJavascript(GetChromium(Helpers.Owner.HostForm), ConcatThreeStrings(GetResourceString(123920), GetClientInfo(), GetResourceString(7358)));
+                    RunJavascript(GetChromium(Helpers.Owner.marketingForm), ConcatThreeStrings(GetResourceString(123920), GetClientInfo(), GetResourceString(7358)));
                     return;
                 }
-                RunJavascript(GetChromium(Helpers.Owner.HostForm), ConcatThreeStrings(GetResourceString(124662), GetBrowserInfo(), GetResourceString(7358)));
-                RunJavascript(GetChromium(Helpers.Owner.HostForm), ConcatThreeStrings(GetResourceString(421542), SerializeToJson(Helpers.data, Formatting.None), GetResourceString(500)));
+                RunJavascript(GetChromium(Helpers.Owner.marketingForm), ConcatThreeStrings(GetResourceString(124662), GetBrowserInfo(), GetResourceString(7358)));
+                RunJavascript(GetChromium(Helpers.Owner.marketingForm), ConcatThreeStrings(GetResourceString(421542), SerializeToJson(Helpers.data, Formatting.None), GetResourceString(500)));
             }
 
             internal static object GetChromium(object form)
@@ -165,13 +165,13 @@ namespace WCClient.Code.JSObjects
                     // The JSON is built on the calling thread, but the script only runs on the
                     // form's UI thread. It is skipped when the form has no window handle or is
                     // already disposed, because BeginInvoke needs a live handle.
-                    if (!IsControlHandleCreated(Owner.HostForm) || IsControlDisposed(Owner.HostForm))
+                    if (!IsControlHandleCreated(Owner.marketingForm) || IsControlDisposed(Owner.marketingForm))
                     {
                         return;
                     }
                     // BeginInvoke returns at once, so ExportHistory finishes before the script
                     // runs. The sender keeps its own reference to the built payload.
-                    BeginInvokeOnControl(Owner.HostForm, new Action(sender.SendPayload));
+                    BeginInvokeOnControl(Owner.marketingForm, new Action(sender.SendPayload));
                 }
                 catch (Exception exception)
                 {
@@ -280,7 +280,7 @@ namespace WCClient.Code.JSObjects
             {
                 // Dates in the payload are written through Consts.DateTimeConverter. The
                 // serialized JSON is wrapped between two resource strings to form the script.
-                RunJavascript(GetChromium(Parent.Owner.HostForm), ConcatThreeStrings(GetResourceString(421626), SerializeToJsonWithConverters(data, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }), GetResourceString(500)));
+                RunJavascript(GetChromium(Parent.Owner.marketingForm), ConcatThreeStrings(GetResourceString(421626), SerializeToJsonWithConverters(data, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }), GetResourceString(500)));
             }
 
             internal static object GetChromium(object form)
@@ -322,14 +322,14 @@ namespace WCClient.Code.JSObjects
             {
                 PageRequest request = new PageRequest();
                 request.Helpers = this;
-                RunJavascript(GetChromium(Owner.HostForm), GetResourceString(421676));
+                RunJavascript(GetChromium(Owner.marketingForm), GetResourceString(421676));
                 string mobile = (string)CheckString(GetJsonProperty(data, GetResourceString(69528)));
                 request.pagesize = CheckInt(GetJsonProperty(data, GetResourceString(122944)));
                 request.pageindex = CheckInt(GetJsonProperty(data, GetResourceString(147810)));
                 // The argument order (operator, account, mobile, page size, page index) must match
                 // the placeholder indexes in the resource format string.
                 string url = (string)FormatString(ConcatStrings(Owner.ResolveTargetUrl(), GetResourceString(421732)), new object[] { Config.OperatorID, Config.AccountID, mobile, request.pagesize, request.pageindex });
-                string response = (string)GetMarketingValue(Owner.HostForm, url);
+                string response = (string)GetMarketingValue(Owner.marketingForm, url);
                 // An empty reply ends the request without any further script to the page.
                 if (CompareStrings("", response) == 0)
                 {
@@ -339,7 +339,7 @@ namespace WCClient.Code.JSObjects
                 result.Paging = request;
                 // The "as" cast leaves RequestJson null when the reply is not a JSON object.
                 result.RequestJson = ParseJson(response) as JObject;
-                if (!IsControlHandleCreated(Owner.HostForm) || IsControlDisposed(Owner.HostForm))
+                if (!IsControlHandleCreated(Owner.marketingForm) || IsControlDisposed(Owner.marketingForm))
                 {
                     return;
                 }
@@ -347,13 +347,13 @@ namespace WCClient.Code.JSObjects
                 // data update.
                 if (result.RequestJson == null)
                 {
-                    InvokeOnControl(Owner.HostForm, new Action(Owner.SyncTokenToPage));
+                    InvokeOnControl(Owner.marketingForm, new Action(Owner.SyncTokenToPage));
                     return;
                 }
                 // Any non-zero status value triggers a session sync, and no page data is sent.
                 if (ToInt(GetJsonProperty(result.RequestJson, GetResourceString(2892))) != 0)
                 {
-                    InvokeOnControl(Owner.HostForm, new Action(Owner.SyncSessionToPage));
+                    InvokeOnControl(Owner.marketingForm, new Action(Owner.SyncSessionToPage));
                     return;
                 }
                 // The payload is a string nested two levels deep that is parsed a second time. It
@@ -361,7 +361,7 @@ namespace WCClient.Code.JSObjects
                 result.obj_data = ParseJson(CheckString(GetTokenByKey(GetJsonProperty(result.RequestJson, GetResourceString(10728)), GetResourceString(413994)))) as JArray;
                 if (result.obj_data != null)
                 {
-                    InvokeOnControl(Owner.HostForm, new Action(result.BuildPagedResponse));
+                    InvokeOnControl(Owner.marketingForm, new Action(result.BuildPagedResponse));
                 }
             }
 

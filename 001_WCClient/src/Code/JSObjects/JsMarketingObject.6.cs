@@ -54,7 +54,7 @@ namespace WCClient.Code.JSObjects
                 AddJsonProperty(result, GetStringResource(12970), ToJsonInt(Paging.pageindex));
                 AddJsonProperty(result, GetStringResource(13026), ToJsonInt(pageCount));
                 AddJsonProperty(result, GetStringResource(13048), ToJsonInt(count));
-                RunJavascript(GetChromiumBrowser(Paging.Helpers.Owner.PLB0ipNtQJK), ConcatStrings(GetStringResource(421930), SerializeToJson(result, Newtonsoft.Json.Formatting.None, new Newtonsoft.Json.JsonConverter[] { Consts.DateTimeConverter }), GetStringResource(500)));
+                RunJavascript(GetChromiumBrowser(Paging.Helpers.Owner.marketingForm), ConcatStrings(GetStringResource(421930), SerializeToJson(result, Newtonsoft.Json.Formatting.None, new Newtonsoft.Json.JsonConverter[] { Consts.DateTimeConverter }), GetStringResource(500)));
             }
 
             internal static object GetStringResource(int id)
@@ -110,14 +110,14 @@ namespace WCClient.Code.JSObjects
             public JsMarketingObject.MarketingRequestState Helpers;
         }
 
-        private sealed class ShareMaterialState
+        private sealed partial class ShareMaterialState
         {
             public Newtonsoft.Json.Linq.JObject data;
             public JsMarketingObject Owner;
 
             internal void SendShareContent()
             {
-                RunJavascript(GetChromiumBrowser(Owner.PLB0ipNtQJK), ConcatFourStrings(CheckString(GetObjectProperty(data, GetStringResource(139544))), GetStringResource(415708), GetMediaContent(frmmp), GetStringResource(500)));
+                RunJavascript(GetChromiumBrowser(Owner.marketingForm), ConcatFourStrings(CheckString(GetObjectProperty(data, GetStringResource(139544))), GetStringResource(415708), GetMediaContent(frmmp), GetStringResource(500)));
             }
 
             internal static object GetChromiumBrowser(object form) => ((Net.HtmlUI.WinFormium)form).Chromium;
@@ -173,7 +173,7 @@ namespace WCClient.Code.JSObjects
                 AddJsonProperty(form, GetStringResource(8360), ToJsonString(fourthField));
                 AddJsonProperty(form, GetStringResource(12740), ToJsonString(fifthField));
 
-                string response = Owner.PLB0ipNtQJK.WeChatHttpRequest((string)GetStringResource(128476), form, filename);
+                string response = Owner.marketingForm.WeChatHttpRequest((string)GetStringResource(128476), form, filename);
                 if (CompareStrings(GetStringResource(25788), response) == 0)
                 {
                     return;
@@ -182,25 +182,25 @@ namespace WCClient.Code.JSObjects
                 JsMarketingObject.JsHelpers helper = new JsMarketingObject.JsHelpers();
                 helper.Parent = this;
                 Newtonsoft.Json.Linq.JObject result = ParseJson(response) as Newtonsoft.Json.Linq.JObject;
-                if (!IsControlHandleCreated(Owner.PLB0ipNtQJK) || IsControlDisposed(Owner.PLB0ipNtQJK))
+                if (!IsControlHandleCreated(Owner.marketingForm) || IsControlDisposed(Owner.marketingForm))
                 {
                     return;
                 }
 
                 if (result == null)
                 {
-                    InvokeOnControl(Owner.PLB0ipNtQJK, new System.Action(Owner.SyncAccountToPage));
+                    InvokeOnControl(Owner.marketingForm, new System.Action(Owner.SyncAccountToPage));
                     return;
                 }
 
                 if (ToBool(GetObjectProperty(result, GetStringResource(25814))))
                 {
-                    InvokeOnControl(Owner.PLB0ipNtQJK, new System.Action(Owner.SyncProfileToPage));
+                    InvokeOnControl(Owner.marketingForm, new System.Action(Owner.SyncProfileToPage));
                     return;
                 }
 
                 helper.m_data = (string)ReplaceString(ReplaceString(ReplaceString(CheckString(GetObjectProperty(result, GetStringResource(25868))), GetStringResource(826), ""), GetStringResource(421976), ""), GetStringResource(360572), "");
-                InvokeOnControl(Owner.PLB0ipNtQJK, new System.Action(helper.SendUploadResult));
+                InvokeOnControl(Owner.marketingForm, new System.Action(helper.SendUploadResult));
             }
 
             internal static object GetStringResource(int id)
@@ -259,7 +259,7 @@ namespace WCClient.Code.JSObjects
 
             internal void SendUploadResult()
             {
-                RunScript(GetChromiumBrowser(Parent.Owner.PLB0ipNtQJK), ConcatFour(CheckString(GetJsonValue(Parent.data, GetStringResource(139544))), GetStringResource(421982), m_data, GetStringResource(7358)));
+                RunScript(GetChromiumBrowser(Parent.Owner.marketingForm), ConcatFour(CheckString(GetJsonValue(Parent.data, GetStringResource(139544))), GetStringResource(421982), m_data, GetStringResource(7358)));
             }
 
             internal static object GetChromiumBrowser(object form) => ((Net.HtmlUI.WinFormium)form).Chromium;

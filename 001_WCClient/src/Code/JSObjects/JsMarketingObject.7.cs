@@ -15,7 +15,7 @@ namespace WCClient.Code.JSObjects
         public void ImportGoods()
         {
             // The dialog runs on the form's UI thread.
-            WinFormium.BeginInvoke(new Action(() =>
+            marketingForm.BeginInvoke(new Action(() =>
             {
                 OpenFileDialog ofd = new OpenFileDialog();
                 ofd.Filter = Code.Models.Config.GetLocalResourcesFilter(new string[] { "EXCEL" });
@@ -31,20 +31,20 @@ namespace WCClient.Code.JSObjects
                         return;
                     }
                     data.Add("token", CheckData.Check_String(tokenItem.token));
-                    var remark = WinFormium.WeChatKfHttpRequest("formData", "/Shopgoods/Index_Import_Goods", data, filename);
+                    var remark = marketingForm.WeChatKfHttpRequest("formData", "/Shopgoods/Index_Import_Goods", data, filename);
                     if (remark != "")
                     {
                         // A reply that parses to anything but a JSON object yields null here.
                         JObject result = JsonConvert.DeserializeObject(remark) as JObject;
                         // The upload blocks, so the form may have closed meanwhile, and
                         // BeginInvoke would then throw.
-                        if (!WinFormium.IsHandleCreated || WinFormium.IsDisposed)
+                        if (!marketingForm.IsHandleCreated || marketingForm.IsDisposed)
                         {
                             return;
                         }
                         if (result == null)
                         {
-                            WinFormium.BeginInvoke(new Action(SyncSettingsToPage));
+                            marketingForm.BeginInvoke(new Action(SyncSettingsToPage));
                             return;
                         }
                         // A flagged reply refreshes version data for one specific value, otherwise
@@ -53,19 +53,19 @@ namespace WCClient.Code.JSObjects
                         {
                             if (string.Compare("<unreadable 2>", result["<unreadable 3>"].ToString()) == 0)
                             {
-                                WinFormium.BeginInvoke(new Action(SyncVersionToPage));
+                                marketingForm.BeginInvoke(new Action(SyncVersionToPage));
                             }
                             else
                             {
-                                WinFormium.BeginInvoke(new Action(SyncUserIdToPage));
+                                marketingForm.BeginInvoke(new Action(SyncUserIdToPage));
                             }
                             return;
                         }
                         string file = CheckData.Check_String(result["<unreadable 4>"]);
                         string name = CheckData.Check_String(result["<unreadable 3>"]);
-                        WinFormium.BeginInvoke(new Action(() =>
+                        marketingForm.BeginInvoke(new Action(() =>
                         {
-                            WinFormium.Chromium.ExecuteJavascript("<unreadable 5>" + EscapeImportGoodsScriptText(file) + "<unreadable 6>" + EscapeImportGoodsScriptText(name) + "<unreadable 7>");
+                            marketingForm.Chromium.ExecuteJavascript("<unreadable 5>" + EscapeImportGoodsScriptText(file) + "<unreadable 6>" + EscapeImportGoodsScriptText(name) + "<unreadable 7>");
                         }));
                     }
                 }

@@ -3,12 +3,8 @@ using System.Windows.Forms;
 using Chromium;
 using Chromium.Remote;
 using Chromium.Remote.Event;
-using Chromium.Remote.Marshalling;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.ApiV2;
-using WCClient.Chrome;
-using WCClient.Code.Request;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
@@ -27,9 +23,9 @@ namespace WCClient.Code.JSObjects
 			targetUrl = (string)GetLocalizedText(123652);
 			RegisterJsObject(this);
 			marketingForm = frmMarketing;
-			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(123696)), new CfrV8HandlerExecuteEventHandler(UploadKfFile));
-			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(8248)), new CfrV8HandlerExecuteEventHandler(ShowShareMaterialDialog));
-			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(123718)), new CfrV8HandlerExecuteEventHandler(OnMarketingCall));
+			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(123696)), new CfrV8HandlerExecuteEventHandler(OnUploadShareFile));
+			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(8248)), new CfrV8HandlerExecuteEventHandler(OnAddShareMaterial));
+			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(123718)), new CfrV8HandlerExecuteEventHandler(OnFbAccountMsg));
 			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(117826)), new CfrV8HandlerExecuteEventHandler(HandleVisitorLookup));
 			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(123736)), new CfrV8HandlerExecuteEventHandler(HandleEvaluateResult));
 			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(117972)), new CfrV8HandlerExecuteEventHandler(HandleOpenLink));
@@ -38,7 +34,7 @@ namespace WCClient.Code.JSObjects
 			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(50262)), new CfrV8HandlerExecuteEventHandler(HandleScriptResult));
 			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(123764)), new CfrV8HandlerExecuteEventHandler(HandlePageLoad));
 			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(117850)), new CfrV8HandlerExecuteEventHandler(HandleVisitorIdUpdate));
-			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(123788)), new CfrV8HandlerExecuteEventHandler(UploadPicture));
+			BindFunctionExecute(AddJsFunction(this, GetLocalizedText(123788)), new CfrV8HandlerExecuteEventHandler(OnUploadSharePicture));
 		}
 
 		/// <summary>

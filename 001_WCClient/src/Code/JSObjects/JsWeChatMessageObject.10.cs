@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using Microsoft.DirectX.DirectSound;
 using WCClient.Code.Common;
 using Chromium;
 using Chromium.WebBrowser;
@@ -86,7 +85,7 @@ namespace WCClient.Code.JSObjects
                     // txtMessage field.
                     d.Add("txtMessage", HttpUtility.UrlEncode(strjData));
                     string result = string.Empty;
-                    result = Owner.zTt0ild7731.ClientSmsHttpRequest("sys_net_web/SendMess.aspx?action=send_mess", "TmpSendMessageToFan", d, "");
+                    result = Owner.settingForm.ClientSmsHttpRequest("sys_net_web/SendMess.aspx?action=send_mess", "TmpSendMessageToFan", d, "");
                     // Reset before parsing so any reply that is not a parsed, non-failing JSON
                     // object ends up reported as a failure.
                     context.success = false;
@@ -105,8 +104,8 @@ namespace WCClient.Code.JSObjects
                     // The request runs off the interface thread, so the page update is marshalled
                     // with BeginInvoke; it is skipped when the control has no handle yet or is
                     // disposed, because BeginInvoke would throw then.
-                    if (!Owner.zTt0ild7731.IsHandleCreated || Owner.zTt0ild7731.IsDisposed) return;
-                    Owner.zTt0ild7731.BeginInvoke(new Action(context.RunPageScript));
+                    if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed) return;
+                    Owner.settingForm.BeginInvoke(new Action(context.RunPageScript));
                 }
                 catch (Exception ex)
                 {
@@ -134,7 +133,7 @@ namespace WCClient.Code.JSObjects
             /// </summary>
             internal void RunPageScript()
             {
-                var chromium = Parent.Owner.zTt0ild7731.Chromium;
+                var chromium = Parent.Owner.settingForm.Chromium;
                 if (success)
                 {
                     // The page text is built by plain concatenation, so the inserted value goes
@@ -181,16 +180,16 @@ namespace WCClient.Code.JSObjects
                     // server receives normalized numeric text rather than the raw JSON tokens.
                     int firstNumber = CheckIntValue(GetJsonFieldValue(data, GetStringLiteral(12970)));
                     int secondNumber = CheckIntValue(GetJsonFieldValue(data, GetStringLiteral(12990)));
-                    string firstText = (string)CheckStringOrNull(GetJsonFieldValue(data, GetStringLiteral(172670)));
-                    string secondText = (string)CheckStringOrNull(GetJsonFieldValue(data, GetStringLiteral(10974)));
-                    string thirdText = (string)CheckStringOrNull(GetJsonFieldValue(data, GetStringLiteral(422818)));
-                    string fourthText = (string)CheckStringOrNull(GetJsonFieldValue(data, GetStringLiteral(26562)));
+                    string firstText = (string)CheckString(GetJsonFieldValue(data, GetStringLiteral(172670)));
+                    string secondText = (string)CheckString(GetJsonFieldValue(data, GetStringLiteral(10974)));
+                    string thirdText = (string)CheckString(GetJsonFieldValue(data, GetStringLiteral(422818)));
+                    string fourthText = (string)CheckString(GetJsonFieldValue(data, GetStringLiteral(26562)));
 
                     var d = new Dictionary<string, string>();
                     // Keys reuse the same resource ids as the reads above, so each field is posted
                     // under the name it was read from.
-                    d[(string)GetStringLiteral(12970)] = (string)CheckStringOrNull(firstNumber);
-                    d[(string)GetStringLiteral(12990)] = (string)CheckStringOrNull(secondNumber);
+                    d[(string)GetStringLiteral(12970)] = (string)CheckString(firstNumber);
+                    d[(string)GetStringLiteral(12990)] = (string)CheckString(secondNumber);
                     d[(string)GetStringLiteral(172670)] = firstText;
                     d[(string)GetStringLiteral(10974)] = secondText;
                     d[(string)GetStringLiteral(422818)] = thirdText;
@@ -198,7 +197,7 @@ namespace WCClient.Code.JSObjects
 
                     // Same endpoint as SendSms, but with a different action name taken from the
                     // string table.
-                    string result = Owner.zTt0ild7731.ClientSmsHttpRequest("sys_net_web/SendMess.aspx?action=send_mess", (string)GetStringLiteral(423794), d, "");
+                    string result = Owner.settingForm.ClientSmsHttpRequest("sys_net_web/SendMess.aspx?action=send_mess", (string)GetStringLiteral(423794), d, "");
                     context.success = false;
                     context.jData = null;
                     // Same reply handling as SendSms: a sentinel reply, a non-object reply or a
@@ -211,8 +210,8 @@ namespace WCClient.Code.JSObjects
                     }
                     // Mirrors SendSms: skip the interface update when the control cannot accept
                     // BeginInvoke.
-                    if (!IsControlHandleCreated(Owner.zTt0ild7731) || IsControlDisposed(Owner.zTt0ild7731)) return;
-                    BeginControlInvoke(Owner.zTt0ild7731, new Action(context.Execute));
+                    if (!IsControlHandleCreated(Owner.settingForm) || IsControlDisposed(Owner.settingForm)) return;
+                    BeginControlInvoke(Owner.settingForm, new Action(context.Execute));
                 }
                 catch (Exception ex)
                 {

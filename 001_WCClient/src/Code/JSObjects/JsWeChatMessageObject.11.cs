@@ -65,23 +65,23 @@ namespace WCClient.Code.JSObjects
                 if (!success)
                 {
                     string type = (string)CheckString(GetJsonValue(jData, GetStringById(25832)));
-                    string message = (string)GetPrimaryValue();
+                    string message = (string)InvokeClosure.GetAppValueOne();
                     // Each type check runs in turn and overwrites message, so if more than one
                     // matched, the last match would win. A type matching none of them keeps the
                     // primary message.
                     if (CompareStrings(type, GetStringById(423502)) == 0)
                     {
-                        message = (string)GetSecondaryValue();
+                        message = (string)InvokeClosure.GetAppValueTwo();
                     }
                     if (CompareStrings(type, GetStringById(137098)) == 0)
                     {
-                        message = (string)GetTertiaryValue();
+                        message = (string)InvokeClosure.GetAppValueThree();
                     }
                     if (CompareStrings(type, GetStringById(22664)) == 0)
                     {
-                        message = (string)GetQuaternaryValue();
+                        message = (string)InvokeClosure.GetAppValueFour();
                     }
-                    ExecuteScript(GetChromium(Helpers.Owner.form), ConcatThreeStrings(GetStringById(424188), message, GetStringById(7358)));
+                    ExecuteScript(GetChromium(Helpers.Owner.settingForm), ConcatThreeStrings(GetStringById(424188), message, GetStringById(7358)));
                     return;
                 }
 
@@ -89,7 +89,7 @@ namespace WCClient.Code.JSObjects
                 // deserialize to null, and the checks below handle a null table.
                 DataTable dataTable = JsonConvert.DeserializeObject<DataTable>((string)CheckString(GetJsonValue(jData, GetStringById(25868))));
                 DataTable groupTable = JsonConvert.DeserializeObject<DataTable>((string)CheckString(GetJsonValue(jData, GetStringById(148152))));
-                ExecuteScript(GetChromium(Helpers.Owner.form), ConcatThreeStrings(GetStringById(423828), GetAppInfo(), GetStringById(7358)));
+                ExecuteScript(GetChromium(Helpers.Owner.settingForm), ConcatThreeStrings(GetStringById(423828), GetAppInfo(), GetStringById(7358)));
                 // The file name is read from the save dialog before the empty-data check, but it
                 // is only used if there are rows to write.
                 string fileName = (string)GetFileName(Helpers.SaveDialog);
@@ -97,8 +97,8 @@ namespace WCClient.Code.JSObjects
                 // value instead of the random key, so no file is written.
                 if (dataTable == null || GetCount(GetRows(dataTable)) == 0)
                 {
-                    ExecuteScript(GetChromium(Helpers.Owner.form), GetStringById(423878));
-                    ExecuteScript(GetChromium(Helpers.Owner.form), ConcatThreeStrings(GetStringById(135962), GetDefaultValue(), GetStringById(7358)));
+                    ExecuteScript(GetChromium(Helpers.Owner.settingForm), GetStringById(423878));
+                    ExecuteScript(GetChromium(Helpers.Owner.settingForm), ConcatThreeStrings(GetStringById(135962), GetDefaultValue(), GetStringById(7358)));
                     return;
                 }
 
@@ -194,8 +194,8 @@ namespace WCClient.Code.JSObjects
                 // The save result overwrites success. However, the page is notified with the same
                 // two scripts whether or not the save worked.
                 success = NPOIHelper.PageSaveToXls(fileName, dataTable, dictionary);
-                ExecuteScript(GetChromium(Helpers.Owner.form), GetStringById(423878));
-                ExecuteScript(GetChromium(Helpers.Owner.form), ConcatThreeStrings(GetStringById(135962), GetRandomKey(), GetStringById(7358)));
+                ExecuteScript(GetChromium(Helpers.Owner.settingForm), GetStringById(423878));
+                ExecuteScript(GetChromium(Helpers.Owner.settingForm), ConcatThreeStrings(GetStringById(135962), GetRandomKey(), GetStringById(7358)));
             }
 
             /// <summary>

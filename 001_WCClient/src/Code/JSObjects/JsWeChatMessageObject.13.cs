@@ -5,7 +5,6 @@ using Chromium;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Chrome;
 using WCClient.Code.Common;
 
 namespace WCClient.Code.JSObjects
@@ -24,7 +23,7 @@ namespace WCClient.Code.JSObjects
                     sendData["SiteID"] = CheckData.Check_String(data["SiteID"]);
                     // This call blocks until the local service answers, which is why the method
                     // runs in the background; an empty reply leaves success false and jData null.
-                    var returnValue = Owner.zTt0ild7731.ClientSmsHttpRequest("http://localhost:{0}/Route/HttpContext", "POST", sendData, "");
+                    var returnValue = Owner.settingForm.ClientSmsHttpRequest("http://localhost:{0}/Route/HttpContext", "POST", sendData, "");
                     callback.success = false;
                     callback.jData = null;
                     if (!string.IsNullOrEmpty(returnValue))
@@ -41,13 +40,13 @@ namespace WCClient.Code.JSObjects
                     // Checked before marshalling because BeginInvoke on a form without a handle,
                     // or one already disposed, throws; the result is then dropped and the page
                     // gets no callback.
-                    if (!Owner.zTt0ild7731.IsHandleCreated || Owner.zTt0ild7731.IsDisposed)
+                    if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed)
                     {
                         return;
                     }
                     // SendMessage runs off the UI thread, so the browser script calls in
                     // OnSendComplete must be queued onto the form's thread rather than run here.
-                    Owner.zTt0ild7731.BeginInvoke(new Action(callback.OnSendComplete));
+                    Owner.settingForm.BeginInvoke(new Action(callback.OnSendComplete));
                 }
                 catch (Exception e)
                 {
@@ -71,8 +70,8 @@ namespace WCClient.Code.JSObjects
                 {
                     // The value is inserted between double quotes in the script, so a quote or
                     // backslash in it would change the script text.
-                    Parent.Owner.zTt0ild7731.Chromium.ExecuteJavascript("window.__cef_login_success(\"" + AppSession.AppDataProvider.Ab4v9wj6Ci() + "\")");
-                    Parent.Owner.zTt0ild7731.Chromium.Browser.GetFrame("__cef_frame_main").ExecuteJavaScript("window.__cef_login_result()");
+                    Parent.Owner.settingForm.Chromium.ExecuteJavascript("window.__cef_login_success(\"" + AppSession.AppDataProvider.Ab4v9wj6Ci() + "\")");
+                    Parent.Owner.settingForm.Chromium.Browser.GetFrame("__cef_frame_main").ExecuteJavaScript("window.__cef_login_result()");
                     return;
                 }
                 // Failure codes pick the page to report; any code other than 1001, 1002 or 1003,
@@ -91,7 +90,7 @@ namespace WCClient.Code.JSObjects
                 {
                     url = AppSession.AppDataProvider.Oy2vowKvkk();
                 }
-                Parent.Owner.zTt0ild7731.Chromium.ExecuteJavascript("window.__cef_login_failed(\"" + url + "\")");
+                Parent.Owner.settingForm.Chromium.ExecuteJavascript("window.__cef_login_failed(\"" + url + "\")");
             }
         }
 
@@ -114,7 +113,7 @@ namespace WCClient.Code.JSObjects
                     // The serialized request is URL-encoded before sending, so the service
                     // receives it as a single encoded form value.
                     sendData.Add("data", HttpUtility.UrlEncode(JsonConvert.SerializeObject(data, Formatting.None)));
-                    var returnValue = Owner.zTt0ild7731.ClientSmsHttpRequest("http://localhost:{0}/Route/HttpContext", "POST", sendData, "");
+                    var returnValue = Owner.settingForm.ClientSmsHttpRequest("http://localhost:{0}/Route/HttpContext", "POST", sendData, "");
                     callback.success = false;
                     callback.jData = null;
                     if (!string.IsNullOrEmpty(returnValue))
@@ -125,11 +124,11 @@ namespace WCClient.Code.JSObjects
                             callback.success = true;
                         }
                     }
-                    if (!Owner.zTt0ild7731.IsHandleCreated || Owner.zTt0ild7731.IsDisposed)
+                    if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed)
                     {
                         return;
                     }
-                    Owner.zTt0ild7731.BeginInvoke(new Action(callback.Execute));
+                    Owner.settingForm.BeginInvoke(new Action(callback.Execute));
                 }
                 catch (Exception e)
                 {

@@ -20,8 +20,8 @@ namespace WCClient.Code.JSObjects
             {
                 if (success)
                 {
-                    Context.Owner.zTt0ild7731.Chromium.ExecuteJavascript(LookupString(135962) + AppSession.AppDataProvider.boYvVvoWSy() + LookupString(7358));
-                    Context.Owner.zTt0ild7731.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(424448));
+                    Context.Owner.settingForm.Chromium.ExecuteJavascript(LookupString(135962) + AppSession.AppDataProvider.boYvVvoWSy() + LookupString(7358));
+                    Context.Owner.settingForm.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(424448));
                     return;
                 }
 
@@ -39,7 +39,7 @@ namespace WCClient.Code.JSObjects
                 {
                     message = (string)AppSession.AppDataProvider.Oy2vowKvkk();
                 }
-                Context.Owner.zTt0ild7731.Chromium.ExecuteJavascript(LookupString(40680) + message + LookupString(7358));
+                Context.Owner.settingForm.Chromium.ExecuteJavascript(LookupString(40680) + message + LookupString(7358));
             }
         }
 
@@ -76,7 +76,7 @@ namespace WCClient.Code.JSObjects
 
                     if (state.smsopen)
                     {
-                        string ret = Owner.zTt0ild7731.ClientSmsHttpRequest(LookupString(117736), LookupString(424514), postData, "");
+                        string ret = Owner.settingForm.ClientSmsHttpRequest(LookupString(117736), LookupString(424514), postData, "");
                         if (string.Compare(LookupString(25788), ret) != 0)
                         {
                             state.jData = JsonConvert.DeserializeObject(ret) as JObject;
@@ -87,9 +87,9 @@ namespace WCClient.Code.JSObjects
                         }
                     }
 
-                    if (Owner.zTt0ild7731.IsHandleCreated && !Owner.zTt0ild7731.IsDisposed)
+                    if (Owner.settingForm.IsHandleCreated && !Owner.settingForm.IsDisposed)
                     {
-                        Owner.zTt0ild7731.BeginInvoke(new Action(state.SendMessage));
+                        Owner.settingForm.BeginInvoke(new Action(state.SendMessage));
                     }
                 }
                 catch (Exception ex)
@@ -118,7 +118,7 @@ namespace WCClient.Code.JSObjects
                     reObj.Add(LookupString(424562), Owner.data[LookupString(424562)]);
 
                     String json = JsonConvert.SerializeObject(reObj, Formatting.None, Consts.DateTimeConverter);
-                    Owner.Owner.zTt0ild7731.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(method + LookupString(424572) + json + LookupString(500));
+                    Owner.Owner.settingForm.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(method + LookupString(424572) + json + LookupString(500));
                     return;
                 }
 
@@ -144,7 +144,7 @@ namespace WCClient.Code.JSObjects
                         message = (string)GetTertiaryValue();
                     }
                 }
-                Owner.Owner.zTt0ild7731.Chromium.ExecuteJavascript(LookupString(40680) + message + LookupString(7358));
+                Owner.Owner.settingForm.Chromium.ExecuteJavascript(LookupString(40680) + message + LookupString(7358));
             }
         }
     }

@@ -72,7 +72,7 @@ namespace WCClient.Code.JSObjects
 					parameters[GetString(424178)] = (string)CheckData.Check_String(data[GetString(424178)]);
 					parameters[GetString(424610)] = (string)CheckData.Check_String(data[GetString(424610)]);
 
-					string response = Owner.zTt0ild7731.ClientSmsHttpRequest(GetString(117736), GetString(424624), parameters, "");
+					string response = Owner.settingForm.ClientSmsHttpRequest(GetString(117736), GetString(424624), parameters, "");
 					runner.success = false;
 					runner.jData = null;
 
@@ -90,11 +90,11 @@ namespace WCClient.Code.JSObjects
 
 					// BeginInvoke needs a live window handle, so the result is dropped once the
 					// form has no handle or is disposed.
-					if (!Owner.zTt0ild7731.IsHandleCreated || Owner.zTt0ild7731.IsDisposed)
+					if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed)
 					{
 						return;
 					}
-					Owner.zTt0ild7731.BeginInvoke(new Action(runner.RunScript));
+					Owner.settingForm.BeginInvoke(new Action(runner.RunScript));
 				}
 				catch (Exception ex)
 				{
@@ -124,8 +124,8 @@ namespace WCClient.Code.JSObjects
 				// script.
 				if (success)
 				{
-					Worker.Owner.zTt0ild7731.Chromium.ExecuteJavascript(GetString(135962) + (string)AppSession.AppDataProvider.Ab4v9wj6Ci() + GetString(7358));
-					Worker.Owner.zTt0ild7731.Chromium.Browser.GetFrame(GetString(18260)).ExecuteJavaScript(GetString(424656));
+					Worker.Owner.settingForm.Chromium.ExecuteJavascript(GetString(135962) + (string)AppSession.AppDataProvider.Ab4v9wj6Ci() + GetString(7358));
+					Worker.Owner.settingForm.Chromium.Browser.GetFrame(GetString(18260)).ExecuteJavaScript(GetString(424656));
 					return;
 				}
 
@@ -150,7 +150,7 @@ namespace WCClient.Code.JSObjects
 						script = (string)AppSession.AppDataProvider.Oy2vowKvkk();
 					}
 				}
-				Worker.Owner.zTt0ild7731.Chromium.ExecuteJavascript(GetString(40680) + script + GetString(7358));
+				Worker.Owner.settingForm.Chromium.ExecuteJavascript(GetString(40680) + script + GetString(7358));
 			}
 
 			internal static string GetString(int id)
@@ -176,7 +176,7 @@ namespace WCClient.Code.JSObjects
 					// URL-encoded.
 					parameters.Add(GetString(9636), HttpUtility.UrlEncode(JsonConvert.SerializeObject(data, Formatting.None)));
 
-					string response = Owner.zTt0ild7731.ClientSmsHttpRequest(GetString(117736), GetString(424704), parameters, "");
+					string response = Owner.settingForm.ClientSmsHttpRequest(GetString(117736), GetString(424704), parameters, "");
 					result.success = false;
 					result.jData = null;
 
@@ -191,11 +191,11 @@ namespace WCClient.Code.JSObjects
 
 					// Same handle check as in OpenContactState, since BeginInvoke fails without a
 					// live handle.
-					if (!Owner.zTt0ild7731.IsHandleCreated || Owner.zTt0ild7731.IsDisposed)
+					if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed)
 					{
 						return;
 					}
-					Owner.zTt0ild7731.BeginInvoke(new Action(result.Execute));
+					Owner.settingForm.BeginInvoke(new Action(result.Execute));
 				}
 				catch (Exception ex)
 				{

@@ -110,8 +110,8 @@ namespace WCClient.Code.JSObjects
 				// The dialog is kept on the state object so that the background work can read the
 				// path the user chose.
 				state.SaveDialog = new SaveFileDialog();
-				state.SaveDialog.Filter = GetTokenValue();
-				state.SaveDialog.FileName = GetConfigValue() + GetResourceString(35810);
+				state.SaveDialog.Filter = (string)GetTokenValue();
+				state.SaveDialog.FileName = (string)GetConfigValue() + (string)GetResourceString(35810);
 				// ShowDialog blocks this handler until the user answers; on cancel nothing is
 				// saved or sent. The dialog is shown here, before the background work starts, so
 				// the user picks the path first.

@@ -30,15 +30,15 @@ namespace WCClient.Code.JSObjects
             {
                 // Every script here is built as the same prefix, a value and a suffix, so the
                 // value must not break the surrounding script text.
-                RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + callbackValue + (string)GetResourceString(7358));
+                RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + callbackValue + (string)GetResourceString(7358));
             }
             else if (CompareStrings(GetResourceString(25788), message) == 0)
             {
-                RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + callbackValue + (string)GetResourceString(7358));
+                RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + callbackValue + (string)GetResourceString(7358));
             }
             else if (CompareStrings(GetResourceString(117580), message) == 0)
             {
-                RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + callbackValue + (string)GetResourceString(7358));
+                RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + callbackValue + (string)GetResourceString(7358));
             }
             else
             {
@@ -58,17 +58,17 @@ namespace WCClient.Code.JSObjects
                     // but no such field throws here rather than falling to the last branch.
                     if (data[(string)GetResourceString(25832)].ToString() == (string)GetResourceString(113046))
                     {
-                        RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + (string)GetNullableValue() + (string)GetResourceString(7358));
+                        RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + (string)GetNullableValue() + (string)GetResourceString(7358));
                     }
                     else if (data[(string)GetResourceString(25832)].ToString() == (string)GetResourceString(113066))
                     {
                         //重新获取ACCESS_TOKEN 
                         ResetAccessToken();
-                        RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + (string)GetDefaultValue() + (string)GetResourceString(7358));
+                        RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + (string)GetDefaultValue() + (string)GetResourceString(7358));
                     }
                     else
                     {
-                        RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + callbackValue + (string)GetResourceString(7358));
+                        RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + callbackValue + (string)GetResourceString(7358));
                     }
                     // Every error path is logged once with its message, whichever callback the
                     // page received.
@@ -111,7 +111,7 @@ namespace WCClient.Code.JSObjects
                 LogHelper.Log((string)GetResourceString(127632) + ex.ToString());
                 // Only parse failures reach here, and the page is given the nullable value so it
                 // still receives a callback.
-                RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + (string)GetNullableValue() + (string)GetResourceString(7358));
+                RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + (string)GetNullableValue() + (string)GetResourceString(7358));
             }
         }
 
@@ -138,7 +138,7 @@ namespace WCClient.Code.JSObjects
             catch (Exception ex)
             {
                 LogHelper.Log((string)GetResourceString(127698) + ex.ToString());
-                RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + (string)GetNullableValue() + (string)GetResourceString(7358));
+                RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + (string)GetNullableValue() + (string)GetResourceString(7358));
             }
         }
 
@@ -146,17 +146,17 @@ namespace WCClient.Code.JSObjects
 
         private void ReportDeviceInfo()
         {
-            RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + (string)GetDeviceName() + (string)GetResourceString(7358));
+            RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + (string)GetDeviceName() + (string)GetResourceString(7358));
         }
 
         private void ReportStatus()
         {
-            RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + (string)GetProfileInfo() + (string)GetResourceString(7358));
+            RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + (string)GetProfileInfo() + (string)GetResourceString(7358));
         }
 
         private void ReportUserInfo()
         {
-            RunScript(GetChromiumBrowser(form), (string)GetResourceString(40680) + (string)GetDefaultValue() + (string)GetResourceString(7358));
+            RunScript(GetChromiumBrowser(settingForm), (string)GetResourceString(40680) + (string)GetDefaultValue() + (string)GetResourceString(7358));
         }
 
         internal static object GetResourceString(int id)
@@ -307,37 +307,37 @@ namespace WCClient.Code.JSObjects
                     state.Helpers = this;
                     // A missing page number or size becomes whatever AsInt returns for a null
                     // token.
-                    state.currPage = AsInt(GetJsonValue(data, GetStringById(12970)));
-                    state.pageSize = AsInt(GetJsonValue(data, GetStringById(12990)));
-                    string result = (string)AsString(GetJsonValue(data, GetStringById(172670)));
+                    state.currPage = ExportContext.CheckInt(GetJsonProperty(data, GetResourceString(12970)));
+                    state.pageSize = ExportContext.CheckInt(GetJsonProperty(data, GetResourceString(12990)));
+                    string result = (string)CheckString(GetJsonProperty(data, GetResourceString(172670)));
                     Dictionary<string, string> parameters = new Dictionary<string, string>();
-                    parameters[(string)GetStringById(12970)] = (string)AsString((object)state.currPage);
-                    parameters[(string)GetStringById(12990)] = (string)AsString((object)state.pageSize);
-                    parameters[(string)GetStringById(172670)] = result;
-                    string response = Owner.form.ClientHttpRequest((string)GetStringById(422210), (string)GetStringById(126338), parameters);
+                    parameters[(string)GetResourceString(12970)] = (string)CheckString((object)state.currPage);
+                    parameters[(string)GetResourceString(12990)] = (string)CheckString((object)state.pageSize);
+                    parameters[(string)GetResourceString(172670)] = result;
+                    string response = Owner.settingForm.ClientHttpRequest((string)GetResourceString(422210), (string)GetResourceString(126338), parameters);
                     state.success = false;
                     state.jData = null;
                     // A reply equal to the sentinel string skips parsing, leaving jData null and
                     // success false.
-                    if (CompareStrings(GetStringById(25788), response) != 0)
+                    if (CompareStrings(GetResourceString(25788), response) != 0)
                     {
-                        state.jData = ParseJson(response) as Newtonsoft.Json.Linq.JObject;
+                        state.jData = DeserializeJson(response) as Newtonsoft.Json.Linq.JObject;
                         // As in ParseRequestPayload, a falsy error flag means success.
-                        if (!AsBool(GetJsonValue(state.jData, GetStringById(25814))))
+                        if (!CheckBool(GetJsonProperty(state.jData, GetResourceString(25814))))
                         {
                             state.success = true;
                         }
                     }
                     //将结果发送给页面
-                    if (!IsControlHandleCreated(Owner.form) || IsControlDisposed(Owner.form)) return;
+                    if (!InteropHelpers2.IsControlHandleCreated(Owner.settingForm) || InteropHelpers2.IsControlDisposed(Owner.settingForm)) return;
                     // The reply is marshalled to the UI thread because the browser script call
                     // runs from the form.
-                    BeginInvokeOnControl(Owner.form, new Action(state.SendPageResponse));
+                    InteropHelpers2.BeginControlInvoke(Owner.settingForm, new Action(state.SendPageResponse));
                 }
                 catch (Exception ex)
                 {
                     // Failures are only logged, so the page gets no callback for this request.
-                    LogMessage(ConcatStrings(GetStringById(126404), ex.ToString()));
+                    LogMessage(ConcatStrings(GetResourceString(126404), ex.ToString()));
                 }
             }
         }

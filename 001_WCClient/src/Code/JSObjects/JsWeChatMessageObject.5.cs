@@ -10,7 +10,6 @@ using Chromium.WebBrowser;
 using Net.HtmlUI;
 
 using WCClient.Code.Common;
-using WCClient.Code.Common.Configs;
 
 namespace WCClient.Code.JSObjects
 {
@@ -89,7 +88,7 @@ namespace WCClient.Code.JSObjects
 					param["pageSize"]=CheckData.Check_String(renderer.pageSize);
 					param["user"]=user;
 					
-					string result=Owner.zTt0ild7731.ClientHttpRequest(StringTable.ResourceLookup.GDW0hjWIw4Y(422210),
+					string result=Owner.settingForm.ClientHttpRequest(StringTable.ResourceLookup.GDW0hjWIw4Y(422210),
 						StringTable.ResourceLookup.GDW0hjWIw4Y(126312),param);
 					
 					// Both fields are reset before the reply is read, so a failed or unparsed
@@ -113,11 +112,11 @@ namespace WCClient.Code.JSObjects
 						}
 					}
 					
-					if(Owner.zTt0ild7731.IsHandleCreated==false)
+					if(Owner.settingForm.IsHandleCreated==false)
 					{
 						return;
 					}
-					if(Owner.zTt0ild7731.IsDisposed==true)
+					if(Owner.settingForm.IsDisposed==true)
 					{
 						return;
 					}
@@ -126,7 +125,7 @@ namespace WCClient.Code.JSObjects
 					// through BeginInvoke on the control. The two checks above drop the result
 					// once the control has no handle or is disposed, because BeginInvoke would
 					// throw then.
-					Owner.zTt0ild7731.BeginInvoke(new Action(renderer.SendPageToBrowser));
+					Owner.settingForm.BeginInvoke(new Action(renderer.SendPageToBrowser));
 				}
 				catch(Exception ex)
 				{
@@ -164,14 +163,14 @@ namespace WCClient.Code.JSObjects
 					
 					string strCode=JsonConvert.SerializeObject(page,Formatting.None,Consts.DateTimeConverter);
 					
-					Parent.Owner.zTt0ild7731.Chromium.Browser.GetFrame("MainFrame").ExecuteJavaScript(
+					Parent.Owner.settingForm.Chromium.Browser.GetFrame("MainFrame").ExecuteJavaScript(
 						StringTable.ResourceLookup.GDW0hjWIw4Y(422452)+strCode+StringTable.ResourceLookup.GDW0hjWIw4Y(500));
 				}
 				else
 				{
 					// On failure a script built around the shared context value is run on the main
 					// browser instead of the named frame.
-					Parent.Owner.zTt0ild7731.Chromium.ExecuteJavascript(StringTable.ResourceLookup.GDW0hjWIw4Y(40680)
+					Parent.Owner.settingForm.Chromium.ExecuteJavascript(StringTable.ResourceLookup.GDW0hjWIw4Y(40680)
 						+AppSession.AppDataProvider.MEfvWk1I7m()+StringTable.ResourceLookup.GDW0hjWIw4Y(7358));
 				}
 			}
@@ -193,7 +192,7 @@ namespace WCClient.Code.JSObjects
 					param[StringTable.ResourceLookup.GDW0hjWIw4Y(422312)]=
 						CheckData.Check_String(data[StringTable.ResourceLookup.GDW0hjWIw4Y(422312)]);
 					
-					string result=Owner.zTt0ild7731.ClientHttpRequest(StringTable.ResourceLookup.GDW0hjWIw4Y(422210),
+					string result=Owner.settingForm.ClientHttpRequest(StringTable.ResourceLookup.GDW0hjWIw4Y(422210),
 						StringTable.ResourceLookup.GDW0hjWIw4Y(126264),param);
 					
 					messageResult.success=false;
@@ -209,18 +208,18 @@ namespace WCClient.Code.JSObjects
 						}
 					}
 					
-					if(Owner.zTt0ild7731.IsHandleCreated==false)
+					if(Owner.settingForm.IsHandleCreated==false)
 					{
 						return;
 					}
-					if(Owner.zTt0ild7731.IsDisposed==true)
+					if(Owner.settingForm.IsDisposed==true)
 					{
 						return;
 					}
 					
 					// The outcome is passed on the same way as in LoadPages, through BeginInvoke
 					// and only while the control is alive.
-					Owner.zTt0ild7731.BeginInvoke(new Action(messageResult.ExecuteScript));
+					Owner.settingForm.BeginInvoke(new Action(messageResult.ExecuteScript));
 				}
 				catch(Exception ex)
 				{

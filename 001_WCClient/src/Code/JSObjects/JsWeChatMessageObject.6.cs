@@ -17,11 +17,11 @@ namespace WCClient.Code.JSObjects {
         private sealed partial class MessageResult {
             internal void ExecuteScript() {
                 if (success) {
-                    Context.Owner.cefUI.Chromium.ExecuteJavascript(StringTable.ResourceLookup.GetString(135962) + AppSession.AppDataProvider.GetSessionId() + StringTable.ResourceLookup.GetString(7358));
-                    Context.Owner.cefUI.Chromium.Browser.GetFrame(StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(StringTable.ResourceLookup.GetString(422512));
+                    Context.Owner.settingForm.Chromium.ExecuteJavascript(StringTable.ResourceLookup.GetString(135962) + AppSession.AppDataProvider.GetSessionId() + StringTable.ResourceLookup.GetString(7358));
+                    Context.Owner.settingForm.Chromium.Browser.GetFrame(StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(StringTable.ResourceLookup.GetString(422512));
                 }
                 else {
-                    Context.Owner.cefUI.Chromium.ExecuteJavascript(StringTable.ResourceLookup.GetString(40680) + AppSession.AppDataProvider.GetCurrentUser() + StringTable.ResourceLookup.GetString(7358));
+                    Context.Owner.settingForm.Chromium.ExecuteJavascript(StringTable.ResourceLookup.GetString(40680) + AppSession.AppDataProvider.GetCurrentUser() + StringTable.ResourceLookup.GetString(7358));
                 }
             }
         }
@@ -41,7 +41,7 @@ namespace WCClient.Code.JSObjects {
                     // This field is also sent on its own, read from the same data object.
                     parame.Add(StringTable.ResourceLookup.GetString(30548), CheckData.Check_String(data[StringTable.ResourceLookup.GetString(30548)]));
 
-                    string content = Owner.cefUI.ClientHttpRequest(StringTable.ResourceLookup.GetString(422210), StringTable.ResourceLookup.GetString(422574), parame);
+                    string content = Owner.settingForm.ClientHttpRequest(StringTable.ResourceLookup.GetString(422210), StringTable.ResourceLookup.GetString(422574), parame);
                     // Both fields are reset before the reply is examined, so a failed parse never
                     // leaves a stale success.
                     callback.success = false; //web请求状态
@@ -57,13 +57,13 @@ namespace WCClient.Code.JSObjects {
                     // The reply arrives on a worker path; scripts must run on the interface
                     // thread, and a control without a handle or already disposed cannot accept
                     // BeginInvoke, so the result is dropped.
-                    if (!Owner.cefUI.IsHandleCreated || Owner.cefUI.IsDisposed) {
+                    if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed) {
                         return;
                     }
                     else {
                         // BeginInvoke queues the callback without waiting, so this method returns
                         // before any script runs.
-                        Owner.cefUI.BeginInvoke(new Action(callback.ExecuteCallback));
+                        Owner.settingForm.BeginInvoke(new Action(callback.ExecuteCallback));
                     }
                 }
                 catch (Exception ex) {
@@ -87,8 +87,8 @@ namespace WCClient.Code.JSObjects {
                 // On success the main page is notified first and then the named frame is
                 // refreshed, in that order.
                 if (success) {
-                    Request.Owner.cefUI.Chromium.ExecuteJavascript(StringTable.ResourceLookup.GetString(135962) + AppSession.AppDataProvider.GetCallbackSessionId() + StringTable.ResourceLookup.GetString(7358));
-                    Request.Owner.cefUI.Chromium.Browser.GetFrame(StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(StringTable.ResourceLookup.GetString(422600));
+                    Request.Owner.settingForm.Chromium.ExecuteJavascript(StringTable.ResourceLookup.GetString(135962) + AppSession.AppDataProvider.GetCallbackSessionId() + StringTable.ResourceLookup.GetString(7358));
+                    Request.Owner.settingForm.Chromium.Browser.GetFrame(StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(StringTable.ResourceLookup.GetString(422600));
                 }
                 else {
                     string text = AppSession.AppDataProvider.GetCurrentUser();
@@ -97,7 +97,7 @@ namespace WCClient.Code.JSObjects {
                     if (jData != null && CheckData.Check_String(jData[StringTable.ResourceLookup.GetString(25832)]) == StringTable.ResourceLookup.GetString(422664)) {
                         text = AppSession.AppDataProvider.GetAuthToken();
                     }
-                    Request.Owner.cefUI.Chromium.ExecuteJavascript(StringTable.ResourceLookup.GetString(40680) + text + StringTable.ResourceLookup.GetString(7358));
+                    Request.Owner.settingForm.Chromium.ExecuteJavascript(StringTable.ResourceLookup.GetString(40680) + text + StringTable.ResourceLookup.GetString(7358));
                 }
             }
         }
@@ -109,12 +109,12 @@ namespace WCClient.Code.JSObjects {
             internal void PostRequest() {
                 try {
                     RequestContext context = new RequestContext();
-                    context.Request = this;
+                    context.Helper = this;
 
                     var parame = new Dictionary<string, string>();
                     parame.Add(StringTable.ResourceLookup.GetString(9636), HttpUtility.UrlEncode(JsonConvert.SerializeObject(data, Formatting.None)));
 
-                    string content = Owner.cefUI.ClientHttpRequest(StringTable.ResourceLookup.GetString(422210), StringTable.ResourceLookup.GetString(126240), parame);
+                    string content = Owner.settingForm.ClientHttpRequest(StringTable.ResourceLookup.GetString(422210), StringTable.ResourceLookup.GetString(126240), parame);
                     context.success = false; //web请求状态
                     context.jData = null; //data数据
                     if (string.Compare(StringTable.ResourceLookup.GetString(25788), content) != 0) {
@@ -125,13 +125,13 @@ namespace WCClient.Code.JSObjects {
                             context.success = true;
                         }
                     }
-                    if (!Owner.cefUI.IsHandleCreated || Owner.cefUI.IsDisposed) {
+                    if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed) {
                         return;
                     }
                     else {
                         // Same thread handoff as PostMessage; the callback runs later on the
                         // interface thread.
-                        Owner.cefUI.BeginInvoke(new Action(context.ExecuteCallback));
+                        Owner.settingForm.BeginInvoke(new Action(context.RunScript));
                     }
                 }
                 catch (Exception ex) {

@@ -25,8 +25,8 @@ namespace WCClient.Code.JSObjects
             {
                 if (success)
                 {
-                    Helper.cpu.zTt0ild7731.Chromium.ExecuteJavascript(LookupString(135962) + AppSession.AppDataProvider.boYvVvoWSy() + LookupString(7358));
-                    Helper.cpu.zTt0ild7731.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(422690));
+                    Helper.Owner.settingForm.Chromium.ExecuteJavascript(LookupString(135962) + AppSession.AppDataProvider.boYvVvoWSy() + LookupString(7358));
+                    Helper.Owner.settingForm.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(422690));
                     return;
                 }
                 string message = AppSession.AppDataProvider.VGavuZlADC();
@@ -34,7 +34,7 @@ namespace WCClient.Code.JSObjects
                 // specific value.
                 if (CheckData.Check_String(jData[LookupString(25832)]) == LookupString(422664))
                     message = AppSession.AppDataProvider.Nwrvvt7UY0();
-                Helper.cpu.zTt0ild7731.Chromium.ExecuteJavascript(LookupString(40680) + message + LookupString(7358));
+                Helper.Owner.settingForm.Chromium.ExecuteJavascript(LookupString(40680) + message + LookupString(7358));
             }
 
             internal static string LookupString(int id)
@@ -53,9 +53,9 @@ namespace WCClient.Code.JSObjects
             {
                 // BeginInvoke throws if the control has no window handle or has been disposed, so
                 // the download is dropped in that case.
-                if (!Owner.zTt0ild7731.IsHandleCreated || Owner.zTt0ild7731.IsDisposed)
+                if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed)
                     return;
-                Owner.zTt0ild7731.BeginInvoke(new Action(DownloadSelectedFile));
+                Owner.settingForm.BeginInvoke(new Action(DownloadSelectedFile));
             }
 
             /// <summary>
@@ -66,8 +66,8 @@ namespace WCClient.Code.JSObjects
             {
                 string s = SaveDialog.FileName;
                 DownLoadFile.Download(url, s);
-                Owner.zTt0ild7731.Chromium.ExecuteJavascript(LookupString(135962) + AppContextProvider.RuntimeHelper.XvyJQBgdgD() + LookupString(7358));
-                Owner.zTt0ild7731.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(422752));
+                Owner.settingForm.Chromium.ExecuteJavascript(LookupString(135962) + AppContextProvider.RuntimeHelper.XvyJQBgdgD() + LookupString(7358));
+                Owner.settingForm.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(422752));
             }
 
             internal static string LookupString(int id)
@@ -97,12 +97,12 @@ namespace WCClient.Code.JSObjects
                     // is sent to the page.
                     if (drt == null || drt.Rows.Count == 0)
                     {
-                        Owner.zTt0ild7731.BeginInvoke(new Action(Owner.ReportDeviceInfo));
+                        Owner.settingForm.BeginInvoke(new Action(Owner.ReportDeviceInfo));
                         return;
                     }
                     if (!drt.Columns.Contains(LookupString(422818)))
                     {
-                        Owner.zTt0ild7731.BeginInvoke(new Action(Owner.ReportStatus));
+                        Owner.settingForm.BeginInvoke(new Action(Owner.ReportStatus));
                         return;
                     }
                     context.rgtphone = string.Empty;
@@ -130,12 +130,12 @@ namespace WCClient.Code.JSObjects
                     // Only trailing commas are removed. If nothing matched, an empty string is
                     // still sent.
                     context.rgtphone = context.rgtphone.TrimEnd(',');
-                    if (Owner.zTt0ild7731.IsHandleCreated && !Owner.zTt0ild7731.IsDisposed)
-                        Owner.zTt0ild7731.BeginInvoke(new Action(context.SendMessage));
+                    if (Owner.settingForm.IsHandleCreated && !Owner.settingForm.IsDisposed)
+                        Owner.settingForm.BeginInvoke(new Action(context.SendMessage));
                 }
                 catch (Exception ex)
                 {
-                    Owner.zTt0ild7731.BeginInvoke(new Action(Owner.ReportUserInfo));
+                    Owner.settingForm.BeginInvoke(new Action(Owner.ReportUserInfo));
                     LogHelper.Log(LookupString(423252) + ex.ToString());
                 }
             }
@@ -153,7 +153,7 @@ namespace WCClient.Code.JSObjects
 
             internal void SendMessage()
             {
-                Parent.Owner.zTt0ild7731.Chromium.Browser.GetFrame(global::StringTable.ResourceLookup.GDW0hjWIw4Y(18260)).ExecuteJavaScript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(423322) + EncodePhoneListForScript(rgtphone) + global::StringTable.ResourceLookup.GDW0hjWIw4Y(7358));
+                Parent.Owner.settingForm.Chromium.Browser.GetFrame(global::StringTable.ResourceLookup.GDW0hjWIw4Y(18260)).ExecuteJavaScript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(423322) + EncodePhoneListForScript(rgtphone) + global::StringTable.ResourceLookup.GDW0hjWIw4Y(7358));
             }
 
             private static string EncodePhoneListForScript(string value)

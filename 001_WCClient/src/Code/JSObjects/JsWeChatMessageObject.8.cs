@@ -6,7 +6,6 @@ using Chromium.WebBrowser;
 using WCClient.Code.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.WCManage;
 using Chromium.Remote.Event;
 
 namespace WCClient.Code.JSObjects
@@ -47,7 +46,7 @@ namespace WCClient.Code.JSObjects
                     paras["searchName"] = sSearchName;
                     paras["msgType"] = sMsgType;
 
-                    string sResult = Owner.mfWeChatForm.ClientSmsHttpRequest("/WXApi/getwxmsglistpage", "POST", paras, "");
+                    string sResult = Owner.settingForm.ClientSmsHttpRequest("/WXApi/getwxmsglistpage", "POST", paras, "");
                     // "Connect Error" is the request helper's sentinel for a failed connection.
                     // jData then stays null and success stays false, so BuildResponse takes the
                     // error branch.
@@ -62,8 +61,8 @@ namespace WCClient.Code.JSObjects
                     }
                     // BeginInvoke throws if the form has no handle or is disposed. If the window
                     // is closing, the result is dropped and nothing is reported to the page.
-                    if (!Owner.mfWeChatForm.IsHandleCreated || Owner.mfWeChatForm.IsDisposed) return;
-                    Owner.mfWeChatForm.BeginInvoke(new Action(result.BuildResponse));
+                    if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed) return;
+                    Owner.settingForm.BeginInvoke(new Action(result.BuildResponse));
                 }
                 catch (Exception ex)
                 {
@@ -104,7 +103,7 @@ namespace WCClient.Code.JSObjects
                         { "msgcount", CheckData.Check_Int(jData["data"]) }
                     };
                     // Targets a specific frame by its fixed identifier rather than the main frame.
-                    OwnerRequest.Owner.mfWeChatForm.Chromium.Browser.GetFrame("4DCEF4F5-35A9-4efa-97D0-EC13C9830CD5").ExecuteJavaScript("RES_OF_WEBMSG.loadMsgByConditions" + "(" + JsonConvert.SerializeObject(result, Formatting.None, Consts.DateTimeConverter) + ");");
+                    OwnerRequest.Owner.settingForm.Chromium.Browser.GetFrame("4DCEF4F5-35A9-4efa-97D0-EC13C9830CD5").ExecuteJavaScript("RES_OF_WEBMSG.loadMsgByConditions" + "(" + JsonConvert.SerializeObject(result, Formatting.None, Consts.DateTimeConverter) + ");");
                     return;
                 }
 
@@ -126,7 +125,7 @@ namespace WCClient.Code.JSObjects
                 {
                     sMessage = (string)AppSession.AppDataProvider.Oy2vowKvkk();
                 }
-                OwnerRequest.Owner.mfWeChatForm.Chromium.ExecuteJavascript(GetResourceLabel(40680) + sMessage + GetResourceLabel(7358));
+                OwnerRequest.Owner.settingForm.Chromium.ExecuteJavascript(GetResourceLabel(40680) + sMessage + GetResourceLabel(7358));
             }
 
             private static string GetResourceLabel(int id)
@@ -152,7 +151,7 @@ namespace WCClient.Code.JSObjects
                     loader.Helpers = this;
                     Dictionary<string, string> paras = new Dictionary<string, string>();
                     paras[GetResourceValue(30548)] = (string)ValidateString(GetJsonValue(data, GetResourceValue(30548)));
-                    string sResult = Owner.mfWeChatForm.ClientSmsHttpRequest("/WXApi/getwxmsglistpage", GetResourceValue(423532), paras, "");
+                    string sResult = Owner.settingForm.ClientSmsHttpRequest("/WXApi/getwxmsglistpage", GetResourceValue(423532), paras, "");
                     if (CompareStrings("Connect Error", sResult) != 0)
                     {
                         loader.jData = ParseJson(sResult) as JObject;
@@ -163,8 +162,8 @@ namespace WCClient.Code.JSObjects
                     }
                     // Same guard as the paged request: a closed or handle-less form drops the
                     // result silently.
-                    if (!IsControlHandleCreated(Owner.mfWeChatForm) || IsControlDisposed(Owner.mfWeChatForm)) return;
-                    InvokeOnControl(Owner.mfWeChatForm, new Action(loader.RunPageLoad));
+                    if (!IsControlHandleCreated(Owner.settingForm) || IsControlDisposed(Owner.settingForm)) return;
+                    InvokeOnControl(Owner.settingForm, new Action(loader.RunPageLoad));
                 }
                 catch (Exception ex)
                 {

@@ -86,9 +86,9 @@ namespace WCClient.Code.JSObjects
             {
                 if (success)
                 {
-                    Helpers.Owner.Instance.Chromium.ExecuteJavascript(
+                    Helpers.Owner.settingForm.Chromium.ExecuteJavascript(
                         LookupString(135962) + (string)AppSession.AppDataProvider.Ab4v9wj6Ci() + LookupString(7358));
-                    Helpers.Owner.Instance.Chromium.Browser.GetFrame("iframe_session")
+                    Helpers.Owner.settingForm.Chromium.Browser.GetFrame("iframe_session")
                            .ExecuteJavaScript(LookupString(423556));
                     return;
                 }
@@ -109,7 +109,7 @@ namespace WCClient.Code.JSObjects
                 {
                     message = (string)AppSession.AppDataProvider.Oy2vowKvkk();
                 }
-                Helpers.Owner.Instance.Chromium.ExecuteJavascript(
+                Helpers.Owner.settingForm.Chromium.ExecuteJavascript(
                     LookupString(40680) + message + LookupString(7358));
             }
 
@@ -150,7 +150,7 @@ namespace WCClient.Code.JSObjects
                                  HttpUtility.UrlEncode(JsonConvert.SerializeObject(data, Formatting.None)));
                     // This call blocks until the client replies, so the handler is built before it
                     // and only filled in and posted afterwards.
-                    string result = Parent.Instance.ClientSmsHttpRequest(
+                    string result = Parent.settingForm.ClientSmsHttpRequest(
                         "POST",
                         "/smsapi/sendsms", postData, "");
                     callback.success = false;
@@ -170,11 +170,11 @@ namespace WCClient.Code.JSObjects
 
                     // BeginInvoke throws if the form has no window handle or has been disposed; in
                     // either case the reply is dropped and no notice is shown.
-                    if (Parent.Instance.IsHandleCreated && !Parent.Instance.IsDisposed)
+                    if (Parent.settingForm.IsHandleCreated && !Parent.settingForm.IsDisposed)
                     {
                         // The page is only touched from the UI thread, because the request runs
                         // off it and the browser control belongs to the form.
-                        Parent.Instance.BeginInvoke(new Action(callback.RunCallback));
+                        Parent.settingForm.BeginInvoke(new Action(callback.RunCallback));
                     }
                 }
                 catch (Exception e)
@@ -205,9 +205,9 @@ namespace WCClient.Code.JSObjects
             {
                 if (success)
                 {
-                    Parent.Parent.Instance.Chromium.ExecuteJavascript(
+                    Parent.Parent.settingForm.Chromium.ExecuteJavascript(
                         LookupString(135962) + (string)AppSession.AppDataProvider.boYvVvoWSy() + LookupString(7358));
-                    Parent.Parent.Instance.Chromium.Browser.GetFrame("iframe_session")
+                    Parent.Parent.settingForm.Chromium.Browser.GetFrame("iframe_session")
                           .ExecuteJavaScript(LookupString(423656)
                                              + HttpUtility.JavaScriptStringEncode(Convert.ToString(Parent.data[LookupString(423712)]))
                                              + LookupString(7358));
@@ -234,7 +234,7 @@ namespace WCClient.Code.JSObjects
                 }
                 // The chosen message is placed into the script as it is, without JavaScript
                 // escaping.
-                Parent.Parent.Instance.Chromium.ExecuteJavascript(
+                Parent.Parent.settingForm.Chromium.ExecuteJavascript(
                     LookupString(40680) + message + LookupString(7358));
             }
 

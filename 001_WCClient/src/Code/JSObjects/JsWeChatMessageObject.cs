@@ -210,21 +210,21 @@ namespace WCClient.Code.JSObjects
                     // The first argument is URL-decoded before it is stored. The page has to
                     // encode it, or characters such as percent signs will be read wrongly.
                     state.url = (string)UrlDecodeString(e.Arguments[0].ToString());
-                    state.sfd = new SaveFileDialog();
-                    SetFileFilter(state.sfd, GetAccountInfo());
+                    state.SaveDialog = new SaveFileDialog();
+                    SetFileFilter(state.SaveDialog, GetAccountInfo());
                     // The default name is a prefix, then the current time in a fixed format, then
                     // a suffix. Saving twice in the same time unit proposes the same name again.
-                    SetFileName(state.sfd, ConcatThreeStrings(GetResourceString(126764), GetCurrentTime().ToString((string)GetResourceString(126776)), GetResourceString(35810)));
+                    SetFileName(state.SaveDialog, ConcatThreeStrings(GetResourceString(126764), GetCurrentTime().ToString((string)GetResourceString(126776)), GetResourceString(35810)));
 
                     // The dialog blocks until the user answers. Cancelling ends the call without
                     // queuing anything and without calling back to the page.
-                    if (ShowFileDialog(state.sfd) != DialogResult.OK)
+                    if (ShowFileDialog(state.SaveDialog) != DialogResult.OK)
                     {
                         return;
                     }
                     // The dialog is handed to the background step, and SaveToFile reads the chosen
                     // path from it.
-                    BeginInvokeAction(new Action(state.SaveToFile), null, null);
+                    BeginInvokeAction(new Action(state.ProcessDownload), null, null);
                 }
             }
             catch (Exception ex)
@@ -250,7 +250,7 @@ namespace WCClient.Code.JSObjects
             // The path is read only after an OK result, so OpenFile always receives a name the
             // user chose.
             state.filename = (string)GetFileName(f);
-            BeginInvokeAction(new Action(state.OpenFile), null, null);
+            BeginInvokeAction(new Action(state.ImportPhoneFile), null, null);
         }
 
         private void HandleExportMessage(object sender, CfrV8HandlerExecuteEventArgs e)

@@ -10,7 +10,6 @@ using System.Net.NetworkInformation;
 using WCClient.Code.Common;
 using WCClient.Code;
 using WCClient.Code.Models;
-using WCClient.Code.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
