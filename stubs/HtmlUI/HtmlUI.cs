@@ -14,11 +14,13 @@ namespace Net.HtmlUI
     public class Formium : Form
     {
         readonly Panel blankPage;
+        /// <summary>Values the window hands to its page.</summary>
+        public System.Collections.Generic.Dictionary<string, object> Data { get; } = new System.Collections.Generic.Dictionary<string, object>();
         public Formium() : this(null, null) { }
         public Formium(string url) : this(url, null) { }
         public Formium(string url, Size? size)
         {
-            Chromium = new BrowserCore { Url = url };
+            Chromium = new ChromiumWebBrowser { Url = url };
             if (size.HasValue && size.Value.Width > 0) Width = size.Value.Width;
             if (size.HasValue && size.Value.Height > 0) Height = size.Value.Height;
             blankPage = new Panel { Dock = DockStyle.Fill, BackColor = Color.White };
@@ -33,7 +35,7 @@ namespace Net.HtmlUI
             PagePart.RunFor(this);
         }
 
-        public BrowserCore Chromium { get; }
+        public ChromiumWebBrowser Chromium { get; }
         public CfxLoadHandler LoadHandler => Chromium.LoadHandler;
         public CfxDragHandler DragHandler => Chromium.DragHandler;
         public CfxRequestHandler RequestHandler => Chromium.RequestHandler;
@@ -44,7 +46,7 @@ namespace Net.HtmlUI
         public void LoadUrl(string url) => Chromium.LoadUrl(url);
         public void ExecuteJavaScript(string code) => Chromium.ExecuteJavascript(code);
         public System.Collections.Generic.Dictionary<string, WebResource> WebResources => Chromium.WebResources;
-        public void ShowDevTools() { }
+        public void ShowDevTools(IntPtr? parent = null) { }
         public void RegisterJsObject(string name, JSObject obj) => Chromium.GlobalObject.Add(name, obj);
         public void InvokeOnUiThreadIfRequired(Action action) { if (InvokeRequired) Invoke(action); else action(); }
     }

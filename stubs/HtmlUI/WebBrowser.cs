@@ -112,3 +112,9 @@ namespace Chromium.WebBrowser
         public void Load(string url) { Url = url; }
     }
 }
+
+namespace Chromium.WebBrowser
+{
+    /// <summary>The browser of a window, under the name some callers give it.</summary>
+    public class ChromiumWebBrowser : BrowserCore { }
+}

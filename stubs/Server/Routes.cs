@@ -53,7 +53,7 @@ namespace Server
             // EvaluationSaver.SyncEvaluationData (sessionid, visitorid, evaluateid, evaluate, remark); {success:false} = done
             ["/webservice.asmx/wcprocess"] = WCProcess,
             // page-driven request functions (act + URL-encoded JSON field) of the windows: generic keep/read store
-            ["/"] = ActStore,                       // frmCRM.4 WeChatHttpRequest, frmRecentChat RecentChatHttpRequest, MPHost/WeChatHost "?mid=" calls
+            ["/"] = Root,                           // Code/SynchCommonData.cs commands (see Root), else frmCRM.4 WeChatHttpRequest, frmRecentChat RecentChatHttpRequest, MPHost/WeChatHost "?mid=" calls
             ["/webchat"] = ActStore,                // frmSetting WeChatHttpRequest
             ["/wxbb"] = ActStore,                   // frmSetting WeChat_Token_HttpRequest (MPHost)
             ["/wxbb/xcx"] = ActStore,               // frmSetting (MPHost)
@@ -134,11 +134,12 @@ namespace Server
             string vid = q.P("visitorid", "visitor"), text = q.P("text", "content");
             if (string.IsNullOrEmpty(vid) || text == null) return new JObject { ["result"] = false, ["message"] = "visitorid and text needed" };
             long acc = Program.AccountId(q);
+            if (Store.All("blacklist", acc).Any(b => (string)b["visitorid"] == vid)) return new JObject { ["result"] = false, ["message"] = "blacklisted" };
             string name = q.P("name", "visitorname") ?? vid;
             var s = OpenSession(acc, vid) ?? Store.Put("sessions", new JObject
             {
                 ["accountid"] = acc, ["sessionid"] = Store.Next(), ["visitorid"] = vid, ["visitorname"] = name, ["nickname"] = name,
-                ["status"] = 2, ["accessway"] = q.L("accessway"), ["sessionstarttime"] = DateTime.Now, ["waitbegin"] = DateTime.Now,
+                ["status"] = 0, ["accessway"] = q.L("accessway"), ["sessionstarttime"] = DateTime.Now, ["waitbegin"] = DateTime.Now,
                 ["firstvisittime"] = DateTime.Now, ["lastvisittime"] = DateTime.Now, ["visittimes"] = 1, ["ip"] = "127.0.0.1",
             }, "sessionid");
             s["lastreceivemsgtime"] = s["lastmsgtime"] = DateTime.Now;
@@ -156,7 +157,7 @@ namespace Server
 
         static JObject OpenSession(long acc, string vid)
         {
-            return Store.All("sessions", acc).LastOrDefault(x => (string)x["visitorid"] == vid && (int)x["status"] != 0);
+            return Store.All("sessions", acc).LastOrDefault(x => (string)x["visitorid"] == vid && (int)x["status"] != 2);
         }
 
         /// <summary>Code/SynchData.cs DoWork: everything changed since the ticks the client sends, gzip+base64 wrapped,
@@ -227,8 +228,82 @@ namespace Server
             return new JObject { ["success"] = true };
         }
 
+        /// <summary>Code/SynchCommonData.cs posts its commands to ServerURL + "/" with act = the command; other acts at "/"
+        /// (frmCRM.4, frmRecentChat page functions) go to the generic store.</summary>
+        static object Root(Req q)
+        {
+            long acc = Program.AccountId(q), ticks = q.L("ticks"), count = q.L("count", "pagesize");
+            Func<string, string, JArray> since = (coll, tk) => new JArray(Store.All(coll, acc).Where(x => (long)x["ticks"] > q.L(tk))
+                .OrderBy(x => (long)x["ticks"]).Take(count > 0 ? (int)count : int.MaxValue));
+            switch (q.P("act"))
+            {
+                case "SynchSessions": return since("sessions", "ticks");
+                case "SynchMsgs": return since("msgs", "ticks");
+                case "SynchTracks": return since("tracks", "ticks");
+                case "LoadRecentChatList":
+                    return new JArray(Store.All("sessions", acc).Where(x => (long)x["status"] == q.L("status")).Select(x => new JObject
+                    {
+                        ["updatetime"] = x["ticks"] != null ? new DateTime((long)x["ticks"]) : DateTime.Now, ["visitorid"] = x["visitorid"],
+                        ["accessway"] = x["accessway"], ["visitorname"] = x["visitorname"], ["nickname"] = x["nickname"],
+                        ["lastmsgtime"] = x["lastmsgtime"], ["lastmsgcontent"] = x["lastmsg"], ["operatorid"] = x["currentoperatorid"] ?? 0,
+                    }));
+                case "DownLoadDictionaryData": return since("dictionary", "ticks");
+                case "DownLoadCrmData": return new JObject { ["CustomList"] = since("customers", "ticks"), ["CustomTagList"] = new JArray(Store.All("customtags", acc)) };
+                case "GetCrmItem":
+                    var c = Store.All("customers", acc).FirstOrDefault(x => (string)x["customid"] == q.P("customid"));
+                    return new JObject { ["custom"] = c, ["isbook"] = false };
+                case "ChatEvaluate":
+                    var s = Store.Find("sessions", "sessionid", q.P("sessionid"));
+                    if (s == null) return new JObject { ["success"] = false };
+                    s["evaluateid"] = q.L("evaluateid"); s["evaluateremark"] = q.P("evaluateremark"); s["evaluate"] = q.P("evaluate");
+                    Store.Put("sessions", s, "sessionid");
+                    return new JObject { ["success"] = true };
+                case "CheckLMState": return new JObject { ["count"] = Store.All("leavemessages", acc).Count(), ["data"] = new JArray(Store.All("leavemessages", acc)) };
+                case "ReportActionLog": return new JObject { ["success"] = true, ["data"] = Store.Put("actionlog", Stamp(q, Fields(q))) };
+                case "SynchReply":
+                    return new JObject { ["types"] = since("replytypes", "typeticks"), ["items"] = since("replies", "ticks") };
+                case "SynchKnowledge":
+                    return new JObject { ["types"] = since("knowledgetypes", "typeticks"), ["questions"] = since("knowledge", "ticks") };
+                case "GetPanelData":
+                case "GetRobotPanel":
+                    return new JObject { ["operators"] = new JArray(Store.All("operators", acc)), ["sessions"] = new JArray(Store.All("sessions", acc).Where(x => (long)x["status"] != 2)) };
+            }
+            return ActStore(q);
+        }
+
+        /// <summary>/WebService.asmx/WCProcess: undo and evaluate (frmMain.13), and by tag the session actions of
+        /// Code/MainWindow.Gaps.cs NetworkService (AcceptTransferChat, RejectTransferChat: sessionids; SetVisitorBlack:
+        /// visitorid, expirekind). Sessions use the client's EnumSessionStatus: 0 waiting, 1 chatting, 2 completed.</summary>
         static object WCProcess(Req q)
         {
+            long acc = Program.AccountId(q), op = q.L("操作站点标识");
+            string tag = q.Query["tag"];
+            if (tag == "AcceptTransferChat" || tag == "RejectTransferChat")
+            {
+                var ids = (q.P("sessionids") ?? "").Split(',');
+                var found = Store.All("sessions", acc).Where(x => ids.Contains((string)x["sessionid"])).ToList();
+                foreach (var x in found)
+                {
+                    if (tag == "AcceptTransferChat")
+                    {
+                        var o = Program.Accounts.OfType<JObject>().FirstOrDefault(a => (long)a["operatorid"] == op);
+                        x["status"] = 1; x["currentoperatorid"] = op; x["currentoperator"] = o?["operatorname"]; x["chatbegin"] = DateTime.Now;
+                    }
+                    x["lasttransferoperatorid"] = 0;
+                    Store.Put("sessions", x, "sessionid");
+                }
+                return new JObject { ["success"] = found.Count == 0, ["count"] = found.Count };
+            }
+            if (tag == "SetVisitorBlack")
+            {
+                Store.Put("blacklist", Stamp(q, new JObject { ["visitorid"] = q.P("visitorid"), ["expirekind"] = q.L("expirekind"), ["operatorid"] = op }), "visitorid");
+                foreach (var x in Store.All("sessions", acc).Where(x => (string)x["visitorid"] == q.P("visitorid")))
+                {
+                    x["block"] = 1;
+                    Store.Put("sessions", x, "sessionid");
+                }
+                return new JObject { ["success"] = false };
+            }
             var s = Store.Find("sessions", "sessionid", q.P("sessionid"));
             if (s == null) return new JObject { ["success"] = true, ["message"] = "no such session" };
             if (q.P("clientmsgid") != null)
@@ -253,15 +328,24 @@ namespace Server
             var f = Fields(q);
             switch (q.P("act"))
             {
-                case "CallSaveKJYList": return Ok("success", false, new JArray(Store.All("quickphrases", Program.AccountId(q))));
+                case "CallSaveKJYList": return Ok("success", false, new JArray(Store.All("dictionary", Program.AccountId(q))));
                 case "CallDeteKJYList":
-                case "CallUpdateKJYList": return Ok("success", false, Store.Put("quickphrases", Stamp(q, f), "dictid"));
-                case "CallAddKJyList": return Store.Remove("quickphrases", "dictid", q.P("Content")) ? Ok("success", false, null) : Ok("success", true, "not found");
+                case "CallUpdateKJYList": return Ok("success", false, Store.Put("dictionary", Stamp(q, f), "dictid"));
+                case "CallAddKJyList": return Store.Remove("dictionary", "dictid", q.P("Content")) ? Ok("success", false, null) : Ok("success", true, "not found");
             }
             return null;
         }
 
         // ---------- generic keep/read store for the page-driven request functions ----------
+
+        static readonly Dictionary<string, Tuple<string, string>> Aliases = new Dictionary<string, Tuple<string, string>>
+        {
+            ["custom"] = Tuple.Create("customers", "customid"), ["customer"] = Tuple.Create("customers", "customid"), ["crm"] = Tuple.Create("customers", "customid"),
+            ["custom_tag"] = Tuple.Create("customtags", "id"), ["tag"] = Tuple.Create("customtags", "id"),
+            ["reply"] = Tuple.Create("replies", "id"), ["fast_reply"] = Tuple.Create("replies", "id"), ["reply_type"] = Tuple.Create("replytypes", "id"),
+            ["knowledge"] = Tuple.Create("knowledge", "id"), ["knowledge_type"] = Tuple.Create("knowledgetypes", "id"),
+            ["dictionary"] = Tuple.Create("dictionary", "dictid"), ["leave_message"] = Tuple.Create("leavemessages", "id"),
+        };
 
         static readonly string[] ReadVerbs = { "get", "load", "list", "query", "search", "find", "select", "count", "show", "detail", "view", "fetch", "export", "check" };
         static readonly string[] WriteVerbs = { "save", "add", "insert", "create", "update", "edit", "set", "modify", "bind", "submit", "upload", "put", "new", "post", "posts", "change" };
@@ -277,6 +361,9 @@ namespace Server
             string verb = words.FirstOrDefault(w => ReadVerbs.Contains(w) || WriteVerbs.Contains(w) || DeleteVerbs.Contains(w));
             string noun = string.Join("_", words.Where(w => w != verb && w != "list" && w != "all"));
             string coll = "kept:" + (noun.Length > 0 ? noun : act.ToLowerInvariant());
+            string key = "id";
+            // nouns that name what Code/SynchCommonData.cs downloads share its collections
+            if (Aliases.ContainsKey(noun)) { coll = Aliases[noun].Item1; key = Aliases[noun].Item2; }
             // a token-carrying call must bring a token handed out by /GetNewTokens.ashx
             string token = q.Query["token"] ?? q.Query["access_token"] ?? q.Query["accesstoken"] ?? q.Query["tp"] ?? q.Query["answer"];
             if (q.Path.StartsWith("/cgi-bin/token/")) token = q.Seg[4];
@@ -284,19 +371,19 @@ namespace Server
                 return new JObject { ["code"] = 401, ["success"] = false, ["message"] = "invalid token" };
             var f = Fields(q);
             long acc = Program.AccountId(q);
-            string id = (string)f["id"];
+            string id = (string)f.GetValue(key, StringComparison.OrdinalIgnoreCase);
             if (verb != null && DeleteVerbs.Contains(verb))
-                return new JObject { ["code"] = 0, ["success"] = true, ["count"] = id != null && Store.Remove(coll, "id", id) ? 1 : 0 };
+                return new JObject { ["code"] = 0, ["success"] = true, ["count"] = id != null && Store.Remove(coll, key, id) ? 1 : 0 };
             if (verb != null && ReadVerbs.Contains(verb))
             {
                 var rows = Store.All(coll, acc).ToList();
-                if (id != null) return new JObject { ["code"] = 0, ["success"] = true, ["data"] = rows.FirstOrDefault(r => (string)r["id"] == id) };
+                if (id != null) return new JObject { ["code"] = 0, ["success"] = true, ["data"] = rows.FirstOrDefault(r => (string)r.GetValue(key, StringComparison.OrdinalIgnoreCase) == id) };
                 long page = Math.Max(1, (long?)f["page"] ?? (long?)f["pageindex"] ?? 1), size = (long?)f["pagesize"] ?? (long?)f["rows"] ?? (long?)f["limit"] ?? 0;
                 var shown = size > 0 ? rows.Skip((int)((page - 1) * size)).Take((int)size) : rows;
                 return new JObject { ["code"] = 0, ["success"] = true, ["count"] = rows.Count, ["data"] = new JArray(shown) };
             }
             foreach (var file in q.Files) f[file.Item1] = Store.SaveFile(q, file.Item2, file.Item3);
-            return new JObject { ["code"] = 0, ["success"] = true, ["data"] = Store.Put(coll, Stamp(q, f)) };
+            return new JObject { ["code"] = 0, ["success"] = true, ["data"] = Store.Put(coll, Stamp(q, f), key) };
         }
 
         /// <summary>The posted fields, with a URL-encoded JSON field (data, DATA, Fields, jsonstr, datastr) opened up.</summary>

@@ -213,5 +213,44 @@ namespace WCClient.Tests
             Assert.False(PermissionHelper.CheckPermission(p, EnumOperatorPermission.k11));
             Assert.Equal(p, PermissionHelper.GetOperatorPermission(PermissionHelper.GetOperatorPermissionString(p)));
         }
-    }
+    
+        // 28. Caches: a message is kept once per msgid, a second add overwrites it
+        [Fact]
+        public void MessageCache_UpsertByMsgid()
+        {
+            MessageCacheManager.Clear();
+            MessageItem m = new MessageItem { msgid = "m1", content = "hello", ticks = 5 };
+            Assert.True(MessageCacheManager.AddCacheModel<MessageItem>(m));
+            m.content = "edited"; m.ticks = 9;
+            Assert.True(MessageCacheManager.AddCacheModel<MessageItem>(m));
+            Assert.Single(MessageCacheManager.GetCacheList<MessageItem>("msgid='m1'"));
+            Assert.Equal("edited", MessageCacheManager.GetCacheModel<MessageItem>("msgid='m1'").content);
+            Assert.Equal(9L, MessageCacheManager.GetMaxTicks<MessageItem>());
+        }
+
+        // 28. Pinned chats: written to SQLite first, then to the cache; a cancel removes both
+        [Fact]
+        public void ChatTop_PinAndCancelThroughDatabase()
+        {
+            UseFreshAccount();
+            ChatTopCacheManager.Clear();
+            Assert.True(ChatTopCacheManager.SetChatTop("v42", 1, 7));
+            Assert.Equal(1L, new ChatTopData().GetChatTopItem("v42").istop);
+            Assert.Equal(7, ChatTopCacheManager.GetCacheModel("visitorid='v42'").operatorid);
+            Assert.True(ChatTopCacheManager.CancelChatTop("v42"));
+            Assert.Null(new ChatTopData().GetChatTopItem("v42"));
+            Assert.Null(ChatTopCacheManager.GetCacheModel("visitorid='v42'"));
+        }
+
+        // 28. Operators: rows of several operator models share one table keyed by operatorid
+        [Fact]
+        public void OperatorCache_KeyedByOperatorId()
+        {
+            OperatorCacheManager.Clear();
+            OperatorCacheManager.AddCacheModel<DummyOperatorItem>(new DummyOperatorItem { operatorid = 3 });
+            OperatorCacheManager.AddCacheModel<DummyOperatorItem>(new DummyOperatorItem { operatorid = 3 });
+            OperatorCacheManager.AddCacheModel<DummyOperatorItem>(new DummyOperatorItem { operatorid = 4 });
+            Assert.Equal(2, OperatorCacheManager.GetCacheList<DummyOperatorItem>().Count);
+        }
+}
 }

@@ -88,6 +88,14 @@ namespace WCClient.Code
         }
 
         /// <summary>
+        /// 文本转为脚本中的字符串字面量（带引号、已转义）
+        /// </summary>
+        public static string DI(string text)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(text);
+        }
+
+        /// <summary>
         /// 开发者工具是否可用（程序配置 appSettings 的 DevTools 为 1 时）
         /// </summary>
         public static bool DevToolsEnabled()
@@ -98,6 +106,40 @@ namespace WCClient.Code
         public static void WriteDebugLog(string message)
         {
             LogHelper.Log(message);
+        }
+
+        //提示------------------------------------------------
+        public static event DisplayTipHandler TipDisplayed;
+
+        /// <summary>提示文字交给订阅的主窗口显示（show=false 为失败提示）</summary>
+        public static void DisplayTip(string tip, bool show)
+        {
+            DisplayTipHandler handler = TipDisplayed;
+            if (handler != null) handler(tip, show);
+        }
+
+        //自动分配------------------------------------------------
+        public static bool AutoDirect = false;
+
+        public static void SwitchAutoDirect()
+        {
+            AutoDirect = !AutoDirect;
+        }
+
+        public static Models.OperatorItem CurrentOperator { get { return Config.CurrentOperator; } }
+    }
+
+    public delegate void DisplayTipHandler(string tip, bool show);
+
+    /// <summary>页面状态通知</summary>
+    public static class AppGlobalEvent
+    {
+        public static event Action PageStatusOff;
+
+        public static void SetPageStatusOff()
+        {
+            Action handler = PageStatusOff;
+            if (handler != null) handler();
         }
     }
 }

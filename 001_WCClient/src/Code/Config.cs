@@ -173,6 +173,27 @@ namespace WCClient.Code
         public static string CustomerFieldsName = "CustomerFields";
         public static string CustomerVisibleFields = "CustomerVisibleFields";
 
+        /// <summary>The name the account gives a customer field: CustomerFieldsName holds them as a JSON
+        /// object (field: name); null when it names none, so the caller keeps its default.</summary>
+        public static string GetCustomerFieldName(string field)
+        {
+            try
+            {
+                Newtonsoft.Json.Linq.JObject names = Newtonsoft.Json.Linq.JObject.Parse(CustomerFieldsName);
+                return names[field] == null ? null : names[field].ToString();
+            }
+            catch (Newtonsoft.Json.JsonReaderException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>The signed-in operator, from the fields the sign-in fills.</summary>
+        public static Models.OperatorItem CurrentOperator
+        {
+            get { return new Models.OperatorItem() { operatorid = OperatorID, NickName = NickName, role = (int)RoleID }; }
+        }
+
         //缓存键------------------------------------------------
         public static string CACHE_SESSION_KEY = "Session_";
         public static string Cache_Visitor = "Visitor_";

@@ -120,6 +120,7 @@ namespace AppContextProvider
 {
     public static class RuntimeHelper
     {
+        public static string COMMON_UPLOAD_FAILED { get { return "#COMMON_UPLOAD_FAILED"; } }
         public static string ASsGqCsYWT() { return "#ASsGqCsYWT"; }
         public static string B5XGtfXTMQ() { return "#B5XGtfXTMQ"; }
         public static string Bi2GjVPKF4() { return "#Bi2GjVPKF4"; }

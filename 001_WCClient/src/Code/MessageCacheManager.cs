@@ -17,7 +17,7 @@ namespace WCClient.Code
     /// 3-语音消息；4-视频消息；
     /// 5-地理位置消息；6-应用消息
     /// </summary>
-    public class MessageCacheManager
+    public partial class MessageCacheManager
     {
        /// <summary>
        /// One lock guards both tables. Reads run side by side and writes run alone. With the

@@ -8,7 +8,7 @@ using WCClient.Code.Common;
 
 namespace WCClient.Code
 {
-    public class SessionCacheManager
+    public partial class SessionCacheManager
     {
         /// <summary>
         /// One lock and one DataSet are shared by every caller for the life of the process. Reads

@@ -21,7 +21,7 @@ namespace WCClient.Code
     /// add, reload, remove and clear, while GetCacheModel only reads. Token rows are keyed by kind,
     /// 0 to 5, one per channel.
     /// </summary>
-    public class SettingCacheManager
+    public partial class SettingCacheManager
     {
         private static ReaderWriterLockSlim _lock; //初始化
 

@@ -11,10 +11,6 @@ using System.Runtime.CompilerServices;
 
 namespace WCClient.Code
 {
-    //成功后的委托 
-    public delegate void OnSynchDataSuccessHandler(object sender, SynchDataSuccessEventArgs e);
-    //错误后的委托 
-    public delegate void OnSynchDataErrorHandler(object sender, SynchDataErrorEventArgs e);
     /// <summary>
     /// Polls the server in a loop on a BackgroundWorker, carrying sync markers forward, and raises
     /// OnSuccess or OnError.

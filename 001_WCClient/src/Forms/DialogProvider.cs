@@ -13,6 +13,9 @@ internal static class DialogProvider
         internal static object GetConfirmTitle() { return "#GetConfirmTitle"; }
         internal static object GetExportFilter() { return "#GetExportFilter"; }
         internal static object GetFileFilter() { return "#GetFileFilter"; }
+        internal static object GetAccountInfo() { return "#GetAccountInfo"; }
+        internal static object GetTokenValue() { return "#GetTokenValue"; }
+        internal static object ujgwhHdRMF() { return "#ujgwhHdRMF"; }
         internal static string GetImageFilter() { return "#GetImageFilter"; }
         internal static string GetImageTooLargeMessage() { return "#GetImageTooLargeMessage"; }
         internal static object GetPermissionDeniedText() { return "#GetPermissionDeniedText"; }

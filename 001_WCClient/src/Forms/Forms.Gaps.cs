@@ -63,4 +63,17 @@ namespace WCClient.Forms
     {
         public const string WP_TRANSFER_SESSION_OBJECT = "WP_TRANSFER_SESSION_OBJECT";
     }
+
+    /// <summary>Keys frmEditForm reads from the page's request and the upload reply, and adds for the page.</summary>
+    internal static class ReqParamsKey
+    {
+        public const string Success = "success";
+        public const string Error = "error";
+        public const string Data = "data";
+        public const string FilePath = "filepath";
+        public const string Path = "path";
+        public const string URL = "url";
+        public const string Width = "width";
+        public const string Height = "height";
+    }
 }

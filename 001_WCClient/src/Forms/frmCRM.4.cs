@@ -115,6 +115,7 @@ namespace WCClient.Forms
                 this.Icon = AppSettingsHost.IconProvider.GetIcon();
 
                 this.LoadHandler.OnLoadEnd += Browser_LoadEnd;
+                this.Chromium.GlobalObject.Add("JsCrmObject", new WCClient.Code.JSObjects.JsCrmObject(this));
                 Chromium.ContextMenuHandler.OnBeforeContextMenu += ContextMenuHandler_OnBeforeContextMenu;
                 Chromium.LifeSpanHandler.OnBeforePopup += LifeSpanHandler_OnBeforePopup;
                 this.DragHandler.OnDragEnter += DragHandler_OnDragEnter;
@@ -390,11 +391,11 @@ namespace WCClient.Forms
         long GroupId = 0;
         long TagId = 0;
 
-        string order = "t1.createTime desc";
+        internal string order = "t1.createTime desc";
         //客户查询每页记录数
         int PageCount = 300;
 
-        string sql = string.Empty;
+        internal string sql = string.Empty;
 
         private void GetPageData()
         {

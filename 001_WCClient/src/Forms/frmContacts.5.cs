@@ -34,7 +34,7 @@ namespace WCClient.Forms
             // client size is below this, so the window grows to 1237x768 when it loads.
             this.MinimumSize = new Size(1237, 768);
             if (AppGlobal.DevToolsEnabled())
-                SystemMenuHelper.AddDevToolsMenu(this);
+                App.SystemMenu.SystemMenuHelper.AddMenuItems(this);
         }
 
         private void RenderModels()
@@ -102,7 +102,7 @@ namespace WCClient.Forms
         {
             // The base handler runs first, so the normal system-menu commands still work.
             base.WndProc(ref m);
-            if (m.Msg == SystemMenuHelper.WM_SYSCOMMAND && (int)m.WParam == SystemMenuHelper.DevToolsMenuId)
+            if (m.Msg == App.SystemMenu.SystemMenuHelper.WmSysCommand && (int)m.WParam == App.SystemMenu.SystemMenuHelper.CustomItemId)
             {
                 this.Chromium.ShowDevTools();
             }

@@ -6,6 +6,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Properties;
+using WCClient.Code;
+using Localization;
 
 namespace WCClient.Forms
 {

@@ -599,14 +599,14 @@ namespace WCClient.Forms
 
         private int totalRecordCount;
 
-        private DateTime beginTime;
+        internal DateTime beginTime;
 
-        private DateTime endTime;
+        internal DateTime endTime;
 
         private JObject queryData;
 
-        private string sql = string.Empty;
+        internal string sql = string.Empty;
 
-        private string order = "session_id desc";
+        internal string order = "session_id desc";
     }
 }

@@ -12,5 +12,11 @@ namespace WCClient.Forms
 
         //历史记录结束时间
         public System.DateTime HistoryEndTime { get; set; }
+
+        /// <summary>Shows a picture of the record in the picture viewer (JsHistoryObject).</summary>
+        public void ShowPicture(string src)
+        {
+            frmPictureViewer.Instance.ShowPicture(src);
+        }
     }
 }

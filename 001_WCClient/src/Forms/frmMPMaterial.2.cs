@@ -112,6 +112,7 @@ namespace WCClient.Forms
 		public frmMPMaterial()
 		{
 			InitializeComponent();
+			this.Chromium.GlobalObject.Add("JsMPMaterialObject", new WCClient.Code.JSObjects.JsMPMaterialObject(this));
 		}
 		/// <summary>
 		/// 清理资源

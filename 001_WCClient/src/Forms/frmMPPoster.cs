@@ -28,6 +28,7 @@ namespace WCClient.Forms
             InitializeComponent();
 
             LoadHandler.OnLoadEnd += chromeWebBrowser1_OnLoadEnd;
+            this.Chromium.GlobalObject.Add("JsWeChatPosterObject", new WCClient.Code.JSObjects.JsWeChatPosterObject(this));
             // Returning true from OnDragEnter cancels the drag, so nothing can be dropped into the
             // page.
             DragHandler.OnDragEnter += (s, args) => args.SetReturnValue(true);

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 
 namespace WCClient.Forms
 {
-    public class frmMPShareMaterial : Net.HtmlUI.WinFormium
+    public partial class frmMPShareMaterial : Net.HtmlUI.WinFormium
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -24,6 +24,7 @@ namespace WCClient.Forms
         public frmMPShareMaterial()
         {
             InitializeComponent();
+            this.Chromium.GlobalObject.Add("JsMPShareMaterialObject", new WCClient.Code.JSObjects.JsMPShareMaterialObject(this));
 
             this.DragHandler.OnDragEnter += (sender, args) =>
             {

@@ -16,7 +16,7 @@ using WCClient.Code.Models;
 
 namespace WCClient.Forms
 {
-	public class frmMPTemplate : WinFormium
+	public partial class frmMPTemplate : WinFormium
 	{
 		private IContainer components = null;
 

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
+using WCClient.Code.Common;
 using System.Xml;
 using WCClient.Resources;
 using Chromium.Event;

@@ -68,7 +68,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				var session = SessionCacheManager.GetCacheModel<SessionItem>(ServerType.KF.GetHashCode() + "_" + visitorid);
+				var session = SessionCacheManager.GetCacheModel<SessionItem>(CacheConfig.SessionItemCacheKey + visitorid + CacheConfig.CacheFileExt);
 				if (session == null)
 				{
 					this.Execute("$KF.emit('client.chat_refused', '" + visitorid + "', false)");
@@ -100,7 +100,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				var session = SessionCacheManager.GetCacheModel<SessionItem>(ServerType.KF.GetHashCode() + "_" + visitorid);
+				var session = SessionCacheManager.GetCacheModel<SessionItem>(CacheConfig.SessionItemCacheKey + visitorid + CacheConfig.CacheFileExt);
 				if (session == null)
 				{
 					this.Execute("$KF.emit('client.chat_refused', '" + visitorid + "', false)");
@@ -130,7 +130,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				var session = SessionCacheManager.GetCacheModel<SessionItem>(ServerType.KF.GetHashCode() + "_" + visitorid);
+				var session = SessionCacheManager.GetCacheModel<SessionItem>(CacheConfig.SessionItemCacheKey + visitorid + CacheConfig.CacheFileExt);
 				if (session == null)
 				{
 					this.Execute("$KF.emit('client.chat_refused', '" + visitorid + "', false)");
@@ -157,7 +157,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				var session = SessionCacheManager.GetCacheModel<SessionItem>(ServerType.KF.GetHashCode() + "_" + visitorid);
+				var session = SessionCacheManager.GetCacheModel<SessionItem>(CacheConfig.SessionItemCacheKey + visitorid + CacheConfig.CacheFileExt);
 				if (session == null)
 				{
 					this.Execute("$KF.emit('client.chat_refused', '" + visitorid + "', false)");

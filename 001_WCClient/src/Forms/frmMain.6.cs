@@ -30,7 +30,7 @@ namespace WCClient.Forms
             state.visitorid = visitorid;
             // Sessions are cached per visitor under the key "session.<visitorid>.json". A null
             // result means this visitor has no active session.
-            state.session = SessionCacheManager.GetCacheModel<SessionItem>("session." + state.visitorid + ".json", string.Empty);
+            state.session = SessionCacheManager.GetCacheModel<SessionItem>(CacheConfig.SessionItemCacheKey + state.visitorid + CacheConfig.CacheFileExt, string.Empty);
             bool isnosession = state.session == null;
             if (isnosession)
             {
@@ -74,7 +74,7 @@ namespace WCClient.Forms
             var state = new FileSendState();
             state.Owner = this;
             state.visitorid = visitorid;
-            state.session = SessionCacheManager.GetCacheModel<SessionItem>("session." + state.visitorid + ".json", string.Empty);
+            state.session = SessionCacheManager.GetCacheModel<SessionItem>(CacheConfig.SessionItemCacheKey + state.visitorid + CacheConfig.CacheFileExt, string.Empty);
             bool isnosession = state.session == null;
             if (isnosession)
             {
@@ -140,7 +140,7 @@ namespace WCClient.Forms
                 context.State = state;
                 // Same per-visitor session lookup as SendImage. A missing session is reported to
                 // the page, and the invitation is not sent.
-                context.session = SessionCacheManager.GetCacheModel<SessionItem>("session." + context.State.visitorid + ".json", string.Empty);
+                context.session = SessionCacheManager.GetCacheModel<SessionItem>(CacheConfig.SessionItemCacheKey + context.State.visitorid + CacheConfig.CacheFileExt, string.Empty);
                 if (context.session == null)
                 {
                     Chromium.Browser.GetFrame("ext").ExecuteJavascript("Hook.Event(\"NoSession\",\"" + context.State.visitorid + "\");");
@@ -285,7 +285,7 @@ namespace WCClient.Forms
             {
                 var context = new BlockCheckContext();
                 context.Runner = runner;
-                context.session = SessionCacheManager.GetCacheModel<SessionItem>("session." + context.Runner.visitorid + ".json", string.Empty);
+                context.session = SessionCacheManager.GetCacheModel<SessionItem>(CacheConfig.SessionItemCacheKey + context.Runner.visitorid + CacheConfig.CacheFileExt, string.Empty);
                 // Unlike sending, a missing session here ends the call without notifying the page
                 // or the agent.
                 if (context.session == null)
@@ -335,7 +335,7 @@ namespace WCClient.Forms
             {
                 var worker = new SessionSyncWorker();
                 worker.Parent = context;
-                worker.session = SessionCacheManager.GetCacheModel<SessionItem>("session." + worker.Parent.visitorid + ".json", string.Empty);
+                worker.session = SessionCacheManager.GetCacheModel<SessionItem>(CacheConfig.SessionItemCacheKey + worker.Parent.visitorid + CacheConfig.CacheFileExt, string.Empty);
                 // As with adding to the blacklist, a missing session returns silently with no
                 // NoSession event.
                 if (worker.session == null)

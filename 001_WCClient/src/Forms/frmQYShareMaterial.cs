@@ -41,7 +41,7 @@ namespace WCClient.Forms
 		{
 			if (AppGlobal.DevToolsEnabled())
 			{
-				SystemMenuHelper.AddDevToolsItem(this);
+				App.SystemMenu.SystemMenuHelper.AddMenuItems(this);
 			}
 		}
 
@@ -148,12 +148,13 @@ namespace WCClient.Forms
 			this.InitializeComponent();
 			this.InitializeLoadHandler();
 			this.InitializeBrowserHandlers();
+			this.Chromium.GlobalObject.Add("JsQYShareMaterialObject", new WCClient.Code.JSObjects.JsQYShareMaterialObject(this));
 		}
 
 		protected override void WndProc(ref Message m)
 		{
 			base.WndProc(ref m);
-			if (m.Msg == SystemMenuHelper.WM_SYSCOMMAND && (int)m.WParam == SystemMenuHelper.DevToolsItemId)
+			if (m.Msg == App.SystemMenu.SystemMenuHelper.WmSysCommand && (int)m.WParam == App.SystemMenu.SystemMenuHelper.CustomItemId)
 			{
 				this.Chromium.ShowDevTools(null);
 			}

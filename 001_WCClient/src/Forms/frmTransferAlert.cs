@@ -76,7 +76,7 @@ namespace WCClient.Forms
         
         private void ShowDevTools_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)
         {
-            this.ShowDevTools();
+            this.ShowDevTools(null);
         }
         
         private void RejectTransfer_Execute(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs e)

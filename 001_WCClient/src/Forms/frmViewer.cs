@@ -134,7 +134,7 @@ namespace WCClient.Forms
             base.WndProc(ref m);
             // The base handler runs first, then the custom system menu item opens the developer
             // tools.
-            if ((m.Msg == SystemMenuHelper.WM_SYSCOMMAND) && ((int)m.WParam == SystemMenuHelper.DevToolsMenuId))
+            if ((m.Msg == App.SystemMenu.SystemMenuHelper.WmSysCommand) && ((int)m.WParam == App.SystemMenu.SystemMenuHelper.CustomItemId))
                 this.Chromium.ShowDevTools();
         }
         void Dragenter(object sender, CfxOnDragEnterEventArgs args)
@@ -183,7 +183,7 @@ namespace WCClient.Forms
         private void frmViewer_Load(object sender, EventArgs e)
         {
             if (AppGlobal.DevToolsEnabled())
-                SystemMenuHelper.AddDevToolsMenu(this);
+                App.SystemMenu.SystemMenuHelper.AddMenuItems(this);
         }
         private void frmViewer_FormClosing(object sender, FormClosingEventArgs e)
         {

@@ -111,7 +111,7 @@ namespace WCClient.Forms
         {
             if (AppGlobal.DevToolsEnabled())
             {
-                SystemMenuHelper.AppendDevToolsItem(this);
+                App.SystemMenu.SystemMenuHelper.AddMenuItems(this);
             }
         }
 
@@ -123,9 +123,9 @@ namespace WCClient.Forms
         {
             // The base handler runs first, so the system menu keeps its normal behaviour.
             base.WndProc(ref m);
-            if (m.Msg == SystemMenuHelper.WM_SYSCOMMAND)
+            if (m.Msg == App.SystemMenu.SystemMenuHelper.WmSysCommand)
             {
-                if ((int)m.WParam == SystemMenuHelper.IDM_DEVTOOLS)
+                if ((int)m.WParam == App.SystemMenu.SystemMenuHelper.CustomItemId)
                 {
                     this.Chromium.ShowDevTools();
                 }

@@ -1,5 +1,6 @@
 using Chromium;
 using Chromium.WebBrowser;
+using Chromium.WebBrowser.Event;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

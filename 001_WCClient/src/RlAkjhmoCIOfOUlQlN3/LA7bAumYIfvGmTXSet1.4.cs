@@ -5,9 +5,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Forms;
+using HKCommon.BaseClass;
 using Chromium;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
+using HKCommon.Entity;
+using WCClient.Code.Consts;
 using System.Runtime.CompilerServices;
 
 namespace RlAkjhmoCIOfOUlQlN3

@@ -13,8 +13,20 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
+using WCClient.Code.Data_Access;
+using WCClient.Code.DateTimeProcess;
+using WCClient.Code.PathProcess;
+using WCClient.Code.WeChat;
+using WCClient.Code.WeChat.Message;
+using WCClient.Code.WebAPI;
+using WCClient.Code.WinFormCtrl;
 using WCClient.Controls;
+using WCClient.Controls.Chat;
+using WCClient.Controls.MassMsg;
+using WCClient.Controls.ModFans;
 using WCClient.Forms;
+using WCClient.Modules;
+using WCClient.Resources;
 
 namespace RlAkjhmoCIOfOUlQlN3
 {

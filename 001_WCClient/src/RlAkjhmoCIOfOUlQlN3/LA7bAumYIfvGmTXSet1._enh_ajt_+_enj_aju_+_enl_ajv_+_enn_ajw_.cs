@@ -1,3 +1,4 @@
+using ChromeUI;
 using Chromium.WebBrowser;
 using Net.HtmlUI;
 using Newtonsoft.Json;
@@ -8,8 +9,10 @@ using System.Linq;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
+using WCClient.Code.Data.Dao;
 using WCClient.Code.Models;
 using WCClient.Forms;
+using WCClient.Resources;
 
 namespace RlAkjhmoCIOfOUlQlN3
 {

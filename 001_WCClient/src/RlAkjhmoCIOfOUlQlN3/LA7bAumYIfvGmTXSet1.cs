@@ -5,9 +5,15 @@ using System.Windows.Forms;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using ChromeUI;
 using WCClient.Code;
+using WCClient.Code.Component;
+using WCClient.Code.SQLite;
+using WCClient.Code.DTO;
+using WCClient.Code.Business;
 using WCClient.Code.Models;
 using WCClient.Forms;
+using WCClient.Resources;
 
 namespace RlAkjhmoCIOfOUlQlN3
 {

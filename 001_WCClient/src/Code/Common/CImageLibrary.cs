@@ -9,7 +9,7 @@ namespace WCClient.Code.Common
     /// <summary>
     /// 制作常用的图片处理类
     /// </summary>
-    public class CImageLibrary
+    public partial class CImageLibrary
     {       
         #region 74: 制作缩略图-固定大小-裁切过的
 

@@ -175,6 +175,30 @@ namespace WCClient.Code.Common
         }
 
         /// <summary>
+        /// 同上，名为 keep 的列保持原值（"" 则全部更新）
+        /// </summary>
+        public static void ModifyModel<T>(DataRow row, T item, string keep)
+        {
+            foreach (PropertyInfo p in typeof(T).GetProperties())
+            {
+                if (p.Name == keep || !row.Table.Columns.Contains(p.Name)) continue;
+                DataColumn col = row.Table.Columns[p.Name];
+                if (col.ReadOnly) continue;
+                object v = p.GetValue(item, null);
+                row[col] = v == null ? DBNull.Value : ToType(v, col.DataType);
+            }
+        }
+
+        /// <summary>
+        /// 密码强度：至少 8 位，且同时含字母和数字
+        /// </summary>
+        public static bool VerifyPassword(string password)
+        {
+            return !string.IsNullOrEmpty(password) && password.Length >= 8
+                && Regex.IsMatch(password, "[A-Za-z]") && Regex.IsMatch(password, "[0-9]");
+        }
+
+        /// <summary>
         /// 同名属性复制到新类型
         /// </summary>
         public static T ChangeType<T>(object item) where T : new()
@@ -323,5 +347,43 @@ namespace WCClient.Code.Common
             Match m = Regex.Match(url, "(?<=[?&]" + Regex.Escape(name) + "=)[^&]*", RegexOptions.IgnoreCase);
             return m.Success ? m.Value : string.Empty;
         }
+
+        /// <summary>The domain a search engine's referrer addresses carry; "" for none.</summary>
+        public static string GetSearchEngineDomain(SearchEngine engine)
+        {
+            switch (engine)
+            {
+                case SearchEngine.baidu: return "baidu.com";
+                case SearchEngine.google: return "google.";
+                case SearchEngine.so360: return "so.com";
+                case SearchEngine.sogou: return "sogou.com";
+                case SearchEngine.soso: return "soso.com";
+                case SearchEngine.yahoo: return "yahoo.";
+                case SearchEngine.youdao: return "youdao.com";
+                case SearchEngine.bing: return "bing.com";
+                case SearchEngine.haosou: return "haosou.com";
+                case SearchEngine.easou: return "easou.com";
+                case SearchEngine.sm: return "sm.cn";
+                default: return string.Empty;
+            }
+        }
+
+        /// <summary>Sets the program setting of this name, converted to the setting's type (saved by the caller).</summary>
+        public static void UpdatePropertyValue(string name, object value)
+        {
+            Properties.Settings.Default[name] = Convert.ChangeType(value, Properties.Settings.Default.Properties[name].PropertyType);
+        }
+    }
+
+    public static class DataRowExtensions
+    {
+        /// <summary>
+        /// 数据行转模型
+        /// </summary>
+        public static T RowToModel<T>(this DataRow row) where T : new()
+        {
+            return CheckData.RowToModel<T>(row);
+        }
     }
 }
+

@@ -8,7 +8,7 @@ namespace WCClient.Code.Common
     /// Static helpers for sorting, renaming, pre-sizing, hashing and block-wise file transfer. Most
     /// methods catch all exceptions and report failure through their return value.
     /// </summary>
-    public class FileHelper
+    public partial class FileHelper
     {
 
         // 按照名称排序

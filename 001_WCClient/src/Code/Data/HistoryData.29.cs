@@ -168,6 +168,7 @@ namespace WCClient.Code.Data
                             Dictionary<string, object> dicparams = new Dictionary<string, object>();
                             if (initiator == 0 && receiver == 0)
                             {
+                                strSql = "select * from tb_history_session where visitorid=@visitorid";
                                 dicparams.Add("visitorid", visitorid);
                             }
                             else
@@ -273,12 +274,12 @@ namespace WCClient.Code.Data
                                 dicparams.Add("endtime", endtime);
                                 strSql = strSql + " and endtime<=@endtime";
                             }
-                            if (!WCStringHelper.IsNullOrEmpty(sql))
+                            if (!string.IsNullOrEmpty(sql))
                             {
                                 strSql = strSql + " and " + sql;
                             }
                             strSql = strSql + " group by sessionid";
-                            if (!WCStringHelper.IsNullOrEmpty(order))
+                            if (!string.IsNullOrEmpty(order))
                             {
                                 strSql = strSql + " order by " + order;
                             }
@@ -346,7 +347,7 @@ namespace WCClient.Code.Data
                                 dicparams.Add("endtime", endtime);
                                 strSql = strSql + " and endtime<=@endtime";
                             }
-                            if (!WCStringHelper.IsNullOrEmpty(sql))
+                            if (!string.IsNullOrEmpty(sql))
                             {
                                 strSql = strSql + " and " + sql;
                             }

@@ -32,7 +32,7 @@ namespace WCClient.Code.Data
             HistorySynMarkItem item = null;
             if (string.IsNullOrEmpty(_ConnectionString))
             {
-                LogHelper.LogManager.LogError("读取更新标记遇到问题：数据库不存在");
+                LogHelper.Log("读取更新标记遇到问题：数据库不存在");
                 return item;
             }
 
@@ -77,7 +77,7 @@ namespace WCClient.Code.Data
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.LogManager.LogError("读取更新标记遇到错误：" + ex.ToString());
+                            LogHelper.Log("读取更新标记遇到错误：" + ex.ToString());
                         }
                         //断开连接
                         connection.Close();
@@ -86,7 +86,7 @@ namespace WCClient.Code.Data
             }
             catch (Exception ex)
             {
-                LogHelper.LogManager.LogError("读取更新标记遇到错误：" + ex.ToString());
+                LogHelper.Log("读取更新标记遇到错误：" + ex.ToString());
             }
             finally
             {
@@ -108,7 +108,7 @@ namespace WCClient.Code.Data
             // not taken on this path.
             if (string.IsNullOrEmpty(_ConnectionString))
             {
-                LogHelper.LogManager.LogError("记录保存状态遇到问题：更新标记，数据库不存在");
+                LogHelper.Log("记录保存状态遇到问题：更新标记，数据库不存在");
                 return result;
             }
             try
@@ -155,7 +155,7 @@ namespace WCClient.Code.Data
                             }
                             catch (Exception ex)
                             {
-                                LogHelper.LogManager.LogError("更新更新标记遇到错误：" + ex.ToString());
+                                LogHelper.Log("更新更新标记遇到错误：" + ex.ToString());
                                 // On any error, roll back, leaving the previous marker for the
                                 // date unchanged. The result stays false.
                                 tran.Rollback();
@@ -168,7 +168,7 @@ namespace WCClient.Code.Data
             }
             catch (Exception ex)
             {
-                LogHelper.LogManager.LogError("更新更新标记遇到错误：" + ex.ToString());
+                LogHelper.Log("更新更新标记遇到错误：" + ex.ToString());
             }
             finally
             {
@@ -189,7 +189,7 @@ namespace WCClient.Code.Data
             bool result = false;
             if (string.IsNullOrEmpty(_ConnectionString))
             {
-                LogHelper.LogManager.LogError("记录更新状态遇到问题：保存内存，数据库不存在");
+                LogHelper.Log("记录更新状态遇到问题：保存内存，数据库不存在");
                 return result;
             }
             try
@@ -228,7 +228,7 @@ namespace WCClient.Code.Data
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.LogManager.LogError("更新更新标记遇到错误：" + ex.ToString());
+                            LogHelper.Log("更新更新标记遇到错误：" + ex.ToString());
                         }
                         //断开连接
                         connection.Close();
@@ -237,7 +237,7 @@ namespace WCClient.Code.Data
             }
             catch (Exception ex)
             {
-                LogHelper.LogManager.LogError("更新更新标记遇到错误：" + ex.ToString());
+                LogHelper.Log("更新更新标记遇到错误：" + ex.ToString());
             }
             finally
             {
@@ -257,7 +257,7 @@ namespace WCClient.Code.Data
             bool result = false;
             if (string.IsNullOrEmpty(_ConnectionString))
             {
-                LogHelper.LogManager.LogError("记录保存状态遇到问题：更新标记，数据库不存在");
+                LogHelper.Log("记录保存状态遇到问题：更新标记，数据库不存在");
                 return result;
             }
             try
@@ -294,7 +294,7 @@ namespace WCClient.Code.Data
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.LogManager.LogError("更新更新标记遇到错误：" + ex.ToString());
+                            LogHelper.Log("更新更新标记遇到错误：" + ex.ToString());
                         }
                         //断开连接
                         connection.Close();
@@ -303,7 +303,7 @@ namespace WCClient.Code.Data
             }
             catch (Exception ex)
             {
-                LogHelper.LogManager.LogError("更新更新标记遇到错误：" + ex.ToString());
+                LogHelper.Log("更新更新标记遇到错误：" + ex.ToString());
             }
             finally
             {

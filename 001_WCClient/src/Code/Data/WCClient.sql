@@ -41,3 +41,81 @@ CREATE TABLE IF NOT EXISTS broadcast (
   id INTEGER PRIMARY KEY, typeid INTEGER, title TEXT, content TEXT, shortcut TEXT, ownerid INTEGER,
   seq INTEGER, keywords TEXT, contenttype INTEGER, contenttitle TEXT, contentlink TEXT,
   coverimage TEXT, summary TEXT, ticks INTEGER, isdel INTEGER);
+
+CREATE TABLE IF NOT EXISTS CHATTOP (
+  visitorid TEXT PRIMARY KEY, istop INTEGER, settime DATETIME, operatorid INTEGER);
+
+CREATE TABLE IF NOT EXISTS tb_knowledgetype (
+  id INTEGER PRIMARY KEY, name TEXT, pid INTEGER, seq INTEGER, ticks INTEGER, isdel INTEGER,
+  createtime DATETIME, operatorid INTEGER);
+
+CREATE TABLE IF NOT EXISTS tb_knowledgequestion (
+  id INTEGER PRIMARY KEY, question TEXT, typeid INTEGER, keywords TEXT, seq INTEGER, ticks INTEGER,
+  isdel INTEGER, question1 TEXT, question2 TEXT, question3 TEXT, question4 TEXT, question5 TEXT,
+  question6 TEXT, question7 TEXT, question8 TEXT, question9 TEXT, answer TEXT, span TEXT,
+  contenttype INTEGER, contentlink TEXT, coverimage TEXT, summary TEXT, passed INTEGER,
+  createtime DATETIME, operatorid INTEGER);
+
+CREATE TABLE IF NOT EXISTS operatorlog (
+  id INTEGER PRIMARY KEY AUTOINCREMENT, operatorname TEXT, IP TEXT, IPLocation TEXT, ActTime DATETIME,
+  Status INTEGER, TriggerType INTEGER, Device INTEGER, [mac] TEXT, WxNickname TEXT, QQNickname TEXT);
+
+CREATE TABLE IF NOT EXISTS SESSION (
+  sessionid INTEGER PRIMARY KEY, visitorid TEXT, createtime DATETIME, sessionstatus INTEGER,
+  initiator INTEGER, receiver INTEGER, eventname TEXT, initiatorip TEXT, receiverip TEXT);
+
+-- History (Code/Data/HistoryData*.cs, Code/Data/History/*, TmpData.cs)
+CREATE TABLE IF NOT EXISTS HistorySynMark (
+  DateMarker DATETIME, PackageNumber INTEGER, LastTime INTEGER, IsMemComplete INTEGER);
+
+CREATE TABLE IF NOT EXISTS hsessionitem (
+  sessionid INTEGER PRIMARY KEY, visitorid TEXT, visitorname TEXT, nickname TEXT, begintime DATETIME,
+  endtime DATETIME, accessway INTEGER, appid TEXT, appname TEXT, openid TEXT, province TEXT, city TEXT,
+  sex INTEGER, evaluateid INTEGER, evaluateremark TEXT);
+
+CREATE TABLE IF NOT EXISTS evaluatereportitem (begintime DATETIME, endtime DATETIME);
+
+CREATE TABLE IF NOT EXISTS tmpsessionitem (
+  sessionid INTEGER PRIMARY KEY, visitorid TEXT, initiator INTEGER, receiver INTEGER, begintime DATETIME,
+  operatorname TEXT, datasource INTEGER, evaluateid INTEGER, evaluateremark TEXT);
+
+CREATE TABLE IF NOT EXISTS tmpmessageitem (
+  msgid TEXT, sessionid INTEGER, content TEXT, msgtype INTEGER, contenttype INTEGER, createtime DATETIME,
+  other TEXT, sender TEXT, sendername TEXT, receiver TEXT, receivername TEXT, isdel INTEGER, ticks INTEGER,
+  logtype INTEGER, appdata TEXT, visitorid TEXT, interrupt INTEGER);
+
+CREATE TABLE IF NOT EXISTS HMessage (
+  msgid TEXT UNIQUE, sessionid INTEGER, content TEXT, msgtype INTEGER, contenttype INTEGER,
+  createtime DATETIME, sender TEXT, sendername TEXT, receiver TEXT, receivername TEXT, other TEXT,
+  logtype INTEGER, appdata TEXT, interrupt INTEGER, clientdata TEXT, visitorid TEXT);
+
+CREATE TABLE IF NOT EXISTS htrack (
+  createtime DATETIME, pagerefer TEXT, pagetitle TEXT, pageurl TEXT, trackid TEXT, sessionid INTEGER,
+  visitorid TEXT, accessway INTEGER, ip TEXT, iplocation TEXT, visitway TEXT, searchkey TEXT,
+  searchengine TEXT, sessiontype INTEGER);
+
+CREATE TABLE IF NOT EXISTS TMP_SESSION (
+  sessionid INTEGER PRIMARY KEY, visitorid TEXT, createtime DATETIME, receiver INTEGER, eventname TEXT,
+  initiatorname TEXT, nickname TEXT, contanctname TEXT, contanctphone TEXT, ipaddress TEXT, countrycn TEXT,
+  sessionstatus INTEGER, initiator INTEGER, receivername TEXT, receiverip TEXT, initiatorip TEXT,
+  clientpath TEXT, referrer TEXT, productname TEXT, comfrom TEXT, isintitiative INTEGER);
+
+CREATE TABLE IF NOT EXISTS T_USER (uid INTEGER PRIMARY KEY, ACCOUNT TEXT, TRUENAME TEXT);
+
+CREATE TABLE IF NOT EXISTS tb_history_session (
+  sessionid INTEGER PRIMARY KEY, visitorid TEXT, initiator INTEGER, receiver INTEGER, begintime DATETIME,
+  endtime DATETIME);
+
+CREATE TABLE IF NOT EXISTS tb_history_message (
+  msgid TEXT, sessionid INTEGER, content TEXT, msgtype INTEGER, contenttype INTEGER, createtime DATETIME,
+  postdatetime DATETIME, other TEXT, sender TEXT, sendername TEXT, receiver TEXT, receivername TEXT,
+  isdel INTEGER, ticks INTEGER, logtype INTEGER, appdata TEXT, visitorid TEXT, interrupt INTEGER);
+
+CREATE TABLE IF NOT EXISTS tb_history_track (
+  sessionid INTEGER, trackid TEXT, createtime DATETIME, pagerefer TEXT, pagetitle TEXT, pageurl TEXT,
+  isdel INTEGER, ticks INTEGER);
+
+CREATE TABLE IF NOT EXISTS tb_tmp_message (
+  msgid TEXT, sessionid INTEGER, content TEXT, msgtype INTEGER, contenttype INTEGER, createtime DATETIME,
+  postdatetime DATETIME, other TEXT, sender TEXT, sendername TEXT, receiver TEXT, receivername TEXT,
+  isdel INTEGER, ticks INTEGER, logtype INTEGER, appdata TEXT, visitorid TEXT, interrupt INTEGER);

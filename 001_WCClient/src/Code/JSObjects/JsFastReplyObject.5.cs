@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using WCClient.Code.DS;
+using WCClient.Code.Print;
 using System.Linq;
 
 namespace WCClient.Code.JSObjects

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.DS;
+using WCClient.Code.DS.DataImportReplayTableAdapters;
 using Chromium.WebBrowser;
 using Chromium;
 using System.Data.SqlClient;

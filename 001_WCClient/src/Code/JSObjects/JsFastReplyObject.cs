@@ -7,6 +7,8 @@ using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 using System.Runtime.CompilerServices;
 using WCClient.Code.Models;
+using WCClient.Code.Log4Net;
+using WCClient.Code.BLL;
 using WCClient.Forms;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

@@ -27,7 +27,7 @@ namespace WCClient.Code.JSObjects
                 // A call with no arguments does nothing. Only the first argument is used.
                 if (b.Arguments != null && b.Arguments.Length != 0)
                 {
-                    this.CurrentFrmHistory.PageChange(b.Arguments[0].IntValue);
+                    this.historyForm.PageChange(b.Arguments[0].IntValue);
                 }
             }
             catch (Exception e)
@@ -132,14 +132,14 @@ namespace WCClient.Code.JSObjects
 
                 // The page is told the export has started before the background task runs, so it
                 // can still finish after this handler returns.
-                this.CurrentFrmHistory.Chromium.ExecuteJavascript((string)GetResourceString(14138) + (string)GetExportFolder() + (string)GetResourceString(7358));
+                this.historyForm.Chromium.ExecuteJavascript((string)GetResourceString(14138) + (string)GetExportFolder() + (string)GetResourceString(7358));
                 task.filename = saveFileDialog.FileName;
                 // Range, query and order are copied from the form now, on this thread. Paging or
                 // filtering after this point does not change what the running task exports.
-                task.begin = this.CurrentFrmHistory.beginTime;
-                task.end = this.CurrentFrmHistory.endTime;
-                task.sql = this.CurrentFrmHistory.sql;
-                task.order = this.CurrentFrmHistory.order;
+                task.begin = this.historyForm.beginTime;
+                task.end = this.historyForm.endTime;
+                task.sql = this.historyForm.sql;
+                task.order = this.historyForm.order;
                 // The task runs on a thread-pool thread and is never awaited. Its result and any
                 // exception it throws are not seen by this handler or its catch.
                 new Action(task.Run).BeginInvoke(null, null);
@@ -159,10 +159,10 @@ namespace WCClient.Code.JSObjects
                 exporter.Owner = this;
                 // The range is copied before the dialog opens because the suggested file name
                 // below is built from it.
-                exporter.begin = this.CurrentFrmHistory.beginTime;
-                exporter.end = this.CurrentFrmHistory.endTime;
-                exporter.sql = this.CurrentFrmHistory.sql;
-                exporter.order = this.CurrentFrmHistory.order;
+                exporter.begin = this.historyForm.beginTime;
+                exporter.end = this.historyForm.endTime;
+                exporter.sql = this.historyForm.sql;
+                exporter.order = this.historyForm.order;
                 System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog();
                 saveFileDialog.Filter = (string)UJ9vL8dFCSheCtUx7sgR();
                 // Both dates use the same format string, so the suggested name reads as default
@@ -185,7 +185,7 @@ namespace WCClient.Code.JSObjects
                 // The chosen path is passed through uCkS0rdFKjH5fXdH7Eij together with two
                 // resource strings, and the result is kept as publicfilename.
                 exporter.publicfilename = (string)uCkS0rdFKjH5fXdH7Eij(saveFileDialog.FileName, GetResourceString(144376), GetResourceString(144390));
-                this.CurrentFrmHistory.Chromium.ExecuteJavascript((string)GetResourceString(14138) + (string)DZB4qXdF7NqiWlDGIQM3() + (string)GetResourceString(7358));
+                this.historyForm.Chromium.ExecuteJavascript((string)GetResourceString(14138) + (string)DZB4qXdF7NqiWlDGIQM3() + (string)GetResourceString(7358));
                 new Action(exporter.ExportHistory).BeginInvoke(null, null);
             }
             catch (Exception e)
@@ -224,7 +224,7 @@ namespace WCClient.Code.JSObjects
                     bool flag = !string.IsNullOrEmpty(text);
                     if (flag)
                     {
-                        this.CurrentFrmHistory.ShowPicture(text);
+                        this.historyForm.ShowPicture(text);
                     }
                 }
             }
@@ -247,7 +247,7 @@ namespace WCClient.Code.JSObjects
                     bool flag = jobject == null || YB0vKcdF1JmRCNtgOmUR(jobject) == 0;
                     if (!flag)
                     {
-                        x69rqRdFT4EhM25qZoQp(this.CurrentFrmHistory, jobject);
+                        x69rqRdFT4EhM25qZoQp(this.historyForm, jobject);
                     }
                 }
             }
@@ -262,7 +262,7 @@ namespace WCClient.Code.JSObjects
         {
             // This handler has no try/catch, so an exception thrown here reaches the caller. The
             // null handle argument is passed as is.
-            this.CurrentFrmHistory.ShowDevTools(default(IntPtr?));
+            this.historyForm.ShowDevTools(default(IntPtr?));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

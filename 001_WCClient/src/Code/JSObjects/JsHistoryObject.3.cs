@@ -144,11 +144,11 @@ namespace WCClient.Code.JSObjects
                     }
                     // A form with no handle or already disposed cannot take BeginInvoke, so the
                     // page update is skipped.
-                    if (!owner.hostForm.IsHandleCreated || owner.hostForm.IsDisposed)
+                    if (!owner.historyForm.IsHandleCreated || owner.historyForm.IsDisposed)
                     {
                         return;
                     }
-                    owner.hostForm.BeginInvoke(new Action(syncState.SyncRemarkNames));
+                    owner.historyForm.BeginInvoke(new Action(syncState.SyncRemarkNames));
                 }
                 catch (Exception ex)
                 {
@@ -179,10 +179,10 @@ namespace WCClient.Code.JSObjects
             /// </summary>
             internal void SyncRemarkNames()
             {
-                object browser = ((WinFormium)fetchState.owner.hostForm).Chromium;
+                object browser = ((WinFormium)fetchState.owner.historyForm).Chromium;
                 if (!success)
                 {
-                    RunScript(browser, ConcatScript(LookupString(15704), GetFailureArgument(), LookupString(7358)));
+                    RunScript(browser, ConcatScript(HistoryFetchState.LookupString(15704), AppContextProvider.RuntimeHelper.Ur7GXqiOax(), HistoryFetchState.LookupString(7358)));
                     return;
                 }
                 int accessway = GetAccessWay(item);
@@ -195,7 +195,7 @@ namespace WCClient.Code.JSObjects
                     {
                         SynchCommonData.SynchVisitorRemarkName(accessway, (string)GetVisitorName(item), (string)GetRemarkName(item), (string)GetCustomName(visitor), GetCustomId(visitor).ToString(), (string)GetCustomOpenId(visitor));
                     }
-                    else if (CompareStrings(column, LookupString(158)) == 0)
+                    else if (CompareStrings(column, HistoryFetchState.LookupString(158)) == 0)
                     {
                         SynchCommonData.SynchVisitorRemarkName(accessway, (string)GetVisitorName(item), (string)GetRemarkName(item), value, null, null);
                     }
@@ -204,7 +204,7 @@ namespace WCClient.Code.JSObjects
                 {
                     HandleVisitor(visitor);
                 }
-                RunScript(browser, ConcatScript(LookupString(434076), GetSuccessArgument(), LookupString(7358)));
+                RunScript(browser, ConcatScript(HistoryFetchState.LookupString(434076), GetSuccessArgument(), HistoryFetchState.LookupString(7358)));
             }
         }
     }

@@ -91,11 +91,11 @@ namespace WCClient.Code.JSObjects
                     }
 
                     // 发送聊天记录
-                    if (hostForm.IsHandleCreated && hostForm.IsDisposed == false)
-                        hostForm.BeginInvoke(new Action(() => 
+                    if (historyForm.IsHandleCreated && historyForm.IsDisposed == false)
+                        historyForm.BeginInvoke(new Action(() => 
                         {
                             // 执行JS并将JSON字符串转换成Javascript对象
-                            hostForm.Chromium.ExecuteJavascript("parseHistoryData(" + JsonConvert.SerializeObject(obj, Formatting.None, Consts.DateTimeConverter) + ")");
+                            historyForm.Chromium.ExecuteJavascript("parseHistoryData(" + JsonConvert.SerializeObject(obj, Formatting.None, Consts.DateTimeConverter) + ")");
                         }));
                 }
                 catch(Exception ex)

@@ -43,7 +43,7 @@ namespace WCClient.Code.JSObjects
 
             internal void RunHistoryScript()
             {
-                ChromiumWebBrowser browser = helpers.Owner.d0Y0GscodD8.Chromium;
+                ChromiumWebBrowser browser = helpers.Owner.historyForm.Chromium;
 
                 // A failed load gets only its own script and returns, so the shared success script
                 // below never runs for it.

@@ -18,21 +18,21 @@ namespace WCClient.Code.JSObjects
     internal JsHistoryObject(WCClient.Forms.frmHistory frm)
     {
       this.historyForm = frm;
-      this.AddFunction(GetString(13656)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleMessageRecord);
-      this.AddFunction(GetString(117776)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleEvaluationSave);
-      this.AddFunction(GetString(143474)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleHistoryAction);
-      this.AddFunction(GetString(117944)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleHistoryQuery);
-      this.AddFunction(GetString(143500)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleHistoryFilter);
-      this.AddFunction(GetString(143536)).Execute += new CfrV8HandlerExecuteEventHandler(this.CopyToClipboard);
-      this.AddFunction(GetString(117826)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleAddressText);
-      this.AddFunction(GetString(117850)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleHistoryOpen);
-      this.AddFunction(GetString(143558)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleHistoryLoad);
-      this.AddFunction(GetString(117802)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleHistoryExport);
-      this.AddFunction(GetString(50236)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleTextValidated);
-      this.AddFunction(GetString(50262)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleMessageLogged);
-      this.AddFunction(GetString(143576)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleKeyValueReceived);
+      this.AddFunction((string)GetResourceString(13656)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleShowDevTools);
+      this.AddFunction((string)GetResourceString(117776)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleLoadData);
+      this.AddFunction((string)GetResourceString(143474)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleNavigate);
+      this.AddFunction((string)GetResourceString(117944)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleSaveReport);
+      this.AddFunction((string)GetResourceString(143500)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleExportWorks);
+      this.AddFunction((string)GetResourceString(143536)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandlePlaceholder);
+      this.AddFunction((string)GetResourceString(117826)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleSessionSelect);
+      this.AddFunction((string)GetResourceString(117850)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleHistoryQuery);
+      this.AddFunction((string)GetResourceString(143558)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleOpenBrowser);
+      this.AddFunction((string)GetResourceString(117802)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandlePageChange);
+      this.AddFunction((string)GetResourceString(50236)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleTextValidated);
+      this.AddFunction((string)GetResourceString(50262)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleMessageLogged);
+      this.AddFunction((string)GetResourceString(143576)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleKeyValueReceived);
       this.AddFunction("GetMessageRecord").Execute += new CfrV8HandlerExecuteEventHandler(this.HandleAccountRequest);
-      this.AddFunction(GetString(31192)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleDataReceived);
+      this.AddFunction((string)GetResourceString(31192)).Execute += new CfrV8HandlerExecuteEventHandler(this.HandleDataReceived);
       this.AddFunction("LoadHistoryDetail").Execute += new CfrV8HandlerExecuteEventHandler(this.HandleSessionContent);
       this.AddFunction("ReloadHistory").Execute += new CfrV8HandlerExecuteEventHandler(this.ForwardTextToHost);
       this.AddFunction("getFilterHistory").Execute += new CfrV8HandlerExecuteEventHandler(this.HandleEvaluationData);
@@ -54,10 +54,10 @@ namespace WCClient.Code.JSObjects
           // An absent session or rating id makes the long or int cast throw, so the request is
           // logged and dropped. Reading every field before BeginInvoke means bad input never
           // reaches the background work.
-          ac.visitorid = (string) ac.data[GetString(7552)];
-          ac.sessionid = (long) ac.data[GetString(7618)];
-          ac.evaluateid = (int) ac.data[GetString(14548)];
-          ac.evaluateremark = (string) ConvertText((string) ac.data[GetString(14602)]);
+          ac.visitorid = (string) ac.data[(string)GetResourceString(7552)];
+          ac.sessionid = (long) ac.data[(string)GetResourceString(7618)];
+          ac.evaluateid = (int) ac.data[(string)GetResourceString(14548)];
+          ac.evaluateremark = (string) UrlDecodeString((string) ac.data[(string)GetResourceString(14602)]);
           // Apply runs on a thread-pool thread through the delegate's BeginInvoke, so the page
           // call returns at once. Failures inside Apply are not caught by this handler.
           new Action(ac.Apply).BeginInvoke(null, null);
@@ -65,7 +65,7 @@ namespace WCClient.Code.JSObjects
       }
       catch (Exception ex)
       {
-        WriteLog(GetString(143650) + ex.ToString());
+        LogError((string)GetResourceString(143650) + ex.ToString());
       }
     }
 
@@ -75,13 +75,13 @@ namespace WCClient.Code.JSObjects
       {
         if (e.Arguments != null && e.Arguments.Length > 0)
         {
-          string s = (string) ConvertText(e.Arguments[0].ToString());
-          SendToHost(WrapText(s));
+          string s = (string) UrlDecodeString(e.Arguments[0].ToString());
+          CopyToClipboard(ConvertHtmlToText(s));
         }
       }
       catch (Exception ex)
       {
-        WriteLog(GetString(143712) + ex.ToString());
+        LogError((string)GetResourceString(143712) + ex.ToString());
       }
     }
 
@@ -96,12 +96,12 @@ namespace WCClient.Code.JSObjects
           JObject r = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
           if (r == null)
             return;
-          context.sessionid = (long) r[GetString(7618)];
+          context.sessionid = (long) r[(string)GetResourceString(7618)];
           // A zero session id or empty content ends the request quietly, and no background work is
           // queued.
           if (context.sessionid == 0L)
             return;
-          context.content = (string) r[GetString(24230)];
+          context.content = (string) r[(string)GetResourceString(24230)];
           if (string.IsNullOrEmpty(context.content))
             return;
           // The context object holds copies of the parsed fields, so the background work does not
@@ -111,7 +111,7 @@ namespace WCClient.Code.JSObjects
       }
       catch (Exception ex)
       {
-        WriteLog(GetString(143772) + ex.ToString());
+        LogError((string)GetResourceString(143772) + ex.ToString());
       }
     }
 
@@ -131,7 +131,7 @@ namespace WCClient.Code.JSObjects
       }
       catch (Exception ex)
       {
-        WriteLog(GetString(143828) + ex.ToString());
+        LogError((string)GetResourceString(143828) + ex.ToString());
       }
     }
 
@@ -144,8 +144,8 @@ namespace WCClient.Code.JSObjects
       JObject p = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
       if (p == null)
         return;
-      string s1 = (string) p[GetString(50440)];
-      string s2 = (string) p[GetString(158)];
+      string s1 = (string) p[(string)GetResourceString(50440)];
+      string s2 = (string) p[(string)GetResourceString(158)];
       if (string.IsNullOrEmpty(s1))
         return;
       try
@@ -153,28 +153,28 @@ namespace WCClient.Code.JSObjects
         // Two configured values are opened as they are; any other value is built into a full
         // address from the URL prefix, the page value, the second field and the account, session
         // and operator IDs.
-        if (!s1.Equals(GetString(24854), StringComparison.OrdinalIgnoreCase) && !s1.Equals(GetString(9738), StringComparison.OrdinalIgnoreCase))
+        if (!s1.Equals((string)GetResourceString(24854), StringComparison.OrdinalIgnoreCase) && !s1.Equals((string)GetResourceString(9738), StringComparison.OrdinalIgnoreCase))
         {
           s1 = string.Concat(new object[]
           {
-            GetUrlPrefix(),
-            GetString(24874),
+            GetDownloadUrl(),
+            (string)GetResourceString(24874),
             s1,
-            GetString(24928),
+            (string)GetResourceString(24928),
             s2,
-            GetString(24940),
+            (string)GetResourceString(24940),
             (object) Config.AccountID,
-            GetString(24966),
+            (string)GetResourceString(24966),
             (object) Config.SID,
-            GetString(16674),
+            (string)GetResourceString(16674),
             (object) Config.OperatorID
           });
         }
-        OpenAddress(s1);
+        OpenInBrowser(s1);
       }
       catch (Exception ex)
       {
-        WriteLog(GetString(143884) + ex.ToString());
+        LogError((string)GetResourceString(143884) + ex.ToString());
       }
     }
 
@@ -188,13 +188,13 @@ namespace WCClient.Code.JSObjects
         if (jo == null)
           return;
         // Both keys must be present before anything is saved, so a partial pair is ignored.
-        if (jo[GetString(31812)] == null || jo[GetString(31834)] == null)
+        if (jo[(string)GetResourceString(31812)] == null || jo[(string)GetResourceString(31834)] == null)
           return;
-        SaveKeyValue(jo[GetString(31812)].ToString(), jo[GetString(31834)].ToString());
+        UpdateSetting(jo[(string)GetResourceString(31812)].ToString(), jo[(string)GetResourceString(31834)].ToString());
       }
       catch (Exception ex)
       {
-        WriteLog(GetString(143938) + ex.ToString());
+        LogError((string)GetResourceString(143938) + ex.ToString());
       }
     }
 
@@ -204,13 +204,13 @@ namespace WCClient.Code.JSObjects
       {
         if (e.Arguments != null && e.Arguments.Length > 0)
         {
-          string message = (string) ConvertText(e.Arguments[0].ToString());
-          LogMessage(GetLogCategory(), message);
+          string message = (string) UrlDecodeString(e.Arguments[0].ToString());
+          ShowPictureViewer(GetPictureViewer(), message);
         }
       }
       catch (Exception ex)
       {
-        WriteLog(GetString(143998) + ex.ToString());
+        LogError((string)GetResourceString(143998) + ex.ToString());
       }
     }
 
@@ -220,16 +220,16 @@ namespace WCClient.Code.JSObjects
       {
         if (e.Arguments != null && e.Arguments.Length > 0)
         {
-          string text = (string) ConvertText(e.Arguments[0].ToString());
+          string text = (string) UrlDecodeString(e.Arguments[0].ToString());
           // Text that is empty after conversion, or that is not an http or https address, is
           // dropped without logging.
           if (!string.IsNullOrEmpty(text) && IsWebAddress(text))
-            OpenAddress(text);
+            OpenInBrowser(text);
         }
       }
       catch (Exception ex)
       {
-        WriteLog(GetString(144058) + ex.ToString());
+        LogError((string)GetResourceString(144058) + ex.ToString());
       }
     }
 

@@ -185,13 +185,13 @@ namespace WCClient.Code.JSObjects
                     // The result is marshalled to the UI thread only while the target control has
                     // a live handle; if the window was never shown or is already closed,
                     // BeginInvoke would throw, so the result is dropped instead.
-                    if (!Owner.d0Y0GscodD8.IsHandleCreated || Owner.d0Y0GscodD8.IsDisposed)
+                    if (!Owner.historyForm.IsHandleCreated || Owner.historyForm.IsDisposed)
                     {
                         return;
                     }
                     // BeginInvoke queues the callback and returns at once, so this worker thread
                     // does not wait for the screen to handle the result.
-                    Owner.d0Y0GscodD8.BeginInvoke(new Action(result.dng));
+                    Owner.historyForm.BeginInvoke(new Action(result.dng));
                 }
                 catch (Exception ex)
                 {

@@ -6,6 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using WCClient.Code.Common;
+using WCClient.Code.Datas;
+using WCClient.Code.Model;
 
 namespace WCClient.Code.JSObjects
 {

@@ -9,6 +9,13 @@ namespace WCClient.Code.JSObjects
     // their bodies, so each only logs the call (the page gets no answer, as on the other failures).
     public partial class JsMainRightObject
     {
+        // The server-disabled alert text (.cs) comes from a resource no file holds; like the other
+        // text resources it answers its own name.
+        private static class Localization
+        {
+            internal const string client_server_disabled = "client_server_disabled";
+        }
+
         private void CefGetTimeSession(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             LogHelper.LogText("getGroupedSessions: no handler body in the code");
@@ -74,6 +81,30 @@ namespace WCClient.Code.JSObjects
             {
                 LogHelper.LogText("AppointmentchatVisitor: no send body in the code");
             }
+        }
+    }
+}
+
+namespace WCClient.Forms
+{
+    // frmMain members only JsMainRightObject calls; no frmMain copy holds them.
+    public partial class frmMain
+    {
+        /// <summary>The right frame, the one backRightObj is registered for.</summary>
+        internal Chromium.CfxFrame BrowserRight
+        {
+            get { return this.Chromium.Browser.GetFrame(LookupStringById(18404)); }
+        }
+
+        // getVisitorInfoById / editBlackList: no copy holds a body for either.
+        internal void VisitorLook(string visitorid)
+        {
+            LogHelper.Log("VisitorLook: no body in the code " + visitorid);
+        }
+
+        internal void GetEditVisitorBlack(string visitorid)
+        {
+            LogHelper.Log("GetEditVisitorBlack: no body in the code " + visitorid);
         }
     }
 }

@@ -5,6 +5,7 @@ using Chromium.Remote.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Models;
+using WCClient.Code.Common;
 using System.Windows.Forms;
 using WCClient.Forms;
 
@@ -184,8 +185,8 @@ namespace WCClient.Code.JSObjects
                     }
                     context.frm = new frmAppointmentInvite();
                     context.frm.SessionId = sessionId;
-                    context.frm.VisitorId = sessionItem.VisitorId;
-                    context.frm.VisitorName = sessionItem.VisitorName;
+                    context.frm.VisitorId = sessionItem.visitorid;
+                    context.frm.VisitorName = sessionItem.visitorname;
                     context.frm.Mobile = sessionItem.Mobile;
                     context.frm.Email = sessionItem.Email;
                     context.frm.Company = sessionItem.Company;

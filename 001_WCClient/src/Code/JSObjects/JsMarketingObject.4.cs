@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Web;
-using WCClient.Code.Api;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
@@ -154,9 +153,9 @@ namespace WCClient.Code.JSObjects
 
                     // BeginInvoke needs a live window handle. When it is missing, the customer
                     // record is still stored but the view is not notified.
-                    if (Owner.openApiWebView.IsHandleCreated && !Owner.openApiWebView.IsDisposed)
+                    if (Owner.marketingForm.IsHandleCreated && !Owner.marketingForm.IsDisposed)
                     {
-                        Owner.openApiWebView.BeginInvoke(new Action(state.Callback));
+                        Owner.marketingForm.BeginInvoke(new Action(state.Callback));
                     }
                 }
                 catch (Exception ex)

@@ -122,6 +122,12 @@ namespace WCClient.Code.JSObjects
             internal void Execute() => LogMessage("JsMarketingObject.EvaluateState: no body in the code");
         }
 
+        private sealed partial class SyncResultState
+        {
+            // No copy holds the UI-thread update after the visitor query.
+            internal void Callback() => LogHelper.Log("JsMarketingObject.SyncResultState: no body in the code");
+        }
+
         private sealed class SessionState
         {
             public JObject data;

@@ -1,4 +1,4 @@
-using WCClient.Forms;
+using WCClient.Code.Models;
 
 namespace WCClient.Code.JSObjects
 {
@@ -44,32 +44,29 @@ namespace WCClient.Code.JSObjects
         }
     }
 
-    public partial class JsCrmObject
+    /// <summary>Keeps a customer card the CRM page loaded or saved in the local CRM cache.</summary>
+    internal static class CustomDataAccess
     {
-        private frmCRM crmForm;
-    }
-
-    public partial class JsInviteObject
-    {
-        private frmSetting frm;
-    }
-
-    public partial class JsSelfMenuObject
-    {
-        private frmSetting m_frm;
-    }
-
-    public partial class JsWorkTimeObject
-    {
-        private frmSetting SettingForm;
-    }
-
-    public partial class JsWeAppShareMaterialObject
-    {
-        private frmWeAppShareMaterial WI00Bul7QTr;
-
-        private static void ViCQnEdQt13JHLE4oWv5(object obj)
+        internal static void PushCardData(CustomItem visitor)
         {
+            CRMCacheManager.AddCacheModel<CustomItem>(visitor);
         }
+    }
+
+    /// <summary>Keys of the main window's page arguments.</summary>
+    public static class MainName
+    {
+        public const string PROP_EVALUATIONID = "evaluateid";
+        public const string PARAMS_SESSIONID = "sessionid";
+    }
+}
+
+namespace WCClient.Code.Models
+{
+    /// <summary>One group of the page's session list (JsMainRightObject reads id and tags).</summary>
+    public class SessionGroup
+    {
+        public string id { get; set; }
+        public string tags { get; set; }
     }
 }

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using WCClient.Forms;
 using System.IO;
 using WCClient.Code.Models;
+using WCClient.Code.Core;
 using WCClient.Code;
 
 namespace WCClient.Code.JSObjects

@@ -4,13 +4,17 @@ using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
+using WCClient.Code.DownloadManager;
 using WCClient.Code.Models;
 using System.IO;
+using WCClient.Handler;
 using System.Windows.Forms;
+using WCClient.Code.UpdateManager;
 using WCClient.Forms;
 using WCClient.Properties;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
+using Microsoft.DirectX.DirectSound;
 using NPOI.XSSF.UserModel;
 using DataTable = System.Data.DataTable;
 

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
+using WCClient.Code.Handlers;
 using WCClient.Code.Models;
 
 namespace WCClient.Code.JSObjects

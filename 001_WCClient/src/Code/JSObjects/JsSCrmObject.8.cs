@@ -9,6 +9,7 @@ using WCClient.Forms;
 using WCClient.Code.Models;
 using System.Threading;
 using Chromium.Remote.Event;
+using WCClient.Code.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

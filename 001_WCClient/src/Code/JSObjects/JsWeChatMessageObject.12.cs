@@ -35,7 +35,7 @@ namespace WCClient.Code.JSObjects
           dic["serverTime"] = serverTime;
           dic["serverVcs"] = serverVcs;
           dic["startTime"] = startTime;
-          string json = this.settingForm.ClientSmsHttpRequest("/wxmodule/SmsResolve", "/wxsmsresolve/getData", dic, "");
+          string json = this.hostForm.ClientSmsHttpRequest("/wxmodule/SmsResolve", "/wxsmsresolve/getData", dic, "");
 
           bool success = false;
           JObject jData = null;
@@ -52,9 +52,9 @@ namespace WCClient.Code.JSObjects
               success = true;
             }
           }
-          if (this.settingForm.IsHandleCreated && !this.settingForm.IsDisposed)
+          if (this.hostForm.IsHandleCreated && !this.hostForm.IsDisposed)
           {
-            this.settingForm.BeginInvoke(new Action(delegate
+            this.hostForm.BeginInvoke(new Action(delegate
             {
               if (success)
               {
@@ -68,7 +68,7 @@ namespace WCClient.Code.JSObjects
                 result.Add("totalPage", (int)Math.Ceiling((double)CheckData.Check_Double(jData["total"]) / pageSize));
                 result.Add((string)StringTable.ResourceLookup.GDW0hjWIw4Y(13048), CheckData.Check_Int(jData["total"]));
 
-                var mainFrame = this.settingForm.Chromium.Browser.GetFrame("MainFrame");
+                var mainFrame = this.hostForm.Chromium.Browser.GetFrame("MainFrame");
                 mainFrame.ExecuteJavaScript("wechatMessage.init(" + JsonConvert.SerializeObject(result, Formatting.None, Consts.DateTimeConverter) + ");");
               }
               else
@@ -89,7 +89,7 @@ namespace WCClient.Code.JSObjects
                 {
                   message = (string)AppSession.AppDataProvider.Oy2vowKvkk();
                 }
-                this.settingForm.Chromium.ExecuteJavascript((string)StringTable.ResourceLookup.GDW0hjWIw4Y(40680) + message + (string)StringTable.ResourceLookup.GDW0hjWIw4Y(7358));
+                this.hostForm.Chromium.ExecuteJavascript((string)StringTable.ResourceLookup.GDW0hjWIw4Y(40680) + message + (string)StringTable.ResourceLookup.GDW0hjWIw4Y(7358));
               }
             }));
           }
@@ -101,9 +101,9 @@ namespace WCClient.Code.JSObjects
       };
       // Posting to a form with no handle or one that is already disposed would throw, so in that
       // case the request is silently dropped.
-      if (this.settingForm.IsHandleCreated && !this.settingForm.IsDisposed)
+      if (this.hostForm.IsHandleCreated && !this.hostForm.IsDisposed)
       {
-        this.settingForm.BeginInvoke(invokeMethod);
+        this.hostForm.BeginInvoke(invokeMethod);
       }
     }
   }

@@ -31,7 +31,7 @@ namespace WCClient.Code.JSObjects
                 parameters["data"] = postData;
                 parameters[GetText(158)] = firstValue;
                 parameters[GetText(10974)] = secondValue;
-                string response = this.settingForm.ClientSmsHttpRequest("POST", "https://api.example/index/moments/receive", parameters, "");
+                string response = this.zTt0ild7731.ClientSmsHttpRequest("POST", "https://api.example/index/moments/receive", parameters, "");
                 success = false;
                 jData = null;
                 if (String.Compare(GetText(25788), response) != 0)
@@ -42,15 +42,15 @@ namespace WCClient.Code.JSObjects
                         success = true;
                     }
                 }
-                if (!this.settingForm.IsDisposed && this.settingForm.IsHandleCreated)
+                if (!this.zTt0ild7731.IsDisposed && this.zTt0ild7731.IsHandleCreated)
                 {
-                    this.settingForm.BeginInvoke((Action)(() =>
+                    this.zTt0ild7731.BeginInvoke((Action)(() =>
                     {
                         if (success)
                         {
                             JObject result = new JObject();
                             result.Add(GetText(10728), jData[GetText(25868)] == null ? null : JToken.FromObject(jData[GetText(25868)]));
-                            this.settingForm.Chromium.Browser.GetFrame("leftUrl").ExecuteJavaScript(method + GetText(424830) + JsonConvert.SerializeObject(result, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }) + GetText(500));
+                            this.zTt0ild7731.Chromium.Browser.GetFrame("leftUrl").ExecuteJavaScript(method + GetText(424830) + JsonConvert.SerializeObject(result, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }) + GetText(500));
                         }
                         else
                         {
@@ -71,7 +71,7 @@ namespace WCClient.Code.JSObjects
                                     message = (string)AppSession.AppDataProvider.Oy2vowKvkk();
                                 }
                             }
-                            this.settingForm.Chromium.ExecuteJavascript(GetText(424188) + message + GetText(7358));
+                            this.zTt0ild7731.Chromium.ExecuteJavascript(GetText(424188) + message + GetText(7358));
                         }
                     }));
                 }
@@ -86,8 +86,8 @@ namespace WCClient.Code.JSObjects
         {
             if (success)
             {
-                this.settingForm.Chromium.ExecuteJavascript(GetText(135962) + (string)AppSession.AppDataProvider.boYvVvoWSy() + GetText(7358));
-                this.settingForm.Chromium.Browser.GetFrame("leftUrl").ExecuteJavaScript("mainconrightinit_page.saveMessageCallback(" + data[GetText(423712)] + GetText(7358));
+                this.zTt0ild7731.Chromium.ExecuteJavascript(GetText(135962) + (string)AppSession.AppDataProvider.boYvVvoWSy() + GetText(7358));
+                this.zTt0ild7731.Chromium.Browser.GetFrame("leftUrl").ExecuteJavaScript("mainconrightinit_page.saveMessageCallback(" + data[GetText(423712)] + GetText(7358));
                 return;
             }
             string message = (string)AppSession.AppDataProvider.MEfvWk1I7m();
@@ -111,7 +111,7 @@ namespace WCClient.Code.JSObjects
                     message = (string)AppSession.AppDataProvider.Oy2vowKvkk();
                 }
             }
-            this.settingForm.Chromium.ExecuteJavascript(GetText(40680) + message + GetText(7358));
+            this.zTt0ild7731.Chromium.ExecuteJavascript(GetText(40680) + message + GetText(7358));
         }
     }
 }

@@ -44,12 +44,12 @@ namespace WCClient.Code.JSObjects
 
             // BeginInvoke needs a live window handle, so the callback is dropped when the control
             // has no handle yet or has already been disposed.
-            if (this.settingForm.IsHandleCreated &&
-                !this.settingForm.IsDisposed)
+            if (this.zTt0ild7731.IsHandleCreated &&
+                !this.zTt0ild7731.IsDisposed)
             {
                 // The result is posted to the control's UI thread and this method returns without
                 // waiting for the script to run.
-                this.settingForm.BeginInvoke(new Action(delegate()
+                this.zTt0ild7731.BeginInvoke(new Action(delegate()
                 {
                     if (success)
                     {
@@ -67,13 +67,13 @@ namespace WCClient.Code.JSObjects
                         // The payload is serialized on a single line with the shared date
                         // converter and passed as the argument of the page callback.
                         string executeCode = "window.RetriveRecentMsgList(" + JsonConvert.SerializeObject(ret1, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")";
-                        this.settingForm.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript(executeCode);
+                        this.zTt0ild7731.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript(executeCode);
                     }
                     else
                     {
                         // On failure the page receives the session value from the data provider
                         // instead of message data.
-                        this.settingForm.Chromium.ExecuteJavascript("window.OnRequestFailed('" + AppSession.AppDataProvider.MEfvWk1I7m() + "')");
+                        this.zTt0ild7731.Chromium.ExecuteJavascript("window.OnRequestFailed('" + AppSession.AppDataProvider.MEfvWk1I7m() + "')");
                     }
                 }));
             }
@@ -103,7 +103,7 @@ namespace WCClient.Code.JSObjects
                     params0["search_key"] = searchKey;
                 }
 
-                var ret = settingForm.ClientHttpRequest(_url, _method, params0);
+                var ret = zTt0ild7731.ClientHttpRequest(_url, _method, params0);
                 var success = false;
                 JObject jData = null;
                 if (!string.IsNullOrEmpty(ret))
@@ -115,10 +115,10 @@ namespace WCClient.Code.JSObjects
                     }
                 }
 
-                if (settingForm.IsHandleCreated &&
-                    !settingForm.IsDisposed)
+                if (zTt0ild7731.IsHandleCreated &&
+                    !zTt0ild7731.IsDisposed)
                 {
-                    settingForm.BeginInvoke(new Action(delegate()
+                    zTt0ild7731.BeginInvoke(new Action(delegate()
                     {
                         if (success)
                         {
@@ -129,11 +129,11 @@ namespace WCClient.Code.JSObjects
                             ret1["section"] = (int)Math.Ceiling(CheckData.Check_Double(jData["total_count"]) / pageSize);
                             ret1["total"] = CheckData.Check_Int(jData["total_count"]);
                             string executeCode = "window.RetriveWXmsgList(" + JsonConvert.SerializeObject(ret1, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ")";
-                            settingForm.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript(executeCode);
+                            zTt0ild7731.Chromium.Browser.GetFrame("mainFrame").ExecuteJavaScript(executeCode);
                         }
                         else
                         {
-                            settingForm.Chromium.ExecuteJavascript("window.OnRequestFailed('" + AppSession.AppDataProvider.MEfvWk1I7m() + "')");
+                            zTt0ild7731.Chromium.ExecuteJavascript("window.OnRequestFailed('" + AppSession.AppDataProvider.MEfvWk1I7m() + "')");
                         }
                     }));
                 }

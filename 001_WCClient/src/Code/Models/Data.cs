@@ -46,7 +46,7 @@ namespace WCClient.Code.Models
         public List<TmpTrackItem> tracks { get; set; }
     }
 
-    public class TokenItem
+    public partial class TokenItem
     {
         public Int32 kind { get; set; }
         public String token { get; set; }        

@@ -2,7 +2,7 @@ using System;
 using WCClient.Code.Common;
 namespace WCClient.Code.Models
 {
-    public class MessageItem
+    public partial class MessageItem
     {
         public DateTime createtime { get; set; }
         public string msgid { get; set; }

@@ -5,7 +5,7 @@ namespace WCClient.Code.Models {
     /// One entry of the agent's recent-conversation list. Nothing here checks or links the fields,
     /// so values such as lastmsgtime and lastvisittime are whatever the caller assigned.
     /// </summary>
-    public class RecentItem {
+    public partial class RecentItem {
         /// <summary>
         /// 更新时间
         /// </summary>

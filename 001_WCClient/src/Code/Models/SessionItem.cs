@@ -7,7 +7,7 @@ namespace WCClient.Code.Models
     /// Plain data holder for one visitor chat session. Nothing is validated on set, so an unset
     /// DateTime member stays DateTime.MinValue and an unset string stays null.
     /// </summary>
-    public class SessionItem
+    public partial class SessionItem
     {
         public long sessionid { get; set; }
 

@@ -1,9 +1,10 @@
 namespace WCClient.Code.Models
 {
     /// <summary>
-    /// 工单来源（只作类型引用，没有成员被读写）
+    /// 工单来源
     /// </summary>
     public class WorkOrderSourceItem
     {
+        public string id { get; set; }
     }
 }

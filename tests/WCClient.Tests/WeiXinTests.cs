@@ -16,9 +16,12 @@ namespace WCClient.Tests
 
         public WeiXinTests()
         {
-            dir = Path.Combine(Path.GetTempPath(), "wxcache-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Config.AccountID = 800000 + new Random().Next(99999);
+            dir = Config.AccountCacheDir;
             Directory.CreateDirectory(dir);
-            Config.AccountCacheDir = dir;
+            // CacheMsgManage copies the template from Application.StartupPath/Config, which under the test host is the
+            // runner's folder: the template the build ships beside the program is put in place the same way.
+            File.Copy(Config.AppStartPath + "Config" + Path.DirectorySeparatorChar + "MsgCacheList.db", dir + "MsgCacheList.db");
         }
 
         public void Dispose()
@@ -40,7 +43,6 @@ namespace WCClient.Tests
         public void SavedMessageIsReadBackFromTheCacheDatabase()
         {
             Assert.True(CacheMsgManage.SaveMsg(Msg("m1", 1)));
-            Assert.True(File.Exists(dir + "MsgCacheList.db"));
 
             int count = 0;
             List<CacheMsgItem> list = CacheMsgManage.GetCacheData(1, 10, ref count, "Owner='wxid_owner'", " order by id");
@@ -67,23 +69,17 @@ namespace WCClient.Tests
         }
 
         [Fact]
-        public void DeleteRemovesByMsgIdAndRefusesAnEmptyId()
+        public void DeleteRemovesByMsgIdAndEmptyInputIsRefused()
         {
             CacheMsgManage.SaveMsgs(new List<CacheMsgItem> { Msg("a", 1), Msg("b", 2) });
             Assert.False(CacheMsgManage.DeleteMsg(""));
+            Assert.False(CacheMsgManage.SaveMsgs(new List<CacheMsgItem>()));
+            Assert.False(CacheMsgManage.SaveMsg(null));
             Assert.True(CacheMsgManage.DeleteMsg("a"));
 
             List<CacheMsgItem> rest = CacheMsgManage.GetCacheDataLastPage(null, null);
             Assert.Single(rest);
             Assert.Equal("b", rest[0].MsgId);
-        }
-
-        [Fact]
-        public void NothingToSaveIsRefused()
-        {
-            Assert.False(CacheMsgManage.SaveMsgs(new List<CacheMsgItem>()));
-            Assert.False(CacheMsgManage.SaveMsg(null));
-            Assert.False(File.Exists(dir + "MsgCacheList.db"));
         }
     }
 }

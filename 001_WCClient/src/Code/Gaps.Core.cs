@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+
+namespace WCClient.Code
+{
+    public enum EnumSessionStatus
+    {
+        waiting = 0,
+        chatting = 1,
+        completed = 2
+    }
+
+    public enum InputState
+    {
+        无状态 = 0,
+        输入预设语 = 1
+    }
+
+    public static class AppConst
+    {
+        /// <summary>Sort order of the session lookup: none.</summary>
+        public const string type_s = "";
+    }
+
+    public static class SysDefine
+    {
+        /// <summary>Name of the model the customer cache serves.</summary>
+        public const string StringCustomItemList = "CustomItem";
+    }
+
+    public static class GZipUtil
+    {
+        /// <summary>Base64 text of GZip-compressed UTF-8 back to the text.</summary>
+        public static string DecompressString(string text)
+        {
+            using (MemoryStream input = new MemoryStream(Convert.FromBase64String(text)))
+            using (GZipStream zip = new GZipStream(input, CompressionMode.Decompress))
+            using (StreamReader reader = new StreamReader(zip, Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+    }
+
+    /// <summary>Window texts in the chosen language: no translations ship, so a text stays as it is.</summary>
+    public static class Language
+    {
+        public static string T(string text)
+        {
+            return text;
+        }
+
+        /// <summary>A text by its key: no language files ship, so the key answers.</summary>
+        public static string GetStr(string key)
+        {
+            return key;
+        }
+
+        /// <summary>A hidden text by its number: answers the placeholder, as the other lookups do.</summary>
+        public static string Get(int id)
+        {
+            return "#" + id;
+        }
+
+        public static string AppTitle { get { return Properties.Resources.AppTitle; } }
+    }
+
+    /// <summary>Kinds of the synchronised messages (MessageItem.MsgType).</summary>
+    public enum EnumMsgType
+    {
+        unknown = 0,
+        visitormsg = 1,
+        operatormsg = 2,
+        robotmsg = 3
+    }
+
+    /// <summary>Where a session's visitor comes from (SessionItem.clienttype).</summary>
+    public enum EnumClientType
+    {
+        WeChat = 1,
+        WeChatProgram = 2
+    }
+
+    /// <summary>Texts by resource name: no language files ship, so the name answers.</summary>
+    public static class R
+    {
+        public static string L_CONFIRM_LOGOUT { get { return "L_CONFIRM_LOGOUT"; } }
+        public static string L_CONFIRM_LOGOUT_TITLE { get { return "L_CONFIRM_LOGOUT_TITLE"; } }
+    }
+}

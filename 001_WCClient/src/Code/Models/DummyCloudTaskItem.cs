@@ -1,0 +1,9 @@
+using System;
+
+namespace WCClient.Code.Models
+{
+    public class DummyCloudTaskItem
+    {
+        public string id { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace WCClient.Code.Models
+{
+    public class HOperatorStatusItem
+    {
+        public string operatorname { get; set; }
+        public string ip { get; set; }
+        public string iplocation { get; set; }
+        public DateTime acttime { get; set; }
+        public int status { get; set; }
+        public int trigger { get; set; }
+        public int device { get; set; }
+        public string mac { get; set; }
+        public string wxnickname { get; set; }
+        public string qqnickname { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace WCClient.Code.Models
+{
+    public class OperatorBaseInfo
+    {
+        public long operatorid { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace WCClient.Code.Models
+{
+    public class OperatorGroupItem
+    {
+        public long groupid { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace WCClient.Code.Models
+{
+    public class UnreadMessage
+    {
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using WCClient.Code;
+using WCClient.Code.Data;
+using WCClient.Code.Data.History;
+using WCClient.Code.Models;
+using Xunit;
+
+namespace WCClient.Tests
+{
+    /// <summary>
+    /// Job 11 (history) through the client's own history data classes, on a fresh account
+    /// database made from the shipped schema.
+    /// </summary>
+    [Collection("Config")]
+    public class HistoryTests
+    {
+        private static void UseFreshAccount()
+        {
+            Config.AccountID = 800000 + new Random().Next(99999);
+            if (Directory.Exists(Config.AccountCacheDir)) Directory.Delete(Config.AccountCacheDir, true);
+        }
+
+        // 11. sessions and messages in the local history database, filtered search with paging
+        [Fact]
+        public void History_FilteredSearchWithPaging()
+        {
+            UseFreshAccount();
+            HistoryData history = new HistoryData();
+            DateTime day = new DateTime(2024, 3, 1, 9, 0, 0);
+            using (SQLiteConnection conn = new SQLiteConnection(history._ConnectionString))
+            {
+                conn.Open();
+                for (int i = 1; i <= 5; i++)
+                {
+                    SQLiteCommand cmd = new SQLiteCommand("insert into hsessionitem (sessionid,visitorid,visitorname,begintime) values (@id,@v,@n,@t)", conn);
+                    cmd.Parameters.AddWithValue("@id", (long)i);
+                    cmd.Parameters.AddWithValue("@v", i == 3 ? "other" : "v1");
+                    cmd.Parameters.AddWithValue("@n", "访客" + i);
+                    cmd.Parameters.AddWithValue("@t", day.AddHours(i));
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            HMessageData messages = new HMessageData();
+            Assert.True(messages.AddHMessageList(new List<HMessageItem>
+            {
+                new HMessageItem { msgid = "m1", sessionid = 4, content = "你好", contenttype = 0, createtime = day.AddHours(4), sender = "v1" },
+                new HMessageItem { msgid = "m2", sessionid = 4, content = "在的", contenttype = 0, createtime = day.AddHours(4).AddMinutes(1), sender = "op" },
+                new HMessageItem { msgid = "m3", sessionid = 4, content = "transfer", contenttype = 10, createtime = day.AddHours(4).AddMinutes(2), sender = "op" },
+            }));
+
+            // visitor v1 has 4 sessions after the start time; page 2 of size 3 holds the oldest one
+            int count = 0;
+            List<HSessionItem> page = history.GetHSessionList(2, 3, ref count, day, day.AddDays(1), "visitorid='v1'", " order by begintime desc");
+            Assert.Equal(4, count);
+            Assert.Single(page);
+            Assert.Equal(1L, page[0].sessionid);
+            page = history.GetHSessionList(1, 3, ref count, day.AddHours(3), day.AddDays(1), "visitorid='v1'", " order by begintime desc");
+            Assert.Equal(new long[] { 5, 4 }, page.ConvertAll(s => s.sessionid).ToArray());
+            Assert.Equal("访客4", history.GetHSessionItem(4).visitorname);
+
+            // the session's messages, newest first, without the transfer notice (contenttype 10)
+            List<TmpMessageItem> msgs = messages.GetHistoryMessages(4L);
+            Assert.Equal(new[] { "在的", "你好" }, msgs.ConvertAll(m => m.content).ToArray());
+        }
+    }
+}
