@@ -89,4 +89,34 @@ namespace WCClient.Code
         public static string L_CONFIRM_LOGOUT { get { return "L_CONFIRM_LOGOUT"; } }
         public static string L_CONFIRM_LOGOUT_TITLE { get { return "L_CONFIRM_LOGOUT_TITLE"; } }
     }
+
+    /// <summary>Names of the cached lists.</summary>
+    public enum DataCacheType
+    {
+        数据字典 = 0
+    }
+
+    /// <summary>Kinds of dictionary entries the pages ask for.</summary>
+    public enum DictionaryType
+    {
+        快捷文本 = 1,
+        服务产品 = 2,
+        Profession = 3
+    }
+
+    /// <summary>Columns of the customers table.</summary>
+    public static class CRMCol
+    {
+        /// <summary>A WeChat visitor's id (its visitorid) sits in the customer's wxid.</summary>
+        public const string openid = "wxid";
+    }
+
+    /// <summary>Starts a chat with a visitor without waiting for the visitor's request.</summary>
+    public static class ChatClient
+    {
+        public static void DirectChat(Models.SessionItem session)
+        {
+            SynchCommonData.DirectChat(session.visitorid, session.sessionid);
+        }
+    }
 }

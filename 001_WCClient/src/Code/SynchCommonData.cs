@@ -185,6 +185,16 @@ namespace WCClient.Code
             return Read<StateSynchItem>("SynchState", input);
         }
 
+        /// <summary>Asks the server to open a chat of this operator with the visitor.</summary>
+        public static bool DirectChat(string visitorid, long sessionid)
+        {
+            Dictionary<string, string> input = new Dictionary<string, string>();
+            input.Add("visitorid", visitorid);
+            input.Add("sessionid", sessionid.ToString());
+            JObject jo = Read<JObject>("DirectChat", input);
+            return jo != null && jo["success"] != null && (bool)jo["success"];
+        }
+
         public static string GetPanelDataJson()
         {
             return Request("GetPanelData", new Dictionary<string, string>());

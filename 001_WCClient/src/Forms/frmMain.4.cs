@@ -209,7 +209,7 @@ namespace WCClient.Forms
                 message.content = content;
                 message.sessionid = session.sessionid;
                 message.contenttype = contenttype;
-                message.appdata = appdata;
+                message.appdata = appdata.ToString();
                 message.operatorid = WCClient.Code.Config.OperatorID.ToString();
                 message.operatorname = WCClient.Code.Config.OperatorName;
                 // New messages start in state 1. The msgid reuses the client id so the cache

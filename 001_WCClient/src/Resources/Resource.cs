@@ -13,5 +13,6 @@ namespace WCClient.Resources
         internal static Image DefaultAvatar { get { return WCClient.Properties.Resources.Dot(Color.LightGray); } }
         internal static string TitleFormat { get { return "TitleFormat {0} {1} {2}"; } }
         internal static string TrayTextFormat { get { return "TrayTextFormat {0} {1} {2}"; } }
+        internal static string Mess_Error { get { return "Mess_Error"; } }
     }
 }

@@ -11,7 +11,7 @@ namespace WCClient.Code.Data
     /// <summary>
     /// CRM数据操作
     /// </summary>
-    public class CRMData : BaseData
+    public partial class CRMData : BaseData
     {
         static System.Threading.ReaderWriterLockSlim rwlock = new System.Threading.ReaderWriterLockSlim();
 

@@ -47,7 +47,7 @@ namespace WCClient.Code.JSObjects
                                 json.Add("msg", result);
                                 if (msg.ismore)
                                 {
-                                    MessageCacheManager.UpdateCacheModel<MoreMessageItem>(new Dictionary<string, object>() { { "translatemsg", result } }, "where msgid='" + (msg.msgid ?? "").Replace("'", "''") + "'");
+                                    MessageCacheManager.UpdateCacheModel<TmpMessageItem>(new Dictionary<string, object>() { { "translatemsg", result } }, "where msgid='" + (msg.msgid ?? "").Replace("'", "''") + "'");
                                 }
                                 else
                                 {

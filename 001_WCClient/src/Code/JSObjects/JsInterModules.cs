@@ -1,0 +1,23 @@
+using Chromium.WebBrowser;
+using WCClient.Forms;
+
+namespace WCClient.Code.JSObjects
+{
+    // Interactive-centre modules frmInteractive creates whose repo copies cannot compile
+    // (JsInterRedObject*.cs, JsInterFormObject*.cs: handlers, host members and helper classes no file holds).
+    // Written from that caller only, as the settings modules in JsSettingModules.cs: the page gets the
+    // object and no functions.
+    public class JsInterRedObject : JSObject
+    {
+        internal JsInterRedObject(frmInteractive frm)
+        {
+        }
+    }
+
+    public class JsInterFormObject : JSObject
+    {
+        internal JsInterFormObject(frmInteractive frm)
+        {
+        }
+    }
+}
