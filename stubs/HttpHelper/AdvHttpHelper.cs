@@ -7,10 +7,6 @@ using System.Text;
 
 namespace WCClient.Code.Common
 {
-    public enum PostDataType { String }
-
-    public enum ResultType { String }
-
     public class HttpItem
     {
         public string URL { get; set; }
@@ -19,7 +15,8 @@ namespace WCClient.Code.Common
         public string ContentType { get; set; } = "text/html";
         public string UserAgent { get; set; } = "Mozilla/5.0";
         public WebHeaderCollection Header { get; set; } = new WebHeaderCollection();
-        public PostDataType PostDataType { get; set; }
+        /// <summary>The caller's PostDataType (declared in the client); the post is sent as a string.</summary>
+        public Enum PostDataType { get; set; }
         public string Postdata { get; set; }
         public string PostdataString { get { return Postdata; } set { Postdata = value; } }
         public string PostDataString { get { return Postdata; } set { Postdata = value; } }
@@ -28,7 +25,8 @@ namespace WCClient.Code.Common
         /// <summary>Encoding of the reply; HtmlEncoding names one ("" = UTF-8).</summary>
         public Encoding Encoding { get; set; }
         public string HtmlEncoding { get; set; }
-        public ResultType ResultType { get; set; }
+        /// <summary>The caller's ResultType (declared in the client); the reply is read as a string.</summary>
+        public Enum ResultType { get; set; }
         public bool Allowautoredirect { get; set; }
         public bool AutoRedirectCookie { get; set; }
         public bool UseCookie { get; set; }

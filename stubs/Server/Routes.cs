@@ -33,7 +33,7 @@ namespace Server
             ["/getnewtokens.ashx"] = Token,
             // settings get/update: Forms/frmSetting.cs GetSettings/GetLMSettings/GetChannelSettings/GetRobotSettings/UpdateSettings
             // (acts post, post_lm, post_qd, post_jqr read; post_del writes); its other acts go to the generic store
-            ["/wxbb/account/wxbb-setting"] = q => q.P("act") == "post_del" ? SettingsPut(q) : q.P("act").StartsWith("post_") || q.P("act") == "post" ? SettingsGet(q) : ActStore(q),
+            ["/wxbb/account/wxbb-setting"] = q => q.P("act") == "post_del" ? SettingsPut(q) : (q.P("act") ?? "").StartsWith("post_") || q.P("act") == "post" ? SettingsGet(q) : ActStore(q),
             // Forms/frmSCRM.2.cs GetSettings
             ["/settings/*/*"] = SettingsGet,
             // work orders: Forms/frmAddWorkOrder.cs PostWorkOrder, UploadPictureFile
@@ -50,7 +50,8 @@ namespace Server
             // CallDeteKJYList adds, CallUpdateKJYList updates, CallAddKJyList deletes the dictid in "Content")
             ["/content.ashx"] = QuickPhrases,
             // Forms/frmMain.13.cs: SessionFetcher2.FetchAndReport (undo a message: sessionid, clientmsgid) and
-            // EvaluationSaver.SyncEvaluationData (sessionid, visitorid, evaluateid, evaluate, remark); {success:false} = done
+            // EvaluationSaver.SyncEvaluationData (sessionid, visitorid, evaluateid, evaluate, remark); {success:false} = done;
+            // by tag the session actions of Code/MainWindow.Gaps.cs NetworkService (AcceptTransferChat, RejectTransferChat, SetVisitorBlack)
             ["/webservice.asmx/wcprocess"] = WCProcess,
             // page-driven request functions (act + URL-encoded JSON field) of the windows: generic keep/read store
             ["/"] = Root,                           // Code/SynchCommonData.cs commands (see Root), else frmCRM.4 WeChatHttpRequest, frmRecentChat RecentChatHttpRequest, MPHost/WeChatHost "?mid=" calls
@@ -264,6 +265,27 @@ namespace Server
                     return new JObject { ["types"] = since("replytypes", "typeticks"), ["items"] = since("replies", "ticks") };
                 case "SynchKnowledge":
                     return new JObject { ["types"] = since("knowledgetypes", "typeticks"), ["questions"] = since("knowledge", "ticks") };
+                case "DirectChat":
+                    var d = Store.Find("sessions", "sessionid", q.P("sessionid")) ?? OpenSession(acc, q.P("visitorid"))
+                        ?? new JObject { ["accountid"] = acc, ["visitorid"] = q.P("visitorid"), ["visitorname"] = q.P("visitorid"), ["sessionstarttime"] = DateTime.Now };
+                    var dop = Program.Accounts.OfType<JObject>().FirstOrDefault(a => (long)a["operatorid"] == q.L("OperatorID"));
+                    d["status"] = 1; d["currentoperatorid"] = q.L("OperatorID"); d["currentoperator"] = dop?["operatorname"]; d["chatbegin"] = DateTime.Now;
+                    Store.Put("sessions", d, "sessionid");
+                    return new JObject { ["success"] = true, ["sessionid"] = d["sessionid"] };
+                case "SynchVisitorRemarkName":
+                    foreach (var v in Store.All("sessions", acc).Where(x => (string)x["openid"] == q.P("openid") || (string)x["visitorid"] == q.P("openid")))
+                    {
+                        v["visitorname"] = q.P("visitorname"); v["remarkname"] = q.P("remarkname"); v["customid"] = q.P("customid");
+                        Store.Put("sessions", v, "sessionid");
+                    }
+                    return new JObject { ["success"] = true };
+                case "SynchState":
+                    var e = Program.Accounts.OfType<JObject>().FirstOrDefault(a => (long)a["operatorid"] == q.L("operatorid") && (long)a["accountid"] == acc);
+                    return new JObject
+                    {
+                        ["success"] = e != null, ["employee"] = e == null ? null : new JObject { ["Realname"] = e["operatorname"], ["OperatorId"] = e["operatorid"] },
+                        ["activities"] = new JArray(Store.All("activities", acc)),
+                    };
                 case "GetPanelData":
                 case "GetRobotPanel":
                     return new JObject { ["operators"] = new JArray(Store.All("operators", acc)), ["sessions"] = new JArray(Store.All("sessions", acc).Where(x => (long)x["status"] != 2)) };

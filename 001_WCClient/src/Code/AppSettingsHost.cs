@@ -27,6 +27,13 @@ namespace WCClient.Code
             return ConfigurationManager.AppSettings["StartMode"] ?? string.Empty;
         }
 
+        // The licence information comes from the maker's licensing, which nothing here reaches: always refused
+        // (frmInteractive then opens nothing).
+        public string GetLicenseInfo()
+        {
+            return null;
+        }
+
         public Icon GetIcon()
         {
             return Properties.Resources._default;

@@ -186,7 +186,7 @@ namespace WCClient.Forms
             {
                 dicHeader = new Dictionary<string, string>();
                 dicHeader.Add("DATA", obj == null ? null : HttpUtility.UrlEncode(obj.ToString(Formatting.None)));
-                string url = Config.MPHost + "/api/v3/open/Client?AccountID=" + Config.AccountID + "&time=" + DateTime.Now.Ticks + "&token=" + tkItem.token;
+                string url = "http://" + Config.MPHost + "/api/v3/open/Client?AccountID=" + Config.AccountID + "&time=" + DateTime.Now.Ticks + "&token=" + tkItem.token;
                 res = RequestCommon.HttpGetData(url, act, dicHeader, file);
             }
             return res;

@@ -112,6 +112,9 @@ namespace WCClient.Forms
 		public frmMPMaterial()
 		{
 			InitializeComponent();
+			this.LoadHandler.OnLoadEnd += Chromium_LoadEnd;
+			this.Chromium.GlobalObject.Add("JsMPMaterialObject", new WCClient.Code.JSObjects.JsMPMaterialObject(this));
+			this.LoadUrl("ui/MPMaterial/index.html");
 			this.Chromium.GlobalObject.Add("JsMPMaterialObject", new WCClient.Code.JSObjects.JsMPMaterialObject(this));
 		}
 		/// <summary>

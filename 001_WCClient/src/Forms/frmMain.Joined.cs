@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using WCClient.Code;
+using WCClient.Code.Models;
 
 namespace WCClient.Forms
 {

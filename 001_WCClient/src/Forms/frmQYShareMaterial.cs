@@ -65,7 +65,7 @@ namespace WCClient.Forms
 			}
 			catch (Exception ex)
 			{
-				LogHelper.Log("【" + Resources.Info_Error + "】 " + ex.ToString());
+				LogHelper.Log("【" + Properties.Resources.Info_Error + "】 " + ex.ToString());
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace WCClient.Forms
 			}
 			catch (Exception ex)
 			{
-				LogHelper.Log("【" + Resources.Info_Error + "】 " + ex.ToString());
+				LogHelper.Log("【" + Properties.Resources.Info_Error + "】 " + ex.ToString());
 			}
 		}
 

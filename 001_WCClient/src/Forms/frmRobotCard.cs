@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using WCClient.Code;
 using WCClient.Code.Common;
+using WCClient.Resources;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

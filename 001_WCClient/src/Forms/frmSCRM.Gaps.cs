@@ -50,4 +50,13 @@ namespace WCClient.Forms
             WCClient.Code.CustomMenuHandler.ContextMenuHandler_OnContextMenuCommand(sender, e);
         }
     }
+
+    /// <summary>frmSCRM reads its title from the language setting: the title in that language (Language.AppTitle).</summary>
+    internal static class LanguageSettingExtensions
+    {
+        public static string AppTitle(this string language)
+        {
+            return WCClient.Code.Language.AppTitle;
+        }
+    }
 }

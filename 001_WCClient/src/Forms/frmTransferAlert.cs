@@ -45,7 +45,7 @@ namespace WCClient.Forms
         public frmTransferAlert()
         {
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
-            this.Icon = WCClient.Resources.media;
+            this.Icon = WCClient.Properties.Resources.media;
             this.LoadHandler.OnLoadEnd += new Chromium.Event.CfxOnLoadEndEventHandler(this.Browser_LoadEnd);
             this.Chromium.GlobalObject.AddFunction("ShowDevToolsForce").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.ShowDevTools_Execute);
             this.Chromium.GlobalObject.AddFunction("AcceptTransferChat").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(this.AcceptTransfer_Execute);
