@@ -186,10 +186,10 @@ namespace WCClient.Tests
         {
             UseFreshAccount();
             WorkOrderData data = new WorkOrderData();
-            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = "w1", state = 0, content = "printer", createtime = DateTime.Now }));
-            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = "w2", state = 2, content = "done", createtime = DateTime.Now }));
+            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = 1, state = 0, content = "printer", createtime = DateTime.Now }));
+            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = 2, state = 2, content = "done", createtime = DateTime.Now }));
             Assert.Equal(1, data.GetUntreatedCount());
-            Assert.False(data.AddWorkOrderItem(new WorkOrderItem { id = "w1" }));
+            Assert.False(data.AddWorkOrderItem(new WorkOrderItem { id = 1 }));
         }
 
         [Fact]

@@ -21,6 +21,18 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void PosterPickerHandsThePosterBackToItsCaller()
+        {
+            // Job 16: the poster page hands the chosen poster back and closes.
+            using (var frm = new frmMPPoster())
+            {
+                PagePart.Call(frm, "frmMPPoster JsWeChatPosterObject.GetWXPosterData [{\"content\":\"<p>poster</p>\"}]");
+                Assert.Equal("<p>poster</p>", frm.PosterContent);
+                Assert.Equal(DialogResult.OK, frm.DialogResult);
+            }
+        }
+
+        [Fact]
         public void SharePickerAsksNothingWithoutAnAccount()
         {
             // The media list is only fetched for a chosen account (AppID); without one the call ends at once.

@@ -392,5 +392,11 @@ namespace WCClient.Code
         {
             LogHelper.Log(string.Format(format, args));
         }
+    
+        /// <summary>截图标注文字的字体（没有设置保存字体，用系统默认字体）</summary>
+        public static System.Drawing.Font SelectFont()
+        {
+            return System.Drawing.SystemFonts.DefaultFont;
+        }
     }
 }

@@ -258,9 +258,9 @@ namespace WCClient.Forms
             {
                 var saver = new EvaluationSaver();
                 saver.Parameters = parameters;
-                // This looks the session up by a session-id expression string rather than by the
-                // per-visitor file key. When nothing matches, the evaluation is skipped silently.
-                saver.session = SessionCacheManager.GetCacheModel<SessionItem>("c=>c.sessionid==" + saver.Parameters.sessionid, string.Empty);
+                // This looks the session up by its session id rather than by the visitor. When
+                // nothing matches, the evaluation is skipped silently.
+                saver.session = SessionCacheManager.GetCacheModel<SessionItem>("sessionid = " + saver.Parameters.sessionid, string.Empty);
                 if (saver.session != null)
                 {
                     new Action(saver.SyncEvaluationData).BeginInvoke(null, null);

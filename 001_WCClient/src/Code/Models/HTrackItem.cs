@@ -6,7 +6,7 @@ namespace WCClient.Code.Models
 	/// Plain record of one page view. Setters store values as given, so nothing here checks that
 	/// id, pid and sessionid belong together.
 	/// </summary>
-	public class HTrackItem
+	public partial class HTrackItem
 	{
 		private long _id;
 

@@ -24,12 +24,12 @@ namespace WCClient.Code.Models
         public int vcount { get; set; }
         public int ocount { get; set; }
         public int ipcount { get; set; }
-        public double chatrate { get; set; }
-        public double scorerate { get; set; }
+        public string chatrate { get; set; }
+        public string scorerate { get; set; }
         public double avgpagecount { get; set; }
-        public double validrate { get; set; }
-        public double jumprate { get; set; }
-        public double customrate { get; set; }
+        public string validrate { get; set; }
+        public string jumprate { get; set; }
+        public string customrate { get; set; }
         public string source { get; set; }
         public string searchkey { get; set; }
         public string operatorname { get; set; }

@@ -6,5 +6,8 @@ namespace WCClient.Code.Models
     {
         public long sessionid { get; set; }
         public string visitorid { get; set; }
+        public DateTime begintime { get; set; }
+        /// <summary>0: a session of the history data; otherwise one of the day's temporary data.</summary>
+        public int datasource { get; set; }
     }
 }

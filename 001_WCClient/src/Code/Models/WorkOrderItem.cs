@@ -7,7 +7,7 @@ namespace WCClient.Code.Models
     /// </summary>
     public class WorkOrderItem
     {
-        public string id { get; set; }
+        public long id { get; set; }
         public DateTime createtime { get; set; }
         public int state { get; set; }
         public long typeid { get; set; }

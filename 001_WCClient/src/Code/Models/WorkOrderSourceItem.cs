@@ -5,6 +5,6 @@ namespace WCClient.Code.Models
     /// </summary>
     public class WorkOrderSourceItem
     {
-        public string id { get; set; }
+        public long id { get; set; }
     }
 }

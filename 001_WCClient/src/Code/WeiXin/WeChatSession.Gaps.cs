@@ -19,6 +19,7 @@ namespace WCClient.Code.WeiXin.Models
 
     public partial class WXUser : ChatWXUser
     {
+        public long Seq { get; set; }
         public object Clone()
         {
             return this.MemberwiseClone();
