@@ -1,8 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Net.HtmlUI;
+using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Forms;
 using Xunit;
@@ -10,8 +14,8 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// Job 1 (the start's sign-in) through the login dialogs against the server stand-in, started
-    /// here on its own port with its own data folder.
+    /// Jobs 1-8 from the start: the login dialog, then the main window with the server stand-in (started here on its
+    /// own port and data folder), driven through its tray items, its methods and the objects it registers for the page.
     /// </summary>
     [Collection("Config")]
     public class MainTests
@@ -27,11 +31,58 @@ namespace WCClient.Tests
             return "http://127.0.0.1:" + port;
         }
 
+        static JToken Ask(string pathAndQuery)
+        {
+            using (var web = new WebClient { Encoding = System.Text.Encoding.UTF8 })
+                return JToken.Parse(web.DownloadString(ServerUrl + pathAndQuery));
+        }
+
         static bool SignIn(Form dialog, string method)
         {
             Config.ServerURL = ServerUrl;
             dialog.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null);
             return dialog.DialogResult == DialogResult.OK;
+        }
+
+        /// <summary>The start as Launcher runs it: new frmMain() shows the login dialog, which a user fills in.</summary>
+        static frmMain OpenMain(string password = "test123")
+        {
+            Config.ServerURL = ServerUrl;
+            Config.Auth_Did = null; Config.Auth_Code = null; Config.Auth_Aid = 0;
+            var user = new System.Windows.Forms.Timer { Interval = 200 };
+            user.Tick += (s, e) =>
+            {
+                var login = Application.OpenForms.OfType<frmLogin>().FirstOrDefault(f => f.Visible);
+                if (login == null) return;
+                user.Stop();
+                login.Controls["txtAccount"].Text = "test";
+                login.Controls["txtPassword"].Text = password;
+                SignIn(login, "Login");
+                if (login.DialogResult != DialogResult.OK) login.DialogResult = DialogResult.Cancel;
+            };
+            user.Start();
+            try { return new frmMain(); }
+            finally { user.Dispose(); }
+        }
+
+        /// <summary>What the window hands the page (the stand-in prints each script as "js> ...").</summary>
+        static string PageOutput(Action action, int waitMs = 300)
+        {
+            var old = Console.Out;
+            var sw = new StringWriter();
+            Console.SetOut(sw);
+            try
+            {
+                action();
+                for (var end = DateTime.Now.AddMilliseconds(waitMs); DateTime.Now < end;) { Application.DoEvents(); Thread.Sleep(20); }
+            }
+            finally { Console.SetOut(old); }
+            return sw.ToString();
+        }
+
+        static void Pump(Func<bool> until, int ms = 5000)
+        {
+            for (var end = DateTime.Now.AddMilliseconds(ms); !until() && DateTime.Now < end;) { Application.DoEvents(); Thread.Sleep(20); }
         }
 
         // 1. Start: the login dialog signs in through the server and keeps the account in Config.
@@ -80,6 +131,158 @@ namespace WCClient.Tests
                 Assert.True(SignIn(oauth, "Authorize"));
             }
             Assert.Equal(10001, Config.AccountID);
+        }
+
+        // 1. The main window comes up after sign-in; a cancelled sign-in leaves it marked for shutdown.
+        [Fact]
+        public void Start_MainWindowOpensOnlyAfterSignIn()
+        {
+            using (frmMain main = OpenMain())
+            {
+                Assert.False(main.SysShutDown);
+                Assert.Equal("Tester", Config.OperatorName);
+            }
+            using (frmMain main = OpenMain("wrong"))
+            {
+                Assert.True(main.SysShutDown);
+            }
+        }
+
+        // 2. Tray: the status items change the operator's status.
+        [Fact]
+        public void Tray_StatusItemsChangeTheOperatorStatus()
+        {
+            using (frmMain main = OpenMain())
+            {
+                var handle = main.Handle;
+                var busy = (ToolStripMenuItem)typeof(frmMain).GetField("busyMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+                busy.PerformClick();
+                Pump(() => Config.LoginStatus == (int)EnumOperatorStatus.busy);
+                Assert.Equal((int)EnumOperatorStatus.busy, Config.LoginStatus);
+            }
+        }
+
+        // 3. Receiving: a visitor's message already on the server comes into the session cache when the window starts.
+        [Fact]
+        public void Receiving_VisitorMessageReachesTheSessionCache()
+        {
+            var sent = Ask("/visitor/send?accountid=10001&visitorid=rcv1&text=hello&name=Ann");
+            using (frmMain main = OpenMain())
+            {
+                main.Show();
+                Pump(() => SessionCacheManager.GetCacheList<Code.Models.DummySessionItem>("visitorid = 'rcv1'", "")?.Count > 0);
+                var s = SessionCacheManager.GetCacheList<Code.Models.DummySessionItem>("visitorid = 'rcv1'", "").Single();
+                Assert.Equal((long)sent["sessionid"], s.sessionid);
+            }
+        }
+
+        // 4. Sessions: accepting a transfer in the transfer alert hands the session to this operator on the server.
+        [Fact]
+        public void Sessions_AcceptedTransferGoesToThisOperator()
+        {
+            string sid = (string)Ask("/visitor/send?accountid=10001&visitorid=tr1&text=help")["sessionid"];
+            using (frmMain main = OpenMain())
+            using (frmTransferAlert alert = new frmTransferAlert())
+            {
+                var handle = main.Handle;
+                alert.ShowAlert(main);
+                PagePart.Call(alert, "frmTransferAlert AcceptTransferChat [\"" + sid + "\"]");
+                Func<JObject> session = () => global::Server.Store.Find("sessions", "sessionid", sid);
+                Pump(() => (int?)session()["status"] == 1);
+                Assert.Equal(1, (int?)session()["status"]);
+                Assert.Equal(1, (long?)session()["currentoperatorid"]);
+            }
+        }
+
+        // Closing a chat with a visitor who has no session tells the page it was refused.
+        [Fact]
+        public void Sessions_CloseChatWithoutSessionIsRefused()
+        {
+            using (frmMain main = OpenMain())
+            {
+                var handle = main.Handle;
+                string page = PageOutput(() => main.CloseChat("nobody"));
+                Assert.Contains("$KF.emit('client.chat_refused', 'nobody', false)", page);
+            }
+        }
+
+        // 5. Messages: undo marks the visitor's message undone on the server.
+        [Fact]
+        public void Messages_UndoMarksTheMessageOnTheServer()
+        {
+            var sent = Ask("/visitor/send?accountid=10001&visitorid=undo1&text=oops");
+            using (frmMain main = OpenMain())
+            {
+                var handle = main.Handle;
+                main.UndoMsg((long)sent["sessionid"], (string)sent["msgid"]);
+                Func<JToken> msg = () => Ask("/visitor/messages?accountid=10001&visitorid=undo1").First;
+                Pump(() => (int?)msg()["undo"] == 1);
+                Assert.Equal(1, (int?)msg()["undo"]);
+            }
+        }
+
+        // 6. Visitor panel: the page's rating goes to the server with the session.
+        [Fact]
+        public void VisitorPanel_EvaluationIsSavedOnTheServer()
+        {
+            var sent = Ask("/visitor/send?accountid=10001&visitorid=ev1&text=hi");
+            long sid = (long)sent["sessionid"];
+            using (frmMain main = OpenMain())
+            {
+                var handle = main.Handle;
+                PagePart.Call(main, "frmMain #18404/backRightObj.handleEvaluation [{\"visitorid\":\"ev1\",\"sessionid\":" + sid + ",\"evaluationid\":2,\"evaluation\":\"good\",\"evaluateremark\":\"nice\"}]");
+                Func<JToken> session = () => global::Server.Store.Find("sessions", "sessionid", sid.ToString());
+                Pump(() => (int?)session()["evaluateid"] == 2);
+                Assert.Equal(2, (int?)session()["evaluateid"]);
+            }
+        }
+
+        // 7. Top bar: each opener opens its window once.
+        [Fact]
+        public void TopBar_OpensItsWindows()
+        {
+            using (frmMain main = OpenMain())
+            {
+                PagePart.Call(main, "frmMain #18260/backTopObj.showHelp []");
+                PagePart.Call(main, "frmMain #18260/backTopObj.showCloudTask []");
+                Assert.Single(Application.OpenForms.OfType<frmHelp>());
+                Assert.Single(Application.OpenForms.OfType<frmCloudTask>());
+                foreach (Form f in Application.OpenForms.OfType<Form>().Where(f => f is frmHelp || f is frmCloudTask).ToList()) f.Close();
+            }
+        }
+
+        // 8. Shell: the rules the pseudo-URL and popup handlers rest on.
+        static object Call(string name, params object[] args)
+        {
+            return typeof(frmMain).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+        }
+
+        [Theory]
+        [InlineData("a/b.png", true)]
+        [InlineData("", true)]
+        [InlineData("../secret.txt", false)]
+        [InlineData("%2E%2E/secret.txt", false)]
+        [InlineData("a\\..\\..\\x", false)]
+        [InlineData("C:/x", false)]
+        public void Shell_LocalPseudoUrlNamesStayInsideTheFolder(string name, bool inside)
+        {
+            Assert.Equal(inside, (bool)Call("IsNameInsideFolder", name));
+        }
+
+        [Theory]
+        [InlineData("https://example.com/a", true)]
+        [InlineData("mailto:a@b.c", true)]
+        [InlineData("file:///etc/passwd", false)]
+        [InlineData("/relative", false)]
+        public void Shell_OnlyWebAndMailLinksGoToTheSystemBrowser(string url, bool external)
+        {
+            Assert.Equal(external, (bool)Call("IsExternalLink", url));
+        }
+
+        [Fact]
+        public void Shell_VisitorIdsAreEscapedBeforeTheyEnterAScript()
+        {
+            Assert.Equal("v1\\u0027\\u0029", (string)Call("EscapeScriptString", "v1')"));
         }
     }
 

@@ -232,9 +232,17 @@ namespace WCClient.Forms
             this.Close();
         }
 
+        // Application.Exit raises FormClosing again, which calls this again: only the first call exits.
+        private bool exiting;
+
         private void exitSystem()
         {
             this.trayIcon.Visible = false;
+            if (exiting)
+            {
+                return;
+            }
+            exiting = true;
             Application.Exit();
         }
 
