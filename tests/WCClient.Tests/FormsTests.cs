@@ -108,7 +108,6 @@ namespace WCClient.Tests
             return null;
         }
 
-#if FORMS_WIP   // windows not landed yet (frmReport, frmPersonalSetting, frmTransferAlert)
         // 12. Reports: a custom range over 90 days is refused on the page
         [Fact]
         public void Report_RangeOverNinetyDays_IsRefused()
@@ -145,14 +144,24 @@ namespace WCClient.Tests
         }
 
         [Fact]
-        public void PersonalSetting_ChatListTimeoutOver2880_FallsBackTo720()
+        public void PersonalSetting_ChatListTimeoutOver2880_ReadsBackAs720()
         {
             using (var form = new frmPersonalSetting())
             {
                 form.Show();
                 Run(form, "update_setting [" + new JObject { ["paramname"] = "ChatListTimeout", ["value"] = 3000 }.ToString(Newtonsoft.Json.Formatting.None) + "]", out _);
-                Assert.Equal(720, WCClient.Properties.Settings.Default.ChatListTimeout);
             }
+            var old = Console.Out; var sw = new StringWriter(); Console.SetOut(sw);
+            try
+            {
+                using (var again = new frmPersonalSetting())
+                {
+                    again.Show();   // the page gets the stored options on load
+                    Assert.True(Wait(() => sw.ToString().Contains("window.initState(")));
+                }
+            }
+            finally { Console.SetOut(old); }
+            Assert.Contains("\"ChatListTimeout\":720", sw.ToString());
         }
 
         // 4. Transfer alert: the page's names reach the handlers they mean
@@ -166,6 +175,47 @@ namespace WCClient.Tests
                 Assert.False(alert.Visible);
             }
         }
-    #endif
+
+        // 14. Work orders: the order the page fills in is posted, kept by the server, stored locally, then listed
+        [Fact]
+        public void WorkOrder_Created_IsStoredAndListed()
+        {
+            WCClient.Code.Config.ServerURL = ServerUrl;
+            WCClient.Code.Config.AccountID = 700000 + new Random().Next(99999);
+            var old = Console.Out; var sw = new StringWriter(); Console.SetOut(sw);
+            try
+            {
+                var add = new frmAddWorkOrder();
+                add.Show();
+                add.CreateWorkOrder("wx1|friend1", (int)WCClient.Code.EnumSelectedKind.wchat);
+                Run(add, "CreateWorkOrder [{\"content\":\"打印机坏了\",\"typeid\":2}]", out _);
+                WCClient.Code.Models.WorkOrderItem item = null;
+                Assert.True(Wait(() => (item = new WCClient.Code.Data.WorkOrderData().GetWorkOrderList("content='打印机坏了'").Find(w => true)) != null));
+                using (var list = new frmWorkOrder())
+                {
+                    list.Show();
+                    list.LoadOne(item.id);
+                    Assert.True(Wait(() => sw.ToString().Contains("loadWorkOrder(")));
+                }
+                var loaded = JObject.Parse(sw.ToString().Split(new[] { "js> loadWorkOrder(" }, StringSplitOptions.None)[1].Split('\n')[0].TrimEnd(')', '\r'));
+                Assert.Equal(item.id, (long)loaded["loadId"]);
+                Assert.Equal("打印机坏了", (string)loaded["text"][0]["content"]);
+            }
+            finally { Console.SetOut(old); }
+        }
+
+        // 9. Settings centre: settings the window updates on the server are read back by the same window
+        [Fact]
+        public void Setting_Updated_IsReadBack()
+        {
+            WCClient.Code.Config.ServerURL = ServerUrl + "/";   // as the config gives it
+            WCClient.Code.Config.AccountID = 600000 + new Random().Next(99999);
+            using (var frm = new frmSetting())
+            {
+                frm.UpdateSettings(new System.Collections.Generic.List<object> { new JObject { ["paramname"] = "RobotName", ["paramvalue"] = "小助手" } });
+                var read = JObject.Parse(frm.GetSettings(new System.Collections.Generic.List<WCClient.Code.Models.SettingParam> { new WCClient.Code.Models.SettingParam { paramname = "RobotName" } }));
+                Assert.Equal("小助手", (string)read["plist"][0]["paramvalue"]);
+            }
+        }
     }
 }

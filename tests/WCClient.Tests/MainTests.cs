@@ -176,6 +176,39 @@ namespace WCClient.Tests
             }
         }
 
+        // 3. Receiving: a visitor writes in while the window runs; SynchData's poll brings the message and its session
+        // into the caches and the window pushes the session list to the page again.
+        [Fact]
+        public void Receiving_LiveVisitorMessageIsPolledIntoTheCachesAndPushed()
+        {
+            using (frmMain main = OpenMain())
+            {
+                main.Show();
+                Pump(() => false, 2000);
+                JToken sent = null;
+                Func<Code.Models.MessageItem> cached = () => MessageCacheManager.GetCacheModel<Code.Models.MessageItem>("msgid = '" + sent["msgid"] + "'", "");
+                string page = PageOutput(() =>
+                {
+                    sent = Ask("/visitor/send?accountid=10001&visitorid=live1&text=hi&name=Bo");
+                    Pump(() => cached() != null, 10000);
+                });
+                Assert.Equal("hi", cached().content);
+                Assert.Equal((long)sent["sessionid"], SessionCacheManager.GetCacheModel<Code.Models.SessionItem>("visitorid = 'live1'", "").sessionid);
+                Assert.Contains("js> #410226", page);
+            }
+        }
+
+        // Sessions are stored as DummySessionItem rows; reads and updates under SessionItem reach the same rows.
+        [Fact]
+        public void SessionCache_SessionItemReachesTheStoredSessions()
+        {
+            SessionCacheManager.AddCacheModel(new Code.Models.DummySessionItem { sessionid = 987001, visitorid = "sc1", visitorname = "Cy" });
+            SessionCacheManager.UpdateCacheModel<Code.Models.SessionItem>(new System.Collections.Generic.Dictionary<string, object> { { "NClob", "last words" } }, "sessionid = 987001");
+            var s = SessionCacheManager.GetCacheModel<Code.Models.SessionItem>("visitorid = 'sc1'", "");
+            Assert.Equal(987001, s.sessionid);
+            Assert.Equal("last words", s.NClob);
+        }
+
         // 4. Sessions: accepting a transfer in the transfer alert hands the session to this operator on the server.
         [Fact]
         public void Sessions_AcceptedTransferGoesToThisOperator()

@@ -72,6 +72,11 @@ namespace WCClient.Code
                         if (ds.ChatSession == null || ds.ChatSession.Rows.Count == 0) return model;
                         model = CheckData.RowsToModel<T>(ds.ChatSession.Select(where, orderby));
                         break;
+                    case "SessionItem":
+                        // Sessions are stored as DummySessionItem rows (AddCacheModel), which go to TransferSession.
+                        if (ds.TransferSession == null || ds.TransferSession.Rows.Count == 0) return model;
+                        model = CheckData.RowsToModel<T>(ds.TransferSession.Select(where, orderby));
+                        break;
                    
                     case "DummyCloudTaskItem":
                         if (ds.CloudTask == null || ds.CloudTask.Rows.Count == 0) return model;
@@ -376,6 +381,23 @@ namespace WCClient.Code
 
                         if (vitorItemdrs == null || vitorItemdrs.Length == 0) return false;
                         foreach (DataRow drValue in vitorItemdrs)
+                        {
+                            for (int i = 0; i < dcc.Count; i++)
+                            {
+                                object outObj = "";
+                                if (dicData.TryGetValue(dcc[i].ColumnName, out outObj))
+                                {
+                                    drValue[dcc[i].ColumnName] = outObj;
+                                }
+                            }
+                        }
+                        break;
+                    case "SessionItem":
+                        dcc = ds.TransferSession.Columns;
+                        DataRow[] sessionDrs = ds.TransferSession.Select(where);
+
+                        if (sessionDrs == null || sessionDrs.Length == 0) return false;
+                        foreach (DataRow drValue in sessionDrs)
                         {
                             for (int i = 0; i < dcc.Count; i++)
                             {

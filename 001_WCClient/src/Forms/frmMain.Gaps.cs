@@ -185,7 +185,53 @@ namespace WCClient.Forms
         private void InitializeWorkspace()
         {
             synchData = Code.SynchData.Instance;
+            synchData.OnSuccess += OnSynchDataSuccess;
             new Action(SyncLocalCache).BeginInvoke(null, null);
+        }
+
+        // SynchData's poll result (raised on the UI thread, which started it in PushSessions): the sessions,
+        // messages and tracks go into the caches as SyncLocalCache stores them, then the session list goes
+        // to the page the same way (PushSessions, which also queues the next poll).
+        private void OnSynchDataSuccess(object sender, SynchDataSuccessEventArgs e)
+        {
+            try
+            {
+                DummySynchData data = (DummySynchData)e.data;
+                if (data.NoData || !this.IsHandleCreated || this.IsDisposed)
+                {
+                    return;
+                }
+                if (data.sessions != null)
+                {
+                    foreach (DummySessionItem s in data.sessions)
+                    {
+                        SessionCacheManager.AddCacheModel<DummySessionItem>(s);
+                    }
+                }
+                if (data.msgs != null)
+                {
+                    foreach (MessageItem msg in data.msgs)
+                    {
+                        msg.SynchStatus = 1;
+                        MessageCacheManager.AddCacheModel<MessageItem>(msg);
+                    }
+                }
+                if (data.tracks != null)
+                {
+                    foreach (TrackItem t in data.tracks)
+                    {
+                        TrackCacheManager.AddCacheModel<TrackItem>(t);
+                    }
+                }
+                SessionSyncContext sd = new SessionSyncContext();
+                sd.mainForm = this;
+                sd.allsessions = SessionCacheManager.GetCacheList<SessionItem>(null, LookupStringById(26972));
+                sd.PushSessions();
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Log("OnSynchDataSuccess: " + ex.ToString());
+            }
         }
 
         private void InvokeOnControl(Action action)

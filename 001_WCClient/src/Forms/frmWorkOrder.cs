@@ -208,7 +208,7 @@ namespace WCClient.Forms
                     try
                     {
                         // The id is a long, so only digits reach this filter text.
-                        var work = new WorkOrderData().GetWorkOrderList(" WorkOrder.ID=" + id.ToString(), null);
+                        var work = new WorkOrderData().GetWorkOrderList(" W.ID=" + id.ToString(), null);
                         JObject data = new JObject();
 
                         // A null result is still sent with its loadId, so the page can match each

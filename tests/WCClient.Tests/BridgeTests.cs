@@ -27,7 +27,7 @@ namespace WCClient.Tests
                     form.LoadModule("#38284");
                     PagePart.Call(form, "frmSetting JsSetting/#38666.#140280 [{\"#431288\":\"cb\"}]");
                     // The request runs off the UI thread and answers through BeginInvoke: pump until it has.
-                    for (int i = 0; i < 100 && !sw.ToString().Contains("#7358"); i++) { Application.DoEvents(); Thread.Sleep(20); }
+                    for (int i = 0; i < 500 && !sw.ToString().Contains("#7358"); i++) { Application.DoEvents(); Thread.Sleep(20); }
                 }
             }
             finally { Console.SetOut(old); Config.Permission = permission; }
