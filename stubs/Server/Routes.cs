@@ -62,6 +62,7 @@ namespace Server
             ["/wxbb/*"] = ActStore,                 // frmSetting wxbb/{api}, QYHost /wxbb/{cmd}
             ["/wxbb/weibo/skd/*"] = ActStore,       // frmSetting WeChatHost/SMSHost /wxbb/weibo/skd/{method}
             ["/wxbb/weibo/skd/api/rest/index"] = ActStore, // frmSetting WeiboHost
+            ["/wxbb/weibo/skd/*/*"] = ActStore,     // JsWeChatMessageObject SMSHost /wxbb/weibo/skd/sys_net_web/SendMess.aspx
             ["/api.aspx"] = ActStore,               // FrmMassLabel WeChat_Token_HttpRequest (MPHost)
             ["/tapihandler"] = ActStore,            // frmMPPoster (MPHost)
             ["/account/*/request"] = ActStore,      // frmMPShareMaterial.2 (MPHost)

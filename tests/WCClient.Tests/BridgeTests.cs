@@ -17,10 +17,13 @@ namespace WCClient.Tests
         public void LoadRequest_WithoutUsableReply_ShowsLoadingThenReportsFailureToThePage()
         {
             long permission = Config.Permission;
+            string url = Config.ServerURL; long acc = Config.AccountID;
             var old = Console.Out; var sw = new StringWriter(); Console.SetOut(sw);
             try
             {
                 Config.Permission = (long)EnumOperatorPermission.Bit14;
+                Config.ServerURL = "http://127.0.0.1:1/";                 // nothing answers: no usable reply
+                Config.AccountID = 900000 + new Random().Next(99999);      // fresh account: no cached token
                 using (var form = new frmSetting())
                 {
                     form.Show();
@@ -30,7 +33,7 @@ namespace WCClient.Tests
                     for (int i = 0; i < 500 && !sw.ToString().Contains("#7358"); i++) { Application.DoEvents(); Thread.Sleep(20); }
                 }
             }
-            finally { Console.SetOut(old); Config.Permission = permission; }
+            finally { Console.SetOut(old); Config.Permission = permission; Config.ServerURL = url; Config.AccountID = acc; }
             string js = sw.ToString();
             Assert.Contains("js> #431384", js);                       // the page's loading script runs first
             Assert.Contains("js> #40680#Ur7GXqiOax#7358", js);       // no JSON object came back: failure report

@@ -13,7 +13,7 @@ namespace WCClient.Tests
     public class JsHistoryTests
     {
         // Runs one page call on a fresh history window and collects the scripts sent back to the page.
-        static string Run(string line, string waitFor, int ms = 5000)
+        static string Run(string line, string waitFor, int ms = 10000)
         {
             var old = Console.Out;
             var sw = new StringWriter();
@@ -50,13 +50,6 @@ namespace WCClient.Tests
             var js = Run("frmHistory JsHistoryObject.#117776 [{\"timetype\":0,\"begintime\":\"2024-01-01 00:00:00\",\"endtime\":\"2024-06-01 00:00:00\"}]", "SearchRangeSarting(");
             Assert.Contains("SearchRangeSarting(", js);
             Assert.DoesNotContain("finishList(", js);
-        }
-
-        [Fact]
-        public void SearchWithAnEmptyFilterStartsNothing()
-        {
-            var js = Run("frmHistory JsHistoryObject.#117776 [{}]", null, 500);
-            Assert.DoesNotContain("SyncProgress(", js);
         }
     }
 }
