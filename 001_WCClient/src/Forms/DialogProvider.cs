@@ -28,5 +28,13 @@ internal static class DialogProvider
         internal static object iY33z4JygE() { return "#iY33z4JygE"; }
         internal static object KsDwFPGer6() { return "#KsDwFPGer6"; }
         internal static object n3U3de6xQ1() { return "#n3U3de6xQ1"; }
+        internal static object GetAppContext() { return "#GetAppContext"; }
+        internal static object GetHostContext() { return "#GetHostContext"; }
+        internal static object GetSettingsProvider() { return "#GetSettingsProvider"; }
+        internal static object GetDataStore() { return "#GetDataStore"; }
+        internal static object GetCacheService() { return "#GetCacheService"; }
+        internal static object GetGlobalState() { return "#GetGlobalState"; }
+        internal static object GetServiceHost() { return "#GetServiceHost"; }
+        internal static object GetAppCache() { return "#GetAppCache"; }
     }
 }

@@ -62,3 +62,64 @@ namespace WCClient.Code.WeiXin.Services
         }
     }
 }
+
+namespace WCClient.Code.WeiXin.Services
+{
+    // Members that JsMainDialogueObject.5's helpers name, written from those callers: no WeChat-web account
+    // is ever online here, so no context or service exists.
+
+    /// <summary>offline is 0, so an unset status reads as offline (values as Services/WXService.cs).</summary>
+    public enum ChatStatus
+    {
+        offline = 0,
+        online = 1
+    }
+
+    public partial class ChatContext
+    {
+        public ChatStatus Status { get; set; }
+
+        public WXUser GetContactInAll(string userName)
+        {
+            return Talker.FirstOrDefault(u => u.UserName == userName);
+        }
+    }
+
+    public static partial class GlobalContext
+    {
+        public static ChatContext GetChatContext(string userName)
+        {
+            return GetAllOnlineChatContexts().FirstOrDefault(c => c.GetContactInAll(userName) != null);
+        }
+    }
+
+    /// <summary>A signed-in account's WeChat-web service; none is ever started here.</summary>
+    public partial class ChatService
+    {
+        public string GetMediaURL(string msgId, string type, string userName)
+        {
+            return null;
+        }
+    }
+
+    public static class GlobalService
+    {
+        public static object GetService(string userName)
+        {
+            return null;
+        }
+    }
+}
+
+namespace WCClient.Code.WeiXin
+{
+    public partial class WeiXinApp
+    {
+        private static readonly WeiXinApp instance = new WeiXinApp();
+
+        public static WeiXinApp Instance
+        {
+            get { return instance; }
+        }
+    }
+}
