@@ -5,14 +5,22 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Server
 {
-    public static class Routes
+    public static partial class Routes
     {
+        // routes a part keeps in its own file (Routes.<Part>.cs): static fields named *Routes join the table
+        static Routes()
+        {
+            foreach (var f in typeof(Routes).GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => f.Name.EndsWith("Routes")))
+                foreach (var kv in (Dictionary<string, Func<Req, object>>)f.GetValue(null)) table[kv.Key] = kv.Value;
+        }
+
         static readonly Dictionary<string, Func<Req, object>> table = new Dictionary<string, Func<Req, object>>
         {
             // sign-in stand-in (frmLogin / frmOAuth of the main part) and the visitor's side

@@ -130,6 +130,39 @@ namespace WCClient.Tests
             }
         }
 
+        // 27. VAEncoder (ffmpeg), WinCmdHelper
+        [Fact]
+        public void VAEncoder_EncodesAudioToMp3()
+        {
+            string dir = TempDir(), wav = Path.Combine(dir, "a.wav"), mp3 = Path.Combine(dir, "a.mp3");
+            using (BinaryWriter w = new BinaryWriter(File.Create(wav)))
+            {
+                int n = 8000;
+                w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n * 2); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+                w.Write(Encoding.ASCII.GetBytes("data")); w.Write(n * 2);
+                for (int i = 0; i < n; i++) w.Write((short)(Math.Sin(i / 4.0) * 8000));
+            }
+            VAEncoder encoder = new VAEncoder { FFmpegPath = "ffmpeg" };
+            Assert.True(encoder.EncodeVA(new VAFile(wav), QuickAudioEncodingCommands.MP3128Kbps, mp3).Success);
+            Assert.True(new FileInfo(mp3).Length > 0);
+            Assert.False(encoder.EncodeVA(new VAFile(Path.Combine(dir, "none.wav")), QuickAudioEncodingCommands.MP3128Kbps, Path.Combine(dir, "b.mp3")).Success);
+        }
+
+        [Fact]
+        public void WinCmdHelper_FindsAndKillsAProcessByName()
+        {
+            string exe = Path.Combine(TempDir(), "wcsleeptest");
+            File.Copy("/bin/sleep", exe);
+            System.Diagnostics.Process.Start("chmod", "+x " + exe).WaitForExit();
+            var p = System.Diagnostics.Process.Start(exe, "30");
+            System.Threading.Thread.Sleep(300);
+            Assert.True(WinCmdHelper.CheckProcessExists("wcsleeptest", ""));
+            Assert.True(WinCmdHelper.KillProcessExists("wcsleeptest", ""));
+            Assert.True(p.WaitForExit(5000));
+            Assert.False(WinCmdHelper.CheckProcessExists("wcsleeptest", ""));
+        }
+
         // 27. Snowflake ids, Pinyin
         [Fact]
         public void Snowflake_IdsIncrease()

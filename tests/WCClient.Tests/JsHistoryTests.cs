@@ -1,8 +1,12 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Net.HtmlUI;
+using WCClient.Code;
+using WCClient.Code.Data;
 using WCClient.Forms;
 using Xunit;
 
@@ -10,10 +14,11 @@ namespace WCClient.Tests
 {
     // History (job 11) as frmHistory registers JsHistoryObject, driven through the page stand-in.
     // The page's function names come from the hidden string table, so they are the placeholders ("#117802").
+    [Collection("Config")]
     public class JsHistoryTests
     {
         // Runs one page call on a fresh history window and collects the scripts sent back to the page.
-        static string Run(string line, string waitFor, int ms = 10000)
+        static string Run(string line, string waitFor, int ms = 10000, Func<bool> done = null)
         {
             var old = Console.Out;
             var sw = new StringWriter();
@@ -25,7 +30,7 @@ namespace WCClient.Tests
                     var h = frm.Handle;
                     PagePart.Call(frm, line);
                     var end = DateTime.Now.AddMilliseconds(ms);
-                    while (DateTime.Now < end && (waitFor == null || !sw.ToString().Contains(waitFor)))
+                    while (DateTime.Now < end && (waitFor == null || !sw.ToString().Contains(waitFor)) && (done == null || !done()))
                     {
                         Application.DoEvents();
                         Thread.Sleep(20);
@@ -50,6 +55,67 @@ namespace WCClient.Tests
             var js = Run("frmHistory JsHistoryObject.#117776 [{\"timetype\":0,\"begintime\":\"2024-01-01 00:00:00\",\"endtime\":\"2024-06-01 00:00:00\"}]", "SearchRangeSarting(");
             Assert.Contains("SearchRangeSarting(", js);
             Assert.DoesNotContain("finishList(", js);
+        }
+    
+
+        // A fresh account database (shipped schema) with four sessions on 2024-03-01 in SESSION and one in hsessionitem.
+        static void FreshSessions()
+        {
+            Config.AccountID = 700000 + new Random().Next(99999);
+            if (Directory.Exists(Config.AccountCacheDir)) Directory.Delete(Config.AccountCacheDir, true);
+            using (var conn = new SQLiteConnection(new HistoryData()._ConnectionString))
+            {
+                conn.Open();
+                new SQLiteCommand("insert into SESSION(sessionid,visitorid,createtime,session_id,original_id,data_source) values " +
+                    "(11,'v11','2024-03-01 10:00:00',11,'bob-1',1),(12,'v12','2024-03-01 11:00:00',12,'bob-2',0)," +
+                    "(13,'v13','2024-03-01 12:00:00',13,'alice',1),(14,'v14','2024-03-01 13:00:00',14,'bob-3',1);" +
+                    "insert into hsessionitem(sessionid,visitorid,visitorname,begintime) values (11,'v11','Bob','2024-03-01 10:00:00')", conn).ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void SearchListsOnlyTheSessionsMatchingTheFilterNewestFirst()
+        {
+            FreshSessions();
+            long permission = Config.Permission;
+            Config.Permission = -1;  // sees every operator's sessions
+            string js;
+            try { js = Run("frmHistory JsHistoryObject.#117776 [{\"timetype\":0,\"begintime\":\"2024-03-01 00:00:00\",\"endtime\":\"2024-03-02 00:00:00\",\"customer\":\"bob\",\"source\":1}]", "finishList("); }
+            finally { Config.Permission = permission; }
+            string list = js.Substring(js.IndexOf("finishList("));
+            Assert.Contains("\"total\":2", list);
+            Assert.True(list.IndexOf("\"sessionid\":14") < list.IndexOf("\"sessionid\":11"));
+            Assert.DoesNotContain("\"sessionid\":12", list);
+        }
+
+        [Fact]
+        public void HistoryDetailOpensTheVisitorsRecordAndItsVoiceBecomesMp3()
+        {
+            FreshSessions();
+            Func<frmViewHistory> viewer = () => Application.OpenForms.OfType<frmViewHistory>().FirstOrDefault();
+            Run("frmHistory JsHistoryObject.LoadHistoryDetail [{\"#7618\":11,\"#24230\":\"x\"}]", null, 10000, () => viewer() != null);
+            // the code runs "ffmpeg.exe" (the host's name): give it one on the PATH
+            string bin = Path.Combine(Path.GetTempPath(), "ffmpeg-exe");
+            Directory.CreateDirectory(bin);
+            if (!File.Exists(Path.Combine(bin, "ffmpeg.exe"))) System.Diagnostics.Process.Start("ln", "-s /usr/bin/ffmpeg " + Path.Combine(bin, "ffmpeg.exe")).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Directory.CreateDirectory(Config.CacheVoiceDir);
+            var amr = new System.Collections.Generic.List<byte>(System.Text.Encoding.ASCII.GetBytes("#!AMR\n"));
+            for (int i = 0; i < 50; i++) { amr.Add(0x3c); amr.AddRange(new byte[31]); }  // 50 AMR-NB 12.2k frames
+            File.WriteAllBytes(Path.Combine(Config.CacheVoiceDir, "v1.amr"), amr.ToArray());
+            using (var frm = viewer())
+            {
+                Assert.Equal("v11", frm.VisitorID);
+                var old = Console.Out; var sw = new StringWriter(); Console.SetOut(TextWriter.Synchronized(sw));
+                try
+                {
+                    PagePart.Call(frm, "frmViewHistory ScanRecord [{\"name\":\"v1\",\"path\":\"http://127.0.0.1:1/v1.amr\"}]");
+                    for (int i = 0; i < 500 && !sw.ToString().Contains("OnVoiceReady("); i++) { Application.DoEvents(); Thread.Sleep(20); }
+                }
+                finally { Console.SetOut(old); }
+                Assert.Contains("v1.mp3", sw.ToString());
+                Assert.True(new FileInfo(Path.Combine(Config.CacheVoiceDir, "v1.mp3")).Length > 1000);
+            }
         }
     }
 }

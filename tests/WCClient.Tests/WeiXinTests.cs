@@ -69,6 +69,16 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void EmptyCacheGivesPageOneWithNoRows()
+        {
+            int page = 0, count = -1;
+            List<CacheMsgItem> last = CacheMsgManage.GetCacheDataLastPage(ref page, 10, ref count, "Owner='nobody'", null);
+            Assert.Equal(0, count);
+            Assert.Equal(1, page);
+            Assert.Empty(last);
+        }
+
+        [Fact]
         public void DeleteRemovesByMsgIdAndEmptyInputIsRefused()
         {
             CacheMsgManage.SaveMsgs(new List<CacheMsgItem> { Msg("a", 1), Msg("b", 2) });

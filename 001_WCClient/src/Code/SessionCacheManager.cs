@@ -73,6 +73,7 @@ namespace WCClient.Code
                         model = CheckData.RowsToModel<T>(ds.ChatSession.Select(where, orderby));
                         break;
                     case "SessionItem":
+                    case "DummySessionItem":
                         // Sessions are stored as DummySessionItem rows (AddCacheModel), which go to TransferSession.
                         if (ds.TransferSession == null || ds.TransferSession.Rows.Count == 0) return model;
                         model = CheckData.RowsToModel<T>(ds.TransferSession.Select(where, orderby));
@@ -326,6 +327,10 @@ namespace WCClient.Code
                         if (ds.ChatSession == null || ds.ChatSession.Rows.Count == 0) return ticks;
                         ticks = CheckData.Check_Long(ds.ChatSession.Compute("Max(vlasttalktime)", where));
                         break;
+                    case "DummySessionItem":
+                        if (ds.TransferSession == null || ds.TransferSession.Rows.Count == 0) return ticks;
+                        ticks = CheckData.Check_Long(ds.TransferSession.Compute("Max(Ticks)", where));
+                        break;
                 }
             }
             catch (Exception ex)
@@ -457,6 +462,7 @@ namespace WCClient.Code
                         if (ds.ChatSession == null || ds.ChatSession.Rows.Count == 0) return list;
                         list = ConvertHelper<T>.RowsToList(ds.ChatSession.Select(where, orderby));
                         break;
+                    case "SessionItem":
                     case "DummySessionItem":
                         if (ds.TransferSession == null || ds.TransferSession.Rows.Count == 0)
                             return list;

@@ -505,6 +505,7 @@ namespace WCClient.Forms
         private void BeginSearch()
         {
             base.Chromium.ExecuteJavascript("SyncProgress('" + LangHelper.GetLoadingText() + "')");
+            if (this.sql.StartsWith(" AND ")) this.sql = this.sql.Substring(5);
             new Action(this.wait).BeginInvoke(null, null);
         }
 

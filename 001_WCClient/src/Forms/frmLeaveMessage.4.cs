@@ -21,6 +21,8 @@ namespace WCClient.Forms
         {
             InitializeComponent();
 
+            this.Chromium.GlobalObject.Add("JsLeaveMessageObject", new WCClient.Code.JSObjects.JsLeaveMessageObject(this));
+
             this.LoadHandler.OnLoadEnd += SkinChatWindow_OnLoadEnd;
 
             this.RequestHandler.OnBeforeResourceLoad += HandlerOnBeforeResourceLoad;

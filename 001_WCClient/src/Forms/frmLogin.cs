@@ -69,6 +69,12 @@ namespace WCClient.Forms
             Config.OperatorID = (long)obj["operatorid"];
             Config.OperatorName = (string)obj["operatorname"];
             Config.LoginTicks = (long)obj["loginticks"];
+            Config.GroupID = (long)obj["groupid"];
+            Config.RoleID = (long)obj["roleid"];
+            Config.Permission = (long)obj["permission"];
+            Config.AccountPermission = (long)obj["accountpermission"];
+            Config.SID = (string)obj["sid"];
+            Config.Token = (string)obj["token"];
             Config.UserInfo = obj;
             return true;
         }

@@ -115,7 +115,6 @@ namespace WCClient.Forms
 			this.LoadHandler.OnLoadEnd += Chromium_LoadEnd;
 			this.Chromium.GlobalObject.Add("JsMPMaterialObject", new WCClient.Code.JSObjects.JsMPMaterialObject(this));
 			this.LoadUrl("ui/MPMaterial/index.html");
-			this.Chromium.GlobalObject.Add("JsMPMaterialObject", new WCClient.Code.JSObjects.JsMPMaterialObject(this));
 		}
 		/// <summary>
 		/// 清理资源

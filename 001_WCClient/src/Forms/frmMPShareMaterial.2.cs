@@ -26,7 +26,6 @@ namespace WCClient.Forms
             InitializeComponent();
             this.Chromium.GlobalObject.Add("JsMPShareMaterialObject", new WCClient.Code.JSObjects.JsMPShareMaterialObject(this));
             this.LoadUrl("ui/MPShareMaterial/index.html");
-            this.Chromium.GlobalObject.Add("JsMPShareMaterialObject", new WCClient.Code.JSObjects.JsMPShareMaterialObject(this));
 
             this.DragHandler.OnDragEnter += (sender, args) =>
             {

@@ -63,6 +63,7 @@ namespace WCClient.Forms
             JSFunction handler9 = remote.AddFunction("startDownload");
             handler9.Execute += StartDownloadHandler;
 
+            this.Chromium.GlobalObject.Add("JsReportObject", new WCClient.Code.JSObjects.JsReportObject(this));
         }
 
         private void ExportExcel(object sender, CfrV8HandlerExecuteEventArgs args)

@@ -24,6 +24,7 @@ namespace WCClient.Forms
             this.Text = Properties.Settings.Default.Language.AppTitle();
             this.Icon = Properties.Resources.Icon;
             this.LoadHandler.OnLoadEnd += new CfxOnLoadEndEventHandler(OnLoadEnd);
+            this.Chromium.GlobalObject.Add("JsSCrmObject", new WCClient.Code.JSObjects.JsSCrmObject(this));
             this.Load += new EventHandler(frmSCRM_Load);
             this.Chromium.LifeSpanHandler.OnBeforePopup += new Chromium.Event.CfxOnBeforePopupEventHandler(OnBeforePopup);
             this.Chromium.ContextMenuHandler.OnBeforeContextMenu += new Chromium.Event.CfxOnBeforeContextMenuEventHandler(OnBeforeContextMenu);

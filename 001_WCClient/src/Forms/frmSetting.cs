@@ -33,6 +33,9 @@ namespace WCClient.Forms
             this.LifeSpanHandler.OnBeforePopup += frmSetting_LoadBeforePopup;
             this.RequestHandler.OnBeforeResourceLoad += RequestHandler_OnBeforeResourceLoad;
             this.LoadHandler.OnLoadEnd += LoadHandler_OnLoadEnd;
+            // LoadModule is called by the page's script (see its comment), under its own name.
+            this.Chromium.GlobalObject.AddFunction("LoadModule").Execute += (s, e) =>
+                LoadModule(e.Arguments[0].StringValue, e.Arguments.Length > 1 ? e.Arguments[1].StringValue : null);
             this.LoadUrl("ui/Setting/index.html");
         }
 
@@ -134,6 +137,7 @@ namespace WCClient.Forms
                             Chromium.GlobalObjectForFrame("JsSetting").Add(GetLocalizedText(38618), new JsWeChatDataAnalysisObject(this));
                             Chromium.GlobalObjectForFrame("JsSetting").Add(GetLocalizedText(38666), new BrowserBridge2(this));
                             Chromium.GlobalObjectForFrame("JsSetting").Add("WCMessageSettingObject", new JsWeChatMessageObject(this));
+                            Chromium.GlobalObjectForFrame("JsSetting").Add("JsMessageObject", new JsSMSObject(this));
                             LoadJs(GetLocalizedText(38688));
                         }
                     }

@@ -21,7 +21,7 @@ using Chromium.Remote;
 using Chromium.Event;
 namespace WCClient.Forms
 {
-    public  class frmViewer : WinFormium
+    public partial class frmViewer : WinFormium
     {
 
         public static frmViewer instance = null;

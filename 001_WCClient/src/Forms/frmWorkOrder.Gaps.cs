@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using WCClient.Code.Common;
 using WCClient.Code.Models;
 
 // Members of frmWorkOrder that its built file uses and no built file defines (written from the callers).
@@ -10,5 +11,17 @@ namespace WCClient.Forms
         private IContainer components = null;
         private Dictionary<long, WorkOrderItem> cachelist = new Dictionary<long, WorkOrderItem>();
         private Dictionary<long, WorkOrderSourceItem> cachesourcelist = new Dictionary<long, WorkOrderSourceItem>();
+
+        // Called by JsWorkOrderDialogueObject (a reply typed in the order's chat, an action on an order); no file
+        // holds a body under these names or another, so each only logs.
+        public void ShowWorkOrderDetail(int index, string content, string files, bool isself, long orderid)
+        {
+            LogHelper.Log("frmWorkOrder.ShowWorkOrderDetail: no body in the code " + orderid);
+        }
+
+        public void JSCallBack(long orderid, string act, string text, object data)
+        {
+            LogHelper.Log("frmWorkOrder.JSCallBack: no body in the code " + orderid + " " + act);
+        }
     }
 }

@@ -24,6 +24,9 @@ namespace WCClient.Forms
         {
             this.InitializeComponent();
 
+            this.Chromium.GlobalObject.Add("JsWorkOrderLeftObject", new WCClient.Code.JSObjects.JsWorkOrderLeftObject(this));
+            this.Chromium.GlobalObject.Add("JsWorkOrderDialogueObject", new WCClient.Code.JSObjects.JsWorkOrderDialogueObject(this));
+
             this.LoadHandler.OnLoadEnd += OnewebBrowser_OnLoadEnd;
             this.Chromium.LifeSpanHandler.OnBeforePopup += OnewebBrowser_OnBeforeNewWindow;
             // Returning true cancels every drag entering the browser, so nothing dragged onto the

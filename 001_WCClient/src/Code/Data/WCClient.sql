@@ -62,7 +62,11 @@ CREATE TABLE IF NOT EXISTS operatorlog (
 
 CREATE TABLE IF NOT EXISTS SESSION (
   sessionid INTEGER PRIMARY KEY, visitorid TEXT, createtime DATETIME, sessionstatus INTEGER,
-  initiator INTEGER, receiver INTEGER, eventname TEXT, initiatorip TEXT, receiverip TEXT);
+  initiator INTEGER, receiver INTEGER, eventname TEXT, initiatorip TEXT, receiverip TEXT,
+  session_id INTEGER, session_sub_id TEXT, original_id TEXT, group_id INTEGER, operator_id INTEGER, data_source INTEGER,
+  city_name TEXT, customer_service_name TEXT, session_event_state INTEGER, source_from TEXT, session_rated INTEGER,
+  session_time DATETIME, session_endtime DATETIME, visit_subject TEXT, tag_names TEXT, product_name TEXT,
+  first_content TEXT, last_content TEXT);
 
 -- History (Code/Data/HistoryData*.cs, Code/Data/History/*, TmpData.cs)
 CREATE TABLE IF NOT EXISTS HistorySynMark (

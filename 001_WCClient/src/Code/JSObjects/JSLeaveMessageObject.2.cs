@@ -1,6 +1,5 @@
 using Chromium.Remote;
 using Chromium.Remote.Event;
-using ChromeUI;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -10,14 +9,7 @@ using System;
 using System.Collections.Generic;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Common;
-using WCClient.Common.ChatImgMgr;
 using WCClient.Controls;
-using WCClient.DataServices;
-using WCClient.MsgServices;
-using WCClient.Protocal;
-using WCClient.Protocal.Event;
-using WCClient.Protocal.SReponse;
 using WCClient.Resources;
 
 namespace WCClient.Code.JSObjects
@@ -40,9 +32,9 @@ namespace WCClient.Code.JSObjects
                     JObject item = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (item != null)
                     {
-                        long id = Common.Utils.ParseToLong(item["id"]);
+                        long id = Utils.ParseToLong(item["id"]);
                         string notes = (string)(item["notes"]);
-                        int send = Common.Utils.ParseToInt(item["send"]);
+                        int send = Utils.ParseToInt(item["send"]);
                         // The values are read on this thread, and only plain copies are captured.
                         // The V8 arguments are not touched once the handler returns.
                         Action insertItem = delegate
@@ -84,7 +76,7 @@ namespace WCClient.Code.JSObjects
                 {
                     // The id arrives as a V8 integer, so ids beyond the int range cannot reach
                     // this handler.
-                    long id = Common.Utils.ParseToLong(e.Arguments[0].IntValue);
+                    long id = Utils.ParseToLong(e.Arguments[0].IntValue);
                     // The delete runs on a pool thread with no catch of its own. Its failures
                     // never reach the log below.
                     Action insertItem = () =>
@@ -108,14 +100,14 @@ namespace WCClient.Code.JSObjects
             {
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
-                    long id = Common.Utils.ParseToLong(e.Arguments[0]);
+                    long id = Utils.ParseToLong(e.Arguments[0]);
                     // Zero is what ParseToLong gives for missing or unparsable input, so such
                     // calls do nothing.
                     if (id == 0)
                         return;
                     // The lookup runs on the calling thread, and only the detail load is moved off
                     // it.
-                    var item = GetLeaveMessageById(id);
+                    var item = GetMessageItem(id);
                     if (item == null)
                         return;
                     Action action = () =>
@@ -143,8 +135,8 @@ namespace WCClient.Code.JSObjects
                         return;
                     // pageSize is stored on the instance before the load starts, because
                     // LoadLeaveMessages reads it from the field. pageIndex is left as it was.
-                    pageSize = Common.Utils.ParseToInt(date["pagesize"]);
-                    int state = Common.Utils.ParseToInt(date["state"]);
+                    pageSize = Utils.ParseToInt(date["pagesize"]);
+                    int state = Utils.ParseToInt(date["state"]);
                     // The default range is the whole of today, 00:00:00 to 23:59:59. States other
                     // than 0, 2 and 3 use this range.
                     DateTime dt = DateTime.Now;
@@ -153,8 +145,8 @@ namespace WCClient.Code.JSObjects
                     if (state == 0)
                     {
                         //按时间段
-                        StartTime = Common.Utils.ParseToDateTime(date["begintime"]);
-                        EndTime = Common.Utils.ParseToDateTime(date["endtime"]);
+                        StartTime = Utils.ParseToDateTime(date["begintime"]);
+                        EndTime = Utils.ParseToDateTime(date["endtime"]);
                         // A missing, unparsable or reversed range falls back to today instead of
                         // being refused.
                         if (StartTime == DateTime.MinValue || EndTime == DateTime.MinValue || EndTime < StartTime)
@@ -175,7 +167,7 @@ namespace WCClient.Code.JSObjects
                             {
                                 // The tip is shown on the UI thread, and no load is started, so
                                 // the page keeps its current list.
-                                _browser.BeginInvoke(new Action(LogWebClientInfo));
+                                frm.BeginInvoke(new Action(LogWebClientInfo));
                                 return;
                             }
                         }
@@ -212,7 +204,7 @@ namespace WCClient.Code.JSObjects
                     JObject condition = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (condition != null && condition.Count != 0)
                     {
-                        int pageindex = Common.Utils.ParseToInt(condition["pageindex"]);
+                        int pageindex = Utils.ParseToInt(condition["pageindex"]);
                         Action action = () =>
                         {
                             // pageIndex is assigned on the pool thread just before the load.
@@ -235,7 +227,7 @@ namespace WCClient.Code.JSObjects
         private void OpenDevTools(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             // This opens the browser's developer tools window.
-            _browser.ShowDevTools(null);
+            frm.ShowDevTools(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -258,7 +250,7 @@ namespace WCClient.Code.JSObjects
         private void LogWebClientInfo()
         {
             // The host text is placed inside a single-quoted JavaScript string literal.
-            _browser.BrowserCore.ExecuteJavascript("showTips('" + GetHostInstance() + "');");
+            frm.Chromium.ExecuteJavascript("showTips('" + GetHostInstance() + "');");
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -294,7 +286,7 @@ namespace WCClient.Code.JSObjects
                     {
                         items = JsonConvert.DeserializeObject<List<LeaveMessageItem>>(jdata["list"].ToString());
                         leavemessagecount = Utils.ParseToInt(jdata["totalCount"]);
-                        SaveLeaveMessages(items);
+                        CacheMessageItems(items);
                     }
                 }
                 // The result is always sent, so the page receives a callback for every load that
@@ -306,12 +298,12 @@ namespace WCClient.Code.JSObjects
                 result.Add("type", Utils.ParseToJValue(1));
                 // The load may finish after the browser control has closed. Control.BeginInvoke
                 // needs a live handle, so the callback is dropped in that case.
-                if (!_browser.IsHandleCreated || _browser.IsDisposed)
+                if (!frm.IsHandleCreated || frm.IsDisposed)
                     return;
-                _browser.BeginInvoke(new Action(() =>
+                frm.BeginInvoke(new Action(() =>
                 {
                     // The page receives the JSON as a single string argument.
-                    _browser.CallJSMethod("loadLeaveMessageComplete", new CfrV8Value[] { (CfrV8Value)result.ToString() });
+                    frm.CallJSMethod("loadLeaveMessageComplete", new CfrV8Value[] { (CfrV8Value)result.ToString() });
                 }));
             }
             catch (Exception ex)

@@ -11,8 +11,8 @@ namespace WCClient.Code.JSObjects
     // Members the built copies of JsHistoryObject call and no copy declares: the host field (the
     // constructor sets historyForm; the other copies named it CurrentFrmHistory, hostForm, d0Y0GscodD8),
     // the fields of the nested work items, and short helpers written from their callers.
-    // Where no copy holds a body (evaluation, session content, voice, the second export's file) the
-    // work item only logs that it was called.
+    // Where no copy holds a body (evaluation, voice, the second export's file) the work item only logs
+    // that it was called.
     public partial class JsHistoryObject
     {
         private frmHistory historyForm;
@@ -111,7 +111,13 @@ namespace WCClient.Code.JSObjects
             public long sessionid;
             public string content;
 
-            internal void Apply() { LogHelper.Log("JsHistoryObject session content " + sessionid + ": no copy holds this work"); }
+            // LoadHistoryDetail: one session's visitor record in its own window (frmViewHistory), which no copy opens.
+            internal void Apply()
+            {
+                HSessionItem item = new HistoryData().GetHSessionItem(sessionid);
+                if (item == null || owner.historyForm.IsDisposed) return;
+                owner.historyForm.BeginInvoke(new Action(() => new frmViewHistory { VisitorID = item.visitorid, SessionID = sessionid }.Show(owner.historyForm)));
+            }
         }
 
         private sealed class DataContext

@@ -16,7 +16,6 @@ using Newtonsoft.Json.Linq;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Cache;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
@@ -56,11 +55,11 @@ namespace WCClient.Code.JSObjects
 
                 // The browser may be closed while the request runs; BeginInvoke on a missing or
                 // disposed handle would throw.
-                if (!_plusbrowser.IsHandleCreated || _plusbrowser.IsDisposed)
+                if (!frm.IsHandleCreated || frm.IsDisposed)
                 {
                     return;
                 }
-                _plusbrowser.BeginInvoke(new Action(_context.SendResult));
+                frm.BeginInvoke(new Action(_context.SendResult));
             }
             catch (Exception _ex)
             {
@@ -103,7 +102,7 @@ namespace WCClient.Code.JSObjects
                     }
                     // The result is marshalled to the browser's UI thread; the page is told on
                     // every path, including an invalid msgid or a failed download.
-                    Owner._plusbrowser.BeginInvoke(new Action(_result.PostLeaveMessage));
+                    Owner.frm.BeginInvoke(new Action(_result.PostLeaveMessage));
                 }
                 catch (Exception _ex)
                 {
@@ -140,11 +139,11 @@ namespace WCClient.Code.JSObjects
                     // Adds the page-relative path only on success; data is changed in place before
                     // being passed to the page.
                     Parent.data.Add("localfile", "cache/" + msgid + ".mp3");
-                    Parent.Owner._plusbrowser.Chromium.ExecuteJavascript("top.playLeaveMessageVoice(" + Parent.data.ToString(Formatting.None) + ");");
+                    Parent.Owner.frm.Chromium.ExecuteJavascript("top.playLeaveMessageVoice(" + Parent.data.ToString(Formatting.None) + ");");
                     return;
                 }
                 // Any failure reaches the page as one error call with no reason attached.
-                Parent.Owner._plusbrowser.Chromium.ExecuteJavascript("top.playLeaveMessageVoiceError('" + WrFZ9iQYGftijYtTr6ip() + "');");
+                Parent.Owner.frm.Chromium.ExecuteJavascript("top.playLeaveMessageVoiceError('" + WrFZ9iQYGftijYtTr6ip() + "');");
             }
         }
     }

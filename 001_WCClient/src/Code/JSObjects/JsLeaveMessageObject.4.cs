@@ -5,7 +5,6 @@ using Chromium.WebBrowser;
 using System.IO;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Services;
 
 namespace WCClient.Code.JSObjects
 {
@@ -85,7 +84,7 @@ namespace WCClient.Code.JSObjects
                     notifier.success = true;
                     // BeginInvoke runs SendResult later on the control's thread, so data must be
                     // complete before this call.
-                    Owner.plQ08hPVR5o.BeginInvoke(new Action(notifier.SendResult));
+                    Owner.frm.BeginInvoke(new Action(notifier.SendResult));
                 }
                 catch (Exception ex)
                 {
@@ -125,11 +124,11 @@ namespace WCClient.Code.JSObjects
             {
                 if (success)
                 {
-                    Parent.Owner.plQ08hPVR5o.Chromium.ExecuteJavascript("XmlListener.onReceiveCreateLeaveMessageEntity(" + JsonConvert.SerializeObject(Parent.data, Newtonsoft.Json.Formatting.None) + ")");
+                    Parent.Owner.frm.Chromium.ExecuteJavascript("XmlListener.onReceiveCreateLeaveMessageEntity(" + JsonConvert.SerializeObject(Parent.data, Newtonsoft.Json.Formatting.None) + ")");
                 }
                 else
                 {
-                    Parent.Owner.plQ08hPVR5o.Chromium.ExecuteJavascript(GetStringResource(437310) + Localization.StringResources.LocalizedText26() + GetStringResource(7358));
+                    Parent.Owner.frm.Chromium.ExecuteJavascript(GetStringResource(437310) + Localization.StringResources.LocalizedText26() + GetStringResource(7358));
                 }
             }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Chromium.WebBrowser;
-using Chromium.JavaScript;
 using WCClient.Code.Models;
 using WCClient.Code.Common;
 using Newtonsoft.Json.Linq;
@@ -95,8 +94,8 @@ namespace WCClient.Code.JSObjects
 
                     // BeginInvoke needs a live handle; without one the page gets no callback.
                     // Exceptions above jump to the log and skip this too.
-                    if (Owner.plQ08hPVR5o.IsHandleCreated && !Owner.plQ08hPVR5o.IsDisposed)
-                        Owner.plQ08hPVR5o.BeginInvoke(new Action(helper.SyncVisitorInfo));
+                    if (Owner.frm.IsHandleCreated && !Owner.frm.IsDisposed)
+                        Owner.frm.BeginInvoke(new Action(helper.SyncVisitorInfo));
                 }
                 catch (Exception ex)
                 {
@@ -122,7 +121,7 @@ namespace WCClient.Code.JSObjects
                 // On failure only the error script runs; no remark sync or card push.
                 if (!success)
                 {
-                    Worker.Owner.plQ08hPVR5o.Chromium.ExecuteJavascript(GetLocalizedText(147968) + GetSessionValue() + GetLocalizedText(7358));
+                    Worker.Owner.frm.Chromium.ExecuteJavascript(GetLocalizedText(147968) + GetSessionValue() + GetLocalizedText(7358));
                     return;
                 }
 
@@ -156,7 +155,7 @@ namespace WCClient.Code.JSObjects
                 if (string.IsNullOrEmpty((string)GetCustomId(Worker.messageitem)) && !string.IsNullOrEmpty(Worker.customid))
                     SetCustomId(Worker.messageitem, Worker.customid);
 
-                Worker.Owner.plQ08hPVR5o.Chromium.ExecuteJavascript(GetLocalizedText(437310) + GetSessionContext() + GetLocalizedText(7358));
+                Worker.Owner.frm.Chromium.ExecuteJavascript(GetLocalizedText(437310) + GetSessionContext() + GetLocalizedText(7358));
             }
 
             private static string GetLocalizedText(int id)

@@ -1,5 +1,4 @@
 using Chromium.WebBrowser;
-using Evrara.Definitions;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -54,7 +53,7 @@ namespace WCClient.Code.JSObjects
                             success = true;
                             list = JsonConvert.DeserializeObject<List<LeaveMessageItem>>(json["List"].ToString());
                             Total = CheckData.Check_Int(json["Total"]);
-                            Owner.UHp08bfg8iD(list);
+                            Owner.CacheMessageItems(list);
                         }
                         else
                         {
@@ -74,20 +73,20 @@ namespace WCClient.Code.JSObjects
                     {
                         if (success)
                         {
-                            Owner.plQ08hPVR5o.Chromium.ExecuteJavascript($"Site.CallFunction(\"{Config.QueryLeaveRecords}\", {JsonConvert.SerializeObject(record, Formatting.None)}, 500);");
+                            Owner.frm.Chromium.ExecuteJavascript($"Site.CallFunction(\"{Config.QueryLeaveRecords}\", {JsonConvert.SerializeObject(record, Formatting.None)}, 500);");
                         }
                         else
                         {
-                            Owner.plQ08hPVR5o.Chromium.ExecuteJavascript((string)LookupText(437964));
+                            Owner.frm.Chromium.ExecuteJavascript((string)LookupText(437964));
                             var message = (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
-                            Owner.plQ08hPVR5o.Chromium.ExecuteJavascript((string)LookupText(147968) + message + (string)LookupText(7358));
+                            Owner.frm.Chromium.ExecuteJavascript((string)LookupText(147968) + message + (string)LookupText(7358));
                         }
                     };
                     // BeginInvoke needs a created handle. If the control is not yet created or is
                     // already disposed, the result is dropped and the page gets no callback.
-                    if (Owner.plQ08hPVR5o.IsHandleCreated && !Owner.plQ08hPVR5o.IsDisposed)
+                    if (Owner.frm.IsHandleCreated && !Owner.frm.IsDisposed)
                     {
-                        Owner.plQ08hPVR5o.BeginInvoke(action);
+                        Owner.frm.BeginInvoke(action);
                     }
                 }
                 catch (Exception ex)
@@ -112,10 +111,10 @@ namespace WCClient.Code.JSObjects
             internal void SendResult()
             {
                 // The save result reaches the page script as 1 or 0.
-                Owner.plQ08hPVR5o.Chromium.ExecuteJavascript((string)GetStringById(438036) + (success ? 1 : 0) + ", 500);");
+                Owner.frm.Chromium.ExecuteJavascript((string)GetStringById(438036) + (success ? 1 : 0) + ", 500);");
                 if (!success)
                 {
-                    Owner.plQ08hPVR5o.Chromium.ExecuteJavascript((string)GetStringById(147968) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + (string)GetStringById(7358));
+                    Owner.frm.Chromium.ExecuteJavascript((string)GetStringById(147968) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + (string)GetStringById(7358));
                 }
             }
 

@@ -17,10 +17,10 @@ namespace WCClient.Code.JSObjects {
         /// call, and the lookups below treat null as empty.
         /// </summary>
         private Dictionary<Int64, LeaveMessageItem> messageItems = null;
-        private Int32 pageSize = 0;
+        private Int32 pageSize = 20;
         private DateTime StartTime = DateTime.MinValue;
         private DateTime EndTime = DateTime.MinValue;
-        private Int32 pageIndex = 20;
+        private Int32 pageIndex = 0;
 
         /// <summary>
         /// Returns null for a non-positive id, an empty cache or an id that is not cached.

@@ -1,10 +1,17 @@
+using System;
+using Chromium.Remote.Event;
 using Chromium.WebBrowser;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using WCClient.Code.Common;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
 {
     /// <summary>
-    /// The main window's left frame object ("backLeftObj").
+    /// The main window's left frame object ("backLeftObj"). No file names its page functions: these are the frmMain
+    /// methods that answer the left frame (frmMain.4 runs their replies in the frame backLeftObj is registered on),
+    /// offered under their own names, first letter lower-case.
     /// </summary>
     public class JsMainLeftObject : JSObject
     {
@@ -13,6 +20,25 @@ namespace WCClient.Code.JSObjects
         internal JsMainLeftObject(frmMain frm)
         {
             this.mainForm = frm;
+            Add("send", d => mainForm.Send(d));
+            Add("rePushMsg", d => mainForm.RePushMsg(d));
+            Add("acceptChat", d => mainForm.AcceptChat((string)d["visitorid"]));
+            Add("transferChat", d => mainForm.TransferChat((string)d["visitorid"], (long)d["targetoperatorid"], (string)d["remark"]));
+        }
+
+        private void Add(string name, Action<JObject> run)
+        {
+            AddFunction(name).Execute += (object sender, CfrV8HandlerExecuteEventArgs e) =>
+            {
+                try
+                {
+                    run(e.Arguments != null && e.Arguments.Length > 0 ? JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString()) : new JObject());
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.Log(name + ":" + ex.ToString());
+                }
+            };
         }
     }
 }

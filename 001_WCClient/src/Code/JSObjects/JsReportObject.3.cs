@@ -3,8 +3,6 @@ using System.Runtime.CompilerServices;
 using Chromium.WebBrowser;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Armour;
-using WCClient.Code.DataBase;
 
 namespace WCClient.Code.JSObjects
 {

@@ -1,13 +1,11 @@
 using Chromium;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using ChromeUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using WCClient.Code.Utils;
 using System.Data.SQLite;
 
 namespace WCClient.Code.JSObjects

@@ -1,4 +1,3 @@
-using ChromeUI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -149,7 +149,7 @@ namespace WCClient.Code.JSObjects
         {
             try
             {
-                JObject reportOverview = new HistoryData().GetOverviewStatistic(this.startDate, this.endDate);
+                JObject reportOverview = JObject.FromObject(new HistoryData().GetOverviewStatistic(this.startDate, this.endDate));
                 if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
                 {
                     ReportDateValidator.BeginInvoke(new System.Action(

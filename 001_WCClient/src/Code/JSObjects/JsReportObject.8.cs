@@ -10,7 +10,6 @@ using WCClient.Code.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
-using Chromium.CfxInternals;
 
 namespace WCClient.Code.JSObjects
 {
@@ -55,7 +54,7 @@ namespace WCClient.Code.JSObjects
                 }
 
                 int totalcount = 0;
-                List<EvaluateReportItem> reportlist = reportService.EvaluateReport(begintime, endtime, ref totalcount);
+                List<EvaluateReportItem> reportlist = history.EvaluateReport(begintime, endtime, ref totalcount);
                 JObject dataobj = new JObject();
                 JArray names = new JArray();
                 JArray items = new JArray();
@@ -94,12 +93,12 @@ namespace WCClient.Code.JSObjects
                 dataobj.Add("chatcount", chatsum);
                 // Once the form is closed or has no handle yet, BeginInvoke cannot be used, so the
                 // report is dropped.
-                if (!webform.IsHandleCreated || webform.IsDisposed) return;
+                if (!ReportDateValidator.IsHandleCreated || ReportDateValidator.IsDisposed) return;
                 // The browser call is queued to the form's UI thread and runs after this method
                 // returns.
-                webform.BeginInvoke((Action)(() =>
+                ReportDateValidator.BeginInvoke((Action)(() =>
                 {
-                    webform.Chromium.Browser.GetFrame("").ExecuteJavaScript("showEvaluateReport(" + JsonConvert.SerializeObject(dataobj, Newtonsoft.Json.Formatting.None) + ")");
+                    ReportDateValidator.Chromium.Browser.GetFrame("").ExecuteJavaScript("showEvaluateReport(" + JsonConvert.SerializeObject(dataobj, Newtonsoft.Json.Formatting.None) + ")");
                 }));
             }
             catch (Exception ex)

@@ -48,7 +48,7 @@ namespace WCClient.Code.JSObjects
             AddFunction(LookupString(171730)).Execute += new CfrV8HandlerExecuteEventHandler(OnReportPrint);
             AddFunction(LookupString(171784)).Execute += new CfrV8HandlerExecuteEventHandler(OnReportDateRange);
             AddFunction(LookupString(171830)).Execute += new CfrV8HandlerExecuteEventHandler(OnReportUpdate);
-            AddFunction(LookupString(171888)).Execute += new CfrV8HandlerExecuteEventHandler(OnReportQuery);
+            AddFunction(LookupString(171888)).Execute += new CfrV8HandlerExecuteEventHandler(HandleAppraise);
             AddFunction(LookupString(171926)).Execute += new CfrV8HandlerExecuteEventHandler(OnReportPosition);
             AddFunction(LookupString(171966)).Execute += new CfrV8HandlerExecuteEventHandler(HandleDelete);
             AddFunction(LookupString(172002)).Execute += new CfrV8HandlerExecuteEventHandler(HandleExport);
@@ -56,7 +56,7 @@ namespace WCClient.Code.JSObjects
             AddFunction(LookupString(172078)).Execute += new CfrV8HandlerExecuteEventHandler(HandleModeChange);
             AddFunction(LookupString(172126)).Execute += new CfrV8HandlerExecuteEventHandler(HandleResultUpdate);
             AddFunction(LookupString(172162)).Execute += new CfrV8HandlerExecuteEventHandler(HandleNavigate);
-            AddFunction(LookupString(172210)).Execute += new CfrV8HandlerExecuteEventHandler(HandleReportSubmit);
+            AddFunction(LookupString(172210)).Execute += new CfrV8HandlerExecuteEventHandler(HandleChatReport);
             AddFunction(LookupString(172256)).Execute += new CfrV8HandlerExecuteEventHandler(HandleSaveReport);
             AddFunction(LookupString(172306)).Execute += new CfrV8HandlerExecuteEventHandler(HandlePrintReport2);
             AddFunction(LookupString(172368)).Execute += new CfrV8HandlerExecuteEventHandler(HandleDeleteReport2);

@@ -2,9 +2,7 @@ using System;
 using Chromium.WebBrowser;
 using Chromium.Remote.Event;
 using WCClient.Code.Models;
-using WCClient.Code.WC_API;
 using Newtonsoft.Json;
-using WCClient.Code.Util;
 using WCClient.Controls;
 using Newtonsoft.Json.Linq;
 using Chromium;
@@ -14,8 +12,6 @@ using System.Runtime.CompilerServices;
 using System.Web;
 using WCClient.Forms;
 using WCClient.Code.Service;
-using WCClient.Code.Globals;
-using WCClient.Code.Dao;
 using System.Diagnostics;
 using System.Windows.Forms;
 

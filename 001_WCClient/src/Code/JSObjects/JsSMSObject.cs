@@ -9,7 +9,7 @@ using Chromium.Remote;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
 
-using WCClient.Code.Utils;
+using WCClient.Code.Common;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -51,7 +51,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogInfo("JsSMSObject.AddSMS error." + ex);
+                LogHelper.Log("JsSMSObject.AddSMS error." + ex);
             }
         }
 
@@ -70,7 +70,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogInfo("JsSMSObject.DeleteSMS error." + ex);
+                LogHelper.Log("JsSMSObject.DeleteSMS error." + ex);
             }
         }
 
@@ -89,7 +89,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogInfo("JsSMSObject.DeleteSMS error." + ex);
+                LogHelper.Log("JsSMSObject.DeleteSMS error." + ex);
             }
         }
 
@@ -120,7 +120,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogInfo("JsSMSObject.GetSMSXLS error." + ex);
+                LogHelper.Log("JsSMSObject.GetSMSXLS error." + ex);
             }
         }
 
@@ -139,7 +139,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogInfo("JsSMSObject.UpdateSMS error." + ex);
+                LogHelper.Log("JsSMSObject.UpdateSMS error." + ex);
             }
         }
 
@@ -158,7 +158,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogInfo("JsSMSObject.SendSMS error." + ex);
+                LogHelper.Log("JsSMSObject.SendSMS error." + ex);
             }
         }
 
@@ -177,7 +177,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogInfo("JsSMSObject.GetSMSTemplateList error." + ex);
+                LogHelper.Log("JsSMSObject.GetSMSTemplateList error." + ex);
             }
         }
 
@@ -196,7 +196,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogInfo("JsSMSObject.AddSMSTemplate error." + ex);
+                LogHelper.Log("JsSMSObject.AddSMSTemplate error." + ex);
             }
         }
 
@@ -215,7 +215,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogInfo("JsSMSObject.UpdateSMSTemplate error." + ex);
+                LogHelper.Log("JsSMSObject.UpdateSMSTemplate error." + ex);
             }
         }
 
@@ -234,7 +234,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                LoggerHelper.LogInfo("JsSMSObject.DeleteSMSTemplate error." + ex);
+                LogHelper.Log("JsSMSObject.DeleteSMSTemplate error." + ex);
             }
         }
     }

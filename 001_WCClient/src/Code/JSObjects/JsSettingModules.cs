@@ -162,27 +162,6 @@ namespace WCClient.Code.JSObjects
         }
     }
 
-    public class JsWeChatAddressBookObject : JSObject
-    {
-        internal JsWeChatAddressBookObject(frmSetting frm)
-        {
-        }
-    }
-
-    public class JsWeChatMediaObject : JSObject
-    {
-        internal JsWeChatMediaObject(frmSetting frm)
-        {
-        }
-    }
-
-    public class JsWeChatProgramObject : JSObject
-    {
-        internal JsWeChatProgramObject(frmSetting frm)
-        {
-        }
-    }
-
     public class JsWebPluginObject : JSObject
     {
         internal JsWebPluginObject(frmSetting frm)

@@ -1,14 +1,10 @@
 using System;
 using System.Windows.Forms;
-using ChromeUI;
 using Chromium.WebBrowser;
-using WCClient.Code.Util;
-using WCClient.Code.Biz;
-using WCClient.Code.Manager;
+using WCClient.Code.Common;
 using WCClient.Code.Models;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using WCClient.Code.Tasks;
 
 namespace WCClient.Code.JSObjects
 {
@@ -40,7 +36,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Util.Log.WriteLog(ex.ToString());
+                LogHelper.Log(ex.ToString());
             }
         }
 
@@ -65,7 +61,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Util.Log.WriteLog(ex.ToString());
+                LogHelper.Log(ex.ToString());
             }
         }
 
@@ -90,7 +86,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Util.Log.WriteLog(ex.ToString());
+                LogHelper.Log(ex.ToString());
             }
         }
 
@@ -115,7 +111,7 @@ namespace WCClient.Code.JSObjects
             }
             catch (Exception ex)
             {
-                Util.Log.WriteLog(ex.ToString());
+                LogHelper.Log(ex.ToString());
             }
         }
 
@@ -245,7 +241,7 @@ namespace WCClient.Code.JSObjects
             {
                 return;
             }
-            json.Add("access_token", token.AccessToken);
+            json.Add("access_token", token.token);
             state.ret = form.WeChatKfHttpRequest("POST", "contact/list", json, "");
             // The form may have closed while the request was pending; Invoke on a disposed form or
             // one without a handle would throw.

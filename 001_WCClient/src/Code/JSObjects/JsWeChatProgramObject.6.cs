@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using System.Windows.Forms;
-using Account;
 using Newtonsoft.Json;
 using NPOI;
 using NPOI.HSSF;

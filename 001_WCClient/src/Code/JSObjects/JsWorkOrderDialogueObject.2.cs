@@ -25,12 +25,12 @@ namespace WCClient.Code.JSObjects
             {
                 if (success)
                 {
-                    Context.Dialogue.YlT0NqptDM4.Chromium.Browser.GetFrame(LookupResourceString(18344)).ExecuteJavaScript(
+                    Context.Dialogue.workOrderForm.Chromium.Browser.GetFrame(LookupResourceString(18344)).ExecuteJavaScript(
                         LookupResourceString(459454) + JsonConvert.SerializeObject(Context.data, Formatting.None) + LookupResourceString(413792));
                 }
                 else
                 {
-                    Context.Dialogue.YlT0NqptDM4.Chromium.ExecuteJavascript(
+                    Context.Dialogue.workOrderForm.Chromium.ExecuteJavascript(
                         LookupResourceString(459524) + Localization.StringResources.LocalizedText26() + LookupResourceString(7358));
                 }
             }
@@ -86,7 +86,7 @@ namespace WCClient.Code.JSObjects
                                 Owner.ahj0NvD1K1Q.AddWorkOrderItem(state.updatemsg.update);
                                 // The count is read after the item is added to the local store.
                                 count = Owner.ahj0NvD1K1Q.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
-                                Owner.YlT0NqptDM4.UpdateToList(state.updatemsg.update);
+                                Owner.workOrderForm.UpdateToList(state.updatemsg.update);
                                 state.update = new JObject();
                                 // A missing count or update is sent as an explicit null, so the
                                 // page always receives both keys.
@@ -102,9 +102,9 @@ namespace WCClient.Code.JSObjects
 
                     // BeginInvoke throws if the form has no handle or is disposed, so the push is
                     // skipped then and the pages receive no script at all.
-                    if (Owner.YlT0NqptDM4.IsHandleCreated && !Owner.YlT0NqptDM4.IsDisposed)
+                    if (Owner.workOrderForm.IsHandleCreated && !Owner.workOrderForm.IsDisposed)
                     {
-                        Owner.YlT0NqptDM4.BeginInvoke(new Action(state.PushUpdates));
+                        Owner.workOrderForm.BeginInvoke(new Action(state.PushUpdates));
                     }
                 }
                 catch (Exception ex)
@@ -136,17 +136,17 @@ namespace WCClient.Code.JSObjects
                 if (success)
                 {
                     //成功
-                    Parent.Owner.YlT0NqptDM4.Chromium.Browser.GetFrame(LookupPushString(18300)).ExecuteJavaScript(
+                    Parent.Owner.workOrderForm.Chromium.Browser.GetFrame(LookupPushString(18300)).ExecuteJavaScript(
                         LookupPushString(459610) + JsonConvert.SerializeObject(update, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }) + LookupPushString(500));
-                    Parent.Owner.YlT0NqptDM4.Chromium.Browser.GetFrame(LookupPushString(18344)).ExecuteJavaScript(
+                    Parent.Owner.workOrderForm.Chromium.Browser.GetFrame(LookupPushString(18344)).ExecuteJavaScript(
                         LookupPushString(459668) + JsonConvert.SerializeObject(updatemsg, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }) + LookupPushString(500));
-                    Parent.Owner.YlT0NqptDM4.Chromium.ExecuteJavascript(
+                    Parent.Owner.workOrderForm.Chromium.ExecuteJavascript(
                         LookupPushString(459524) + Session2.OperatorInfoProvider.o4bvCPPKs5() + LookupPushString(7358));
                 }
                 else
                 {
                     //失败
-                    Parent.Owner.YlT0NqptDM4.Chromium.ExecuteJavascript(
+                    Parent.Owner.workOrderForm.Chromium.ExecuteJavascript(
                         LookupPushString(193554) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupPushString(7358));
                 }
             }

@@ -45,7 +45,7 @@ namespace WCClient.Code.JSObjects
             /// </summary>
             internal void SendUpdate()
             {
-                var form = Helpers.fjk.YlT0NqptDM4;
+                var form = Helpers.fjk.workOrderForm;
 
                 if (success)
                 {
@@ -126,7 +126,7 @@ namespace WCClient.Code.JSObjects
                     if (sender.success)
                     {
                         //加载订单来源
-                        Dialogue.YlT0NqptDM4.UpdateSourceToList(detail.Source);
+                        Dialogue.workOrderForm.UpdateSourceToList(detail.Source);
 
                         sender.data = new JObject();
                         sender.data.Add("item", JToken.FromObject(item));
@@ -139,9 +139,9 @@ namespace WCClient.Code.JSObjects
 
                     // BeginInvoke throws if the form has no handle or is disposed. In that case
                     // the result is dropped and never reaches the page.
-                    if (Dialogue.YlT0NqptDM4.IsHandleCreated && !Dialogue.YlT0NqptDM4.IsDisposed)
+                    if (Dialogue.workOrderForm.IsHandleCreated && !Dialogue.workOrderForm.IsDisposed)
                     {
-                        Dialogue.YlT0NqptDM4.BeginInvoke(new Action(sender.SendToPage));
+                        Dialogue.workOrderForm.BeginInvoke(new Action(sender.SendToPage));
                     }
                 }
                 catch (Exception ex)
@@ -170,7 +170,7 @@ namespace WCClient.Code.JSObjects
             /// </summary>
             internal void SendToPage()
             {
-                var form = Loader.Dialogue.YlT0NqptDM4;
+                var form = Loader.Dialogue.workOrderForm;
 
                 if (success)
                 {

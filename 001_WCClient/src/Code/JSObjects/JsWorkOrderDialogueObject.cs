@@ -165,8 +165,8 @@ namespace WCClient.Code.JSObjects
 
                             VAEncoder Encoder = new VAEncoder();
                             Encoder.FFmpegPath = "\\WeChat.AudioCoder.exe";
-                            VAFile File = new VAFile(tmp);
-                            EncodedVA Output = Encoder.EncodeVA(File, QuickAudioEncodingCommands.MP3128Kbps, path);
+                            VAFile vaFile = new VAFile(tmp);
+                            EncodedVA Output = Encoder.EncodeVA(vaFile, QuickAudioEncodingCommands.MP3128Kbps, path);
                             if (!Output.Success)
                             {
                                 LogHelper.Log("silk音频文件转码成功,文件路径:");

@@ -133,7 +133,7 @@ namespace WCClient.Code.JSObjects
                     // The result reaches the page only through the form's UI thread. If the handle
                     // is not created yet or the form is disposed, no reply is sent. An exception
                     // is only logged, and it also sends nothing.
-                    var form = (Control)Owner.hostForm;
+                    var form = (Control)Owner.parentForm;
                     if (form.IsHandleCreated && !form.IsDisposed)
                     {
                         form.BeginInvoke(new Action(result.WriteResult));
@@ -165,7 +165,7 @@ namespace WCClient.Code.JSObjects
                 Worker.data.Add("success", success ? 1 : 0);
                 Worker.data.Add(LookupText(31354), success ? (string)global::AppContextProvider.RuntimeHelper.dQwJjg0pmQ() : error);
 
-                var form = (WinFormium)Worker.Owner.hostForm;
+                var form = (WinFormium)Worker.Owner.parentForm;
                 form.Chromium.Browser.GetFrame(LookupText(18300))
                     .ExecuteJavaScript(LookupText(460914)
                         + JsonConvert.SerializeObject(Worker.data, Formatting.None, Consts.DateTimeConverter)

@@ -62,5 +62,7 @@ namespace WCClient.Code.Models
     {
         public string begintime { get; set; }
         public string endtime { get; set; }
+        public long evaluateid { get; set; }
+        public int dialoguenum { get; set; }
     }
 }

@@ -26,6 +26,7 @@ namespace WCClient.Code.Models
         public System.DateTime updatetime { get; set; }
         public long operatorid { get; set; }
         public string notes { get; set; }
+        public int send { get; set; }
         public long ticks { get; set; }
         public int replyway { get; set; }
         public int isdel { get; set; }

@@ -19,7 +19,7 @@ namespace WCClient.Code.WeiXin
     public delegate void OnTelsaRenChatListUpdateHandler(string uin);
     public delegate void OnTelsaRenWXOfflineHandler(string uin);
     public delegate void OnTelsaRenWXSyncEventHandler(string uin, WXMsg msg);
-    public delegate void OnTelsaRenSynchDataSuccessHandler(object sender, TelsaRenSynchDataSuccessEventArgs e);
-    public delegate void OnTelsaRenSynchDataErrorHandler(object sender, TelsaRenSynchDataErrorEventArgs e);
+    public delegate void OnTelsaRenSynchDataSuccessHandler(object sender, SynchDataSuccessEventArgs e);
+    public delegate void OnTelsaRenSynchDataErrorHandler(object sender, SynchDataErrorEventArgs e);
     public delegate void OnTelsaRenContactUpdateHandler(string uin);
 }

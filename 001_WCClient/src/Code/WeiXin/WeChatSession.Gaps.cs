@@ -66,14 +66,7 @@ namespace WCClient.Code.WeiXin.Services
 namespace WCClient.Code.WeiXin.Services
 {
     // Members that JsMainDialogueObject.5's helpers name, written from those callers: no WeChat-web account
-    // is ever online here, so no context or service exists.
-
-    /// <summary>offline is 0, so an unset status reads as offline (values as Services/WXService.cs).</summary>
-    public enum ChatStatus
-    {
-        offline = 0,
-        online = 1
-    }
+    // is ever online here, so no context or service exists. ChatStatus is Services/WXService.cs's.
 
     public partial class ChatContext
     {
@@ -107,19 +100,6 @@ namespace WCClient.Code.WeiXin.Services
         public static object GetService(string userName)
         {
             return null;
-        }
-    }
-}
-
-namespace WCClient.Code.WeiXin
-{
-    public partial class WeiXinApp
-    {
-        private static readonly WeiXinApp instance = new WeiXinApp();
-
-        public static WeiXinApp Instance
-        {
-            get { return instance; }
         }
     }
 }

@@ -1,6 +1,5 @@
 using WCClient.Code;
 using System.Windows.Forms;
-using Microsoft.DirectX.DirectSound;
 using System.Data.SQLite;
 
 namespace WCClient.Code.WeiXin
@@ -76,6 +75,6 @@ namespace WCClient.Code.WeiXin
         public static string AutoreplyTimeoutTxt;
         public static bool AutoreplyTimeoutOnlyOnce;
 
-        private TelsaRenSynchData synchData;
+        private SynchData synchData;
     }
 }

@@ -222,7 +222,7 @@ namespace WCClient.Code.Data.History
                         }
                         if (!string.IsNullOrEmpty(order))
                         {
-                            sql2 += order;
+                            sql2 += " ORDER BY " + order;
                         }
 
                         sql2 += " limit " + pageSize + " OFFSET " + ((CheckData.Check_Int(currPage) - 1) * CheckData.Check_Int(pageSize));

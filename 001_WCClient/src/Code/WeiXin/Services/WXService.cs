@@ -3,10 +3,8 @@ using System.Drawing.Imaging;
 using System.Web;
 using WCClient.Code.WeiXin.Models;
 using WCClient.Controls.CaptureImage;
-using WCClient.Code.WeiXin.APIs;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.WeiXin.APIs.Bug;
 
 namespace WCClient.Code.WeiXin.Services
 { 

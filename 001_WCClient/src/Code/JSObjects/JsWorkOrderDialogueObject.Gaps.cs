@@ -1,0 +1,40 @@
+using Chromium.Remote.Event;
+using WCClient.Code.Data;
+using WCClient.Forms;
+
+namespace WCClient.Code.JSObjects
+{
+    // No copy of JsWorkOrderDialogueObject has a constructor or declares the host field; these are the
+    // members the built copies (JsWorkOrderDialogueObject.cs, .2, .4) call and no file holds.
+    public partial class JsWorkOrderDialogueObject
+    {
+        // The host window; .cs names it workOrderForm, .2 and .4 YlT0NqptDM4 (pointed at workOrderForm).
+        private frmWorkOrder workOrderForm;
+
+        // The local work-order store .2 writes an updated order to.
+        private WorkOrderData ahj0NvD1K1Q = new WorkOrderData();
+
+        internal JsWorkOrderDialogueObject(frmWorkOrder frm)
+        {
+            this.workOrderForm = frm;
+            // No copy names the page functions; each handler is offered under its own name.
+            AddFunction("HandleSaveReply").Execute += new CfrV8HandlerExecuteEventHandler(HandleSaveReply);
+            AddFunction("HandleActionRequest").Execute += new CfrV8HandlerExecuteEventHandler(HandleActionRequest);
+            AddFunction("HandleItemRequest").Execute += new CfrV8HandlerExecuteEventHandler(HandleItemRequest);
+        }
+
+        private sealed partial class ActionContext
+        {
+            public JsWorkOrderDialogueObject fjk;
+        }
+
+        // A text the code hides (the operator tip after an update).
+        private static class Session2
+        {
+            internal static class OperatorInfoProvider
+            {
+                internal static string o4bvCPPKs5() => "#o4bvCPPKs5";
+            }
+        }
+    }
+}
