@@ -230,7 +230,7 @@ namespace WCClient.Tests
         {
             UseFreshAccount();
             Config.UpdateSetting("NewMsgSound", "1");
-            Config.UpdateSettings(new Dictionary<string, object> { { "RM005", "/tmp/msg.wav" }, { "NoSuchSetting", 3 } });
+            Config.UpdateSettings(new Dictionary<string, object> { { "NewMsgSoundFile", "/tmp/msg.wav" }, { "NoSuchSetting", 3 } });
             Assert.Equal(1, Config.UserSetting.NewMsgSound);
             UserSetting reloaded = new SettingData().GetSettingItem();
             Assert.Equal(1, reloaded.NewMsgSound);

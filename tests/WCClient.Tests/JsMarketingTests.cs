@@ -42,8 +42,9 @@ namespace WCClient.Tests
                 form.Show();
                 PagePart.Call(form, "frmPersonalSetting save_proxy [{\"UseProxy\":1,\"ProxyAddress\":\"10.0.0.9\",\"ProxyPort\":3128,\"ProxyUsername\":\"pu\",\"ProxyPassword\":\"pp\"}]");
                 PagePart.Call(form, "frmPersonalSetting save_setting [{\"paramname\":\"ScreenShortCut\",\"value\":\"Ctrl+Alt+Q\"}]");
+                Pump(() => Config.UserSetting.ScreenShortCut == "3,81");
                 PagePart.Call(form, "frmPersonalSetting save_action [[{\"paramname\":\"NewMsgPop\",\"value\":1},{\"paramname\":\"AutoLogin\",\"value\":1}]]");
-                Pump(() => Config.UserSetting.ScreenShortCut == "3,81" && Config.UserSetting.AutoLogin == 1);
+                Pump(() => new WCClient.Code.Data.SettingData().GetSettingItem().AutoLogin == 1);
             }
             string js = Capture(() => { using (var again = new frmPersonalSetting()) { again.Show(); Pump(() => false, 1500); } });
             Assert.Contains("\"ScreenShortCut\":\"Ctrl+Alt+Q\"", js);

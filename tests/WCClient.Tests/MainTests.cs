@@ -209,6 +209,37 @@ namespace WCClient.Tests
             Assert.Equal("last words", s.NClob);
         }
 
+        // The poll asks only for sessions newer than those stored, so the first poll doesn't send them all again.
+        [Fact]
+        public void SessionCache_MaxTicksAreTheNewestStoredSession()
+        {
+            SessionCacheManager.AddCacheModel(new Code.Models.DummySessionItem { sessionid = 987101, visitorid = "mt1", Ticks = long.MaxValue - 1 });
+            Assert.Equal(long.MaxValue - 1, SessionCacheManager.GetMaxTicks<Code.Models.DummySessionItem>());
+            Assert.Contains(SessionCacheManager.GetCacheList<Code.Models.SessionItem>("sessionid = 987101", ""), s => s.visitorid == "mt1");
+        }
+
+        // 4. Sessions from the page (backObj): a direct chat hands the visitor to this operator and brings the window
+        // forward; messages keep coming in afterwards.
+        [Fact]
+        public void Sessions_DirectChatFromThePageGoesToThisOperatorAndTheWindowKeepsPolling()
+        {
+            string sid = (string)Ask("/visitor/send?accountid=10001&visitorid=dc1&text=hi")["sessionid"];
+            using (frmMain main = OpenMain())
+            {
+                main.Show();
+                Pump(() => SessionCacheManager.GetCacheModel<Code.Models.SessionItem>("visitorid = 'dc1'", "") != null);
+                Assert.Contains("$KF.emit('client.chat_invited', 'dc1')", PageOutput(() => PagePart.Call(main, "frmMain backObj.inviteChat [{\"visitorid\":\"dc1\"}]")));
+                PagePart.Call(main, "frmMain backObj.directChat [{\"visitorid\":\"dc1\"}]");
+                Func<JObject> session = () => global::Server.Store.Find("sessions", "sessionid", sid);
+                Pump(() => (int?)session()["status"] == 1);
+                Assert.Equal(1, (long?)session()["currentoperatorid"]);
+                Pump(() => false, 1000);
+                var sent = Ask("/visitor/send?accountid=10001&visitorid=dc2&text=later");
+                Pump(() => MessageCacheManager.GetCacheModel<Code.Models.MessageItem>("msgid = '" + sent["msgid"] + "'", "") != null, 10000);
+                Assert.NotNull(MessageCacheManager.GetCacheModel<Code.Models.MessageItem>("msgid = '" + sent["msgid"] + "'", ""));
+            }
+        }
+
         // 4. Sessions: accepting a transfer in the transfer alert hands the session to this operator on the server.
         [Fact]
         public void Sessions_AcceptedTransferGoesToThisOperator()
@@ -281,6 +312,20 @@ namespace WCClient.Tests
                 Assert.Single(Application.OpenForms.OfType<frmHelp>());
                 Assert.Single(Application.OpenForms.OfType<frmCloudTask>());
                 foreach (Form f in Application.OpenForms.OfType<Form>().Where(f => f is frmHelp || f is frmCloudTask).ToList()) f.Close();
+            }
+        }
+
+        // 7. The page's window openers on backObj: personal settings, recent chats, marketing tasks.
+        [Fact]
+        public void PageObject_OpensPersonalSettingsRecentChatsAndMarketing()
+        {
+            using (frmMain main = OpenMain())
+            {
+                foreach (var fn in new[] { "showPersonalSetting", "showRecentChat", "showMarketTasks" }) PagePart.Call(main, "frmMain backObj." + fn + " []");
+                Assert.Single(Application.OpenForms.OfType<frmPersonalSetting>());
+                Assert.Single(Application.OpenForms.OfType<frmRecentChat>());
+                Assert.Single(Application.OpenForms.OfType<frmMarketing>());
+                foreach (Form f in Application.OpenForms.OfType<Form>().Where(f => f is frmPersonalSetting || f is frmRecentChat || f is frmMarketing).ToList()) f.Close();
             }
         }
 

@@ -337,10 +337,10 @@ namespace WCClient.Code
             string file;
             switch (kind)
             {
-                case RemindKind.NewMsg: file = UserSetting.RM005; break;
-                case RemindKind.NewVisitor: file = UserSetting.RM006; break;
-                case RemindKind.NewWait: file = UserSetting.RM007; break;
-                default: file = UserSetting.RM004; break;
+                case RemindKind.NewMsg: file = UserSetting.NewMsgSoundFile; break;
+                case RemindKind.NewVisitor: file = UserSetting.NewVisitorSoundFile; break;
+                case RemindKind.NewWait: file = UserSetting.NewWaitSoundFile; break;
+                default: file = UserSetting.NewChatSoundFile; break;
             }
             if (string.IsNullOrEmpty(file))
             {

@@ -57,9 +57,9 @@ namespace WCClient.Code
         public string HistoryColumns = string.Empty;
         public string ScreenShortCut = string.Empty;
         public string ShowMainShortCut = string.Empty;
-        public string RM004 = string.Empty;
-        public string RM005 = string.Empty;
-        public string RM006 = string.Empty;
-        public string RM007 = string.Empty;
+        public string NewChatSoundFile = string.Empty;
+        public string NewMsgSoundFile = string.Empty;
+        public string NewVisitorSoundFile = string.Empty;
+        public string NewWaitSoundFile = string.Empty;
     }
 }

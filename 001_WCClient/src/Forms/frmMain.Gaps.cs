@@ -174,12 +174,11 @@ namespace WCClient.Forms
             }
         }
 
+        // Called when the window comes forward (SetRunning(true), with the tray tag) and before the workspace
+        // starts: the worker paused there is the reminder's (tray flash), which no built copy holds. It is not
+        // the message poll: stopping SynchData here ended live messages whenever the window came forward.
         private void PauseWorker()
         {
-            if (synchData != null)
-            {
-                synchData.Stop();
-            }
         }
 
         private void InitializeWorkspace()

@@ -108,7 +108,10 @@ CREATE TABLE IF NOT EXISTS T_USER (uid INTEGER PRIMARY KEY, ACCOUNT TEXT, TRUENA
 
 CREATE TABLE IF NOT EXISTS tb_history_session (
   sessionid INTEGER PRIMARY KEY, visitorid TEXT, initiator INTEGER, receiver INTEGER, begintime DATETIME,
-  endtime DATETIME);
+  endtime DATETIME, session_id INTEGER, session_sub_id TEXT, original_id TEXT, group_id INTEGER, operator_id INTEGER,
+  data_source INTEGER, city_name TEXT, customer_service_name TEXT, session_event_state INTEGER, source_from TEXT,
+  session_rated INTEGER, session_time DATETIME, session_endtime DATETIME, visit_subject TEXT, tag_names TEXT,
+  product_name TEXT, first_content TEXT, last_content TEXT);
 
 CREATE TABLE IF NOT EXISTS tb_history_message (
   msgid TEXT, sessionid INTEGER, content TEXT, msgtype INTEGER, contenttype INTEGER, createtime DATETIME,

@@ -15,7 +15,6 @@ namespace WCClient.Code.JSObjects
         private frmSCRM frmscrm;
 
         /// <summary>The last viewer data the page handed over.</summary>
-        private ViewerData viewerData;
 
         private static bool isEmpty(string s)
         {
@@ -29,7 +28,7 @@ namespace WCClient.Code.JSObjects
 
         private void saveViewerData(ViewerData data)
         {
-            this.viewerData = data;
+            WCClient.Forms.frmViewer.Instance.ShowViewer(data);
         }
 
         // Handlers the constructor registers whose bodies no copy holds (their names, and the page names they are
