@@ -252,15 +252,6 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        /// <summary>
-        /// "from" is passed straight through and is null when this is called from
-        /// HandleWorkOrderRequest.
-        /// </summary>
-        void SubmitWorkOrder(string me, int type, string from = null)
-        {
-            ((WCClient.Forms.frmAddWorkOrder)GetAddWorkOrderInstance()).CreateWorkOrder(me, type, from);
-        }
-
 		void HandleContextCallback(object sender, CfrV8HandlerExecuteEventArgs e)
 		{
 			try

@@ -29,9 +29,14 @@ namespace WCClient.Code.JSObjects
             DownloadFile(url, savepath);
         }
 
-        private void SubmitWorkOrder(string sessionKey, int kind, string content)
+        // moved with its lines from JsMainDialogueObject.2.cs, the only copy that holds it
+        /// <summary>
+        /// "from" is passed straight through and is null when this is called from
+        /// HandleWorkOrderRequest (.2).
+        /// </summary>
+        void SubmitWorkOrder(string me, int type, string from = null)
         {
-            LogHelper.Log("SubmitWorkOrder: no body in the code " + sessionKey);
+            ((WCClient.Forms.frmAddWorkOrder)GetAddWorkOrderInstance()).CreateWorkOrder(me, type, from);
         }
 
         private static object GetPrimaryScriptArg() { return string.Empty; }
