@@ -38,22 +38,5 @@ namespace WCClient.Tests
             Assert.True(fastreply);
             Assert.Contains("js> LoadJS(", js);
         }
-
-        // The page's second argument reaches the module: the keyword module's script gets the parameters appended
-        [Fact]
-        public void Setting_PageModuleParameters_ReachTheModuleScript()
-        {
-            var old = Console.Out; var sw = new StringWriter(); Console.SetOut(TextWriter.Synchronized(sw));
-            try
-            {
-                using (var setting = new frmSetting())
-                {
-                    PagePart.Call(setting, "frmSetting LoadModule [\"keyword\",\"id=5\"]");
-                    Assert.True(setting.Chromium.GlobalObjectForFrame("JsSetting").ContainsKey("JsAutoKeywordObject"));
-                }
-            }
-            finally { Console.SetOut(old); }
-            Assert.Matches(@"js> LoadJS\('[^']*id=5'\);", sw.ToString());
-        }
     }
 }

@@ -40,7 +40,7 @@ namespace WCClient.Tests
             using (var form = new frmPersonalSetting())
             {
                 form.Show();
-                PagePart.Call(form, "frmPersonalSetting save_proxy [{\"UseProxy\":1,\"ProxyAddress\":\"10.0.0.9\",\"ProxyPort\":3128,\"ProxyUsername\":\"pu\",\"ProxyPassword\":\"pp\"}]");
+                PagePart.Call(form, "frmPersonalSetting save_proxy [{\"UseProxy\":1,\"ProxyAddress\":\"127.0.0.1\",\"ProxyPort\":3128,\"ProxyUsername\":\"pu\",\"ProxyPassword\":\"pp\"}]");
                 PagePart.Call(form, "frmPersonalSetting save_setting [{\"paramname\":\"ScreenShortCut\",\"value\":\"Ctrl+Alt+Q\"}]");
                 Pump(() => Config.UserSetting.ScreenShortCut == "3,81");
                 PagePart.Call(form, "frmPersonalSetting save_action [[{\"paramname\":\"NewMsgPop\",\"value\":1},{\"paramname\":\"AutoLogin\",\"value\":1}]]");
@@ -49,7 +49,7 @@ namespace WCClient.Tests
             string js = Capture(() => { using (var again = new frmPersonalSetting()) { again.Show(); Pump(() => false, 1500); } });
             Assert.Contains("\"ScreenShortCut\":\"Ctrl+Alt+Q\"", js);
             Assert.Contains("\"NewMsgPop\":1", js);
-            Assert.Contains("\"UseProxy\":1,\"ProxyAddress\":\"10.0.0.9\",\"ProxyPort\":3128,\"ProxyUsername\":\"pu\"", js);
+            Assert.Contains("\"UseProxy\":1,\"ProxyAddress\":\"127.0.0.1\",\"ProxyPort\":3128,\"ProxyUsername\":\"pu\"", js);
             Assert.Equal(1, new WCClient.Code.Data.SettingData().GetSettingItem().AutoLogin);  // kept in the account database
         }
 
