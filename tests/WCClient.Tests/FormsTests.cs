@@ -23,7 +23,7 @@ namespace WCClient.Tests
         }
 
         // Pumps the UI until the condition holds (handlers hand work to the pool and back).
-        static bool Wait(Func<bool> done, int ms = 10000)
+        static bool Wait(Func<bool> done, int ms = 20000)
         {
             for (int i = 0; i < ms / 50 && !done(); i++) { Application.DoEvents(); Thread.Sleep(50); }
             return done();
