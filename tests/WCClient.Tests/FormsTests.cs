@@ -29,16 +29,7 @@ namespace WCClient.Tests
             return done();
         }
 
-        static readonly string ServerUrl = StartServer();
-
-        static string StartServer()
-        {
-            string port = (19000 + new Random().Next(1000)).ToString();
-            string dir = Path.Combine(Path.GetTempPath(), "formstests_" + Guid.NewGuid().ToString("N"));
-            new Thread(() => Server.Program.Main(new[] { port, dir })) { IsBackground = true }.Start();
-            Thread.Sleep(500);
-            return "http://127.0.0.1:" + port;
-        }
+        static readonly string ServerUrl = TestServer.Url;
 
         static string Range(string begin, string end) =>
             new JObject { ["datetype"] = 0, ["dtbegin"] = begin, ["dtend"] = end, ["cbf"] = "done()" }.ToString(Newtonsoft.Json.Formatting.None);

@@ -17,16 +17,7 @@ namespace WCClient.Tests
     [Collection("Config")]
     public class JsChan2Tests
     {
-        static readonly string Host = StartServer();
-
-        static string StartServer()
-        {
-            string port = (20000 + new Random().Next(1000)).ToString();
-            string dir = Path.Combine(Path.GetTempPath(), "jschan2tests_" + Guid.NewGuid().ToString("N"));
-            new Thread(() => Server.Program.Main(new[] { port, dir })) { IsBackground = true }.Start();
-            Thread.Sleep(500);
-            return "127.0.0.1:" + port;
-        }
+        static readonly string Host = TestServer.Url.Substring("http://".Length);
 
         /// <summary>Runs open with the client pointed at the stand-in; answers the page output once it holds until, then
         /// closes the window open answered.</summary>

@@ -15,16 +15,7 @@ namespace WCClient.Tests
     [Collection("Config")]
     public class JsChannelsTests
     {
-        static readonly string ServerUrl = StartServer();
-
-        static string StartServer()
-        {
-            string port = (19000 + new Random().Next(1000)).ToString();
-            string dir = Path.Combine(Path.GetTempPath(), "jschantests_" + Guid.NewGuid().ToString("N"));
-            new Thread(() => Server.Program.Main(new[] { port, dir })) { IsBackground = true }.Start();
-            Thread.Sleep(500);
-            return "http://127.0.0.1:" + port;
-        }
+        static readonly string ServerUrl = TestServer.Url;
 
         // The quote-message function (its page name is hidden: #126198) fetches the SMS token and sends the
         // message to sys_net_web/SendMess.aspx on the SMS host. The stand-in has no route for that two-part

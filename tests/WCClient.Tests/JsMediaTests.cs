@@ -16,16 +16,7 @@ namespace WCClient.Tests
     [Collection("Config")]
     public class JsMediaTests
     {
-        static readonly string ServerUrl = StartServer();
-
-        static string StartServer()
-        {
-            string port = (20000 + new Random().Next(1000)).ToString();
-            string dir = Path.Combine(Path.GetTempPath(), "jsmediatests_" + Guid.NewGuid().ToString("N"));
-            new Thread(() => Server.Program.Main(new[] { port, dir })) { IsBackground = true }.Start();
-            Thread.Sleep(500);
-            return "http://127.0.0.1:" + port;
-        }
+        static readonly string ServerUrl = TestServer.Url;
 
         static string Drive(params string[] lines)
         {

@@ -19,16 +19,7 @@ namespace WCClient.Tests
     [Collection("Config")]
     public class JsSCrmTests
     {
-        static readonly string ServerUrl = StartServer();
-
-        static string StartServer()
-        {
-            string port = (21000 + new Random().Next(1000)).ToString();
-            string dir = Path.Combine(Path.GetTempPath(), "jsscrmtests_" + Guid.NewGuid().ToString("N"));
-            new Thread(() => Server.Program.Main(new[] { port, dir })) { IsBackground = true }.Start();
-            Thread.Sleep(500);
-            return "http://127.0.0.1:" + port;
-        }
+        static readonly string ServerUrl = TestServer.Url;
 
         // What another client (the web back office) posts to the server: kept there, handed out by the downloads.
         static void Post(string act, NameValueCollection f)

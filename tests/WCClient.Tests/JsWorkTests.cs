@@ -19,16 +19,7 @@ namespace WCClient.Tests
     [Collection("Config")]
     public class JsWorkTests
     {
-        static readonly string ServerUrl = StartServer();
-
-        static string StartServer()
-        {
-            string port = (21000 + new Random().Next(1000)).ToString();
-            string dir = Path.Combine(Path.GetTempPath(), "jsworktests_" + Guid.NewGuid().ToString("N"));
-            new Thread(() => Server.Program.Main(new[] { port, dir })) { IsBackground = true }.Start();
-            Thread.Sleep(500);
-            return "http://127.0.0.1:" + port + "/";
-        }
+        static readonly string ServerUrl = TestServer.Url + "/";
 
         // Runs the lines on the form (after the setup) and pumps the UI until a script containing waitFor reaches the page.
         static string Run(Formium form, Action setup, string waitFor, params string[] lines)

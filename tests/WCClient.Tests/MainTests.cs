@@ -20,16 +20,7 @@ namespace WCClient.Tests
     [Collection("Config")]
     public class MainTests
     {
-        static readonly string ServerUrl = StartServer();
-
-        static string StartServer()
-        {
-            string port = (18000 + new Random().Next(1000)).ToString();
-            string dir = Path.Combine(Path.GetTempPath(), "maintests_" + Guid.NewGuid().ToString("N"));
-            new Thread(() => Server.Program.Main(new[] { port, dir })) { IsBackground = true }.Start();
-            Thread.Sleep(500);
-            return "http://127.0.0.1:" + port;
-        }
+        static readonly string ServerUrl = TestServer.Url;
 
         static JToken Ask(string pathAndQuery)
         {

@@ -1,9 +1,6 @@
 using System;
-using Chromium.Remote.Event;
 using Chromium.WebBrowser;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Common;
 using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
@@ -28,17 +25,7 @@ namespace WCClient.Code.JSObjects
 
         private void Add(string name, Action<JObject> run)
         {
-            AddFunction(name).Execute += (object sender, CfrV8HandlerExecuteEventArgs e) =>
-            {
-                try
-                {
-                    run(e.Arguments != null && e.Arguments.Length > 0 ? JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString()) : new JObject());
-                }
-                catch (Exception ex)
-                {
-                    LogHelper.Log(name + ":" + ex.ToString());
-                }
-            };
+            JsMainObject.Add(this, name, run);
         }
     }
 }

@@ -51,7 +51,12 @@ namespace WCClient.Code.JSObjects
         // A call without an argument hands an empty object on; a failure is logged, as the other page objects do.
         private void Add(string name, Action<JObject> run)
         {
-            AddFunction(name).Execute += (object sender, CfrV8HandlerExecuteEventArgs e) =>
+            Add(this, name, run);
+        }
+
+        internal static void Add(JSObject obj, string name, Action<JObject> run)
+        {
+            obj.AddFunction(name).Execute += (object sender, CfrV8HandlerExecuteEventArgs e) =>
             {
                 try
                 {
