@@ -18,7 +18,7 @@ using App.SystemMenu;
 
 namespace WCClient.Forms
 {
-    public class frmMassLabel : WinFormium
+    public partial class frmMassLabel : WinFormium
     {
         private IContainer components = null;
 

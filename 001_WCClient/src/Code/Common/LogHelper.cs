@@ -15,6 +15,11 @@ namespace WCClient.Code.Common
             Log(message + ex);
         }
 
+        public static void Error(string message)
+        {
+            Log(message);
+        }
+
         public static void WriteLog(string message)
         {
             Log(message);

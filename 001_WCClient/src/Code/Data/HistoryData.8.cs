@@ -3,7 +3,7 @@ using System.Data.SQLite;
 using WCClient.Code.Models;
 using System;
 using WCClient.Code.Enums;
-using WCClient.Code.Config;
+using WCClient.Code.Common;
 using System.Runtime.CompilerServices;
 
 // ReSharper disable once CheckNamespace

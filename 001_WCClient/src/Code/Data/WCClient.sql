@@ -126,3 +126,13 @@ CREATE TABLE IF NOT EXISTS tb_tmp_message (
   msgid TEXT, sessionid INTEGER, content TEXT, msgtype INTEGER, contenttype INTEGER, createtime DATETIME,
   postdatetime DATETIME, other TEXT, sender TEXT, sendername TEXT, receiver TEXT, receivername TEXT,
   isdel INTEGER, ticks INTEGER, logtype INTEGER, appdata TEXT, visitorid TEXT, interrupt INTEGER);
+
+-- Read by HistoryData.8 GetSourceStatistics (the report window's statistics); nothing in the code fills them.
+-- add/del/online are the conditions JsReportObject.6 hands it, applied to both tables.
+CREATE TABLE IF NOT EXISTS t_SourceStatistics (
+  zone TEXT, sTime DATETIME, times INTEGER, totalTime INTEGER, positionType INTEGER, isUsed INTEGER,
+  isAttended INTEGER, isPaomo INTEGER, isWechat INTEGER, "add" TEXT, del TEXT, online TEXT);
+
+CREATE TABLE IF NOT EXISTS t_HistoryEp (
+  createDate DATETIME, total INTEGER, isNew INTEGER, ding INTEGER, reLogin INTEGER, lordplayer TEXT,
+  "add" TEXT, del TEXT, online TEXT);

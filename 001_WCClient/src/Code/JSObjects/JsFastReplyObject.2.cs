@@ -25,7 +25,7 @@ namespace WCClient.Code.JSObjects
             try
             {
                 FastReplyContext context = new FastReplyContext();
-                context.dlh = this;
+                context.Owner = this;
                 // If no argument is passed, the index throws; the catch below logs it and the page
                 // gets no result.
                 context.data = JsonConvert.DeserializeObject<JObject>(args.Arguments[0].ToString());
@@ -43,7 +43,7 @@ namespace WCClient.Code.JSObjects
                         // BeginInvoke, so this handler returns to the renderer at once. EndInvoke
                         // is never called, so exceptions inside the context method are not seen
                         // here.
-                        new Action(context.dli).BeginInvoke(null, null);
+                        new Action(context.SendReply).BeginInvoke(null, null);
                     }
                 }
             }
@@ -61,12 +61,12 @@ namespace WCClient.Code.JSObjects
             try
             {
                 ReplyIdContext context = new ReplyIdContext();
-                context.dll = this;
+                context.Owner = this;
                 context.data = JsonConvert.DeserializeObject<JObject>(args.Arguments[0].ToString());
                 if (context.data != null && context.data[(string)GetStringResource(30548)] != null)
                 {
-                    context.id = CheckData.Check_Int(context.data[(string)GetStringResource(30548)]);
-                    new Action(context.dlm).BeginInvoke(null, null);
+                    context.ReplyId = CheckData.Check_Int(context.data[(string)GetStringResource(30548)]);
+                    new Action(context.FetchAndDispatch).BeginInvoke(null, null);
                 }
             }
             catch (Exception e)
@@ -83,11 +83,11 @@ namespace WCClient.Code.JSObjects
             try
             {
                 ReplyDataContext context = new ReplyDataContext();
-                context.dlp = this;
+                context.Owner = this;
                 context.data = JsonConvert.DeserializeObject<JObject>(args.Arguments[0].ToString());
                 if (context.data != null)
                 {
-                    new Action(context.dlq).BeginInvoke(null, null);
+                    new Action(context.RunFastReply).BeginInvoke(null, null);
                 }
             }
             catch (Exception e)
@@ -106,12 +106,12 @@ namespace WCClient.Code.JSObjects
                 if (args.Arguments != null && args.Arguments.Length > 0)
                 {
                     ReplyArrayContext context = new ReplyArrayContext();
-                    context.dlt = this;
+                    context.Owner = this;
                     context.data = JsonConvert.DeserializeObject<JObject>(args.Arguments[0].ToString());
                     if (context.data != null && context.data[(string)GetStringResource(30548)] != null)
                     {
-                        context.id = CheckData.Check_Int(context.data[(string)GetStringResource(30548)]);
-                        new Action(context.dlu).BeginInvoke(null, null);
+                        context.ReplyId = CheckData.Check_Int(context.data[(string)GetStringResource(30548)]);
+                        new Action(context.RunAckRequest).BeginInvoke(null, null);
                     }
                 }
             }
@@ -129,14 +129,14 @@ namespace WCClient.Code.JSObjects
             try
             {
                 ReplyCheckContext context = new ReplyCheckContext();
-                context.dlx = this;
+                context.Owner = this;
                 context.data = JsonConvert.DeserializeObject<JObject>(args.Arguments[0].ToString());
                 if (context.data != null
                     && context.data[(string)GetStringResource(143344)] != null
                     && context.data[(string)GetStringResource(95352)] != null
                     && context.data[(string)GetStringResource(24230)] != null)
                 {
-                    new Action(context.dly).BeginInvoke(null, null);
+                    new Action(context.RunReplyRequest).BeginInvoke(null, null);
                 }
             }
             catch (Exception e)
@@ -153,11 +153,11 @@ namespace WCClient.Code.JSObjects
             try
             {
                 ReplyFilterContext context = new ReplyFilterContext();
-                context.dmb = this;
+                context.Owner = this;
                 context.data = JsonConvert.DeserializeObject<JObject>(args.Arguments[0].ToString());
                 if (context.data != null && context.data[(string)GetStringResource(158)] != null)
                 {
-                    new Action(context.dmc).BeginInvoke(null, null);
+                    new Action(context.RunTypeReplyRequest).BeginInvoke(null, null);
                 }
             }
             catch (Exception e)
@@ -173,13 +173,13 @@ namespace WCClient.Code.JSObjects
         private void OnReplyIndexExecute(object sender, CfrV8HandlerExecuteEventArgs args)
         {
             ReplyIndexContext context = new ReplyIndexContext();
-            context.dmf = this;
+            context.Owner = this;
             context.index = 1;
             if (args.Arguments != null && args.Arguments.Length > 0)
             {
                 context.index = args.Arguments[0].IntValue;
             }
-            new Action(context.dmg).BeginInvoke(null, null);
+            new Action(context.FetchReply).BeginInvoke(null, null);
         }
         /// <summary>
         /// Each script runner wraps one value between the same two fixed strings and runs the

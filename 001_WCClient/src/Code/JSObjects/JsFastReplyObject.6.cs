@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using WCClient.Code.Common;
 using WCClient.Code.DS;
-using WCClient.Code.DS.DataImportReplayTableAdapters;
 using Chromium.WebBrowser;
 using Chromium;
 using System.Data.SqlClient;
@@ -31,15 +30,15 @@ namespace WCClient.Code.JSObjects
             {
                 if (success)
                 {
-                    Helpers.Owner.HostForm.Chromium.ExecuteJavascript(GetLiteralText(135962) + GetClientInfo() + GetLiteralText(7358));
-                    Helpers.Owner.HostForm.Chromium.Browser.GetFrame(GetLiteralText(18260)).ExecuteJavaScript(GetLiteralText(433360) + Helpers.kind + GetLiteralText(500));
+                    Helpers.Owner.JG70GJSAbRA.Chromium.ExecuteJavascript(GetLiteralText(135962) + GetClientInfo() + GetLiteralText(7358));
+                    Helpers.Owner.JG70GJSAbRA.Chromium.Browser.GetFrame(GetLiteralText(18260)).ExecuteJavaScript(GetLiteralText(433360) + Helpers.kind + GetLiteralText(500));
                     // Resync comes after both page calls, so the page is updated before the reply
                     // data changes.
                     SynchCommonData.SynchReply();
                 }
                 else
                 {
-                    Helpers.Owner.HostForm.Chromium.ExecuteJavascript(GetLiteralText(40680) + GetServiceValue() + GetLiteralText(7358));
+                    Helpers.Owner.JG70GJSAbRA.Chromium.ExecuteJavascript(GetLiteralText(40680) + GetServiceValue() + GetLiteralText(7358));
                 }
             }
 
@@ -101,14 +100,14 @@ namespace WCClient.Code.JSObjects
                         {
                             scope.success = true;
                             // The reply is recorded locally only after the server accepts it.
-                            Owner.SaveReply(id, title, content);
+                            Owner.UpdateReplyItem(id, title, content);
                         }
                     }
                     // BeginInvoke needs a live window handle. Without one, the page is never told
                     // the outcome.
-                    if (Owner.HostForm.IsHandleCreated && !Owner.HostForm.IsDisposed)
+                    if (Owner.JG70GJSAbRA.IsHandleCreated && !Owner.JG70GJSAbRA.IsDisposed)
                     {
-                        Owner.HostForm.BeginInvoke(new Action(scope.SendReply));
+                        Owner.JG70GJSAbRA.BeginInvoke(new Action(scope.SendReply));
                     }
                 }
                 catch (Exception ex)

@@ -8,7 +8,6 @@ using Chromium.WebBrowser;
 using System.Runtime.CompilerServices;
 using WCClient.Code.Models;
 using WCClient.Code.Log4Net;
-using WCClient.Code.BLL;
 using WCClient.Forms;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
@@ -29,7 +28,7 @@ namespace WCClient.Code.JSObjects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal JsFastReplyObject(frmSetting frm)
         {
-            this.settingForm = frm;
+            this.JG70GJSAbRA = frm;
             this.AddFunction(GetStringResource(110240)).Execute += OnReplyIndexExecute;
             this.AddFunction(GetStringResource(141788)).Execute += OnReplyFilterExecute;
             this.AddFunction(GetStringResource(142806)).Execute += OnReplyArrayExecute;
@@ -89,7 +88,7 @@ namespace WCClient.Code.JSObjects
             // dialog opens.
             if (currentReply == null)
             {
-                ExecuteJavascript2(GetChromiumBrowser(settingForm), GetStringResource(40680) + GetAppContext() + GetStringResource(7358));
+                ExecuteJavascript2(GetChromiumBrowser(JG70GJSAbRA), (string)GetStringResource(40680) + GetAppContext() + GetStringResource(7358));
                 return;
             }
             JObject xReq = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
@@ -100,7 +99,7 @@ namespace WCClient.Code.JSObjects
                 state.kind = Convert.ToInt32(xReq["kind"]);
                 SaveFileDialog saveFileDialog = new SaveFileDialog();
                 SetFileDialogFilter(saveFileDialog, GetDialogHelper());
-                saveFileDialog.FileName = GetSettingValue() + GetStringResource(35810);
+                saveFileDialog.FileName = (string)GetSettingValue() + GetStringResource(35810);
                 // Cancelling the dialog ends the export quietly. The file is written in the
                 // background only after OK.
                 if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)

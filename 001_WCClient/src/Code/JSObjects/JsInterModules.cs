@@ -4,16 +4,9 @@ using WCClient.Forms;
 namespace WCClient.Code.JSObjects
 {
     // Interactive-centre modules frmInteractive creates whose repo copies cannot compile
-    // (JsInterRedObject*.cs, JsInterFormObject*.cs: handlers, host members and helper classes no file holds).
+    // (JsInterFormObject*.cs: no copy has a constructor or registers a function; helper classes no file holds).
     // Written from that caller only, as the settings modules in JsSettingModules.cs: the page gets the
     // object and no functions.
-    public class JsInterRedObject : JSObject
-    {
-        internal JsInterRedObject(frmInteractive frm)
-        {
-        }
-    }
-
     public class JsInterFormObject : JSObject
     {
         internal JsInterFormObject(frmInteractive frm)

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Chromium.WebBrowser;
 using Chromium.Remote;
+using WCClient.Code.Common;
 
 namespace WCClient.Code.JSObjects
 {
@@ -248,8 +249,8 @@ namespace WCClient.Code.JSObjects
                 data.Add("role", role == null ? "" : role.From().CheckString());
                 // Trim is called on these two settings. If either one is null, the exception skips
                 // the whole push and only a log entry is written.
-                data.Add("accountPermission", Config.AccountPermission.Trim());
-                data.Add("iPlatformModule", Config.IPlatformModule.Trim());
+                data.Add("accountPermission", Config.AccountPermission.ToString().Trim());
+                data.Add("iPlatformModule", Config.IPlatformModule.ToString().Trim());
                 data.Add("IPlatformHost", Config.IPlatformHost);
                 var operatorList = OperatorCacheManager.GetOperators();
                 // When no operators are cached, this key is still sent, with a JSON null value.

@@ -265,7 +265,7 @@ namespace WCClient.Code.JSObjects
                     context.ofd = new OpenFileDialog();
                     // The dialog filter comes from shared state, so the selectable file types are
                     // whatever that value holds when the dialog opens.
-                    context.ofd.Filter = GetSharedContextValue();
+                    context.ofd.Filter = (string)GetSharedContextValue();
 
                     if (context.ofd.ShowDialog() != DialogResult.OK)
                     {

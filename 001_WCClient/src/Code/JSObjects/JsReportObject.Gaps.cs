@@ -42,9 +42,9 @@ namespace WCClient.Code.JSObjects
 
         // .6: its filter goes through the page-list rule of the constructor file
         private string PrepareCondition(string where) { return ResolvePageList(where); }
-        // .6: one-row source and channel queries; their only copy (HistoryData.8 GetSourceStatistics) cannot compile
-        // (StatisticsItem lacks AllEP/UsedEP/TopZone/TotalOnlineTime) and no copy holds a one-row channel query
-        private static object GetSourceStatistics2(WCClient.Code.Data.HistoryData data, DateTime begin, DateTime end, string where) { NoBody("GetSourceStatistics", where); return null; }
+        // .6: one-row source and channel queries; the source row is HistoryData.8 GetSourceStatistics,
+        // no copy holds a one-row channel query
+        private static object GetSourceStatistics2(WCClient.Code.Data.HistoryData data, DateTime begin, DateTime end, string where) { return data.GetSourceStatistics(begin, end, where); }
         private static object GetChannelStatisticsData(WCClient.Code.Data.HistoryData data, DateTime begin, DateTime end, string where) { NoBody("GetChannelStatisticsData", where); return null; }
 
         // ---- field accessors .6 calls

@@ -3,7 +3,7 @@ namespace WCClient.Code.Models
     /// <summary>
     /// 统计数字（访问、对话、评价等）
     /// </summary>
-    public class StatisticsItem
+    public partial class StatisticsItem
     {
         public int visitcount { get; set; }
         public int chatcount { get; set; }

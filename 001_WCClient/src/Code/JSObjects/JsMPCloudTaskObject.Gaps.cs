@@ -1,0 +1,79 @@
+// Members of JsMPCloudTaskObject that its built copies (.cs, .2, .3, .4) call and no copy declares, written from their callers.
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using WCClient.Code.Common;
+using WCClient.Forms;
+
+namespace WCClient.Code.JSObjects
+{
+    /// <summary>
+    /// The host window (the constructor sets frmmp; .2 calls it hostForm, .3 formium, .4 form), the per-call contexts the
+    /// handlers fill and start, and two hidden texts. A context whose work no copy holds only logs that.
+    /// </summary>
+    public partial class JsMPCloudTaskObject
+    {
+        private frmCloudTask frmmp;
+        private frmCloudTask hostForm { get { return frmmp; } }
+        private frmCloudTask formium { get { return frmmp; } }
+        private frmCloudTask form { get { return frmmp; } }
+
+        // .2 ShareMaterialWithForm: the material key goes where .3 sets it (SetShareMaterialAppId, as SetTemplateAppId for the template)
+        internal static void SetMaterialKey(object form, object value) { SetShareMaterialAppId(form, value); }
+
+        private static void NoBody(string what, JToken data)
+        {
+            LogHelper.Log("JsMPCloudTaskObject." + what + " data=" + (data == null ? "" : data.ToString(Formatting.None)) + ": no copy holds its body");
+        }
+
+        // .3's file filter and size tip are hidden texts the shared DialogProvider does not list: each answers a placeholder
+        private static class DialogProvider
+        {
+            internal static class AccountService
+            {
+                internal static object GetSharedContextValue() { return "#GetSharedContextValue"; }
+                internal static object GetSharedState() { return "#GetSharedState"; }
+            }
+        }
+
+        private class DataContext
+        {
+            public JsMPCloudTaskObject owner;
+            public JObject data;
+            internal void Run() { NoBody(GetType().Name + ".Run", data); }
+        }
+        private sealed class TaskDataContext : DataContext { }
+        private sealed class DataRequestContext : DataContext { }
+        private sealed class ProgressContext : DataContext { }
+        private sealed class ValidationContext : DataContext { }
+        private sealed class SaveRequestContext : DataContext { }
+        private sealed class RefreshContext : DataContext { }
+        private sealed class SelectionContext : DataContext { }
+        private sealed class ConfirmContext : DataContext { }
+        private sealed class LoadTaskContext : DataContext { }
+        private sealed class SaveRecordContext : DataContext { }
+        private sealed class DeleteRecordContext : DataContext { }
+        private sealed class UpdateRecordContext : DataContext { }
+        private sealed class SyncRecordContext : DataContext { }
+        private sealed class TemplateLoadContext : DataContext { public frmMPTemplate frmmp; }
+        private sealed class ShareMaterialContext : DataContext { public frmMPShareMaterial frmmp; }
+
+        // .2 ImportMaterialFile: its work stands in .4 as UploadState.Upload (the same data, dialog and file under other names)
+        private sealed class ImportFileContext
+        {
+            public JsMPCloudTaskObject owner;
+            public JObject data;
+            public OpenFileDialog ofd;
+            public string filename;
+            internal void Run() { new UploadState { Owner = owner, data = data, FileDialog = ofd, filename = filename }.Upload(); }
+        }
+
+        // .3 RequestWeChatToken: the reply it hands back to the page
+        private sealed class TaskContext
+        {
+            public JsMPCloudTaskObject owner;
+            public JObject jobj;
+            internal void ApplyResult() { NoBody("TaskContext.ApplyResult", jobj); }
+        }
+    }
+}
