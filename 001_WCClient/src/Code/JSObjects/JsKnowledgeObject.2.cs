@@ -21,7 +21,7 @@ namespace WCClient.Code.JSObjects
                     // and the catch below reports it instead of letting it reach the browser.
                     long StudyID = Convert.ToInt64(e.Arguments[0].StringValue);
                     //获得章节信息
-                    KnowledageStudyItem item = GetKnowledgeStudyItem(StudyID);
+                    KnowledageStudyItem item = FindStudy(StudyID);
                     if (item == null)
                     {
                         return;
@@ -37,9 +37,9 @@ namespace WCClient.Code.JSObjects
                     data.Add("studyid", StudyID);
                     frm.JData = data;
 
-                    // The dialog is modal to ownerForm, so the page stays blocked until the user
+                    // The dialog is modal to settingsForm, so the page stays blocked until the user
                     // closes it. Only OK leads to a save, a page refresh and a cache rebuild.
-                    if (frm.ShowDialog(ownerForm) == DialogResult.OK)
+                    if (frm.ShowDialog(settingsForm) == DialogResult.OK)
                     {
                         JObject jObject = frm.JResult;
                         // An OK result can still come back without a result object; in that case
@@ -54,8 +54,8 @@ namespace WCClient.Code.JSObjects
                         // The reload call goes to the frame named "main", while the summary
                         // refresh runs in the top frame. The study ID is a long, so it is
                         // concatenated as a bare numeric literal.
-                        ownerForm.Chromium.Browser.GetFrame("main").ExecuteJavascript("ReloadData(" + StudyID + ")");
-                        ownerForm.Chromium.ExecuteJavascript("RefreshSummary(" + GetStudySummary() + ")");
+                        settingsForm.Chromium.Browser.GetFrame("main").ExecuteJavascript("ReloadData(" + StudyID + ")");
+                        settingsForm.Chromium.ExecuteJavascript("RefreshSummary(" + GetStudySummary() + ")");
                         // The cache is rebuilt only after the save and both page refreshes have
                         // been issued.
                         RefreshKnowledgeCache();
@@ -75,7 +75,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     DeleteRequest request = new DeleteRequest();
-                    request.owner = this;
+                    request.Owner = this;
                     request.ids = e.Arguments[0].StringValue;
                     // An empty ID list is ignored before the user is asked, so no confirmation box
                     // appears for nothing.
@@ -84,9 +84,9 @@ namespace WCClient.Code.JSObjects
                         return;
                     }
 
-                    // The confirmation is modal to ownerForm. Any result other than OK cancels the
+                    // The confirmation is modal to settingsForm. Any result other than OK cancels the
                     // operation without deleting anything.
-                    if (new frmConfirmBox("确认", "不可恢复，确认放弃？", 180, 400).ShowDialog(ownerForm) != DialogResult.OK)
+                    if (new frmConfirmBox("确认", "不可恢复，确认放弃？", 180, 400).ShowDialog(settingsForm) != DialogResult.OK)
                     {
                         return;
                     }
@@ -95,7 +95,7 @@ namespace WCClient.Code.JSObjects
                     // the handler returns to the browser at once. No EndInvoke is called, so an
                     // exception thrown inside Execute is not reported here; this catch only covers
                     // the setup.
-                    new Action(request.Execute).BeginInvoke(null, null);
+                    new Action(request.FetchKnowledge).BeginInvoke(null, null);
                 }
             }
             catch (Exception ex)
@@ -109,7 +109,7 @@ namespace WCClient.Code.JSObjects
             try
             {
                 SaveFileRequest request = new SaveFileRequest();
-                request.owner = this;
+                request.Owner = this;
                 SaveFileDialog sfd = new SaveFileDialog();
                 sfd.InitialDirectory = Application.StartupPath;
                 sfd.FileName = GetExportFileName() + ".xml";
@@ -136,7 +136,7 @@ namespace WCClient.Code.JSObjects
             try
             {
                 OpenFileRequest request = new OpenFileRequest();
-                request.owner = this;
+                request.Owner = this;
                 OpenFileDialog ofd = new OpenFileDialog();
                 ofd.InitialDirectory = Application.StartupPath;
                 if (ofd.ShowDialog() != DialogResult.OK)
@@ -147,7 +147,7 @@ namespace WCClient.Code.JSObjects
                 request.filename = ofd.FileName;
                 // The import is started only after a file has been chosen; cancelling the dialog
                 // leaves nothing running.
-                new Action(request.Execute).BeginInvoke(null, null);
+                new Action(request.ImportKnowledgeData).BeginInvoke(null, null);
             }
             catch (Exception ex)
             {
@@ -162,19 +162,19 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     ConfirmRemoveRequest request = new ConfirmRemoveRequest();
-                    request.owner = this;
+                    request.Owner = this;
                     request.ids = e.Arguments[0].StringValue;
                     if (string.IsNullOrEmpty(request.ids))
                     {
                         return;
                     }
 
-                    if (new frmConfirmBox("确认", "不可恢复，确认放弃？", 180, 400).ShowDialog(ownerForm) != DialogResult.OK)
+                    if (new frmConfirmBox("确认", "不可恢复，确认放弃？", 180, 400).ShowDialog(settingsForm) != DialogResult.OK)
                     {
                         return;
                     }
 
-                    new Action(request.Execute).BeginInvoke(null, null);
+                    new Action(request.FetchKnowledge).BeginInvoke(null, null);
                 }
             }
             catch (Exception ex)
@@ -190,16 +190,16 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     LookupRequest request = new LookupRequest();
-                    request.owner = this;
-                    request.id = Convert.ToInt32(e.Arguments[0].StringValue);
+                    request.Owner = this;
+                    request.RequestId = Convert.ToInt32(e.Arguments[0].StringValue);
                     // Zero is treated as "no item", and non-numeric input throws into the catch,
                     // so no lookup is started for either.
-                    if (request.id == 0)
+                    if (request.RequestId == 0)
                     {
                         return;
                     }
 
-                    new Action(request.Execute).BeginInvoke(null, null);
+                    new Action(request.FetchData).BeginInvoke(null, null);
                 }
             }
             catch (Exception ex)
@@ -224,7 +224,7 @@ namespace WCClient.Code.JSObjects
 
                     // Same rule as the deletions: this action starts only after explicit
                     // confirmation.
-                    if (new frmConfirmBox("确认", "不可恢复，确认放弃？", 180, 400).ShowDialog(ownerForm) != DialogResult.OK)
+                    if (new frmConfirmBox("确认", "不可恢复，确认放弃？", 180, 400).ShowDialog(settingsForm) != DialogResult.OK)
                     {
                         return;
                     }
@@ -266,7 +266,7 @@ namespace WCClient.Code.JSObjects
                 // question. Cloning keeps the dialog's edits off the cached item until OK.
                 frm.JData = (JObject)Utils.Clone(question);
                 frm.JData.Add("typelist", knowledgeTypeItems == null ? null : WCUtils.GetJson(knowledgeTypeItems));
-                if (frm.ShowDialog(ownerForm) == DialogResult.OK)
+                if (frm.ShowDialog(settingsForm) == DialogResult.OK)
                 {
                     JObject jObject = frm.JResult;
                     if (jObject == null)
@@ -277,8 +277,8 @@ namespace WCClient.Code.JSObjects
                     SaveQuestion(JsonConvert.DeserializeObject<KnowledgeQuestionItem>(jObject.ToString()));
                     // The saved JSON is passed unindented, so the whole object literal stays on
                     // one line inside the call.
-                    ownerForm.Chromium.Browser.GetFrame("main").ExecuteJavascript("UpdateQuestion(" + jObject.ToString(Formatting.None) + ");");
-                    ownerForm.Chromium.ExecuteJavascript("RefreshSummary(" + GetQuestionSummary() + ")");
+                    settingsForm.Chromium.Browser.GetFrame("main").ExecuteJavascript("UpdateQuestion(" + jObject.ToString(Formatting.None) + ");");
+                    settingsForm.Chromium.ExecuteJavascript("RefreshSummary(" + GetQuestionSummary() + ")");
                     RefreshKnowledgeCache();
                 }
             }

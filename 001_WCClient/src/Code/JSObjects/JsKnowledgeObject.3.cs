@@ -25,14 +25,14 @@ namespace WCClient.Code.JSObjects
                 obj.Add(ProtocolKey.JData, knowledgeTypeItems == null ? null : JToken.FromObject(knowledgeTypeItems));
                 obj.Add(ProtocolKey.Result, 0);
                 frmaqw.JData = obj;
-                editResult = frmaqw.ShowDialog(hostForm) == System.Windows.Forms.DialogResult.OK;
+                editResult = frmaqw.ShowDialog(settingsForm) == System.Windows.Forms.DialogResult.OK;
                 if (!editResult) return;
                 JResult = frmaqw.JResult;
                 if (JResult == null) return;
                 question = Newtonsoft.Json.JsonConvert.DeserializeObject<KnowledgeQuestionItem>(JResult.ToString());
                 SaveQuestion(question);
-                hostForm.WebBrowser.Browser.GetFrame("main").ExecuteJavaScript(string.Format("{0}({1});", JResult.ToString(Newtonsoft.Json.Formatting.None), ""), string.Empty, 0);
-                hostForm.WebBrowser.ExecuteJavascript(string.Format("{0}({1});", GetQuestionListData(), ""));
+                settingsForm.Chromium.Browser.GetFrame("main").ExecuteJavaScript(string.Format("{0}({1});", JResult.ToString(Newtonsoft.Json.Formatting.None), ""), string.Empty, 0);
+                settingsForm.Chromium.ExecuteJavascript(string.Format("{0}({1});", GetQuestionListData(), ""));
                 RefreshQuestionList();
             }
             catch (Exception ex) { ProgramMemory.Logger.Error("WorkForm.ExecuteMacro Exception: " + ex.ToString()); }
@@ -47,7 +47,7 @@ namespace WCClient.Code.JSObjects
                     int id = Convert.ToInt32(Static.JsonConvertHelp.ToInteger(((object[])e.Arguments)[0]));
                     if (id == 0) return;
                     var frmas = new WCClient.Forms.frmConfirmBox(GetDeleteConfirmMessage(), GetDeleteConfirmTitle(), 180, 400);
-                    if (frmas.ShowDialog(hostForm) != System.Windows.Forms.DialogResult.OK) return;
+                    if (frmas.ShowDialog(settingsForm) != System.Windows.Forms.DialogResult.OK) return;
                     Helpers.PageHelper.RunActionInvokeRequired(() =>
                     {
                         WCClient.Repository.KnowledgeRepository repository = new WCClient.Repository.KnowledgeRepository();
@@ -71,7 +71,7 @@ namespace WCClient.Code.JSObjects
 
                 frm = new WCClient.Forms.frmEditForm(string.Concat(GetEditFormName(), PageHelper.GetValueEx(editData, ProtocolKey.Id).ToString()), ProtocolKey.Org, 210, 450);
                 frm.JSource = editData;
-                editResult = frm.ShowDialog(hostForm) == System.Windows.Forms.DialogResult.OK;
+                editResult = frm.ShowDialog(settingsForm) == System.Windows.Forms.DialogResult.OK;
                 if (!editResult) return;
                 var JResult = frm.JResult;
 
@@ -90,7 +90,7 @@ namespace WCClient.Code.JSObjects
             {
                 bool editResult;
                 WCClient.Forms.frmEditForm frm = new WCClient.Forms.frmEditForm(GetNewEditFormName(), ProtocolKey.Org, 210, 450);
-                editResult = frm.ShowDialog(hostForm) == System.Windows.Forms.DialogResult.OK;
+                editResult = frm.ShowDialog(settingsForm) == System.Windows.Forms.DialogResult.OK;
                 if (!editResult) return;
                 var JResult = frm.JResult;
                 if (JResult == null) return;
@@ -148,7 +148,7 @@ namespace WCClient.Code.JSObjects
                               num = "问题",
                               time = p.CreateDate.ToString("yyyy-MM-dd"),
                               subtime = p.CreateDate.ToString("yyyy-MM-dd HH:mm"),
-                              type = p.QuestionTypes == WCApiCloud.QuestionType.图文问题 ? 0 : p.QuestionTypes == WCApiCloud.QuestionType.语音问题 ? 1 : p.QuestionTypes == WCApiCloud.QuestionType.视频问题 ? 2 : 3,
+                              type = p.QuestionTypes == ProgramMemory.WCApiCloud.QuestionType.图文问题 ? 0 : p.QuestionTypes == ProgramMemory.WCApiCloud.QuestionType.语音问题 ? 1 : p.QuestionTypes == ProgramMemory.WCApiCloud.QuestionType.视频问题 ? 2 : 3,
                               distype = p.Answer.Answered ? 1 : 0,
 
                               i = (p.Image != null && p.Image.Count() > 0) ? p.Image.First().MaterialAttachmentPath : "",
@@ -162,7 +162,7 @@ namespace WCClient.Code.JSObjects
                               idelete = (p.QuestionClassAttrGUID == "5001" ? 0 : 1)
                           }).ToList();
                         NewQuestionClassAttr();
-                        WebBrowser.GetMainFrame().ExecuteJavaScript(string.Format("{0}(JSON.parse({1}),{2});", "QuestionList", Newtonsoft.Json.JsonConvert.SerializeObject(item), Helpers.PageHelper.GetUrlParam("Callback")), string.Empty, 0);
+                        settingsForm.Chromium.Browser.GetMainFrame().ExecuteJavaScript(string.Format("{0}(JSON.parse({1}),{2});", "QuestionList", Newtonsoft.Json.JsonConvert.SerializeObject(item), Helpers.PageHelper.GetUrlParam("Callback")), string.Empty, 0);
                     }, null, null);
                 }
             }
@@ -209,7 +209,7 @@ namespace WCClient.Code.JSObjects
                               name = p.QuestionClassAttrGUID,
                               time = p.CreateDate.ToString("yyyy-MM-dd"),
                               subtime = p.CreateDate.ToString("yyyy-MM-dd HH:mm"),
-                              type = p.QuestionTypes == WCApiCloud.QuestionType.图文问题 ? 0 : p.QuestionTypes == WCApiCloud.QuestionType.语音问题 ? 1 : p.QuestionTypes == WCApiCloud.QuestionType.视频问题 ? 2 : 3,
+                              type = p.QuestionTypes == ProgramMemory.WCApiCloud.QuestionType.图文问题 ? 0 : p.QuestionTypes == ProgramMemory.WCApiCloud.QuestionType.语音问题 ? 1 : p.QuestionTypes == ProgramMemory.WCApiCloud.QuestionType.视频问题 ? 2 : 3,
                               distype = p.Answer.Answered ? 1 : 0,
                               i = (p.Image != null && p.Image.Count() > 0) ? p.Image.First().MaterialAttachmentPath : "",
 
@@ -224,7 +224,7 @@ namespace WCClient.Code.JSObjects
                               idelete = p.QuestionClassAttrGUID == "5001" ? 0 : 1
                           });
                         if (loadtype == 1)
-                            WebBrowser.GetMainFrame().ExecuteJavaScript(string.Format("{0}(JSON.parse({1}),{2});", "QuestionList", Newtonsoft.Json.JsonConvert.SerializeObject(
+                            settingsForm.Chromium.Browser.GetMainFrame().ExecuteJavaScript(string.Format("{0}(JSON.parse({1}),{2});", "QuestionList", Newtonsoft.Json.JsonConvert.SerializeObject(
                         item), Helpers.PageHelper.GetUrlParam("Callback")), string.Empty, 0);
                     }, null, null);
                 }
@@ -279,7 +279,7 @@ namespace WCClient.Code.JSObjects
                             (string)Static.JsonConvertHelp.ToString(PageHelper.GetValueEx(data, ProtocolKey.Keyword)),
                             pagesize, currpage, 0, 0);
                         recordcount = list.TotalRecords;
-                        WebBrowser.GetMainFrame().ExecuteJavaScript(string.Format("{0}(JSON.parse({1}),{2});", "QuestionList", Newtonsoft.Json.JsonConvert.SerializeObject(list.Items), Helpers.PageHelper.GetUrlParam("Callback")), string.Empty, 0);
+                        settingsForm.Chromium.Browser.GetMainFrame().ExecuteJavaScript(string.Format("{0}(JSON.parse({1}),{2});", "QuestionList", Newtonsoft.Json.JsonConvert.SerializeObject(list.Items), Helpers.PageHelper.GetUrlParam("Callback")), string.Empty, 0);
                     }, null, null);
                 }
             }
@@ -288,17 +288,17 @@ namespace WCClient.Code.JSObjects
 
         void ExecuteMainFrameScriptOne()
         {
-            hostForm.WebBrowser.ExecuteJavascript(string.Format("{0}({1});", GetKnowledgeTypeData(), ""));
+            settingsForm.Chromium.ExecuteJavascript(string.Format("{0}({1});", GetKnowledgeTypeData(), ""));
         }
 
         void ExecuteMainFrameScriptTwo()
         {
-            hostForm.WebBrowser.ExecuteJavascript(string.Format("{0}({1});", GetQuestionAttrData(), ""));
+            settingsForm.Chromium.ExecuteJavascript(string.Format("{0}({1});", GetQuestionAttrData(), ""));
         }
 
         void ExecuteMainFrameScriptThree()
         {
-            hostForm.WebBrowser.ExecuteJavascript(string.Format("{0}({1});", GetQuestionAttrData(), ""));
+            settingsForm.Chromium.ExecuteJavascript(string.Format("{0}({1});", GetQuestionAttrData(), ""));
         }
     }
 }

@@ -6,11 +6,9 @@ using WCClient.Code.Common;
 using Chromium.Remote;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using WCClient.Code.Views;
 using WCClient.Code.Models;
 using Newtonsoft.Json.Linq;
 using System.Web;
-using WCClient.Code.Controls;
 
 namespace WCClient.Code.JSObjects
 {

@@ -4,11 +4,6 @@ using System.Web;// 提供对 Cookie、 Intrinsics.HttpUtility等的访问功能
 using System.Windows.Forms;
 using Chromium.WebBrowser;
 using WCClient.Code.Common;
-using WCClient.Code.Common.JSCommon;
-using WCClient.Code.Functions;
-using WCClient.Code.Functions.FuncCommon;
-using WCClient.Code.Functions.ShareData;
-using BrowserDllNamespace.CfrV8Func;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;

@@ -5,12 +5,9 @@ using System.Windows.Forms;
 using WCClient.Properties;
 using Chromium.Event;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Robot;
 using System.Collections.Generic;
 using System.Data;
-using WCClient.Code.BLL;
 using Newtonsoft.Json;
-using WCClient.Code.Module;
 
 namespace WCClient.Code.JSObjects
 {

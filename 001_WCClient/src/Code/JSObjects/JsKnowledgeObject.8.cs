@@ -6,7 +6,6 @@ using WCClient.Code.Common;
 using Newtonsoft.Json;
 using Net.HtmlUI;
 using System.Windows.Forms;
-using WCClient.Code.Module;
 using Chromium;
 
 namespace WCClient.Code.JSObjects

@@ -39,7 +39,7 @@ namespace WCClient.Code.JSObjects
             {
                 foreach (KnowledgeQuestionItem item in this.QuestionItems)
                 {
-                    if (item.GetId() == id)
+                    if (item.id == id)
                     {
                         return item;
                     }
@@ -60,7 +60,7 @@ namespace WCClient.Code.JSObjects
                 // so every entry with this id is removed.
                 for (int i = this.QuestionItems.Count - 1; i >= 0; i--)
                 {
-                    if (this.QuestionItems[i].GetId() == id)
+                    if (this.QuestionItems[i].id == id)
                     {
                         this.QuestionItems.RemoveAt(i);
                     }
@@ -79,7 +79,7 @@ namespace WCClient.Code.JSObjects
                 // nothing happens while the list is null.
                 for (int i = 0; i < this.QuestionItems.Count; i++)
                 {
-                    if (this.QuestionItems[i].GetId() == quest.GetId())
+                    if (this.QuestionItems[i].id == quest.id)
                     {
                         this.QuestionItems[i] = quest;
                     }
@@ -108,7 +108,7 @@ namespace WCClient.Code.JSObjects
             {
                 for (int i = this.knowledgeTypeItems.Count - 1; i >= 0; i--)
                 {
-                    if (this.knowledgeTypeItems[i].Id == id)
+                    if (this.knowledgeTypeItems[i].id == id)
                     {
                         this.knowledgeTypeItems.RemoveAt(i);
                     }
@@ -127,9 +127,9 @@ namespace WCClient.Code.JSObjects
                 // kept.
                 for (int i = 0; i < this.knowledgeTypeItems.Count; i++)
                 {
-                    if (this.knowledgeTypeItems[i].Id == id)
+                    if (this.knowledgeTypeItems[i].id == id)
                     {
-                        this.knowledgeTypeItems[i].Type = type;
+                        this.knowledgeTypeItems[i].name = type;
                     }
                 }
             }

@@ -144,14 +144,4 @@ namespace WCClient.Code.JSObjects
         {
         }
     }
-
-    // Modules whose own copies in this folder cannot compile (their registered handlers and nested
-    // classes stand in no file; README, Not built): the settings window still creates them, so each
-    // is the object made with that window, without functions.
-    public class JsKnowledgeObject : JSObject
-    {
-        internal JsKnowledgeObject(frmSetting frm)
-        {
-        }
-    }
 }
