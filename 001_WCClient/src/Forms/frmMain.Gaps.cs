@@ -555,8 +555,8 @@ namespace WCClient.Forms
             public string filename;
             public FileInfo fi;
 
-            // Unreached: SendImage (frmMain.6) looks the session up by the key "session.<id>.json", which the
-            // session cache (a DataTable filter) never matches, so it stops at NoSession; the send path is in no file.
+            // SendImage (frmMain.6) runs its checks and hands over here; the send path is in no file
+            // (frmMain.19.7's ImageSendState is another shape, uploading a batch to a hidden path).
             internal void Send()
             {
             }
@@ -571,7 +571,7 @@ namespace WCClient.Forms
             public bool isimage;
             public FileInfo fi;
 
-            // Unreached: as ImageSendState (SendFile's session key "session.<id>.json").
+            // SendFile (frmMain.6) hands over here after its size limits; as ImageSendState, the send path is in no file.
             internal void Send()
             {
             }
