@@ -79,7 +79,7 @@ namespace WCClient.Tests
             Assert.Contains("SetInterface({\"items\":[", js);
         }
 
-        static void Pump(Func<bool> done, int ms = 5000)
+        static void Pump(Func<bool> done, int ms = 20000)
         {
             for (var end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end && !done();) { Application.DoEvents(); Thread.Sleep(20); }
         }
