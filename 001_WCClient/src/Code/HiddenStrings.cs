@@ -129,6 +129,8 @@ namespace AppContextProvider
         public static string GetCachedSetting() { return "#GetCachedSetting"; }
         public static string GetCachedState() { return "#GetCachedState"; }
         public static string GetCommonDataRecord() { return "#GetCommonDataRecord"; }
+        public static string GetCommonDataValue() { return "#GetCommonDataValue"; }
+        public static string GetDataSnapshot() { return "#GetDataSnapshot"; }
         public static string GetConfirmMessage() { return "#GetConfirmMessage"; }
         public static string GetCurrentValue() { return "#GetCurrentValue"; }
         public static string GetDefaultConfig() { return "#GetDefaultConfig"; }
@@ -282,3 +284,14 @@ namespace WCClient.Code
     }
 }
 
+namespace ModuleRegistry
+{
+    public static class ModuleLocator
+    {
+        public static string GetSessionId() { return "#GetSessionId"; }
+        public static string GetSessionToken() { return "#GetSessionToken"; }
+        public static string GetUserName() { return "#GetUserName"; }
+        public static string HFZi64sC61() { return "#HFZi64sC61"; }
+        public static string MxyiT3bO6y() { return "#MxyiT3bO6y"; }
+    }
+}

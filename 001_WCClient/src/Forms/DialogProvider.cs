@@ -36,5 +36,7 @@ internal static class DialogProvider
         internal static object GetGlobalState() { return "#GetGlobalState"; }
         internal static object GetServiceHost() { return "#GetServiceHost"; }
         internal static object GetAppCache() { return "#GetAppCache"; }
+        internal static object GetSharedContextValue() { return "#GetSharedContextValue"; }
+        internal static object GetSharedState() { return "#GetSharedState"; }
     }
 }

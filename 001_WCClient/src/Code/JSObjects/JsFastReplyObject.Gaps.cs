@@ -192,9 +192,8 @@ namespace WCClient.Code.JSObjects
             private static int CompareStrings(string a, string b) { return string.Compare(a, b); }
             private static void RequestSyncReply() { SynchCommonData.SynchReply(); }
             private static object GetCommonDataRecord() { return global::AppContextProvider.RuntimeHelper.GetCommonDataRecord(); }
-            // hidden texts: placeholders made from the names
-            private static string GetDataSnapshot() { return "#GetDataSnapshot"; }
-            private static object GetCommonDataValue() { return "#GetCommonDataValue"; }
+            private static string GetDataSnapshot() { return global::AppContextProvider.RuntimeHelper.GetDataSnapshot(); }
+            private static object GetCommonDataValue() { return global::AppContextProvider.RuntimeHelper.GetCommonDataValue(); }
         }
     }
 }

@@ -9,7 +9,7 @@ namespace WCClient.Code.JSObjects
 {
     /// <summary>
     /// The host window (the constructor sets frmmp; .2 calls it hostForm, .3 formium, .4 form), the per-call contexts the
-    /// handlers fill and start, and two hidden texts. A context whose work no copy holds only logs that.
+    /// handlers fill and start. A context whose work no copy holds only logs that.
     /// </summary>
     public partial class JsMPCloudTaskObject
     {
@@ -24,16 +24,6 @@ namespace WCClient.Code.JSObjects
         private static void NoBody(string what, JToken data)
         {
             LogHelper.Log("JsMPCloudTaskObject." + what + " data=" + (data == null ? "" : data.ToString(Formatting.None)) + ": no copy holds its body");
-        }
-
-        // .3's file filter and size tip are hidden texts the shared DialogProvider does not list: each answers a placeholder
-        private static class DialogProvider
-        {
-            internal static class AccountService
-            {
-                internal static object GetSharedContextValue() { return "#GetSharedContextValue"; }
-                internal static object GetSharedState() { return "#GetSharedState"; }
-            }
         }
 
         private class DataContext
