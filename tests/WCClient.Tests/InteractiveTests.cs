@@ -10,7 +10,7 @@ using Xunit;
 namespace WCClient.Tests
 {
     // Interactive centre (job 16): frmInteractive's red-packet module ("XRSMode") registers JsInterRedObject as
-    // "JsInterHome"; the page's calls are driven through the page stand-in on the real (not shown) window.
+    // "JsInterHome"; the page's calls are driven through the page stand-in on the real window.
     [Collection("Config")]
     public class InteractiveTests
     {
@@ -28,8 +28,9 @@ namespace WCClient.Tests
             return sw.ToString();
         }
 
-        // 16. The red-packet page opens its single form, members form and statistics with the campaign it posts,
-        // and gets the operator's settings
+        // 16. The window opens with its Load (the system-menu entry); the home page loads the red-packet module,
+        // which opens its single form, members form and statistics with the campaign it posts, and gets the
+        // operator's settings
         [Fact]
         public void RedPacket_PageCalls_OpenItsFormsAndGetTheSettings()
         {
@@ -37,7 +38,8 @@ namespace WCClient.Tests
             Config.OperatorName = "客服一";
             using (var frm = new frmInteractive())
             {
-                frm.LoadModule("XRSMode");
+                frm.Show();
+                Run(frm, null, "JsInterHome.load_module_callback [\"XRSMode\"]");
                 // Each handler hands the page call to the thread pool, so each is waited for on its own.
                 var js = Run(frm, "RedFormSingleOpen(", "JsInterHome.jsredpage_FirstRequest [{\"id\":7,\"title\":\"新年红包\"}]");
                 Assert.Contains("js> RedFormSingleOpen({\"id\":7,\"title\":\"新年红包\"});", js);
