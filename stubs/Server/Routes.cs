@@ -80,6 +80,10 @@ namespace Server
             ["/#/#"] = ActStore,                    // frmSCRM.2 WeChatHttpRequest ServerURL/{accountid}/{ticks}
             ["/mp/answer.ashx"] = ActStore,         // frmInteractive WeChat_Token_HttpRequest (MPHost + Config.MPPath)
             ["/iplatform/*"] = ActStore,            // frmInteractive Inter_Token_HttpRequest (IPlatformHost + Config.Path + api)
+            // JsInterHomeObject LoadInterToken reads IsError, Code ("TokenExpired") and the account under Data
+            ["/iplatform/c_token"] = q => Store.Find("tokens", "token", q.P("answer")) == null
+                ? new JObject { ["IsError"] = true, ["Code"] = "TokenExpired" }
+                : new JObject { ["IsError"] = false, ["Code"] = "", ["Data"] = new JObject { ["accountid"] = q.L("id"), ["createtime"] = DateTime.Now, ["lasttime"] = DateTime.Now } },
             ["/cgi-bin/webwx"] = ActStore,          // frmMPTemplate (MPHost)
             ["/uri"] = ActStore,                    // frmWeAppMaterial.2 (MPHost)
             ["/cgi-bin/productapi"] = ActStore,     // frmWeAppShareMaterial.2 (MPHost)
