@@ -92,6 +92,7 @@ namespace Chromium
         public bool AddItem(CfxMenuCommandId commandId, string label) => AddItem((int)commandId, label);
         public bool AddSeparator() => true;
         public int Count => items.Count;
+        internal IEnumerable<int> Ids => items;
     }
 
     public class CfxMenuItem

@@ -1,10 +1,14 @@
 // Stand-in for the page inside each window (Net.HtmlUI): prints every script as "js> SCRIPT" and,
 // when HTMLUI_CALLS names a file, calls the functions the program registered, as the page would.
 // Line: WINDOWCLASS OBJECT.FUNCTION [JSON array of args]   (FRAME/OBJECT.FUNCTION for a frame's object)
+//       WINDOWCLASS !EVENT [JSON array of args]             (a browser event, see Raise)
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Chromium;
+using Chromium.Event;
 using Chromium.Remote;
 using Chromium.Remote.Event;
 using Chromium.WebBrowser;
@@ -69,6 +73,7 @@ namespace Net.HtmlUI
             int sp = rest.IndexOf(' ');
             var target = sp < 0 ? rest : rest.Substring(0, sp);
             var json = sp < 0 ? "[]" : rest.Substring(sp + 1).Trim();
+            if (target.StartsWith("!")) return Raise(form, line, target.Substring(1), JArray.Parse(json));
             JSObject obj = form.Chromium.GlobalObject;
             int slash = target.LastIndexOf('/');
             if (slash >= 0) obj = form.Chromium.FrameObjectOrNull(target.Substring(0, slash));
@@ -88,6 +93,40 @@ namespace Net.HtmlUI
             if (e == null || !e.HasReturnValue) return null;
             var ret = e.ReturnValue == null ? "null" : e.ReturnValue.ToString();
             Print("ret> " + ret);
+            return ret;
+        }
+
+        /// <summary>
+        /// Raises a browser event on the window as the page would: !LoadEnd [FRAME], !BeforeResourceLoad [URL],
+        /// !BeforePopup [URL, TARGETFRAME], !BeforeContextMenu [] (on the browser's default menu),
+        /// !ContextMenuCommand [ID], !DragEnter []. Answers what the handler answered: the resource the window
+        /// serves for the URL ("N bytes"), the menu's command ids left, or the value it returned.
+        /// </summary>
+        static string Raise(Formium form, string line, string name, JArray a)
+        {
+            var c = form.Chromium;
+            var b = c.Browser;
+            string arg = a.Count > 0 ? a[0].ToString() : null;
+            var menu = new CfxMenuModel();
+            foreach (var id in new[] { CfxMenuCommandId.Back, CfxMenuCommandId.Forward, CfxMenuCommandId.Reload, CfxMenuCommandId.Print, CfxMenuCommandId.ViewSource }) menu.AddItem(id, id.ToString());
+            CfxEventArgs e =
+                name == "LoadEnd" ? new CfxOnLoadEndEventArgs(b, b.GetFrame(arg), 200) :
+                name == "BeforeResourceLoad" ? new CfxOnBeforeResourceLoadEventArgs { Browser = b, Frame = b.MainFrame, Request = new CfxRequest { Url = arg }, Callback = new CfxRequestCallback() } :
+                name == "BeforePopup" ? new CfxOnBeforePopupEventArgs { Browser = b, Frame = b.MainFrame, TargetUrl = arg, TargetFrameName = a.Count > 1 ? a[1].ToString() : "" } :
+                name == "BeforeContextMenu" ? new CfxOnBeforeContextMenuEventArgs { Browser = b, Frame = b.MainFrame, Model = menu } :
+                name == "ContextMenuCommand" ? new CfxOnContextMenuCommandEventArgs { Browser = b, Frame = b.MainFrame, CommandId = (int)a[0] } :
+                name == "DragEnter" ? new CfxOnDragEnterEventArgs { Browser = b } : (CfxEventArgs)null;
+            // the handlers the window added to the event of that name (a field-like event keeps them in a field of its name)
+            var handlers = e == null ? null : new object[] { c.LoadHandler, c.RequestHandler, c.LifeSpanHandler, c.ContextMenuHandler, c.DragHandler }
+                .Select(h => h.GetType().GetField("On" + name, BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(h) as Delegate).FirstOrDefault(d => d != null);
+            if (handlers == null) { Print("call> " + line + " : not registered"); return null; }
+            Print("call> " + line);
+            try { handlers.DynamicInvoke(c, e); }
+            catch (TargetInvocationException ex) { Print("call> " + line + " : threw " + ex.InnerException.GetType().Name + ": " + ex.InnerException.Message); }
+            WebResource served;
+            var ret = e is CfxOnBeforeResourceLoadEventArgs ? (c.WebResources.TryGetValue(arg, out served) ? served.Data.Length + " bytes" : null)
+                : e is CfxOnBeforeContextMenuEventArgs ? "[" + string.Join(",", menu.Ids) + "]" : e.returnValue?.ToString();
+            if (ret != null) Print("ret> " + ret);
             return ret;
         }
 

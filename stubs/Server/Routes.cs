@@ -207,14 +207,15 @@ namespace Server
             return o;
         }
 
-        /// <summary>Answers {plist:[{paramname, paramvalue}]} for the asked names (all kept ones when none asked).</summary>
+        /// <summary>Answers {plist:[{paramname, paramvalue}]} for the asked names (all kept ones when none asked), the same
+        /// list also as data (frmSetting reads plist, JsInviteObject reads data).</summary>
         static object SettingsGet(Req q)
         {
             var kept = SettingsOf(q);
             var asked = Unwrap(q.P("data", "jsonstr")) as JArray;
             var names = asked != null && asked.Count > 0 ? asked.Select(a => (string)(a is JObject o ? o["paramname"] : a)) : kept.Properties().Select(p => p.Name);
             var plist = new JArray(names.Where(n => kept[n] != null).Select(n => new JObject { ["paramname"] = n, ["paramvalue"] = kept[n] }));
-            return new JObject { ["code"] = 0, ["plist"] = plist };
+            return new JObject { ["code"] = 0, ["plist"] = plist, ["data"] = plist.DeepClone() };
         }
 
         /// <summary>Keeps [{paramname, paramvalue}] or [{name: value}] items.</summary>

@@ -155,6 +155,32 @@ namespace WCClient.Tests
             Assert.Contains("\"ChatListTimeout\":720", sw.ToString());
         }
 
+        // 10. Personal settings over two starts of the program with its own config (signed in from a boneanim:// link):
+        // the ChatListTimeout the first start saves is what the second start reads
+        [Fact]
+        public void PersonalSetting_ChatListTimeout_IsKeptForTheNextStart()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory, dir = Path.Combine(Path.GetTempPath(), "twostarts-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            System.Diagnostics.Process.Start("find", bin + " -maxdepth 1 -type f ! -name WCClient.exe* -exec ln -s {} " + dir + " ;").WaitForExit();
+            File.Copy(Path.Combine(bin, "WCClient.exe"), Path.Combine(dir, "WCClient.exe"));   // a linked exe would read the config beside its target
+            File.WriteAllText(Path.Combine(dir, "WCClient.exe.config"), File.ReadAllText(Path.Combine(bin, "WCClient.exe.config"))
+                .Replace("http://127.0.0.1:8875", ServerUrl).Replace("key=\"StartMode\" value=\"\"", "key=\"StartMode\" value=\"url\""));
+            Func<string, string> start = calls =>
+            {
+                File.WriteAllText(Path.Combine(dir, "calls.txt"), calls);
+                var p = new System.Diagnostics.ProcessStartInfo("mono", "WCClient.exe \"boneanim://did=d1&code=testcode&aid=10001\"") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true };
+                p.EnvironmentVariables["HTMLUI_CALLS"] = Path.Combine(dir, "calls.txt");
+                p.EnvironmentVariables["HTMLUI_EXIT_AFTER"] = "1";
+                p.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(dir, "data");   // user.config goes here
+                using (var run = System.Diagnostics.Process.Start(p)) { string output = run.StandardOutput.ReadToEnd(); run.WaitForExit(); return output; }
+            };
+            start("frmMain backObj.showPersonalSetting []\nfrmPersonalSetting update_setting [{\"paramname\":\"ChatListTimeout\",\"value\":1440}]");
+            string second = start("frmMain backObj.showPersonalSetting []");
+            System.Diagnostics.Process.Start("rm", "-rf " + dir).WaitForExit();
+            Assert.Contains("\"ChatListTimeout\":1440", second);
+        }
+
         // 4. Transfer alert: the page's names reach the handlers they mean
         [Fact]
         public void TransferAlert_StartForward_HidesTheAlert()
@@ -207,6 +233,31 @@ namespace WCClient.Tests
                 var read = JObject.Parse(frm.GetSettings(new System.Collections.Generic.List<WCClient.Code.Models.SettingParam> { new WCClient.Code.Models.SettingParam { paramname = "RobotName" } }));
                 Assert.Equal("小助手", (string)read["plist"][0]["paramvalue"]);
             }
+        }
+
+        // 9. Settings centre, invite module: what its page saves comes back to its page
+        [Fact]
+        public void Setting_InviteModule_ReadsBackWhatItSaved()
+        {
+            WCClient.Code.Config.ServerURL = ServerUrl + "/";
+            WCClient.Code.Config.AccountID = 600000 + new Random().Next(99999);
+            long permission = WCClient.Code.Config.Permission;
+            WCClient.Code.Config.Permission = -1;   // may open every module
+            var old = Console.Out; var sw = new StringWriter(); Console.SetOut(TextWriter.Synchronized(sw));
+            try
+            {
+                using (var frm = new frmSetting())
+                {
+                    frm.Show();
+                    frm.LoadModule("invite");
+                    PagePart.Call(frm, "frmSetting JsSetting/JsInviteObject.#SET_SETTING [{\"KEY_INVITE_WORD\":\"进群\"}]");
+                    Assert.True(Wait(() => sw.ToString().Contains("js> #SET_SETTING_RESULT")));
+                    PagePart.Call(frm, "frmSetting JsSetting/JsInviteObject.#GET_SETTING []");
+                    Assert.True(Wait(() => sw.ToString().Contains("js> #GET_SETTING_RESULT")));
+                }
+            }
+            finally { Console.SetOut(old); WCClient.Code.Config.Permission = permission; }
+            Assert.Contains("\"KEY_INVITE_WORD\":\"进群\"", sw.ToString());
         }
     }
 }

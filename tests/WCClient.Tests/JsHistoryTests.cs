@@ -99,17 +99,20 @@ namespace WCClient.Tests
             Directory.CreateDirectory(bin);
             if (!File.Exists(Path.Combine(bin, "ffmpeg.exe"))) System.Diagnostics.Process.Start("ln", "-s /usr/bin/ffmpeg " + Path.Combine(bin, "ffmpeg.exe")).WaitForExit();
             Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
-            Directory.CreateDirectory(Config.CacheVoiceDir);
             var amr = new System.Collections.Generic.List<byte>(System.Text.Encoding.ASCII.GetBytes("#!AMR\n"));
             for (int i = 0; i < 50; i++) { amr.Add(0x3c); amr.AddRange(new byte[31]); }  // 50 AMR-NB 12.2k frames
-            File.WriteAllBytes(Path.Combine(Config.CacheVoiceDir, "v1.amr"), amr.ToArray());
+            string upload = Path.Combine(bin, "v1.amr");
+            File.WriteAllBytes(upload, amr.ToArray());
+            // the voice is on the server; the cache's voice folder does not exist yet
+            string source = TestServer.Url + Newtonsoft.Json.Linq.JObject.Parse(System.Text.Encoding.UTF8.GetString(new System.Net.WebClient().UploadFile(TestServer.Url + "/wcservicepic.ashx", upload)))["data"]["path"];
+            Assert.False(Directory.Exists(Config.CacheVoiceDir));
             using (var frm = viewer())
             {
                 Assert.Equal("v11", frm.VisitorID);
                 var old = Console.Out; var sw = new StringWriter(); Console.SetOut(TextWriter.Synchronized(sw));
                 try
                 {
-                    PagePart.Call(frm, "frmViewHistory ScanRecord [{\"name\":\"v1\",\"path\":\"http://127.0.0.1:1/v1.amr\"}]");
+                    PagePart.Call(frm, "frmViewHistory ScanRecord [{\"name\":\"v1\",\"path\":\"" + source + "\"}]");
                     for (int i = 0; i < 500 && !sw.ToString().Contains("OnVoiceReady("); i++) { Application.DoEvents(); Thread.Sleep(20); }
                 }
                 finally { Console.SetOut(old); }

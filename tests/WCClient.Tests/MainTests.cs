@@ -348,6 +348,23 @@ namespace WCClient.Tests
             Assert.Equal(external, (bool)Call("IsExternalLink", url));
         }
 
+        // 8. Shell, raised by the page: a popup is cancelled in the browser; a local-file request ("#18568" is the hidden
+        // prefix) is answered from the file folder, one that leaves the folder with the default file.
+        [Fact]
+        public void Shell_PagePopupAndLocalFileRequestsReachTheHandlers()
+        {
+            Directory.CreateDirectory(Config.FilePath);
+            File.WriteAllText(Config.FilePath + "note.txt", "hello");
+            File.WriteAllText(Config.AppStartPath + "note.txt", "outside");
+            using (frmMain main = OpenMain())
+            {
+                Assert.Equal("True", PagePart.Call(main, "frmMain !BeforePopup [\"http://example.org/\"]"));
+                Assert.Equal("5 bytes", PagePart.Call(main, "frmMain !BeforeResourceLoad [\"#18568note.txt\"]"));
+                PagePart.Call(main, "frmMain !BeforeResourceLoad [\"#18568../note.txt\"]");
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, main.WebResources["#18568../note.txt"].Data.Take(4));
+            }
+        }
+
         [Fact]
         public void Shell_VisitorIdsAreEscapedBeforeTheyEnterAScript()
         {

@@ -54,5 +54,17 @@ namespace WCClient.Tests
             }
             Assert.Empty(Directory.GetFiles(dir));
         }
+
+        [Fact]
+        public void DoubleClickWithoutDragIsNoSelection()
+        {
+            using (CaptureImageTool tool = new CaptureImageTool())
+            {
+                Mouse(tool, "OnMouseDown", MouseButtons.Left, 1, 30, 30);
+                Mouse(tool, "OnMouseUp", MouseButtons.Left, 1, 30, 30);
+                Mouse(tool, "OnMouseDoubleClick", MouseButtons.Left, 2, 30, 30);
+                Assert.Null(tool.Image);
+            }
+        }
     }
 }

@@ -3,7 +3,7 @@ using System.Configuration;
 namespace WCClient.Properties
 {
     /// <summary>
-    /// 程序设置，默认值在程序配置文件 userSettings 中
+    /// 程序设置，默认值在各项的 DefaultSettingValue 中
     /// </summary>
     internal sealed partial class Settings : ApplicationSettingsBase
     {

@@ -25,7 +25,7 @@ namespace ScreenShot.CaptureImage
                     // rectangle; handles are created only when it has area.
                     SetSelectionRectangle(CalculateSelection(e.Location));
 
-                    if (!GetSelectionRectangle().IsEmpty)
+                    if (GetSelectionRectangle().Width > 0 && GetSelectionRectangle().Height > 0)
                     {
                         SetDrawingEnabled(true);
                         UpdateHandleRects();

@@ -26,6 +26,10 @@ namespace WCClient.Code.Common
         {
             System.IO.FileStream outStream;
             long lStartPos = 0;
+            if (!Directory.Exists(Path.GetDirectoryName(strFileName)))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(strFileName));
+            }
             if (File.Exists(strFileName))
             {
                 outStream = File.OpenWrite(strFileName);
