@@ -22,8 +22,8 @@ namespace WCClient.Code.Data
 
     /// <summary>
     /// The saves of the downloaded history, edit, operator and reply logs that SynchHistoryData calls.
-    /// Their bodies stand only in HistoryData.2/.3/.4, whose every statement comes from hidden strings
-    /// (not built, see README); so here nothing is kept and the save reports failure.
+    /// Their bodies stand only in HistoryData.2/.3/.4, which cannot compile: they call helpers that no file
+    /// defines (not built, see README); so here nothing is kept and the save reports failure.
     /// </summary>
     public partial class HistoryData
     {
