@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using WCClient.Code;
 using WCClient.Code.Data;
 using WCClient.Code.Data.History;
@@ -64,6 +65,23 @@ namespace WCClient.Tests
             // the session's messages, newest first, without the transfer notice (contenttype 10)
             List<TmpMessageItem> msgs = messages.GetHistoryMessages(4L);
             Assert.Equal(new[] { "在的", "你好" }, msgs.ConvertAll(m => m.content).ToArray());
+        }
+
+        // 11. a visitor's record (frmViewHistory) lists each session once, though the history and the day's data both read it
+        [Fact]
+        public void History_RecordListsEachSessionOnce()
+        {
+            UseFreshAccount();
+            using (SQLiteConnection conn = new SQLiteConnection(new HistoryData()._ConnectionString))
+            {
+                conn.Open();
+                new SQLiteCommand("insert into tmpsessionitem(sessionid,visitorid,begintime,datasource) values (21,'v21','2024-03-01 10:00:00',1);" +
+                    "insert into tmpmessageitem(msgid,sessionid,content,createtime) values ('m21',21,'hi','2024-03-01 10:00:01')", conn).ExecuteNonQuery();
+            }
+            long permission = Config.Permission;
+            Config.Permission = -1;  // sees every operator's sessions
+            try { Assert.Equal(new long[] { 21 }, HistoryData.GetHistoryRecord("v21").Keys.Select(s => s.sessionid).ToArray()); }
+            finally { Config.Permission = permission; }
         }
     }
 }

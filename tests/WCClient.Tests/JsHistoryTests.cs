@@ -66,9 +66,9 @@ namespace WCClient.Tests
             using (var conn = new SQLiteConnection(new HistoryData()._ConnectionString))
             {
                 conn.Open();
-                new SQLiteCommand("insert into SESSION(sessionid,visitorid,createtime,session_id,original_id,data_source) values " +
-                    "(11,'v11','2024-03-01 10:00:00',11,'bob-1',1),(12,'v12','2024-03-01 11:00:00',12,'bob-2',0)," +
-                    "(13,'v13','2024-03-01 12:00:00',13,'alice',1),(14,'v14','2024-03-01 13:00:00',14,'bob-3',1);" +
+                new SQLiteCommand("insert into SESSION(sessionid,visitorid,createtime,session_id,original_id,data_source,initiatorip) values " +
+                    "(11,'v11','2024-03-01 10:00:00',11,'bob-1',1,''),(12,'v12','2024-03-01 11:00:00',12,'bob-2',0,'')," +
+                    "(13,'v13','2024-03-01 12:00:00',13,'alice',1,''),(14,'v14','2024-03-01 13:00:00',14,'bob-3',1,'10.0.0.14');" +
                     "insert into hsessionitem(sessionid,visitorid,visitorname,begintime) values (11,'v11','Bob','2024-03-01 10:00:00')", conn).ExecuteNonQuery();
             }
         }
@@ -86,6 +86,7 @@ namespace WCClient.Tests
             Assert.Contains("\"total\":2", list);
             Assert.True(list.IndexOf("\"sessionid\":14") < list.IndexOf("\"sessionid\":11"));
             Assert.DoesNotContain("\"sessionid\":12", list);
+            Assert.Contains("\"initiatorip\":\"10.0.0.14\"", list);  // the row carries the columns the list query reads
         }
 
         [Fact]

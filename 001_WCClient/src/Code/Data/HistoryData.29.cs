@@ -37,7 +37,7 @@ namespace WCClient.Code.Data
                 {
                     foreach (TmpSessionItem item in histmpsessionlist)
                     {
-                        if (tmpsessionlist.Find(tsi => tsi == item) == null)
+                        if (tmpsessionlist.Find(tsi => tsi.sessionid == item.sessionid) == null)
                         {
                             tmpsessionlist.Add(item);
                         }

@@ -15,5 +15,12 @@ namespace WCClient.Code.Models
         public int sex { get; set; }
         public string province { get; set; }
         public string city { get; set; }
+        public DateTime createtime { get; set; }
+        public int sessionstatus { get; set; }
+        public long initiator { get; set; }
+        public long receiver { get; set; }
+        public string eventname { get; set; }
+        public string initiatorip { get; set; }
+        public string receiverip { get; set; }
     }
 }
