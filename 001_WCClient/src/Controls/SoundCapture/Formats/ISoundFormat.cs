@@ -1,4 +1,3 @@
-using Microsoft.DirectX.DirectSound;
 
 namespace WCClient.Controls.SoundCapture.Formats
 {

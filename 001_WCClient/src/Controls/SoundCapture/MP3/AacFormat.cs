@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Microsoft.DirectX.DirectSound;
 
 namespace WCClient.Controls.SoundCapture.MP3
 {
