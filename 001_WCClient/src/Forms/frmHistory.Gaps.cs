@@ -5,8 +5,6 @@ namespace WCClient.Forms
 {
     public partial class frmHistory
     {
-        private System.ComponentModel.IContainer components = null;
-
         //历史记录开始时间
         public System.DateTime HistoryStartTime { get; set; }
 

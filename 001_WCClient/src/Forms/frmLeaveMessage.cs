@@ -19,8 +19,6 @@ namespace WCClient.Forms
 {
 	public class frmLeaveMessage : WinFormium
 	{
-		private IContainer components = null;
-
 		/// <summary>
 		/// Resolves a path inside baseDir and returns null if it escapes that folder (for example
 		/// through "..\") or cannot be parsed. An empty baseDir means the current directory.

@@ -19,8 +19,6 @@ namespace WCClient.Forms
 {
     public partial class frmWorkOrder : Net.HtmlUI.WinFormium
     {
-        private IContainer components = null;
-
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)
@@ -158,9 +156,6 @@ namespace WCClient.Forms
                 Chromium.ShowDevTools(null);
             }
         }
-
-        private Dictionary<long, WorkOrderItem> cachelist = new Dictionary<long, WorkOrderItem>();
-        private Dictionary<long, WorkOrderSourceItem> cachesourcelist = new Dictionary<long, WorkOrderSourceItem>();
 
         public WorkOrderItem GetWorkOrderFromCache(long id)
         {

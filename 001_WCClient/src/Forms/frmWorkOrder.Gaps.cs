@@ -1,17 +1,10 @@
-using System.Collections.Generic;
-using System.ComponentModel;
 using WCClient.Code.Common;
-using WCClient.Code.Models;
 
 // Members of frmWorkOrder that its built file uses and no built file defines (written from the callers).
 namespace WCClient.Forms
 {
     public partial class frmWorkOrder
     {
-        private IContainer components = null;
-        private Dictionary<long, WorkOrderItem> cachelist = new Dictionary<long, WorkOrderItem>();
-        private Dictionary<long, WorkOrderSourceItem> cachesourcelist = new Dictionary<long, WorkOrderSourceItem>();
-
         // Called by JsWorkOrderDialogueObject (a reply typed in the order's chat, an action on an order); no file
         // holds a body under these names or another, so each only logs.
         public void ShowWorkOrderDetail(int index, string content, string files, bool isself, long orderid)
