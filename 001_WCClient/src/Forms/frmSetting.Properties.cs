@@ -4,7 +4,6 @@ using Net.HtmlUI;
 using Chromium;
 using Chromium.WebBrowser;
 using Chromium.Event;
-using Chromium.WebBrowser.Event;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Resources;
@@ -16,7 +15,6 @@ using System.Security.Cryptography;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
 using WCClient.Code;
-using ChromeUI;
 
 namespace WCClient.Forms
 {
