@@ -1,16 +1,13 @@
-using WCClient.utils;
-using WCClient.Resources.Forms;
 using WCClient.Code.JSObjects;
 using WCClient.Code;
 using Net.HtmlUI;
 using System.Windows.Forms;
-using ChromeUI.Forms;
 namespace WCClient.Forms
 {
     /// <summary>
-    /// Declares no members, so all window behaviour comes from WinFormium.
+    /// This part declares no members; the window's members stand in the other built parts of frmSetting.
     /// </summary>
-    public class frmSetting : Net.HtmlUI.WinFormium
+    public partial class frmSetting : Net.HtmlUI.WinFormium
     {
     }
 }
