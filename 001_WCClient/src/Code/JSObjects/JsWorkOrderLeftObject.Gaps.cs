@@ -52,13 +52,6 @@ namespace WCClient.Code.JSObjects
 
         private void HandleOrderIdCallback(object sender, CfrV8HandlerExecuteEventArgs e) => LogHelper.Log("JsWorkOrderLeftObject.HandleOrderIdCallback: no body in the code");
 
-        // Called by the export (.4); only the foreign copy .2 holds an Excel writer (exportexcel), so nothing is written.
-        private bool ExportWorkOrders(string filename, List<WorkOrderItem> basedata, List<WorkOrderSourceItem> sourcedata, List<WorkOrderMessageItem> messagedata, ref string error)
-        {
-            error = "no body in the code";
-            return false;
-        }
-
         private sealed partial class ExportState
         {
             public JObject data;
