@@ -378,9 +378,6 @@ namespace WCClient.Forms
         /// InvalidCastException rather than at compile time.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetNotifyIconTag(object notifyIcon, object tag) => ((System.Windows.Forms.NotifyIcon)notifyIcon).Tag = tag;
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeRuntime()
         {
             f51TEHmdq7IybraixWM.rp7A0Mm4cPcI1dQTUpQ.SSvpdFSzHq3XJ();

@@ -91,11 +91,6 @@ namespace WCClient.Forms
             ((CfxFrame)a).ExecuteJavaScript((string)b);
         }
 
-        private static void SetNotifyIconTag(object notifyIcon, object tag)
-        {
-            ((NotifyIcon)notifyIcon).Tag = tag;
-        }
-
         private void WriteLog(string text)
         {
             LogHelper.Log(text);

@@ -11,7 +11,8 @@ namespace WCClient.Forms
 // Members moved here with their lines from copies that are not built, because a built file of
 // frmMain calls them: SessionSyncContext (from frmMain.10.cs, called by frmMain.8.cs);
 // IsAppWindowActive, HasActiveChildForm, ActivateMainWindow (from frmMain.3.cs, called by frmMain.8.cs);
-// UpdateTransferCount (from frmMain2.cs, called by frmMain.8.cs and frmTransferAlert).
+// UpdateTransferCount (from frmMain2.cs, called by frmMain.8.cs and frmTransferAlert);
+// SetNotifyIconTag (from frmMain.11.5.cs, called by frmMain.cs).
 public partial class frmMain : Formium
 {
 private sealed class SessionSyncContext
@@ -207,5 +208,7 @@ internal static void StartSync(object a, bool start)
             int count = SessionCacheManager.GetCacheCount<TransferItem>(null);
             this.webWindow.ExecJsFunc(@"window.setWaiting", count);
         }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetNotifyIconTag(object notifyIcon, object tag) => ((System.Windows.Forms.NotifyIcon)notifyIcon).Tag = tag;
 }
 }
