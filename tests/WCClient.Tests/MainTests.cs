@@ -139,17 +139,26 @@ namespace WCClient.Tests
             }
         }
 
-        // 2. Tray: the status items change the operator's status.
+        // 2. Tray: the window shows the status icon once it loads; a status item changes the operator's status, the
+        // tray icon (to that item's colour) and tells the page.
         [Fact]
         public void Tray_StatusItemsChangeTheOperatorStatus()
         {
             using (frmMain main = OpenMain())
             {
-                var handle = main.Handle;
+                var tray = (NotifyIcon)typeof(frmMain).GetField("trayIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+                main.Show();
+                Pump(() => tray.Icon != null);
+                Assert.NotNull(tray.Icon);
                 var busy = (ToolStripMenuItem)typeof(frmMain).GetField("busyMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
-                busy.PerformClick();
-                Pump(() => Config.LoginStatus == (int)EnumOperatorStatus.busy);
+                var page = PageOutput(() =>
+                {
+                    busy.PerformClick();
+                    Pump(() => Config.LoginStatus == (int)EnumOperatorStatus.busy);
+                });
                 Assert.Equal((int)EnumOperatorStatus.busy, Config.LoginStatus);
+                Assert.Equal(((System.Drawing.Bitmap)busy.Image).GetPixel(8, 8), tray.Icon.ToBitmap().GetPixel(8, 8));
+                Assert.Contains("js> #19726" + (int)EnumOperatorStatus.busy + "#19776", page);
             }
         }
 

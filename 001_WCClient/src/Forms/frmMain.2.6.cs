@@ -38,37 +38,6 @@ namespace WCClient.Forms
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateUserStatusDate()
-        {
-            try
-            {
-                EnumOperatorStatus status = (EnumOperatorStatus)Config.LoginStatus;
-                // Any value outside the five named states gets the online icon, but its raw number
-                // is still passed to the page below.
-                if (status == EnumOperatorStatus.online)
-                    trayIcon.Icon = Resource.Resources.StatusOnline;
-                else if (status == EnumOperatorStatus.busy)
-                    trayIcon.Icon = Resource.Resources.StatusBusy;
-                else if (status == EnumOperatorStatus.leave)
-                    trayIcon.Icon = Resource.Resources.StatusLeave;
-                else if (status == EnumOperatorStatus.offline)
-                    trayIcon.Icon = Resource.Resources.StatusOffline;
-                else if (status == EnumOperatorStatus.hide)
-                    trayIcon.Icon = Resource.Resources.StatusHide;
-                else
-                    trayIcon.Icon = Resource.Resources.StatusOnline;
-                // The page receives the status as its integer value, not its name.
-                ExecuteJavascript(DecryptString(19726) + (int)status + DecryptString(19776));
-            }
-            catch (Exception ex)
-            {
-                // Errors are only logged, so a failed status update does not stop the form from
-                // loading.
-                Utils.WriteFormiumLog("更新用户状态数据出错:" + ex.ToString());
-            }
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void Init()
         {
             try

@@ -297,7 +297,7 @@ namespace WCClient.Forms
 
         private void ClearSession()
         {
-            PauseWorker();
+            UpdateUserStatusDate();
         }
 
         private void OnMainFormShown(object sender, EventArgs e)
@@ -305,7 +305,7 @@ namespace WCClient.Forms
             // 窗体最大化 
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
 
-            // The worker is paused before the titles are set and the workspace is initialized.
+            // The tray icon and the page get the status before the titles are set and the workspace is initialized.
             ClearSession();
 
             //用户信息显示

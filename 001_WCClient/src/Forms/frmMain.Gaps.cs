@@ -169,13 +169,6 @@ namespace WCClient.Forms
             }
         }
 
-        // Called when the window comes forward (SetRunning(true), with the tray tag) and before the workspace
-        // starts: the worker paused there is the reminder's (tray flash), which no built copy holds. It is not
-        // the message poll: stopping SynchData here ended live messages whenever the window came forward.
-        private void PauseWorker()
-        {
-        }
-
         private void InitializeWorkspace()
         {
             synchData = Code.SynchData.Instance;
@@ -259,6 +252,7 @@ namespace WCClient.Forms
         private void UpdateOperatorStatus(EnumOperatorStatus status)
         {
             Config.LoginStatus = (int)status;
+            UpdateUserStatusDate();
         }
 
         private void ResetLoginState()

@@ -4,7 +4,9 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using WCClient.Code;
+using WCClient.Code.Common;
 using WCClient.Code.Models;
+using WCClient.Resources;
 
 namespace WCClient.Forms
 {
@@ -12,7 +14,9 @@ namespace WCClient.Forms
 // frmMain calls them: SessionSyncContext (from frmMain.10.cs, called by frmMain.8.cs);
 // IsAppWindowActive, HasActiveChildForm, ActivateMainWindow (from frmMain.3.cs, called by frmMain.8.cs);
 // UpdateTransferCount (from frmMain2.cs, called by frmMain.8.cs and frmTransferAlert);
-// SetNotifyIconTag (from frmMain.11.5.cs, called by frmMain.cs).
+// SetNotifyIconTag (from frmMain.11.5.cs, called by frmMain.cs);
+// UpdateUserStatusDate (from frmMain.2.6.cs, its DecryptString spelled LookupStringById as built frmMain does;
+// called by frmMain.2.cs's ClearSession, where 2.6's UpdateDisplay calls it, and by UpdateOperatorStatus).
 public partial class frmMain : Formium
 {
 private sealed class SessionSyncContext
@@ -210,5 +214,35 @@ internal static void StartSync(object a, bool start)
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetNotifyIconTag(object notifyIcon, object tag) => ((System.Windows.Forms.NotifyIcon)notifyIcon).Tag = tag;
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void UpdateUserStatusDate()
+        {
+            try
+            {
+                EnumOperatorStatus status = (EnumOperatorStatus)Config.LoginStatus;
+                // Any value outside the five named states gets the online icon, but its raw number
+                // is still passed to the page below.
+                if (status == EnumOperatorStatus.online)
+                    trayIcon.Icon = Resource.Resources.StatusOnline;
+                else if (status == EnumOperatorStatus.busy)
+                    trayIcon.Icon = Resource.Resources.StatusBusy;
+                else if (status == EnumOperatorStatus.leave)
+                    trayIcon.Icon = Resource.Resources.StatusLeave;
+                else if (status == EnumOperatorStatus.offline)
+                    trayIcon.Icon = Resource.Resources.StatusOffline;
+                else if (status == EnumOperatorStatus.hide)
+                    trayIcon.Icon = Resource.Resources.StatusHide;
+                else
+                    trayIcon.Icon = Resource.Resources.StatusOnline;
+                // The page receives the status as its integer value, not its name.
+                ExecuteJavascript(LookupStringById(19726) + (int)status + LookupStringById(19776));
+            }
+            catch (Exception ex)
+            {
+                // Errors are only logged, so a failed status update does not stop the form from
+                // loading.
+                Utils.WriteFormiumLog("更新用户状态数据出错:" + ex.ToString());
+            }
+        }
 }
 }

@@ -51,8 +51,8 @@ namespace WCClient.Forms
         }
 
         /// <summary>
-        /// Setting this to true clears the tray icon tag and the session; setting it to false
-        /// changes only the flag.
+        /// Setting this to true clears the tray icon tag and sets the status icon again; setting it
+        /// to false changes only the flag.
         /// </summary>
         void SetRunning(bool value)
         {

@@ -6,5 +6,11 @@ namespace WCClient.Code.Common
         {
             return string.Format(format, args);
         }
+
+        // frmMain.2.6's name for the one-line log (UpdateUserStatusDate, in frmMain.Joined.cs).
+        public static void WriteFormiumLog(string message)
+        {
+            LogHelper.Log(message);
+        }
     }
 }
