@@ -91,11 +91,6 @@ namespace WCClient.Forms
             ((CfxFrame)a).ExecuteJavaScript((string)b);
         }
 
-        private static void SetNotifyIconTag(object notifyIcon, object tag)
-        {
-            ((NotifyIcon)notifyIcon).Tag = tag;
-        }
-
         private void WriteLog(string text)
         {
             LogHelper.Log(text);
@@ -172,13 +167,6 @@ namespace WCClient.Forms
             {
                 this.ExecuteJavascript(script);
             }
-        }
-
-        // Called when the window comes forward (SetRunning(true), with the tray tag) and before the workspace
-        // starts: the worker paused there is the reminder's (tray flash), which no built copy holds. It is not
-        // the message poll: stopping SynchData here ended live messages whenever the window came forward.
-        private void PauseWorker()
-        {
         }
 
         private void InitializeWorkspace()
@@ -264,6 +252,7 @@ namespace WCClient.Forms
         private void UpdateOperatorStatus(EnumOperatorStatus status)
         {
             Config.LoginStatus = (int)status;
+            UpdateUserStatusDate();
         }
 
         private void ResetLoginState()
