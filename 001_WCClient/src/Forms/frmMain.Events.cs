@@ -10,12 +10,12 @@ namespace WCClient.Forms
 		/// </summary>
 		private void SendDataToMainFrame(object data)
 		{
-			this.Chromium.Browser.GetFrame(StringTable.Get(19826)).ExecuteJavaScript(StringTable.Get(381976) + JsonConvert.SerializeObject(data, Formatting.None) + StringTable.Get(702));
+			this.Chromium.Browser.GetFrame(StringTable.ResourceLookup.Get(19826)).ExecuteJavaScript(StringTable.ResourceLookup.Get(381976) + JsonConvert.SerializeObject(data, Formatting.None) + StringTable.ResourceLookup.Get(702));
 		}
 
 		private void SendDataToPage(object data)
 		{
-			this.ExecuteJavascript(StringTable.Get(382094) + JsonConvert.SerializeObject(data, Formatting.None) + StringTable.Get(702));
+			this.ExecuteJavascript(StringTable.ResourceLookup.Get(382094) + JsonConvert.SerializeObject(data, Formatting.None) + StringTable.ResourceLookup.Get(702));
 		}
 
 		/// <summary>
@@ -23,7 +23,7 @@ namespace WCClient.Forms
 		/// </summary>
 		private void SendDataToSubFrame(object data)
 		{
-			this.Chromium.Browser.GetFrame(StringTable.Get(19930)).ExecuteJavaScript(StringTable.Get(382146) + JsonConvert.SerializeObject(data, Formatting.None) + StringTable.Get(702));
+			this.Chromium.Browser.GetFrame(StringTable.ResourceLookup.Get(19930)).ExecuteJavaScript(StringTable.ResourceLookup.Get(382146) + JsonConvert.SerializeObject(data, Formatting.None) + StringTable.ResourceLookup.Get(702));
 		}
 	}
 }
