@@ -4,7 +4,7 @@ using WCClient.Code.Models;
 namespace WCClient.Code.DS
 {
     /// <summary>Messages of the open sessions, and older messages fetched on demand.</summary>
-    public class DSMessageCache : DataSet
+    public partial class DSMessageCache : DataSet
     {
         public ChatMessageDataTable ChatMessage { get; private set; }
         public MoreMessageDataTable MoreMessage { get; private set; }
