@@ -69,11 +69,11 @@ namespace WCClient.Code.JSObjects
                     // with zero counts if there are no rows.
                     report.Add("search", statisticsItems == null ? null : JToken.FromObject(statisticsItems));
                     report.Add("total", JToken.FromObject(statisticsTotalItem));
-                    if (this.Browser.IsHandleCreated && !this.Browser.IsDisposed)
+                    if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
                     {
                         // The frame is reached only from the control's UI thread.
-                        this.Browser.BeginInvoke(new Action(() => {
-                            this.Browser.Chromium.Browser.GetFrame("reporttong").ExecuteJavaScript("window.RefreshView(" + JsonConvert.SerializeObject(report, Newtonsoft.Json.Formatting.None) + ");");
+                        this.ReportDateValidator.BeginInvoke(new Action(() => {
+                            this.ReportDateValidator.Chromium.Browser.GetFrame("reporttong").ExecuteJavaScript("window.RefreshView(" + JsonConvert.SerializeObject(report, Newtonsoft.Json.Formatting.None) + ");");
                         }));
                     }
 

@@ -16,7 +16,7 @@ namespace WCClient.Code.JSObjects
             {
                 JObject report = new JObject();
                 HistoryData data = new HistoryData();
-                var list = data.GetKeyWordStatisticsList(this.startDate, this.endDate, this.SqlWhere(@where));
+                var list = data.GetKeyWordStatisticsList(this.startDate, this.endDate, this.ResolvePageList(@where));
                 StatisticsTotalItem total = new StatisticsTotalItem();
                 if (list != null)
                 {
@@ -47,10 +47,10 @@ namespace WCClient.Code.JSObjects
                 report.Add("list", list==null?null:JToken.FromObject(list));
                 report.Add("total", JToken.FromObject(total));
                 
-                if (this.formData.IsHandleCreated && !this.formData.IsDisposed)
+                if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
                 {
-                    this.formData.BeginInvoke(new Action(()=>{
-                        this.formData.Chromium.Browser.GetFrame("tool").ExecuteJavaScript("if(window.OnGetStatisticsComplete){" + JsonConvert.SerializeObject(report, Formatting.None) + "}");
+                    this.ReportDateValidator.BeginInvoke(new Action(()=>{
+                        this.ReportDateValidator.Chromium.Browser.GetFrame("tool").ExecuteJavaScript("if(window.OnGetStatisticsComplete){" + JsonConvert.SerializeObject(report, Formatting.None) + "}");
                     }));
                 }
             }

@@ -66,13 +66,13 @@ namespace WCClient.Code.JSObjects
 
                 // If the form has no handle yet or has been disposed, the report is dropped
                 // without being sent.
-                if (this.HostForm.IsHandleCreated && !this.HostForm.IsDisposed)
+                if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
                 {
                     // Work on the browser frame is passed to the form's UI thread.
-                    this.HostForm.BeginInvoke(new Action(
+                    this.ReportDateValidator.BeginInvoke(new Action(
                         () =>
                         {
-                            var frame = this.HostForm.Chromium.Browser.GetFrame("reportFrame");
+                            var frame = this.ReportDateValidator.Chromium.Browser.GetFrame("reportFrame");
 
                             frame.ExecuteJavaScript("__initData(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
                         }));

@@ -80,11 +80,11 @@ namespace WCClient.Code.JSObjects
                 report.Add("today", JToken.FromObject(total));
                 // BeginInvoke needs a live window handle, so the report is dropped if the form has
                 // no handle yet or is disposed.
-                if (hostForm.IsHandleCreated && (hostForm.IsDisposed == false))
+                if (ReportDateValidator.IsHandleCreated && (ReportDateValidator.IsDisposed == false))
                 {
-                    hostForm.BeginInvoke(new Action(delegate
+                    ReportDateValidator.BeginInvoke(new Action(delegate
                     {
-                        hostForm.Chromium.Browser.GetFrame("CN").ExecuteJavaScript(("CreatePageHtml(" + JsonConvert.SerializeObject(report, Formatting.None)) + ")");
+                        ReportDateValidator.Chromium.Browser.GetFrame("CN").ExecuteJavaScript(("CreatePageHtml(" + JsonConvert.SerializeObject(report, Formatting.None)) + ")");
                     }));
                 }
             }

@@ -67,10 +67,10 @@ namespace WCClient.Code.JSObjects
                 report.Add("total", JToken.FromObject(totalitem));
 
                 // Skips the post if the browser control has no handle or is disposed.
-                if (!browser.IsHandleCreated || browser.IsDisposed) return;
+                if (!ReportDateValidator.IsHandleCreated || ReportDateValidator.IsDisposed) return;
 
-                browser.BeginInvoke(new Action(() => {
-                    browser.Chromium.Browser.GetFrame("report").ExecuteJavaScript("jsObj.loadPageReport(" + JsonConvert.SerializeObject(report) + ")");
+                ReportDateValidator.BeginInvoke(new Action(() => {
+                    ReportDateValidator.Chromium.Browser.GetFrame("report").ExecuteJavaScript("jsObj.loadPageReport(" + JsonConvert.SerializeObject(report) + ")");
                 }));
             }
             catch (Exception e)

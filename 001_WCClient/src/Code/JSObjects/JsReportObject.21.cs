@@ -9,16 +9,11 @@ using Chromium.Event;
 using System.Management;
 using WCClient.Code.Common;
 using WCClient.Code.Data;
-using WCClient.Code.Data.SQLite;
 using WCClient.Code.Models;
 using Chromium.Remote;
-using WCClient.Code.Managers;
-using WCClient.Code.Client;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Windows.Forms.VisualStyles;
-using WCClient.Skins.Class;
 using WCClient.Code.JSObjects;
-using WCClient.Code.Controls;
 
 namespace WCClient.Code.JSObjects
 {
@@ -77,15 +72,15 @@ namespace WCClient.Code.JSObjects
 
                 // BeginInvoke needs a live window handle; without one the report is dropped
                 // without logging.
-                if (PVo0VJcExkh.IsHandleCreated && !PVo0VJcExkh.IsDisposed)
+                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
                 {
                     // Quoting the compact JSON as a single-quoted JavaScript string literal
                     // escapes it for the call below, so the page gets a string to parse, not an
                     // object.
                     string reportLiteral = JsonConvert.ToString(JsonConvert.SerializeObject(report, Formatting.None), '\'');
-                    PVo0VJcExkh.BeginInvoke(new Action(() =>
+                    ReportDateValidator.BeginInvoke(new Action(() =>
                         {
-                            PVo0VJcExkh.Chromium.Browser.GetFrame("setSourceSearchEngineReport").ExecuteJavaScript("setSourceSearchEngineReport(" + reportLiteral + ");");
+                            ReportDateValidator.Chromium.Browser.GetFrame("setSourceSearchEngineReport").ExecuteJavaScript("setSourceSearchEngineReport(" + reportLiteral + ");");
                         }));
                 }
 

@@ -24,7 +24,7 @@ namespace WCClient.Code.JSObjects
                 JObject report = new JObject();
                 HistoryData data = new HistoryData();
 
-                List<StatisticsItem> friend_statistics_list = data.GetSourceFriendLinkStatisticsList(this.startDate, this.endDate, this.parseToTime(where));
+                List<StatisticsItem> friend_statistics_list = data.GetSourceFriendLinkStatisticsList(this.startDate, this.endDate, this.ResolvePageList(where));
                 StatisticsTotalItem total = new StatisticsTotalItem();
 
                 if (friend_statistics_list != null)
@@ -75,13 +75,13 @@ namespace WCClient.Code.JSObjects
 
                 // Skipping when the handle is missing or disposed drops the update rather than
                 // throwing; BeginInvoke moves the script call onto the UI thread.
-                if (this.ChromeBrowser.IsHandleCreated && !this.ChromeBrowser.IsDisposed)
-                    this.ChromeBrowser.BeginInvoke(new Action(() =>
+                if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
+                    this.ReportDateValidator.BeginInvoke(new Action(() =>
                     {
                         // The report is serialized twice, so the page receives a quoted JSON
                         // string literal that it must parse itself, and the quoting keeps the text
                         // from breaking out of the script call.
-                        this.ChromeBrowser.Chromium.Browser.GetFrame("childControl").ExecuteJavaScript("setReportValue(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(report, Formatting.None)) + ");");
+                        this.ReportDateValidator.Chromium.Browser.GetFrame("childControl").ExecuteJavaScript("setReportValue(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(report, Formatting.None)) + ");");
                     }));
             }
             catch (Exception ex)

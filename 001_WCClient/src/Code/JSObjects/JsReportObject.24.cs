@@ -25,7 +25,7 @@ namespace WCClient.Code.JSObjects
         {
           JObject report = new JObject();
           HistoryData historyData = new HistoryData();
-          List<StatisticsItem> friendLinkDomainStatisticsList = historyData.GetSourceFriendLinkDomainStatisticsList(this.startDate, this.endDate, this.GetSQLWhere(where));
+          List<StatisticsItem> friendLinkDomainStatisticsList = historyData.GetSourceFriendLinkDomainStatisticsList(this.startDate, this.endDate, this.ResolvePageList(where));
           StatisticsTotalItem statisticsTotalItem = new StatisticsTotalItem();
           if (friendLinkDomainStatisticsList != null)
           {
@@ -55,9 +55,9 @@ namespace WCClient.Code.JSObjects
             statisticsTotalItem.scorerate = ((double)(statisticsTotalItem.scoregood + statisticsTotalItem.scoregeneral + statisticsTotalItem.scorebad) / (double)statisticsTotalItem.chatcount * 100.0).ToString(StringTable.ResourceLookup.GetString(175524)) + StringTable.ResourceLookup.GetString(85878);
           report.Add(StringTable.ResourceLookup.GetString(175538), friendLinkDomainStatisticsList == null ? (JToken) null : JToken.FromObject((object) friendLinkDomainStatisticsList));
           report.Add(StringTable.ResourceLookup.GetString(175550), JToken.FromObject((object) statisticsTotalItem));
-          if (!this.MainFrame.IsHandleCreated || this.MainFrame.IsDisposed)
+          if (!this.ReportDateValidator.IsHandleCreated || this.ReportDateValidator.IsDisposed)
             return;
-          this.MainFrame.BeginInvoke((Action) (() => this.MainFrame.Chromium.Browser.GetFrame(StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(StringTable.ResourceLookup.GetString(450048) + JsonConvert.SerializeObject((object) report, Formatting.None) + StringTable.ResourceLookup.GetString(500))));
+          this.ReportDateValidator.BeginInvoke((Action) (() => this.ReportDateValidator.Chromium.Browser.GetFrame(StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(StringTable.ResourceLookup.GetString(450048) + JsonConvert.SerializeObject((object) report, Formatting.None) + StringTable.ResourceLookup.GetString(500))));
         }
         catch (Exception ex)
         {

@@ -38,8 +38,8 @@ namespace WCClient.Code.JSObjects
                 Dictionary<string, StatisticsVConversationItem> data = null;
                 // Mode 0 groups by day, and any other value groups by hour.
                 if (mode == 0)
-                    data = this.noteTable.StatisticVConversationByDay(this.startDate, this.endDate, where);
-                else data = this.noteTable.StatisticVConversatioByHour(this.startDate, this.endDate, where);
+                    data = this.history.StatisticVConversationByDay(this.startDate, this.endDate, where);
+                else data = this.history.StatisticVConversatioByHour(this.startDate, this.endDate, where);
 
                 
                 List<StatisticsVConversationItem> chatItems = new List<StatisticsVConversationItem>();
@@ -91,14 +91,14 @@ namespace WCClient.Code.JSObjects
 
                 // BeginInvoke needs a live window handle. If the form is not ready or is closed,
                 // the chart update is dropped without notice.
-                if (!this.hostForm.IsHandleCreated || this.hostForm.IsDisposed) return;
+                if (!this.ReportDateValidator.IsHandleCreated || this.ReportDateValidator.IsDisposed) return;
                 // This runs the browser call on the UI thread. The report has already been built
                 // here, so the delegate only sends it.
-                this.hostForm.BeginInvoke(new Action(delegate()
+                this.ReportDateValidator.BeginInvoke(new Action(delegate()
                 {
                     // The compact JSON text is placed into the script as an object literal
                     // argument of load_chart in the "main" frame.
-                    this.hostForm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("load_chart(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
+                    this.ReportDateValidator.Chromium.Browser.GetFrame("main").ExecuteJavaScript("load_chart(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
                 }));
             }
             catch (Exception ex)
@@ -130,12 +130,12 @@ namespace WCClient.Code.JSObjects
                     report.Add("ChartDataTable", detailItems == null ? null : (JToken)Newtonsoft.Json.Linq.JToken.FromObject(detailItems));
 
 
-                    if (!this.hostForm.IsHandleCreated || this.hostForm.IsDisposed) return;
-                    this.hostForm.BeginInvoke(new Action(delegate()
+                    if (!this.ReportDateValidator.IsHandleCreated || this.ReportDateValidator.IsDisposed) return;
+                    this.ReportDateValidator.BeginInvoke(new Action(delegate()
                     {
                         // The detail items are serialized with Consts.DateTimeConverter, so their
                         // date values follow that converter's format.
-                        this.hostForm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("load_chart(" + JsonConvert.SerializeObject(report, Formatting.None, Consts.DateTimeConverter) + ")");
+                        this.ReportDateValidator.Chromium.Browser.GetFrame("main").ExecuteJavaScript("load_chart(" + JsonConvert.SerializeObject(report, Formatting.None, Consts.DateTimeConverter) + ")");
                     }));
 
                 

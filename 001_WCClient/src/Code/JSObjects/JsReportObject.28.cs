@@ -9,12 +9,9 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Windows.Forms;
 using WCClient.Code.Common;
-using WCClient.Code.Configs;
 using WCClient.Code.Data;
 using WCClient.Code.Models;
 using WCClient.Controls;
-using WCClient.Core;
-using WCClient.Winform;
 
 namespace WCClient.Code.JSObjects
 {
@@ -31,7 +28,7 @@ namespace WCClient.Code.JSObjects
                 JObject report = new JObject();
 
                 HistoryData data = new HistoryData();
-                var ss = data.GetChannelDesktopStatisticsList(startDate, endDate, getSqlString(where));
+                var ss = data.GetChannelDesktopStatisticsList(startDate, endDate, ResolvePageList(where));
 
                 var total = new StatisticsChannelSubTotalItem();
 
@@ -56,11 +53,11 @@ namespace WCClient.Code.JSObjects
 
                 report.Add("total", JToken.FromObject(total));
 
-                if (_winform.IsHandleCreated && !_winform.IsDisposed)
+                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
                 {
-                    _winform.BeginInvoke(new Action(() =>
+                    ReportDateValidator.BeginInvoke(new Action(() =>
                     {
-                        _winform.Chromium.Browser.GetFrame("").ExecuteJavaScript("setReportData(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
+                        ReportDateValidator.Chromium.Browser.GetFrame("").ExecuteJavaScript("setReportData(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
                     }));
                 }
                 
@@ -82,7 +79,7 @@ namespace WCClient.Code.JSObjects
                 JObject report = new JObject();
 
                 HistoryData data = new HistoryData();
-                var ss = data.GetChannelDesktopDomainStatisticsList(startDate, endDate, getSqlString(where));
+                var ss = data.GetChannelDesktopDomainStatisticsList(startDate, endDate, ResolvePageList(where));
 
                 var total = new StatisticsChannelSubTotalItem();
 
@@ -107,11 +104,11 @@ namespace WCClient.Code.JSObjects
 
                 report.Add("total", JToken.FromObject(total));
 
-                if (_winform.IsHandleCreated && !_winform.IsDisposed)
+                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
                 {
-                    _winform.BeginInvoke(new Action(() =>
+                    ReportDateValidator.BeginInvoke(new Action(() =>
                     {
-                        _winform.Chromium.Browser.GetFrame("").ExecuteJavaScript("setReportData(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
+                        ReportDateValidator.Chromium.Browser.GetFrame("").ExecuteJavaScript("setReportData(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
                     }));
                 }
                     
