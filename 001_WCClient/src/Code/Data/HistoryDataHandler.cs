@@ -5,8 +5,6 @@ using System.Data;
 using System.Data.SQLite;
 using System.Runtime.CompilerServices;
 using WCClient.Code.Common;
-using WCClient.Code.Entity;
-using WCClient.Code.WebUTM;
 using WCClient.Code.Models;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

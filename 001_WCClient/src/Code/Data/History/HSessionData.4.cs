@@ -1,8 +1,6 @@
 using WCClient.Code.Models;
-using FileDirHelper;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WCClient.Code.Tools;
 using System.Data.SQLite;
 
 namespace WCClient.Code.Data.History

@@ -8,7 +8,7 @@ using WCClient.Code.Common;
 
 namespace WCClient.Code.Data.History
 {
-    public class HSessionData : BaseData
+    public partial class HSessionData : BaseData
     {
         static System.Threading.ReaderWriterLockSlim _lock = new System.Threading.ReaderWriterLockSlim();
         /// <summary>
