@@ -28,15 +28,12 @@ namespace WCClient.Code.Data
         private static void RollbackTransaction(SQLiteTransaction t) { t.Rollback(); }
 
         private static int GetOverviewVisitorCount(OverviewItem o) { return o.visitorcount; }
-        private static int GetOverviewChatCount(OverviewItem o) { return o.chatcount; }
         private static int GetOverviewInviteCount(OverviewItem o) { return o.invitecount; }
         private static void SetOverviewVisitorCount(OverviewItem o, int v) { o.visitorcount = v; }
         private static void SetOverviewVisitCount(OverviewItem o, int v) { o.visitcount = v; }
-        private static void SetOverviewChatCount(OverviewItem o, int v) { o.chatcount = v; }
         private static void SetOverviewValidChatCount(OverviewItem o, int v) { o.validchat = v; }
         private static void SetOverviewInviteCount(OverviewItem o, int v) { o.invitecount = v; }
         private static void SetOverviewMessageCount(OverviewItem o, int v) { o.msgcount = v; }
-        private static void SetOverviewChatRate(OverviewItem o, string v) { o.chatrate = v; }
         private static void SetOverviewInviteRate(OverviewItem o, string v) { o.inviterate = v; }
         private static void SetOverviewAverageMessageCount(OverviewItem o, double v) { o.avgmsgcount = v; }
         private static void SetOverviewAverageDuration(OverviewItem o, double v) { o.avgspan = v; }

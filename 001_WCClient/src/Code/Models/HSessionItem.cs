@@ -22,5 +22,6 @@ namespace WCClient.Code.Models
         public string eventname { get; set; }
         public string initiatorip { get; set; }
         public string receiverip { get; set; }
+        public string ip { get; set; }
     }
 }

@@ -100,5 +100,8 @@ namespace WCClient.Code.Models
         public string inviterate { get; set; }
         public double avgmsgcount { get; set; }
         public double avgspan { get; set; }
+        public int pagecount { get; set; }
+        public string validrate { get; set; }
+        public double avgrptime { get; set; }
     }
 }
