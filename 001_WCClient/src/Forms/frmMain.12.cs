@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 using WCClient.Code;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Pages;
 
 namespace WCClient.Forms
 {

@@ -11,9 +11,7 @@ using WCClient.Code;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WCClient.Code.Common;
-using WCClient.Code.MessageHandler;
 using WCClient.Code.Models;
-using WCClient.Forms.UserForms;
 using WCClient.Resources;
 
 namespace WCClient.Forms

@@ -1,8 +1,6 @@
-using ChromeUI;
 using ICSharpCode.SharpZipLib.Zip;
 using MSScriptControl;
 using Net.HtmlUI;
-using Net.HtmlUI.CefNet;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NPOI.HPSF;
@@ -19,7 +17,6 @@ using ThoughtWorks.QRCode.Codec;
 using NPOI.XSSF.UserModel;
 using System.Collections.Concurrent;
 using System.Runtime;
-using Microsoft.DirectX.DirectSound;
 using System.Web;
 using WCClient.Code;
 using WCClient.Code.Models;
@@ -27,7 +24,7 @@ using WCClient.Code.Common;
 namespace WCClient.Forms
 {
     /*主窗体*/
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
         #region 修改会话备注
         /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Net.HtmlUI;
 using Formium = Net.HtmlUI.Formium;
-using ChromeUI;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
 using WCClient.Code;

@@ -1,14 +1,11 @@
 using System.Data.SqlClient;
 using System.Linq;
 using System.Windows.Forms;
-using ChromeUI;
 using Net.HtmlUI;
 using Newtonsoft.Json;
 using WCClient.Code;
-using WCClient.Code.BzHandler;
 using WCClient.Code.Common;
 using WCClient.Code.Models;
-using WCClient.Code.Net;
 
 namespace WCClient.Forms
 {

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using WCClient.Properties;
 using WCClient.Code.Common;
 using WCClient.Code;
-using WCClient.Code.Parameter;
 using Net.HtmlUI;
 
 namespace WCClient.Forms
