@@ -58,7 +58,7 @@ namespace Chromium.WebBrowser
         WebResource(string path, byte[] data, string mimeType) { this.path = path; this.data = data; MimeType = mimeType; }
         public string MimeType { get; }
         public byte[] Data => data ?? (data = File.ReadAllBytes(path));
-        public static WebResource FromFile(string path) => new WebResource(path, null, null);
+        public static WebResource FromFile(string path) => File.Exists(path) ? new WebResource(path, null, null) : null;
         internal static WebResource FromData(object data, string mimeType)
         {
             var image = data as System.Drawing.Image;

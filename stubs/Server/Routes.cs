@@ -31,6 +31,8 @@ namespace Server
             // uploaded files; the client shows them as Config.UploadURL (default ServerURL/upload.ashx) + the path it was given
             ["/files/*"] = q => KeptFile(q.Seg[1]),
             ["/upload.ashx/files/*"] = q => KeptFile(q.Seg[2]),
+            // Forms/frmMain.Gaps.cs ResourceInfo.Download (a message's media) and frmViewHistory (a voice file): a kept file by name
+            ["/download.ashx"] = q => KeptFile(q.P("file")),
             // Forms/frmMain.8.cs FetchRemoteData (its act is a hidden string): the kept operators and their state
             ["/checkserverstate.ashx"] = q => new JObject { ["result"] = true, ["operators"] = new JArray(Store.All("operators", Program.AccountId(q))) },
             // licence check, frmMain.18.cs CheckAccountAuth: always refused

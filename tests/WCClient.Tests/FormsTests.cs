@@ -156,7 +156,7 @@ namespace WCClient.Tests
         }
 
         // 10. Personal settings over two starts of the program with its own config (signed in from a boneanim:// link):
-        // the ChatListTimeout the first start saves is what the second start reads
+        // the ChatListTimeout the first start saves is what the second start reads, and the Language it left alone
         [Fact]
         public void PersonalSetting_ChatListTimeout_IsKeptForTheNextStart()
         {
@@ -179,6 +179,7 @@ namespace WCClient.Tests
             string second = start("frmMain backObj.showPersonalSetting []");
             System.Diagnostics.Process.Start("rm", "-rf " + dir).WaitForExit();
             Assert.Contains("\"ChatListTimeout\":1440", second);
+            Assert.Contains("\"Language\":\"CHN\"", second);   // a setting the save did not change is kept too
         }
 
         // 4. Transfer alert: the page's names reach the handlers they mean

@@ -358,19 +358,28 @@ namespace WCClient.Tests
         }
 
         // 8. Shell, raised by the page: a popup is cancelled in the browser; a local-file request ("#18568" is the hidden
-        // prefix) is answered from the file folder, one that leaves the folder with the default file.
+        // prefix) is answered from the file folder, one that leaves the folder or is missing with the default file; a
+        // missing media file ("#18658" uin/msgid/extension) gets the default image while the server's copy downloads.
         [Fact]
         public void Shell_PagePopupAndLocalFileRequestsReachTheHandlers()
         {
             Directory.CreateDirectory(Config.FilePath);
             File.WriteAllText(Config.FilePath + "note.txt", "hello");
             File.WriteAllText(Config.AppStartPath + "note.txt", "outside");
+            string media = Config.MediaPath + "m1#18736jpg";
+            File.Delete(media);
+            File.WriteAllText(Path.Combine(global::Server.Store.Dir, "files", "m1#18736jpg"), "media");
+            Config.DownloadURL = ServerUrl + "/download.ashx";
             using (frmMain main = OpenMain())
             {
                 Assert.Equal("True", PagePart.Call(main, "frmMain !BeforePopup [\"http://example.org/\"]"));
                 Assert.Equal("5 bytes", PagePart.Call(main, "frmMain !BeforeResourceLoad [\"#18568note.txt\"]"));
                 PagePart.Call(main, "frmMain !BeforeResourceLoad [\"#18568../note.txt\"]");
                 Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, main.WebResources["#18568../note.txt"].Data.Take(4));
+                Assert.Equal(main.WebResources["#18568../note.txt"].Data.Length + " bytes", PagePart.Call(main, "frmMain !BeforeResourceLoad [\"#18568nothere.png\"]"));
+                Assert.NotNull(PagePart.Call(main, "frmMain !BeforeResourceLoad [\"#18658uin1/m1/jpg\"]"));
+                for (int i = 0; i < 100 && !(File.Exists(media) && File.ReadAllText(media) == "media"); i++) Thread.Sleep(50);
+                Assert.Equal("media", File.ReadAllText(media));
             }
         }
 

@@ -14,8 +14,8 @@ namespace WCClient.Forms
 {
     // Members of frmMain that the built files call and that no file of the first commit holds,
     // under this name or another: written from their callers, only what a built line needs.
-    // The background closures (the *State classes) are in no file. ResendMsgState does its work from
-    // its plain parameters; the others stay empty, each marked with what stops it: a hidden string
+    // The background closures (the *State classes) are in no file. ResendMsgState and ResourceInfo do their work from
+    // their plain parameters; the others stay empty, each marked with what stops it: a hidden string
     // (the caller's cache key, URL prefix or path comes from LookupStringById/LookupString), a caller
     // that nothing built reaches, or a server path that no file holds.
     public partial class frmMain : Formium
@@ -494,9 +494,13 @@ namespace WCClient.Forms
             public string msgid;
             public string extension;
 
-            // Blocked by hidden strings: the pseudo-URL prefixes (frmMain.2) and the media download path.
+            // Asks the download handler for the media file by its name, in the query frmViewHistory uses for a
+            // voice file, and keeps it in MediaPath under the name the resource handler (frmMain.2) looks for.
             internal void Download()
             {
+                string mediaName = msgid + LookupStringById(18736) + extension;
+                DownLoadFile.DownloadFile(FileHelper.GetPath(Config.MediaPath, mediaName), Config.DownloadURL + "?file=" + HttpUtility.UrlEncode(mediaName)
+                    + "&accountID=" + Config.AccountID + "&sid=" + Config.SID + "&opId=" + Config.OperatorID);
             }
         }
 

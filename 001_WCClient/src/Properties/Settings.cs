@@ -14,6 +14,13 @@ namespace WCClient.Properties
             get { return defaultInstance; }
         }
 
+        /// <summary>Mono's provider writes a value that was never set as empty: each value is handed back first, so every one is written as it stands.</summary>
+        public override void Save()
+        {
+            foreach (SettingsPropertyValue value in PropertyValues) value.PropertyValue = value.PropertyValue;
+            base.Save();
+        }
+
         [UserScopedSetting]
         [DefaultSettingValue("CHN")]
         public string Language
