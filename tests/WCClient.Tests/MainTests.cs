@@ -377,7 +377,8 @@ namespace WCClient.Tests
                 PagePart.Call(main, "frmMain !BeforeResourceLoad [\"#18568../note.txt\"]");
                 Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, main.WebResources["#18568../note.txt"].Data.Take(4));
                 Assert.Equal(main.WebResources["#18568../note.txt"].Data.Length + " bytes", PagePart.Call(main, "frmMain !BeforeResourceLoad [\"#18568nothere.png\"]"));
-                Assert.NotNull(PagePart.Call(main, "frmMain !BeforeResourceLoad [\"#18658uin1/m1/jpg\"]"));
+                PagePart.Call(main, "frmMain !BeforeResourceLoad [\"#18658uin1/m1/jpg\"]");
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, main.WebResources["#18658uin1/m1/jpg"].Data.Take(4));
                 for (int i = 0; i < 100 && !(File.Exists(media) && File.ReadAllText(media) == "media"); i++) Thread.Sleep(50);
                 Assert.Equal("media", File.ReadAllText(media));
             }
