@@ -18,19 +18,31 @@ namespace WCClient.Code.Data
             return string.IsNullOrEmpty(sqliteFile) ? string.Empty : GetSQLiteConnectionString(sqliteFile);
         }
 
+        private static readonly object createLock = new object();
+
         /// <summary>
-        /// 新建库文件并执行建表脚本
+        /// 新建库文件并执行建表脚本：一次一个线程，在旁边的临时文件里建好再移到位，别的线程看不到建了一半的库
         /// </summary>
         private void CreateDatabase(string scriptFile, string sqliteFile)
         {
-            string script = File.ReadAllText(scriptFile);
-            using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + sqliteFile))
+            lock (createLock)
             {
-                conn.Open();
-                using (SQLiteCommand cmd = new SQLiteCommand(script, conn))
+                if (File.Exists(sqliteFile))
                 {
-                    cmd.ExecuteNonQuery();
+                    return;
                 }
+                string script = File.ReadAllText(scriptFile);
+                string tempFile = sqliteFile + ".new";
+                File.Delete(tempFile);
+                using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + tempFile))
+                {
+                    conn.Open();
+                    using (SQLiteCommand cmd = new SQLiteCommand(script, conn))
+                    {
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                File.Move(tempFile, sqliteFile);
             }
         }
     }
