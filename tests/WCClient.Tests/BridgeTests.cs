@@ -11,6 +11,7 @@ namespace WCClient.Tests
 {
     /// <summary>Job 9: the settings page's BrowserBridge2 object, registered by frmSetting's module and called as the page would.
     /// Names and request keys are hidden strings, so they show as placeholders ("#38666").</summary>
+    [Collection("Config")]
     public class BridgeTests
     {
         [Fact]

@@ -13,6 +13,7 @@ namespace WCClient.Tests
 {
     // Reports (job 12) as frmReport registers JsReportObject, driven through the page stand-in.
     // The page's function names come from the hidden string table, so they are the placeholders ("#172078").
+    [Collection("Config")]
     public class JsReportTests
     {
         static string Run(string line, string waitFor, int ms = 10000)
