@@ -291,6 +291,7 @@ namespace WCClient.Code
         //个人设置------------------------------------------------
         private static UserSetting _UserSetting;
         private static long _UserSettingAccount = -1;
+        private static readonly object _UserSettingLock = new object();
 
         /// <summary>
         /// 个人设置，按账号从本地数据库 SETTING 表读取
@@ -299,12 +300,16 @@ namespace WCClient.Code
         {
             get
             {
-                if (_UserSetting == null || _UserSettingAccount != AccountID)
+                // 一次一个线程读库，免得晚读完的线程把别的线程刚改过的设置换掉
+                lock (_UserSettingLock)
                 {
-                    _UserSetting = AccountID > 0 ? new SettingData().GetSettingItem() : new UserSetting();
-                    _UserSettingAccount = AccountID;
+                    if (_UserSetting == null || _UserSettingAccount != AccountID)
+                    {
+                        _UserSetting = AccountID > 0 ? new SettingData().GetSettingItem() : new UserSetting();
+                        _UserSettingAccount = AccountID;
+                    }
+                    return _UserSetting;
                 }
-                return _UserSetting;
             }
         }
 
