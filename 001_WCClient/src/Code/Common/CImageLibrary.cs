@@ -778,10 +778,15 @@ namespace WCClient.Code.Common
                 {
                     Image img = System.Drawing.Image.FromFile(filename);
                     System.Drawing.Imaging.ImageCodecInfo qualityEncoderInfo = GetEncoderInfo(GetMimeType(filename));
-                    SaveImageCompress(filename, img, qualityEncoderInfo, level);
+                    byte[] compressed = CompressToBytes(img, qualityEncoderInfo, level);
 
                     img.Dispose();
                     img = null;
+
+                    if (compressed != null)
+                    {
+                        File.WriteAllBytes(filename, compressed);
+                    }
                 }
                 catch (Exception ex)
                 {
