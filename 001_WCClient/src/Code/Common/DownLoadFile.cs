@@ -50,7 +50,13 @@ namespace WCClient.Code.Common
                     // response continues where the file stopped.
                     request.AddRange((int)lStartPos);
                 }
-                Stream j = request.GetResponse().GetResponseStream();
+                System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
+                if (lStartPos > 0 && response.StatusCode != HttpStatusCode.PartialContent)
+                {
+                    outStream.SetLength(0);
+                    outStream.Seek(0, SeekOrigin.Begin);
+                }
+                Stream j = response.GetResponseStream();
                 byte[] bArr = new byte[512];
                 int size = j.Read(bArr, 0, 512);
                 while (size > 0)
@@ -95,7 +101,13 @@ namespace WCClient.Code.Common
                     request.AddRange((int)lStartPos);
                 }
 
-                Stream j = request.GetResponse().GetResponseStream();
+                System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
+                if (lStartPos > 0 && response.StatusCode != HttpStatusCode.PartialContent)
+                {
+                    outStream.SetLength(0);
+                    outStream.Seek(0, SeekOrigin.Begin);
+                }
+                Stream j = response.GetResponseStream();
                 byte[] bArr = new byte[512];
                 int size = j.Read(bArr, 0, bArr.Length);
                 while (size > 0)
@@ -426,6 +438,7 @@ namespace WCClient.Code.Common
                 if (fs != null)
                 {
                     fs.Close();
+                    File.Delete(savefile);
                 }
                 LogHelper.Log("Download:" + url + "---error:" + ex.ToString());
                 return false;
