@@ -216,12 +216,13 @@ namespace WCClient.Code.Common
                 fs.Seek((long)bufferSize * index, SeekOrigin.Current);
                 int n = fs.Read(bytes, 0, bufferSize);
                 // Trims the array to the bytes actually read. The last block is shorter, and an
-                // index at or past the end gives an empty array. If opening or reading throws, the
-                // full-size zero-filled array is returned.
+                // index at or past the end gives an empty array. If opening or reading throws, null
+                // is returned.
                 Array.Resize(ref bytes, n);
             }
             catch
             {
+                bytes = null;
             }
             finally
             {
@@ -261,6 +262,7 @@ namespace WCClient.Code.Common
             }
             catch
             {
+                bytes = null;
             }
             finally
             {
