@@ -43,7 +43,7 @@ namespace WCClient.Code.Common
                     Match text_match = re.Match(result);
                     if (text_match.Success)
                     {
-                        Urlkey = text_match.Groups["$1"].Value;
+                        Urlkey = text_match.Groups[1].Value;
                     }
                     // The fetched session is reused for three hours from now; the catch block
                     // below can force an earlier refresh.
