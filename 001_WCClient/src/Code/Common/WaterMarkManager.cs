@@ -81,7 +81,7 @@ namespace WCClient.Code.Common
 
             // The default constructor does not add the trailing backslash, so it is added here
             // before building the target path.
-            this.TargetPicPath = this.TargetPicPath.EndsWith(@"\") ? this.TargetPicPath : (this.TargetPicPath + @"\");
+            this.TargetPicPath = (this.TargetPicPath == string.Empty || this.TargetPicPath.EndsWith(@"\")) ? this.TargetPicPath : (this.TargetPicPath + @"\");
             string targetFile;
             if (this.TargetPicPath == string.Empty)
             {
@@ -96,7 +96,7 @@ namespace WCClient.Code.Common
             Image sourceImage = Image.FromFile(sourcePath);
             int sourceWidth = sourceImage.Width;
             int sourceHeight = sourceImage.Height;
-            Bitmap bitmap = new Bitmap(sourceWidth, sourceHeight, sourceImage.PixelFormat);
+            Bitmap bitmap = new Bitmap(sourceWidth, sourceHeight, (sourceImage.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : sourceImage.PixelFormat);
             bitmap.SetResolution(sourceImage.HorizontalResolution, sourceImage.VerticalResolution);
             Graphics graphics = Graphics.FromImage(bitmap);
             Image waterImage = new Bitmap(waterPath);
@@ -189,12 +189,12 @@ namespace WCClient.Code.Common
             sourceImage = markedBitmap;
             graphics.Dispose();
             waterGraphics.Dispose();
-            if (!Directory.Exists(this.TargetPicPath))
+            if (this.TargetPicPath != string.Empty && !Directory.Exists(this.TargetPicPath))
             {
                 Directory.CreateDirectory(this.TargetPicPath);
             }
-            // A failed save is only written to the console, and the method still returns the
-            // target path.
+            // A failed save is written to the console and the exception is passed on to the
+            // caller.
             try
             {
                 sourceImage.Save(targetFile, this.PicFormat);
@@ -202,10 +202,13 @@ namespace WCClient.Code.Common
             catch (Exception exception)
             {
                 Console.WriteLine(exception.Message);
+                sourceImage.Dispose();
+                waterImage.Dispose();
+                throw;
             }
             sourceImage.Dispose();
             waterImage.Dispose();
-            return this.TargetPicPath + this.TargetPicName + GetResourceString(18736) + this.PicFormat.ToString().ToLower();
+            return targetFile;
         }
 
         private ImageFormat GetFormat(string endName)
@@ -312,7 +315,7 @@ namespace WCClient.Code.Common
                 ImageCodecInfo encoder = null;
                 for (int i = 0; i < imageEncoders.Length; i++)
                 {
-                    if (imageEncoders[i].FormatDescription.Equals("image/jpeg"))
+                    if (imageEncoders[i].MimeType.Equals("image/jpeg"))
                     {
                         encoder = imageEncoders[i];
                         break;
