@@ -43,6 +43,7 @@ namespace WCClient.Code.Common
                 // Output is drained asynchronously so a full redirected output pipe cannot stall
                 // the child while WaitForExit blocks.
                 pCmd.BeginOutputReadLine();
+                pCmd.BeginErrorReadLine();
                 if (!string.IsNullOrEmpty(cmd))
                 {
                     writer.WriteLine(cmd);
