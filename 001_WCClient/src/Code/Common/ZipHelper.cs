@@ -111,6 +111,11 @@ namespace WCClient.Code.Common
                             {
                                 continue;
                             }
+                            if (theentry.IsDirectory)
+                            {
+                                Directory.CreateDirectory(temppath);
+                                continue;
+                            }
                             FileInfo fileInfo = new FileInfo(temppath);
                             if (!Directory.Exists(fileInfo.DirectoryName))
                             {
