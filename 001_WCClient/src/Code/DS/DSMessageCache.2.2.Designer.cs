@@ -145,7 +145,7 @@ namespace WCClient.Code.DS {
                 this.columnmsgid.AllowDBNull = false;
                 this.columnmsgid.Unique = true;
                 this.columnmsgid.MaxLength = 50;
-                this.columncontent.MaxLength = 0;
+                this.columncontent.MaxLength = -1;
                 this.columnmsgtype.AllowDBNull = false;
                 this.columnmsgtype.DefaultValue = ((int)(0));
                 this.columncontenttype.AllowDBNull = false;
@@ -161,7 +161,7 @@ namespace WCClient.Code.DS {
                 this.columnappdata.AllowDBNull = false;
                 this.columnvisitorid.AllowDBNull = false;
                 this.columntranslate.AllowDBNull = false;
-                this.columnappdata.MaxLength = 20;
+                this.columnappdata.MaxLength = -1;
                 this.columninterrupt.AllowDBNull = false;
                 this.columninterrupt.DefaultValue = ((int)(0));
             }
