@@ -35,7 +35,7 @@ namespace WCClient.Code.DS {
                 base.Columns.Add(this._description);
                 this._pc_power_account = new global::System.Data.DataColumn("pc_power_account", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this._pc_power_account);
-                this._pc_power_password = new global::System.Data.DataColumn("pc_power_password", typeof(int), null, global::System.Data.MappingType.Element);
+                this._pc_power_password = new global::System.Data.DataColumn("pc_power_password", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this._pc_power_password);
                 this._date_register = new global::System.Data.DataColumn("date_register", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this._date_register);
@@ -51,7 +51,7 @@ namespace WCClient.Code.DS {
                 base.Columns.Add(this._notes);
                 this._date_last_remind = new global::System.Data.DataColumn("date_last_remind", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this._date_last_remind);
-                this._email_account1 = new global::System.Data.DataColumn("email_account1", typeof(int), null, global::System.Data.MappingType.Element);
+                this._email_account1 = new global::System.Data.DataColumn("email_account1", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this._email_account1);
                 this._email_password1 = new global::System.Data.DataColumn("email_password1", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this._email_password1);
