@@ -4,7 +4,7 @@ namespace WCClient.Code.DS {
     /// <summary>
     ///Represents a strongly typed in-memory cache of data.
     ///</summary>
-    [global::Serializable()]
+    [global::System.Serializable()]
     [global::System.ComponentModel.DesignerCategoryAttribute("code")]
     [global::System.ComponentModel.ToolboxItem(true)]
     [global::System.Xml.Serialization.XmlSchemaProviderAttribute("GetTypedDataSetSchema")]
@@ -14,7 +14,7 @@ namespace WCClient.Code.DS {
         /// <summary>
         ///Represents the strongly named DataTable class.
         ///</summary>
-        [global::Serializable()]
+        [global::System.Serializable()]
         [global::System.Xml.Serialization.XmlSchemaProvider("GetTypedTableSchema")]
         public partial class ChatSessionDataTable : global::System.Data.TypedTableBase<ChatSessionRow> {
 
