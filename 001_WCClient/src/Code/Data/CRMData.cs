@@ -339,6 +339,7 @@ namespace WCClient.Code.Data
                                 dic.Add("isdel", item.isdel);
 
                                 db.Execute(sql, dic);
+                                reslut = true;
                             }
                             catch (Exception ex)
                             {
@@ -394,6 +395,7 @@ namespace WCClient.Code.Data
                             }
                             catch (Exception ex)
                             {
+                                reslut = false;
                                 LogHelper.Log("UpdateCustomColumns执行 出错：" + ex.ToString());
                             }
                             connection.Close();
@@ -717,7 +719,7 @@ namespace WCClient.Code.Data
                                 }
                                 else if (item.kind == 2)
                                 {
-                                    item.num = CheckData.Check_Int(db.ExecuteScalar($@"select count(*) from customers where customid in(select customid from custag where tagid ={item.dictid}{(!string.IsNullOrEmpty(sql) ? " and " + sql : "")}"));
+                                    item.num = CheckData.Check_Int(db.ExecuteScalar($@"select count(*) from customers where customid in(select customid from custag where tagid ={item.dictid} and isdel = 0) and isdel = 0{(!string.IsNullOrEmpty(sql) ? " and " + sql : "")}"));
                                 }
                             }
                         }
@@ -828,8 +830,8 @@ namespace WCClient.Code.Data
                             string sql_record = "Select count(*) from vw_ct_sum";
                             if (!string.IsNullOrEmpty(sql))
                             {
-                                sql_data = sql_data + " and " + sql;
-                                sql_record = sql_record + " and " + sql;
+                                sql_data = sql_data + " where " + sql;
+                                sql_record = sql_record + " where " + sql;
                             }
                             if (!string.IsNullOrEmpty(order))
                             {
