@@ -360,8 +360,8 @@ where dictid=@dictid;
         public bool UpdateDictionaryColumns(long dictid, Dictionary<string, object> dicData)
         {
             // Starts as true, so a missing connection string or empty data also reports success.
-            // Only an exception in the outer block sets it to false. A failed Update is caught
-            // just below, and ret stays true.
+            // An exception in the outer block sets it to false. A failed Update is caught
+            // just below, and also sets ret to false.
             bool ret = true;
             if (string.IsNullOrEmpty(_ConnectionString))
             {
@@ -393,7 +393,7 @@ where dictid=@dictid;
                             // dictid matches.
                             sh.Update(@"SYS_DICTIONARY", dicData, "dictid", dictid);
                         }
-                        catch (Exception err) { LogHelper.Log("DictionaryData.UpdateDictionaryColumns()->" + err.ToString()); }
+                        catch (Exception err) { ret = false; LogHelper.Log("DictionaryData.UpdateDictionaryColumns()->" + err.ToString()); }
 
                         conn.Close();
                     }
