@@ -87,6 +87,8 @@ namespace WCClient.Code.Data.History
             }
             catch (Exception ex)
             {
+                if (freaderWriterLockSlim.IsWriteLockHeld)
+                    freaderWriterLockSlim.ExitWriteLock();
                 LogHelper.Log("【HOperatorLogData.SaveOperatorLogData】" + ex.ToString());
             }
             return ret;
@@ -305,6 +307,7 @@ namespace WCClient.Code.Data.History
                         string csql = @"select count(*) from operatorlog 
                                  where IP<>'test' ";
                         csql += string.IsNullOrEmpty(where) ? "" : (" and " + where + " ");
+                        csql += @" and acttime>=@ActTime1 and acttime<=@ActTime2";
                         count = CheckData.Check_Int(helper.ExecuteScalar(csql, parameterList));
 
 
@@ -401,6 +404,7 @@ namespace WCClient.Code.Data.History
                                  where IP<>'test'
                                  ";
                         csql += string.IsNullOrEmpty(where) ? "" : (" and " + where + " ");
+                        csql += @" and acttime>=@ActTime1 and acttime<=@ActTime2";
                         recordCount = CheckData.Check_Int(helper.ExecuteScalar(csql, parameterList));
 
                         ret = helper.Select(sql, parameterList);
