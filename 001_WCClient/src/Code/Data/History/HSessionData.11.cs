@@ -47,9 +47,9 @@ namespace WCClient.Code.Data.History
                             dic.Add("@end", end);
                             string mysql = string.Empty;
                             //已接待
-                            if (receptionstatus==1||receptionstatus==3)
+                            if (receptionstatus==0||receptionstatus==1||receptionstatus==3)
                             {
-                                // Statuses 1 and 3 both pick operators from operatorid. Status 3
+                                // Statuses 0, 1 and 3 all pick operators from operatorid. Status 3
                                 // then matches these ids against oldoperatorid in the hourly
                                 // counts. The optional where filter is applied only to this
                                 // operator query, not to the hourly counts.
@@ -78,10 +78,10 @@ namespace WCClient.Code.Data.History
                             }
                             if (!string.IsNullOrEmpty(operatorids))
                             {
-                                // Strips the robot's id so the robot gets no operator entry, then
-                                // splits and removes duplicate ids. The trailing "|" always leaves
+                                // Splits, drops the robot's id so the robot gets no operator entry,
+                                // and removes duplicate ids. The trailing "|" always leaves
                                 // an empty element, for example "12|15|" gives {"12","15",""}.
-                                ids = operatorids.Replace(Config.RobotID, "").Split('|').Distinct().ToArray();
+                                ids = operatorids.Split('|').Where(x => x != Config.RobotID).Distinct().ToArray();
                             }
                             if (ids != null)
                             {
@@ -109,7 +109,7 @@ namespace WCClient.Code.Data.History
                                     // 11:00 <= 11:10.
                                     DateTime tmpbegin = begin;
                                     string wheresql=string.Empty;
-                                    if (receptionstatus==1)
+                                    if (receptionstatus==0||receptionstatus==1)
                                     {
                                         wheresql = @" operatorid="+model.operatorid+" ";
                                     }else if(receptionstatus==2)
