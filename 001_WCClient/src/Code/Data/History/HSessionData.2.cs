@@ -31,7 +31,7 @@ namespace WCClient.Code.Data.History
             try
             {
                 qMBZwWSU34c.EnterReadLock();
-                string strSql = @"SELECT HiddenId,sessionid, visitorid, visitorname,  accessway, leavetime, firstvisittime, lastvisittime, visittimes, visitpages, os, resolution, screenbitdepth, timezone, lng, browser, useragent, ip, iplocation, ipexplain, invitetimes, refusetimes, initiator, receiver, sitename, pageurl, pagetitle, pagerefer, searchkey, chatpage, chatpagetitle, inviteoperators, firstinviteoperator, chatoperators, firstchatoperator, chatbegintype, chatendtype, memberid, membername, memberinfo, other, geographic, trackcontent, currentvisitpages, chatmsgs, scoremsgs, scoreremark, explainmsgs, chaspan, chatendtime, accesstime, responsetime, avgtime, vcount, ocount, sessiontype, evaluateid, evaluateremark, tags, lastgroupid, chatstarttime, customid, lastoperator, robotchated, FirstReceptionDispatch, stayspan, visitway, pageurldomain, pagereferdomain, chatpagedomain, appid, apptype, appname, openid, sex, country, province, city, avatar, nickname, appkind, scored, oscored, firstchatoid, firstchatgid,refertype,chatoperatorids,inviteoperatorids,scene,ipv6,winfoid,awake,xst ,deviceid from historysession ";
+                string strSql = @"SELECT HiddenId,sessionid, visitorid, visitorname,  accessway, leavetime, firstvisittime, lastvisittime, visittimes, visitpages, os, resolution, screenbitdepth, timezone, lng, browser, useragent, ip, iplocation, ipexplain, invitetimes, refusetimes, initiator, receiver, sitename, pageurl, pagetitle, pagerefer, searchkey, chatpage, chatpagetitle, inviteoperators, firstinviteoperator, chatoperators, firstchatoperator, chatbegintype, chatendtype, memberid, membername, memberinfo, other, geographic, trackcontent, currentvisitpages, chatmsgs, scoremsgs, scoreremark, explainmsgs, chaspan, chatendtime, accesstime, responsetime, avgtime, vcount, ocount, sessiontype, evaluateid, evaluateremark, tags, lastgroupid, chatstarttime, customid, lastoperator, robotchated, FirstReceptionDispatch, stayspan, visitway, pageurldomain, pagereferdomain, chatpagedomain, appid, apptype, appname, openid, sex, country, province, city, avatar, nickname, appkind, scored, oscored, firstchatoid, firstchatgid,refertype,chatoperatorids,inviteoperatorids,scene,ipv6,winfoid,awake,xst ,deviceid from historysession where visitorid=@visitorid";
                 using (SQLiteConnection conn = new SQLiteConnection(_ConnectionString))
                 using (SQLiteCommand cmd = new SQLiteCommand())
                 {
@@ -58,7 +58,7 @@ namespace WCClient.Code.Data.History
                                             chatendtime, accesstime, responsetime, avgtime, vcount, ocount, sessiontype, evaluateid, evaluateremark, 
                                             tags, lastgroupid, chatstarttime, customid, lastoperator, robotchated, FirstReceptionDispatch, stayspan, 
                                             visitway, pageurldomain, pagereferdomain, chatpagedomain, appid, apptype, appname, openid, sex, country, 
-                                            province, city, avatar, nickname, appkind, scored, oscored, firstchatoid, firstchatgid,refertype,chatoperatorids,inviteoperatorids,scene,ipv6,winfoid,awake,xst,deviceid from historysession ";
+                                            province, city, avatar, nickname, appkind, scored, oscored, firstchatoid, firstchatgid,refertype,chatoperatorids,inviteoperatorids,scene,ipv6,winfoid,awake,xst,deviceid from historysession where initiator=@initiator and receiver=@receiver";
                             pValues.Add("initiator", initiator);
                             pValues.Add("receiver", receiver);
                         }
@@ -240,6 +240,7 @@ namespace WCClient.Code.Data.History
                                     pValues.Add("Winfoid", item.winfoid);
                                     pValues.Add("Awake", item.awake);
                                     pValues.Add("xst", item.xst);
+                                    pValues.Add("deviceid", item.deviceid);
 
                                     helper.Execute(strSql, pValues);
                                 }
@@ -266,6 +267,10 @@ namespace WCClient.Code.Data.History
             catch (Exception ex)
             {
                 LogHelper.Log("历史会话：" + ex.ToString());
+            }
+            finally
+            {
+                if (qMBZwWSU34c.IsWriteLockHeld) qMBZwWSU34c.ExitWriteLock();
             }
             return flag;
         }
