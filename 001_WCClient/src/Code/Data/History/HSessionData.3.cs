@@ -44,7 +44,7 @@ namespace WCClient.Code.Data.History
             sb.Append("</div></div>");
             sb.Append("</div>");
             //表头
-            sb.Append("<table class='reference' border='1'><thead><tr>");
+            sb.Append("<table class='reference' border='1'><thead><tr><th></th>");
             foreach (string k in titlemaps.Values.ToList())
             {
                 sb.Append(" <th>");
