@@ -62,7 +62,7 @@ namespace WCClient.Code.Data.History
                                 item.visitorcount = helper.ExecuteScalar<int>(sql, dic);
                                 if (item.visitorcount == 0)
                                 {
-                                    return null;
+                                    continue;
                                 }
                                 sql = "select count(DISTINCT Session_ID) from HSession where Session_Source = " + source + "";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
