@@ -59,7 +59,7 @@ namespace WCClient.Code.Data.History
                                 sql = "select count(distinct VisitorId) from cc_tracksession where SearchKey=@SearchKey";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
                                 entity.visitorcount = sqlh.ExecuteScalar<int>(sql, pars);
-                                if (entity.visitorcount == 0) return null;
+                                if (entity.visitorcount == 0) continue;
 
                                 sql = "select count(0) from cc_tracksession where SearchKey=@SearchKey";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
@@ -115,6 +115,8 @@ namespace WCClient.Code.Data.History
                                 //消息数                                                       
                                 if (statustype == "" || statustype == "all" || statustype.IndexOf("vcount") > -1)
                                 {
+                                    sql = "select SUM(VCount) from cc_tracksession where SearchKey=@SearchKey";
+                                    sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
                                     entity.vcount = CheckData.Check_Int(sqlh.ExecuteScalar(sql, pars));
                                     sql = "select SUM(OCount) from cc_tracksession where SearchKey=@SearchKey";
                                     sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
