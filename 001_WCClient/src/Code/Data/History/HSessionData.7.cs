@@ -80,14 +80,13 @@ namespace WCClient.Code.Data.History
                                 StatisticsItem sitem = new StatisticsItem();
                                 sitem.source = landpagedomain;
                                 //访客数
-                                sql = @"select count(s.id) from t_session s left join t_visitorsrecord r on s.visitorsrecordid=r.id  where s.createtime>=@begin and s.createtime<=@end and r.landpagedomain=@landpagedomain ";
+                                sql = @"select count(distinct s.visitorsrecordid) from t_session s left join t_visitorsrecord r on s.visitorsrecordid=r.id  where s.createtime>=@begin and s.createtime<=@end and r.landpagedomain=@landpagedomain ";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                                 sitem.visitorcount = sqliteHelper.ExecuteScalar<int>(sql, parameters);
-                                // If any domain counts zero sessions, the whole method returns
-                                // null. Rows already built for earlier domains are not returned.
+                                // A domain that counts no visitors is skipped.
                                 if (sitem.visitorcount == 0)
                                 {
-                                    return null;
+                                    continue;
                                 }
                                 //访问量
                                 sql = @"select count(s.id) from t_session s left join t_visitorsrecord r on s.visitorsrecordid=r.id  where s.createtime>=@begin and s.createtime<=@end and r.landpagedomain=@landpagedomain ";
