@@ -52,11 +52,11 @@ namespace WCClient.Code.Data.History {
                                 si.source = source;
                                 pars["@source"] = source;
                                 //访客数
-                                sql = "select count(distinct guestid) from session as a inner join ( select * from sessionsource where source=@source) as b on a.guestid=b.guestid where a.begintime>=@begin and a.begintime<=@end";
+                                sql = "select count(distinct a.guestid) from session as a inner join ( select * from sessionsource where source=@source) as b on a.guestid=b.guestid where a.begintime>=@begin and a.begintime<=@end";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and (" + where + ")";
                                 si.visitorcount = sh.ExecuteScalar<int>(sql , pars);
                                 if (si.visitorcount == 0)
-                                    return null;
+                                    continue;
                                 //访问次数
                                 sql = "select Count(1) from session as a inner join ( select * from sessionsource where source=@source) as b on a.guestid=b.guestid where a.begintime>=@begin and a.begintime<=@end";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and (" + where + ")";
@@ -127,7 +127,7 @@ namespace WCClient.Code.Data.History {
                                 }
                                 if (statustype == "" || statustype == "all" || statustype.IndexOf("score") > -1) {
                                     //评价次数
-                                    sql = "select Count(1) from session as a inner join ( select * from sessionsource where source=@source) as b on a.guestid=b.guestid where a.begintime>=@begin and a.begintime<=@end and a.score>0";
+                                    sql = "select Count(1) from session as a inner join ( select * from sessionsource where source=@source) as b on a.guestid=b.guestid where a.begintime>=@begin and a.begintime<=@end and a.score>=0";
                                     sql += string.IsNullOrEmpty(where) ? "" : " and (" + where + ")";
                                     si.scorecount = sh.ExecuteScalar<int>(sql , pars);
                                     if (si.scorecount > 0 && si.chatcount > 0) {
