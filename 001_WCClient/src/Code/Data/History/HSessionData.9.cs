@@ -359,6 +359,7 @@ namespace WCClient.Code.Data.History
                             var item = new StatisticsMessageItem();
                             //有效会话量
                             sqlstr = @"SELECT count(*)	FROM	v_conver v WHERE     v.starttime >=@starttime AND v.starttime <=@endtime and v.msgcount>0 ";
+                            sqlstr += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                             item.validchat = helper.ExecuteScalar<int>(sqlstr, param);
 
                             //客户
