@@ -87,11 +87,11 @@ namespace WCClient.Code.Data.History
 
                                             if (item.IngChatCount > 0)
                                             {
-                                                sql = @"SELECT sum(ChatXH) from (SELECT (min(CreateTime)-max(CreateTime))*24*60*60 as ChatXH from Message where
+                                                sql = @"SELECT sum(ChatXH) from (SELECT (max(CreateTime)-min(CreateTime))*24*60*60 as ChatXH from Message where
                         ServerMessageID in (select ServerMessageID from Historys where SessionStatusType != 2  and CreateTime
                         BETWEEN @BeginDateTime and @EndDateTime and Ksuid is not null";
                                                 sql += String.IsNullOrEmpty(where) ? "" : string.Format(" and {0} ", where);
-                                                sql += ") group by Ksuid having (min(CreateTime)-max(CreateTime))*24*60*60>180)";
+                                                sql += ") group by Ksuid having (max(CreateTime)-min(CreateTime))*24*60*60>180)";
                                                 item.IngChatAverageXH = helper.ExecuteScalar<int>(sql, p);
                                             }
                                         }
