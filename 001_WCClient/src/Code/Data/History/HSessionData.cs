@@ -98,6 +98,7 @@ namespace WCClient.Code.Data.History
                     }
                     catch (Exception ex)
                     {
+                        result = false;
                         LogHelper.Log("修改会话DicAndDic出错：" + ex.ToString());
                     }
 
@@ -177,6 +178,11 @@ namespace WCClient.Code.Data.History
             {
                 result = false;
                 LogHelper.Log("修改会话DicAndDic出错：" + ex.ToString());
+            }
+            finally
+            {
+                if (_lock.IsWriteLockHeld)
+                    _lock.ExitWriteLock();
             }
 
             return result;
