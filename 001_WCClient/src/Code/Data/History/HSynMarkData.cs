@@ -145,10 +145,17 @@ namespace WCClient.Code.Data.History
                         {
                             int i = 0;
                             sql = "select count(*) from historysynmark where datamonth=@datamonth ";
-                            i = client.ExecuteNonQuery(sql, dic);
-                            bool bExist = (i == 0);
+                            DataTable dtCount = client.Select(sql, dic);
+                            i = Convert.ToInt32(dtCount.Rows[0][0]);
+                            bool bExist = (i > 0);
 
                             if (bExist)
+                            {
+                                sql = "update historysynmark set historynumber=@historynumber, historyreadline=@historyreadline, historyticks=@historyticks ";
+                                sql += "where datamonth=@datamonth ";
+                                i = client.ExecuteNonQuery(sql, dic);
+                            }
+                            else
                             {
                                 sql = "insert into historysynmark (datamonth, historynumber, historyreadline, historyticks) ";
                                 sql += "values(@datamonth,@historynumber,@historyreadline,@historyticks)";
@@ -228,13 +235,20 @@ namespace WCClient.Code.Data.History
                         {
                             int i = 0;
                             sql = "select count(*) from historysynmark where datamonth=@datamonth ";
-                            i = client.ExecuteNonQuery(sql, dic);
-                            bool bExist = (i == 0);
+                            DataTable dtCount = client.Select(sql, dic);
+                            i = Convert.ToInt32(dtCount.Rows[0][0]);
+                            bool bExist = (i > 0);
 
                             if (bExist)
                             {
                                 sql = "update historysynmark set editlogreadline=@editlogreadline, editlogticks=@editlogticks ";
                                 sql += "where datamonth=@datamonth ";
+                                i = client.ExecuteNonQuery(sql, dic);
+                            }
+                            else
+                            {
+                                sql = "insert into historysynmark (datamonth, editlogreadline, editlogticks) ";
+                                sql += "values(@datamonth,@editlogreadline,@editlogticks)";
                                 i = client.ExecuteNonQuery(sql, dic);
                             }
 
@@ -303,13 +317,20 @@ namespace WCClient.Code.Data.History
                         {
                             int i = 0;
                             sql = "select count(*) from historysynmark where datamonth=@datamonth ";
-                            i = client.ExecuteNonQuery(sql, dic);
-                            bool bExist = (i == 0);
+                            DataTable dtCount = client.Select(sql, dic);
+                            i = Convert.ToInt32(dtCount.Rows[0][0]);
+                            bool bExist = (i > 0);
 
                             if (bExist)
                             {
                                 sql = "update historysynmark set operatorlogreadline=@operatorlogreadline, operatorlogticks=@operatorlogticks ";
                                 sql += "where datamonth=@datamonth ";
+                                i = client.ExecuteNonQuery(sql, dic);
+                            }
+                            else
+                            {
+                                sql = "insert into historysynmark (datamonth, operatorlogreadline, operatorlogticks) ";
+                                sql += "values(@datamonth,@operatorlogreadline,@operatorlogticks)";
                                 i = client.ExecuteNonQuery(sql, dic);
                             }
 
@@ -378,13 +399,20 @@ namespace WCClient.Code.Data.History
                         {
                             int i = 0;
                             sql = "select count(*) from historysynmark where datamonth=@datamonth ";
-                            i = client.ExecuteNonQuery(sql, dic);
-                            bool bExist = (i == 0);
+                            DataTable dtCount = client.Select(sql, dic);
+                            i = Convert.ToInt32(dtCount.Rows[0][0]);
+                            bool bExist = (i > 0);
 
                             if (bExist)
                             {
                                 sql = "update historysynmark set replylogreadline=@replylogreadline, replylogticks=@replylogticks ";
                                 sql += "where datamonth=@datamonth ";
+                                i = client.ExecuteNonQuery(sql, dic);
+                            }
+                            else
+                            {
+                                sql = "insert into historysynmark (datamonth, replylogreadline, replylogticks) ";
+                                sql += "values(@datamonth,@replylogreadline,@replylogticks)";
                                 i = client.ExecuteNonQuery(sql, dic);
                             }
 
