@@ -45,7 +45,7 @@ namespace WCClient.Code.Data.History
             #endregion
 
             // The write lock keeps this class's readers out while the batch is inserted. It is
-            // released in the transaction's finally block, not in a finally block at this level.
+            // released in the transaction's finally block, or at this level if it is still held.
             Lock.EnterWriteLock();
             try
             {
@@ -114,6 +114,11 @@ namespace WCClient.Code.Data.History
             catch (Exception ex)
             {
                 LogHelper.Log("网站系统-添加足迹异常：" + ex.ToString());
+            }
+            finally
+            {
+                if (Lock.IsWriteLockHeld)
+                    Lock.ExitWriteLock();
             }
             return Success;
         }
@@ -221,9 +226,12 @@ namespace WCClient.Code.Data.History
                             }
                             List = new List<StatisticsItem>();
                             string url = string.Empty;
+                            HashSet<string> seenUrls = new HashSet<string>();
                             foreach (DataRow dr in dt.Rows)
                             {
                                 url = dr["pageurl"].ToString();
+                                if (!seenUrls.Add(url))
+                                    continue;
                                 // @pageurl is added on the first row and overwritten on later
                                 // rows. @begin and @end stay bound for every per-page query.
                                 dics["@pageurl"] = url;
@@ -232,7 +240,7 @@ namespace WCClient.Code.Data.History
                                 sql = "select count(distinct visitorid) as visitorcount from [htrack] where pageurl=@pageurl and createtime>=@begin and createtime<@end ";
                                 sql += (string.IsNullOrEmpty(where) ? "" : "and " + where + " ");
                                 item.visitorcount = helper.ExecuteScalar<int>(sql, dics);
-                                if (item.visitorcount == 0) { return null; }
+                                if (item.visitorcount == 0) { continue; }
                                 sql = "select count(id) as count from [htrack] where pageurl=@pageurl and createtime>=@begin and createtime<@end ";
                                 sql += (string.IsNullOrEmpty(where) ? "" : "and " + where + " ");
                                 item.pagecount = CheckData.Check_Int(helper.ExecuteScalar(sql, dics));
