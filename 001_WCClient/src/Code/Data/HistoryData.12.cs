@@ -45,6 +45,7 @@ namespace WCClient.Code.Data
                                 return list;
                             }
                             list = new List<Models.StatisticsItem>();
+                            where = @"begintime>=@begin and begintime<= @end" + (string.IsNullOrEmpty(where) ? "" : @" and " + where);
                             string name = string.Empty;
                             foreach (DataRow row in dt.Rows)
                             {
