@@ -55,6 +55,7 @@ namespace WCClient.Code.Data
                                     AND CreateTime < @end)";
                             sql += string.IsNullOrEmpty(where) ? "" : @" AND (" + where + ")";
                             sql += @" GROUP BY campaigncode";
+                            where = "(CreateTime > @begin AND CreateTime < @end)" + (string.IsNullOrEmpty(where) ? "" : " AND (" + where + ")");
 
                             DataTable dtSource = sqliteHelper.Select(sql, dit);
                             if (dtSource == null
