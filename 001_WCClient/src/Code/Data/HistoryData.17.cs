@@ -56,6 +56,7 @@ namespace WCClient.Code.Data
                             }
                             sdomain = new List<StatisticsItem>();
                             string key = string.Empty;
+                            where = "((StartTime >= @begin and StartTime < @end) or EndTime is null)" + (string.IsNullOrEmpty(where) ? "" : " and " + where);
                             foreach (DataRow row in dt.Rows)
                             {
                                 key = row["即时聊天页面"].ToString();
