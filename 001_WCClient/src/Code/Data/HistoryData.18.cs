@@ -75,7 +75,7 @@ namespace WCClient.Code.Data
                                 sql = @" SELECT  COUNT(c3) from [ChatMainInfo] WHERE (HangupTime is null or HangupTime ='') and c3!='' and c3 is not null  and Src=@src AND ChatDate!=''  ";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and  " + where + " ;";
                                 item.chatcount = sh.ExecuteScalar<int>(sql, dic);
-                                sql = @" SELECT  COUNT(c3) from [ChatMainInfo] WHERE (HangupTime is null or HangupTime ='') and c3!='' and c3 is not null   and Src=@src AND ChatDate!=''  ";
+                                sql = @" SELECT  COUNT(c3) from [ChatMainInfo] WHERE (HangupTime is null or HangupTime ='') and c3!='' and c3 is not null and c3!='false' and c3!='0'  and Src=@src AND ChatDate!=''  ";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and  " + where + " ;";
                                 item.validchat = sh.ExecuteScalar<int>(sql, dic);
                                 if (item.visitcount > 0)
