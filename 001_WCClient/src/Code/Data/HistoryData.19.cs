@@ -63,8 +63,8 @@ namespace WCClient.Code.Data
                             //获取搜索引擎信息
                             sql = "select description from searchengin  "
                             + " where id in( "
-                            + "select distinct(searchengin) from activerecord";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
+                            + "select distinct(ar.searchengin) from activerecord ar inner join searchengin ase on ase.id=ar.searchengin";
+                            sql += string.IsNullOrEmpty(where) ? "" : " where " + where + " ";
                             sql += ") ";
 
                             DataTable dt = db.Select(sql, dicArgs);
