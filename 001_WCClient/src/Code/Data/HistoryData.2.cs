@@ -131,9 +131,9 @@ namespace WCClient.Code.Data
                                                     readCount++;
                                                     string[] split = line.Split(splitChar);
 
-                                                    // A line with fewer than 52 fields is dropped
+                                                    // A line with fewer than 53 fields is dropped
                                                     // without writing any row and without using an id.
-                                                    if (split.Length < 52)
+                                                    if (split.Length < 53)
                                                     {
                                                         continue;
                                                     }
@@ -278,6 +278,7 @@ namespace WCClient.Code.Data
                                                                     continue;
                                                                 }
 
+                                                                cmdExtra.Parameters.Clear();
                                                                 cmdExtra.Parameters.AddWithValue((string)LookupText(204232), maxOid);
                                                                 // The first field is raw DateTime ticks passed to
                                                                 // the DateTime constructor, not parsed the way the
@@ -410,6 +411,7 @@ namespace WCClient.Code.Data
                                                                 }
                                                             }
 
+                                                            cmdDetail.Parameters.Clear();
                                                             cmdDetail.Parameters.AddWithValue((string)LookupText(215900), recordId);
                                                             cmdDetail.Parameters.AddWithValue((string)LookupText(204232), maxOid);
                                                             cmdDetail.Parameters.AddWithValue((string)LookupText(204154), itemName);
