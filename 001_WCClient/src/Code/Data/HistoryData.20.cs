@@ -46,9 +46,9 @@ namespace WCClient.Code.Data
 
                             string sql = string.Empty;
                             //访客总数
-                            sql = "SELECT searchengine_domain FROM tb_website ";
-                            sql += string.IsNullOrEmpty(where) ? "" : " WHERE " + where + " ";
-                            sql += " AND visittime>=@begin AND visittime<=@end GROUP BY searchengine_domain ORDER BY COUNT(searchengine_domain) DESC";
+                            sql = "SELECT searchengine_domain FROM tb_website WHERE visittime>=@begin AND visittime<=@end ";
+                            sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + " ";
+                            sql += " GROUP BY searchengine_domain ORDER BY COUNT(searchengine_domain) DESC";
                             DataTable dtvisitor = _SQLiteHelper.Select(sql, pars);
                             if ((null == dtvisitor) || (dtvisitor.Rows.Count <= 0))
                             {
@@ -57,6 +57,7 @@ namespace WCClient.Code.Data
                             else
                             {
                                 stats = new List<StatisticsItem>();
+                                where = "visittime>=@begin AND visittime<=@end" + (string.IsNullOrEmpty(where) ? "" : " AND " + where);
                                 string searchengine_domain = string.Empty;
                                 foreach (DataRow r in dtvisitor.Rows)
                                 {
@@ -87,7 +88,7 @@ namespace WCClient.Code.Data
                                     sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + " ";
                                     stat.chatcount = _SQLiteHelper.ExecuteScalar<int>(sql, pars);
                                     //有效对话量_客户对话次数>1
-                                    sql = "SELECT COUNT(*) FROM tb_website WHERE searchengine_domain=@domain";
+                                    sql = "SELECT COUNT(*) FROM tb_website WHERE searchengine_domain=@domain AND usermsgcount>1";
                                     sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + " ";
                                     stat.validchat = _SQLiteHelper.ExecuteScalar<int>(sql, pars);
                                     //会话率
@@ -200,9 +201,9 @@ namespace WCClient.Code.Data
 
                             string sql = string.Empty;
                             //客服
-                            sql = "SELECT operatorname FROM tb_website ";
-                            sql += string.IsNullOrEmpty(where) ? "" : " WHERE " + where + " ";
-                            sql += " AND visittime>=@begin AND visittime<=@end AND operatorname!='' GROUP BY operatorname";
+                            sql = "SELECT operatorname FROM tb_website WHERE visittime>=@begin AND visittime<=@end AND operatorname!='' ";
+                            sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + " ";
+                            sql += " GROUP BY operatorname";
                             DataTable dtvisitor = _SQLiteHelper.Select(sql, pars);
                             if ((null == dtvisitor) || (dtvisitor.Rows.Count <= 0))
                             {
@@ -211,6 +212,7 @@ namespace WCClient.Code.Data
                             else
                             {
                                 stats = new List<StatisticsAppraiseItem>();
+                                where = "visittime>=@begin AND visittime<=@end" + (string.IsNullOrEmpty(where) ? "" : " AND " + where);
                                 string operatorname = string.Empty;
                                 foreach (DataRow r in dtvisitor.Rows)
                                 {
