@@ -181,7 +181,7 @@ namespace WCClient.Code.Data
                                 if (item.scorecount > 0 && item.chatcount > 0)
                                 {
                                     //计算满意率
-                                    sql = @"SELECT COUNT(evaluationid) FROM chat,evaluation WHERE chat.chatid = evaluation.chatid AND chat.servername = @operatorname AND grade=2 ";
+                                    sql = @"SELECT COUNT(evaluationid) FROM chat,evaluation WHERE chat.id = evaluation.chatid AND chat.servername = @operatorname AND grade=2 ";
                                     sql += string.IsNullOrEmpty(where) ? "" : " AND " + where;
                                     item.scoregood = helper.ExecuteScalar<int>(sql, parameters);
 
@@ -193,7 +193,7 @@ namespace WCClient.Code.Data
                                     }
 
                                     //计算一般
-                                    sql = @"SELECT COUNT(evaluationid) FROM chat,evaluation WHERE chat.chatid = evaluation.chatid AND chat.servername = @operatorname AND grade=1 ";
+                                    sql = @"SELECT COUNT(evaluationid) FROM chat,evaluation WHERE chat.id = evaluation.chatid AND chat.servername = @operatorname AND grade=1 ";
                                     sql += string.IsNullOrEmpty(where) ? "" : " AND " + where;
                                     item.scoregeneral = helper.ExecuteScalar<int>(sql, parameters);
 
@@ -203,7 +203,7 @@ namespace WCClient.Code.Data
                                     }
 
                                     //计算不满意率
-                                    sql = @"SELECT COUNT(evaluationid) FROM chat,evaluation WHERE chat.chatid = evaluation.chatid AND chat.servername = @operatorname AND grade=0 ";
+                                    sql = @"SELECT COUNT(evaluationid) FROM chat,evaluation WHERE chat.id = evaluation.chatid AND chat.servername = @operatorname AND grade=0 ";
                                     sql += string.IsNullOrEmpty(where) ? "" : " AND " + where;
                                     item.scorebad = helper.ExecuteScalar<int>(sql, parameters);
 
