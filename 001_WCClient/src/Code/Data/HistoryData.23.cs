@@ -441,6 +441,16 @@ WHERE
                             {
                                 sql = @"
 SELECT
+	count(ROWID) AS chatcount
+FROM
+	tb_chatrecord
+WHERE
+	send>0 and createdate>=@cbegindate and createdate<=@cenddate";
+                                sql += string.IsNullOrEmpty(where) ? "" : " and (" + where + ")";
+                                si.chatcount = sh.ExecuteScalar<int>(sql, paras);
+
+                                sql = @"
+SELECT
 	count(ROWID) AS scoregood
 FROM
 	tb_chatrecord
