@@ -130,7 +130,7 @@ namespace WCClient.Code.Data
                                 dicParam["@end"] = begin.AddDays(1).AddSeconds(-1);
                                 StatisticsVConversationItem item = new StatisticsVConversationItem();
                                 //访客数
-                                sqlTxt = @"select ifnull(sum(1),0) from (select COUNT(1) from （select WXID from visitor_channels where CREATETIME>=@begin and CREATETIME<=@end GROUP BY WXID) AS visitor";
+                                sqlTxt = @"select COUNT(DISTINCT WXID) from visitor_channels where CREATETIME>=@begin and CREATETIME<=@end";
                                 sqlTxt += string.IsNullOrEmpty(where) ? "" : " and (" + where + ")";
                                 item.visitorcount = helper.ExecuteScalar<int>(sqlTxt, dicParam);
                                 //pv
@@ -215,7 +215,7 @@ namespace WCClient.Code.Data
                                 dicParam["@end"] = begin.AddHours(1).AddSeconds(-1);
                                 StatisticsVConversationItem item = new StatisticsVConversationItem();
                                 //访客数
-                                sqlTxt = @"select ifnull(sum(1),0) from (select COUNT(1) from （select WXID from visitor_channels where CREATETIME>=@begin and CREATETIME<=@end GROUP BY WXID) AS visitor";
+                                sqlTxt = @"select COUNT(DISTINCT WXID) from visitor_channels where CREATETIME>=@begin and CREATETIME<=@end";
                                 sqlTxt += string.IsNullOrEmpty(where) ? "" : " and (" + where + ")";
                                 item.visitorcount = helper.ExecuteScalar<int>(sqlTxt, dicParam);
                                 //pv
