@@ -52,7 +52,7 @@ namespace WCClient.Code.Data
                             sql = "SELECT DISTINCT source FROM [history] WHERE (" +
                                 "loginview = 0 AND phoneview = 0 AND mobile_check = 0 AND source IS NOT NULL " +
                                 "AND logintime > @begin AND logintime < @end";
-                            sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                            sql += string.IsNullOrEmpty(where) ? "" : " AND " + where;
                             sql += ") ORDER BY source";
 
                             DataTable dtSources = sqlh.Select(sql, dicParam);
@@ -76,7 +76,7 @@ namespace WCClient.Code.Data
                                 sql = "SELECT COUNT(id) FROM [history] WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                         "AND source = @source "; // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.visitorcount = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 if (item.visitorcount == 0)
@@ -88,28 +88,28 @@ namespace WCClient.Code.Data
                                 sql = "SELECT COALESCE(SUM(visitcount), 0) FROM [history] WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                         "AND source = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.visitcount = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 // 总页面
                                 sql = "SELECT COALESCE(SUM(pagecount), 0) FROM [history] WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                         "AND source = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.pagecount = CheckData.Check_Int(sqlh.ExecuteScalar(sql, dicParam));
 
                                 // 咨询量（包括无效量）
                                 sql = "SELECT SUM(quit_type = 1 OR quit_type = 4) FROM [history] WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                         "AND source = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.chatcount = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 // 有效量
                                 sql = "SELECT SUM(quit_type = 1) FROM [history] WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                         "AND source = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.validchat = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 // 咨询率
@@ -130,7 +130,7 @@ namespace WCClient.Code.Data
                                              "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                              "AND source = @source " +  // 渠道
                                              "AND quit_type = 2 ";
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 int msgcount1 = CheckData.Check_Int(sqlh.ExecuteScalar(sql, dicParam));
                                 // 留言2：QQ字段不为空（不区分大小写）
                                 sql = "SELECT COUNT(QQ) FROM history WHERE (" +
@@ -138,7 +138,7 @@ namespace WCClient.Code.Data
                                              "AND source = @source " +  // 渠道
                                              "AND QQ <> '' " +
                                              "COLLATE NOCASE ";
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 int msgcount2 = CheckData.Check_Int(sqlh.ExecuteScalar(sql, dicParam));
                                 item.msgcount = msgcount1 + msgcount2;
 
@@ -202,7 +202,7 @@ namespace WCClient.Code.Data
                                 "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                 "AND history.ref IS NOT NULL " +  // 渠道
                                 "AND logintime > @begin AND logintime < @end ";
-                            sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                            sql += string.IsNullOrEmpty(where) ? "" : " AND " + where;
                             sql += ") AND ref <> ''  ORDER BY ref";
 
                             DataTable dtSources = sqlh.Select(sql, dicParam);
@@ -226,7 +226,7 @@ namespace WCClient.Code.Data
                                 sql = "SELECT COUNT(id) FROM history WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                         "AND ref = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.visitorcount = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 if (item.visitorcount == 0)
@@ -238,28 +238,28 @@ namespace WCClient.Code.Data
                                 sql = "SELECT COALESCE(SUM(visitcount), 0) FROM history WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                         "AND ref = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.visitcount = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 // 总页面
                                 sql = "SELECT COALESCE(SUM(pagecount), 0) FROM history WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                         "AND ref = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.pagecount = CheckData.Check_Int(sqlh.ExecuteScalar(sql, dicParam));
 
                                 // 咨询量（包括无效量）
                                 sql = "SELECT SUM(quit_type = 1 OR quit_type = 4) FROM history WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                         "AND ref = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.chatcount = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 // 有效量
                                 sql = "SELECT SUM(quit_type = 1) FROM history WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                         "AND ref = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.validchat = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 // 咨询率
@@ -280,7 +280,7 @@ namespace WCClient.Code.Data
                                              "loginview = 0 AND phoneview = 0 AND mobile_check = 0 " +
                                              "AND ref = @source " +  // 渠道
                                 "AND quit_type = 2 ";
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 int msgcount1 = CheckData.Check_Int(sqlh.ExecuteScalar(sql, dicParam));
                                 // 留言2：QQ字段不为空（不区分大小写）
                                 sql = "SELECT COUNT(QQ) FROM history WHERE (" +
@@ -288,7 +288,7 @@ namespace WCClient.Code.Data
                                              "AND ref = @source " +  // 渠道
                                              "AND QQ <> '' " +
                                              "COLLATE NOCASE ";
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 int msgcount2 = CheckData.Check_Int(sqlh.ExecuteScalar(sql, dicParam));
                                 item.msgcount = msgcount1 + msgcount2;
 
@@ -350,7 +350,7 @@ namespace WCClient.Code.Data
                             sql = "SELECT DISTINCT source FROM history WHERE (" +
                                "loginview = 0 AND phoneview = 0 AND ( mobile_check = 1 OR mobile_check = 2 ) AND source IS NOT NULL " +
                                "AND logintime > @begin AND logintime < @end ";
-                            sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                            sql += string.IsNullOrEmpty(where) ? "" : " AND " + where;
                             sql += ") ORDER BY source";
 
                             DataTable dtSources = sqlh.Select(sql, dicParam);
@@ -374,7 +374,7 @@ namespace WCClient.Code.Data
                                 sql = "SELECT COUNT(id) FROM history WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND ( mobile_check = 1 OR mobile_check = 2 ) " +
                                         "AND source = @source "; // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.visitorcount = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 if (item.visitorcount == 0)
@@ -386,28 +386,28 @@ namespace WCClient.Code.Data
                                 sql = "SELECT COALESCE(SUM(visitcount), 0) FROM history WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND ( mobile_check = 1 OR mobile_check = 2 ) " +
                                         "AND source = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.visitcount = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 // 总页面
                                 sql = "SELECT COALESCE(SUM(pagecount), 0) FROM history WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND ( mobile_check = 1 OR mobile_check = 2 ) " +
                                         "AND source = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.pagecount = CheckData.Check_Int(sqlh.ExecuteScalar(sql, dicParam));
 
                                 // 咨询量（包括无效量）
                                 sql = "SELECT SUM(quit_type = 1 OR quit_type = 4) FROM history WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND ( mobile_check = 1 OR mobile_check = 2 ) " +
                                         "AND source = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.chatcount = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 // 有效量
                                 sql = "SELECT SUM(quit_type = 1) FROM history WHERE (" +
                                         "loginview = 0 AND phoneview = 0 AND ( mobile_check = 1 OR mobile_check = 2 ) " +
                                         "AND source = @source ";  // 渠道
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 item.validchat = sqlh.ExecuteScalar<int>(sql, dicParam);
 
                                 // 咨询率
@@ -428,7 +428,7 @@ namespace WCClient.Code.Data
                                              "loginview = 0 AND phoneview = 0 AND ( mobile_check = 1 OR mobile_check = 2 ) " +
                                              "AND source = @source " +  // 渠道
                                              "AND quit_type = 2 ";
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 int msgcount1 = CheckData.Check_Int(sqlh.ExecuteScalar(sql, dicParam));
                                 // 留言2：QQ字段不为空（不区分大小写）
                                 sql = "SELECT COUNT(QQ) FROM history WHERE (" +
@@ -436,7 +436,7 @@ namespace WCClient.Code.Data
                                              "AND source = @source " +  // 渠道
                                              "AND QQ <> '' " +
                                              "COLLATE NOCASE ";
-                                sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + ")";
+                                sql += "AND logintime > @begin AND logintime < @end" + (string.IsNullOrEmpty(where) ? ")" : " AND " + where + ")");
                                 int msgcount2 = CheckData.Check_Int(sqlh.ExecuteScalar(sql, dicParam));
                                 item.msgcount = msgcount1 + msgcount2;
 
