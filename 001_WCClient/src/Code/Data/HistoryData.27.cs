@@ -74,7 +74,7 @@ namespace WCClient.Code.Data
                             //访客数
                             sql = @"select count(1) from (
 select openid from userlogindetail where  source = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.visitorcount = sh.ExecuteScalar<int>(sql, dic);
                             if (item.visitorcount == 0)
                             {
@@ -83,25 +83,25 @@ select openid from userlogindetail where  source = @source";
                             //访问量/PV 
                             sql = @"select count(1) from (
 select id from userlogindetail where  source = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.visitcount = sh.ExecuteScalar<int>(sql, dic);
 
                             //独立访客数(每个用户算1个,相同用户的访问算1个)
                             sql = @"select count(1) from (
 select openid from userlogindetail where  source = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.pagecount = CheckData.Check_Int(sh.ExecuteScalar(sql, dic));
 
                             //会话次数
                             sql = @"select count(1) from (
 select sessionid from userlogindetail where source = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.chatcount = sh.ExecuteScalar<int>(sql, dic);
 
                             //有效会话次数
                             sql = @"select count(1) from (
 select sessionid from userlogindetail where source = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.validchat = sh.ExecuteScalar<int>(sql, dic);
 
                             //会话率
@@ -118,12 +118,12 @@ select sessionid from userlogindetail where source = @source";
                             //对话消息记录条数
                             sql = @"select count(1) from (
 select id from externalchatdetail where  source = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             int out_chat_msgcount = CheckData.Check_Int(sh.ExecuteScalar(sql, dic));
 
                             sql = @"select count(1) from (
 select id from internalchatdetail where  source = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             int in_chat_count = CheckData.Check_Int(sh.ExecuteScalar(sql, dic));
 
                             item.msgcount = out_chat_msgcount + in_chat_count;
@@ -207,7 +207,7 @@ select id from internalchatdetail where  source = @source";
                             //访客数
                             sql = @"select count(1) from (
 select openid from userlogindetail where  mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.visitorcount = sh.ExecuteScalar<int>(sql, dic);
                             if (item.visitorcount == 0)
                             {
@@ -216,25 +216,25 @@ select openid from userlogindetail where  mpsource = @source";
                             //访问量/PV 
                             sql = @"select count(1) from (
 select id from userlogindetail where  mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.visitcount = sh.ExecuteScalar<int>(sql, dic);
 
                             //独立访客数(每个用户算1个,相同用户的访问算1个)
                             sql = @"select count(1) from (
 select openid from userlogindetail where  mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.pagecount = CheckData.Check_Int(sh.ExecuteScalar(sql, dic));
 
                             //会话次数
                             sql = @"select count(1) from (
 select sessionid from userlogindetail where mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.chatcount = sh.ExecuteScalar<int>(sql, dic);
 
                             //有效会话次数
                             sql = @"select count(1) from (
 select sessionid from userlogindetail where mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.validchat = sh.ExecuteScalar<int>(sql, dic);
 
                             //会话率
@@ -250,12 +250,12 @@ select sessionid from userlogindetail where mpsource = @source";
                             //对话消息记录条数
                             sql = @"select count(1) from (
 select id from externalchatdetail where  mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             int out_chat_msgcount = CheckData.Check_Int(sh.ExecuteScalar(sql, dic));
 
                             sql = @"select count(1) from (
 select id from internalchatdetail where mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             int in_chat_count = CheckData.Check_Int(sh.ExecuteScalar(sql, dic));
 
                             item.msgcount = out_chat_msgcount + in_chat_count;
@@ -339,7 +339,7 @@ select id from internalchatdetail where mpsource = @source";
                             //访客数
                             sql = @"select count(1) from (
 select openid from userlogindetail where  mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.visitorcount = sh.ExecuteScalar<int>(sql, dic);
                             if (item.visitorcount == 0)
                             {
@@ -348,25 +348,25 @@ select openid from userlogindetail where  mpsource = @source";
                             //访问量/PV 
                             sql = @"select count(1) from (
 select id from userlogindetail where  mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.visitcount = sh.ExecuteScalar<int>(sql, dic);
 
                             //独立访客数(每个用户算1个,相同用户的访问算1个)
                             sql = @"select count(1) from (
 select openid from userlogindetail where  mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.pagecount = CheckData.Check_Int(sh.ExecuteScalar(sql, dic));
 
                             //会话次数
                             sql = @"select count(1) from (
 select sessionid from userlogindetail where mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.chatcount = sh.ExecuteScalar<int>(sql, dic);
 
                             //有效会话次数
                             sql = @"select count(1) from (
 select sessionid from userlogindetail where mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             item.validchat = sh.ExecuteScalar<int>(sql, dic);
 
                             //会话率
@@ -382,12 +382,12 @@ select sessionid from userlogindetail where mpsource = @source";
                             //对话消息记录条数
                             sql = @"select count(1) from (
 select id from externalchatdetail where  mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             int out_chat_msgcount = CheckData.Check_Int(sh.ExecuteScalar(sql, dic));
 
                             sql = @"select count(1) from (
 select id from internalchatdetail where mpsource = @source";
-                            sql += string.IsNullOrEmpty(where) ? "" : " and " + where + "";
+                            sql += (string.IsNullOrEmpty(where) ? "" : " and " + where + "") + ")";
                             int in_chat_count = CheckData.Check_Int(sh.ExecuteScalar(sql, dic));
 
                             item.msgcount = out_chat_msgcount + in_chat_count;
