@@ -159,6 +159,7 @@ namespace WCClient.Code.Data
                         }
                         catch (Exception ex)
                         {
+                            ret = false;
                             LogHelper.Log("更新hsessionitem出错" + ex.ToString());
                         }
                         conn.Close();
