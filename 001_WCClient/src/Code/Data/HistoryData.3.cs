@@ -65,6 +65,10 @@ namespace WCClient.Code.Data
                                 recruitEmpCmd.Parameters.Add(empId);
                                 var rd_id = new SQLiteParameter("@Rd_Id", DbType.String);
                                 recruitEmpCmd.Parameters.Add(rd_id);
+                                recruitEmpCmd.Parameters.Add(new SQLiteParameter("@Local_Id", DbType.Int64));
+                                recruitEmpCmd.Parameters.Add(new SQLiteParameter("@Cid", DbType.Int32));
+                                recruitEmpCmd.Parameters.Add(new SQLiteParameter("@Ccontent", DbType.String));
+                                recruitEmpCmd.Parameters.Add(new SQLiteParameter("@Ccreatetime", DbType.DateTime));
                                 recruitEmpCmd.CommandText = "insert into Log_GoodsCmt " +
                                     "(Local_Id,Cid,Ccontent,Uid,Rd_Id,Ccreatetime) values (@Local_Id,@Cid,@Ccontent,@Uid,@Rd_Id,@Ccreatetime)";
 
@@ -76,6 +80,7 @@ namespace WCClient.Code.Data
                                     historyOpreation.Parameters.Add(cid);
                                     var cContent = new SQLiteParameter("@Ccontent", DbType.String);
                                     historyOpreation.Parameters.Add(cContent);
+                                    historyOpreation.Parameters.Add(new SQLiteParameter("@Operation_Time", DateTime.Now));
                                     historyOpreation.CommandText = @"insert into HistoryOpreation 
                                                                          ('Cmd','Operation_Time','Local_Id','ObjId','ObjContent') 
                                                                          values (24,@Operation_Time,@Local_Id,@Cid,@Ccontent)";
@@ -248,6 +253,7 @@ namespace WCClient.Code.Data
                             masterCmd.Parameters.Add(cRdid);
                             var cReturn = new SQLiteParameter("@Returncontent", DbType.String);
                             masterCmd.Parameters.Add(cReturn);
+                            masterCmd.Parameters.Add(new SQLiteParameter("@Isshow", DbType.Int32));
                             masterCmd.CommandText = @"insert into Log_GoodsCtrl ('Cmemo','Ccontent','Ccurlocation','Ctime','Ctype'
                                                                              ,'Cid','Cstatus','Coperator','Crd_Id','Returncontent','Isshow')
                                                                         Values (@Cmemo,@Ccontent,@Ccurlocation,@Ctime,@Ctype
