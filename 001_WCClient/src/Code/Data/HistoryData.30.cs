@@ -53,9 +53,10 @@ namespace WCClient.Code.Data
             {
 
                 sb.Append(@"<tr onmousemove=""this.className='trColor';"" onmouseout=""this.className='trOutColor';"">");
-                // The first key's value is written twice: once under the fixed "会话ID" header and
-                // again as the first cell of the loop below.
+                // The two fixed headers take the session id (first key) and the session name (fifth
+                // key, as in the message block below); the loop then writes every key's value.
                 sb.Append(@"<td>" + System.Web.HttpUtility.HtmlEncode(dr[colArray[0]].ToString()) + @"</td>			");
+                sb.Append(@"<td>" + System.Web.HttpUtility.HtmlEncode(dr[colArray[4]].ToString()) + @"</td>");
 
                 for (int i = 0; i < colArray.Count; i++)
                 {
@@ -195,8 +196,9 @@ namespace WCClient.Code.Data
                         }
                     }
 
-                    // These two closing tags match the bbm-box and inner div opened above; the
-                    // inner table-auto table and tbody are not closed here.
+                    // The inner table-auto table and tbody are closed first; the two div closing
+                    // tags then match the bbm-box and inner div opened above.
+                    rtn += @"</tbody></table>";
                     rtn += @"</div>";
                     rtn += @"</div>";
                     sb.Append(rtn);
