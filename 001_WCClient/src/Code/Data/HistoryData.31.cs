@@ -9,7 +9,7 @@ namespace WCClient.Code.Data
     /// Each message type code maps to one display form. Any code not listed falls through to a
     /// generic label showing the code.
     /// </summary>
-    public class HistoryData : BaseData
+    public partial class HistoryData : BaseData
     {
         public string buildMsg(Models.TmpMessageItem v)
         {
