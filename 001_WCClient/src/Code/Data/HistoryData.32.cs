@@ -62,7 +62,8 @@ namespace WCClient.Code.Data
                                 continue;
                             }
 
-                            sql = "select customtype from t_message where id='" + area.messageid + "'";
+                            item = null;
+                            sql = "select customtype,sessionid from t_message where id='" + area.messageid + "'";
                      
                             dt = db.ExecuteDataTable(sql);
 
