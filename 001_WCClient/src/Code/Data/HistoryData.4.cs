@@ -51,10 +51,8 @@ namespace WCClient.Code.Data
                     {
                         using (var selcommand = new SQLiteCommand(con))
                         {
-                            // The query text has no @MsgId placeholder, so the bound value does
-                            // not filter it; each call returns the largest MsgId in the whole
-                            // table.
-                            selcommand.CommandText = @"select max(MsgId) from MsgChatHistory;";
+                            // Counts the rows already stored under the bound @MsgId.
+                            selcommand.CommandText = @"select count(*) from MsgChatHistory where LocalId=@MsgId;";
                             SQLiteParameter paraMsgId = new SQLiteParameter("@MsgId", DbType.Int64);
                             selcommand.Parameters.Add(paraMsgId);
                             using (var cmd = new SQLiteCommand(con))
@@ -127,10 +125,9 @@ namespace WCClient.Code.Data
                                             currMsgId = Convert.ToInt64(ss1[0]);
                                             paraMsgId.Value = currMsgId;
                                             max = Convert.ToInt64(selcommand.ExecuteScalar());
-                                            // With an empty table max(MsgId) is null, Convert
-                                            // gives 0, and every line is skipped, so nothing is
-                                            // inserted until the table holds at least one row.
-                                            if (max == 0) continue;
+                                            // A line whose message id is already stored is
+                                            // skipped.
+                                            if (max > 0) continue;
                                             paraLocalId.Value = max;
                                             paraMsgKID.Value = ss1[8];
                                             paraContent.Value = HttpUtility.UrlDecode(ss1[4]);
@@ -166,10 +163,8 @@ namespace WCClient.Code.Data
                                     paraMsgTotal.Value = mark.ReplyLogReadLine;
                                     paraLastId.Value = mark.ReplyLogTicks;
                                     cmd2.CommandText = @"select count(*)  from ChatMark;";
-                                    // ExecuteNonQuery on a select reports no changed rows, so this
-                                    // branch is entered on every call and a new mark row is
-                                    // inserted each time.
-                                    if (cmd2.ExecuteNonQuery() == 0)
+                                    // A mark row is inserted only when the table holds none.
+                                    if (Convert.ToInt64(cmd2.ExecuteScalar()) == 0)
                                     {
                                         cmd2.CommandText = @"insert into ChatMark(ExpireTime,MsgTotal,LastMsgId) values(@ExpireTime,@MsgTotal,@LastId);";
                                         cmd2.ExecuteNonQuery();
