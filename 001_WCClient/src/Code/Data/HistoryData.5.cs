@@ -90,7 +90,7 @@ namespace WCClient.Code.Data
                                             // Lines with too few space-separated fields are
                                             // skipped silently. They are not logged and do not
                                             // fail the import.
-                                            if (contentarry.Length < 52)
+                                            if (contentarry.Length < 53)
                                             {
                                                 continue;
                                             }
