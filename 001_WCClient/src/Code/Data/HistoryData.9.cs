@@ -116,7 +116,7 @@ namespace WCClient.Code.Data
                                 //统计有效对话数[有效对话数：独立识别客服客户来源且有效对话记录的个数]
                                 sql = "SELECT COUNT(Id) FROM user where " +
                                     "EndTime >= @begin AND EndTime <= @end" +
-                                    " AND (MessageCount>=6 OR ScoreRecord!= null OR LeaveMsg!= null) AND source = @source ";
+                                    " AND (MessageCount>=6 OR ScoreRecord IS NOT NULL OR LeaveMsg IS NOT NULL) AND source = @source ";
 
                                 //附加条件
                                 sql += string.IsNullOrEmpty(where) ? "" : "AND " + where + " ";
