@@ -147,7 +147,7 @@ namespace WCClient.Code.Data
                                 si.msgcount = a + b;
 
                                 // 满意度评价数
-                                sql = @"select count(1) as cnt from history where Land_page_domain=@domain ";
+                                sql = @"select count(1) as cnt from history where visit_score is not null and visit_score<>'' and Land_page_domain=@domain ";
                                 sql += string.IsNullOrEmpty(where) ? "" : @"and " + where + " ";
                                 si.scorecount = DBHelper.ExecuteScalar<int>(sql, dic);
 
