@@ -302,7 +302,7 @@ namespace WCClient.Code.Data
             }
             finally
             {
-                rwLock.ExitWriteLock();
+                if (rwLock.IsWriteLockHeld) rwLock.ExitWriteLock();
             }
 
             return ret;
@@ -415,7 +415,7 @@ namespace WCClient.Code.Data
             }
             finally
             {
-                rwLock.ExitWriteLock();
+                if (rwLock.IsWriteLockHeld) rwLock.ExitWriteLock();
             }
 
             return ret;
@@ -518,7 +518,7 @@ namespace WCClient.Code.Data
             }
             finally
             {
-                rwLock.ExitWriteLock();
+                if (rwLock.IsWriteLockHeld) rwLock.ExitWriteLock();
             }
 
             return ret;
@@ -620,7 +620,7 @@ namespace WCClient.Code.Data
             }
             finally
             {
-                rwLock.ExitWriteLock();
+                if (rwLock.IsWriteLockHeld) rwLock.ExitWriteLock();
             }
 
             return ret;
