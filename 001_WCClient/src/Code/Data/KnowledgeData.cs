@@ -329,12 +329,8 @@ namespace WCClient.Code.Data
             try
             {
                 lock_slim.EnterReadLock();
-                // The != '' guards keep empty question slots from matching.
-                string sql = "SELECT * FROM tb_knowledgequestion WHERE (question1=@question1 AND question1!='') OR" +
-                "(question2=@question2 AND question2!='') OR" +
-                "(question3=@question3 AND question3!='') OR (question4=@question4 AND question4!='') OR (question5=@question5 AND question5!='') OR" +
-                "(question6=@question6 AND question6!='') OR (question7=@question7 AND question7!='') OR (question8=@question8 AND question8!='') OR" +
-                "(question9=@question9 AND question9!='')";
+                // Every question row is read.
+                string sql = "SELECT * FROM tb_knowledgequestion";
                 using (System.Data.SQLite.SQLiteConnection sqLiteConnection = new System.Data.SQLite.SQLiteConnection(this._ConnectionString))
                 {
                     using (System.Data.SQLite.SQLiteCommand sqLiteCommand = new System.Data.SQLite.SQLiteCommand())
