@@ -140,7 +140,7 @@ namespace WCClient.Code.Data
         /// <summary>
         /// Updates the list from the chat context, using the same filters as InitSessionItems.
         /// Per-visitor state (visitorid, visitorOperatorID, talkNum) is carried over from the entry
-        /// GetSessionItem(string) finds; everything else is rebuilt from the WeChat session. It
+        /// GetSessionItemByWeChatAccount finds; everything else is rebuilt from the WeChat session. It
         /// always returns 0.
         /// </summary>
         public int MergeSessionItems(ChatContext chatContext)
@@ -170,8 +170,8 @@ namespace WCClient.Code.Data
 
                     SessionItem item = new SessionItem();
 
-                    // GetSessionItem(string) compares against the nickname field.
-                    SessionItem itemOld = GetSessionItem(wechat_account);
+                    // GetSessionItemByWeChatAccount compares against the openid field.
+                    SessionItem itemOld = GetSessionItemByWeChatAccount(wechat_account);
                     if (itemOld != null)
                     {
                         item.visitorid = itemOld.visitorid;
@@ -240,7 +240,7 @@ namespace WCClient.Code.Data
                     }
 
                     // Accounts with no entry yet are appended.
-                    if(!bFind)
+                    if(!bFind && SessionItems != null)
                     {
                         {
                             SessionItems.Add(item);
