@@ -54,10 +54,17 @@ namespace WCClient.Code.Data
                             Dictionary<string, object> dic = new Dictionary<string, object>();
                             dic.Add("@NAME", name);
                             dic.Add("@VALUE", value);
-                            sql = "update setting set NAME=@NAME where NAME=@NAME";
-                            sqlh.Execute(sql, dic);
-                            sql = "insert into setting(NAME,VALUE)VALUES(@NAME,@VALUE)";
-                            sqlh.Execute(sql, dic);
+                            sql = "select count(*) from SETTING where name=@NAME";
+                            if (CheckData.Check_Int(sqlh.ExecuteScalar(sql, dic)) > 0)
+                            {
+                                sql = "update setting set VALUE=@VALUE where NAME=@NAME";
+                                sqlh.Execute(sql, dic);
+                            }
+                            else
+                            {
+                                sql = "insert into setting(NAME,VALUE)VALUES(@NAME,@VALUE)";
+                                sqlh.Execute(sql, dic);
+                            }
                             result = true;
                         }
                         catch (Exception e1)
