@@ -85,7 +85,7 @@ int[] value=null;
 							arr[0] = CheckData.Check_Int(sh.ExecuteScalar(sql));
 
 
-							sql = "SELECT count(1) FROM WorkOrder where allotoperatorid=" + operatorid + " > 0 and state > 0 and state <=1";
+							sql = "SELECT count(1) FROM WorkOrder where (allotoperatorid=" + operatorid + ") > 0 and state > 0 and state <=1";
 
 							arr[1] = CheckData.Check_Int(sh.ExecuteScalar(sql));
 							sql = "SELECT count(1) FROM WorkOrder where createwechat=1 and state=0";
@@ -143,7 +143,7 @@ int[] value=null;
 								sql = "SELECT count(1) FROM WorkOrder where state=0 and (allotoperatorid=" + operatorid + " or groupid=" + groupid + ")";
 
 								value.waitme = CheckData.Check_Int(sh.ExecuteScalar(sql));
-								sql = "SELECT count(1) FROM WorkOrder where allotoperatorid=" + operatorid + " > 0 and state > 0 and state <=1";
+								sql = "SELECT count(1) FROM WorkOrder where (allotoperatorid=" + operatorid + ") > 0 and state > 0 and state <=1";
 								value.ccme = CheckData.Check_Int(sh.ExecuteScalar(sql));
 
 								sql = "SELECT count(1) FROM WorkOrder where state=3 " + (onlyself ? "and (joinoperatorids like '%" + operatorid + ",%' or carbons like '%" + operatorid + ",%')" : "");
@@ -366,6 +366,7 @@ int[] value=null;
                         }
                         catch (Exception ex)
                         {
+                            value = false;
                             LogHelper.Log("UpdateWorkOrderColumns():" + ex.ToString());
                         }
                         conn.Close();
