@@ -193,10 +193,9 @@ namespace WCClient.Code.JSObjects
                     cloudTaskForm.BeginInvoke(new Action(() =>
                     {
                         var uiJs = cloudTaskForm.tabMethInvokeCloudTask.SelectedFrame;
-                        // The JSON is placed inside single quotes with no escaping. It stays a
-                        // valid call only while GetJsFilesJSON contains no single quote or line
-                        // break.
-                        uiJs.ExecuteJavaScriptAsync(string.Format("addFiles('{0}');", shareForm.GetJsFilesJSON));
+                        // The JSON is escaped with JavaScriptStringEncode before it is placed
+                        // inside single quotes, so quotes and line breaks keep the call valid.
+                        uiJs.ExecuteJavaScriptAsync(string.Format("addFiles('{0}');", HttpUtility.JavaScriptStringEncode(shareForm.GetJsFilesJSON)));
                     }));
                 }
             }
