@@ -59,7 +59,7 @@ namespace WCClient.Code.JSObjects
             // reaches the caller.
             string mp4url = url;
             var obj = new JObject();
-            mainForm.BeginInvoke(new System.Action(() =>
+            System.Threading.Tasks.Task.Factory.StartNew(new System.Action(() =>
             {
                 try
                 {
@@ -124,7 +124,7 @@ namespace WCClient.Code.JSObjects
                 if (!string.IsNullOrEmpty(response))
                 {
                     var result = JsonConvert.DeserializeObject<JObject>(response);
-                    if (!CheckData.Check_Bool(result["success"]))
+                    if (CheckData.Check_Bool(result["success"]))
                     {
                         var data = JsonConvert.DeserializeObject<JObject>(result["data"].ToString());
 
