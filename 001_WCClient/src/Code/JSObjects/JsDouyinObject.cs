@@ -71,6 +71,8 @@ namespace WCClient.Code.JSObjects
                     method = Config.SendFileByUploadType;
                 }
 
+                base.InvokeOnUiThreadIfRequired(() =>
+                {
                 OpenFileDialog openPic = new OpenFileDialog();
                 openPic.Filter = Config.Image_Format_File_Filter;
 
@@ -102,6 +104,7 @@ namespace WCClient.Code.JSObjects
                     });
                 }
                 #endregion
+                });
             }
         }
 
