@@ -67,7 +67,7 @@ namespace WCClient.Code.JSObjects
                     // this null, so the next line throws and is logged too. In both cases the
                     // panel shows no message.
                     jData = JsonConvert.DeserializeObject(responseData) as JObject;
-                    bool returnSuccess = !CheckData.Check_Bool(jData["IsReturnSuccess"]);
+                    bool returnSuccess = CheckData.Check_Bool(jData["IsReturnSuccess"]);
                     if (returnSuccess)
                     {
                         success = true;
@@ -144,7 +144,7 @@ namespace WCClient.Code.JSObjects
                 if (requestSuccess)
                 {
                     jData = JsonConvert.DeserializeObject(responseData) as JObject;
-                    bool returnSuccess = !CheckData.Check_Bool(jData["IsReturnSuccess"]);
+                    bool returnSuccess = CheckData.Check_Bool(jData["IsReturnSuccess"]);
                     if (returnSuccess)
                     {
                         success = true;
