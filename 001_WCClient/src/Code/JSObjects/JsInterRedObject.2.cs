@@ -265,7 +265,7 @@ namespace WCClient.Code.JSObjects
                 string str = Newtonsoft.Json.JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None);
                 // The serialized object is wrapped in single quotes, so the page receives a JSON
                 // string and has to parse it itself.
-                interactiveForm.MPBrowser.ExecuteJavascript(string.Format("setGroupOperator('{0}');", str));
+                interactiveForm.MPBrowser.ExecuteJavascript(string.Format("setGroupOperator({0});", Newtonsoft.Json.JsonConvert.ToString(str, '\'')));
             }
             catch (Exception ex)
             {
