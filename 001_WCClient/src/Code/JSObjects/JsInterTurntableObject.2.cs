@@ -51,7 +51,7 @@ namespace WCClient.Code.JSObjects
 
         /// <summary>
         /// Takes the same JSON shape as ReceiveActivityInfo and forwards it unchanged to
-        /// GetTurntable with this method as the callback.
+        /// GetTurntable with an empty callback.
         /// </summary>
         private void RecTurntable(object sender, CfrV8HandlerExecuteEventArgs e)
         {
@@ -69,7 +69,9 @@ namespace WCClient.Code.JSObjects
                     {
                         MainWindow.Current.Invoke((Action)(() =>
                         {
-                            HttpAction.GetTurntable(data, this.RecTurntable);
+                            HttpAction.GetTurntable(data, delegate(object o, CfrV8HandlerExecuteEventArgs args)
+                            {
+                            });
                         }));
                     }
                 }
