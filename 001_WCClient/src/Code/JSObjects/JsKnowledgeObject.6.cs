@@ -131,6 +131,7 @@ namespace WCClient.Code.JSObjects
                                 ds.Tables.Add(dt2);
 
                                 bool rs = NPOIHelper.DataSetToExcel(ds, filename);
+                                success = rs;
                             }
                         }
                     }
