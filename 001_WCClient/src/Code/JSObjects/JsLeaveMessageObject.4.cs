@@ -62,6 +62,7 @@ namespace WCClient.Code.JSObjects
                                 if (!DownLoadFile.DownloadFile(sFileURL, V_Url))
                                 {
                                     LogHelper.Log(GetStringResource(437376));
+                                    Owner.frm.BeginInvoke(new Action(notifier.SendResult));
                                     return;
                                 }
                             }
@@ -72,6 +73,7 @@ namespace WCClient.Code.JSObjects
                             if (!encoder.EncodeVA(vaFile, QuickAudioEncodingCommands.MP3128Kbps, filename).Success)
                             {
                                 LogHelper.Log("");
+                                Owner.frm.BeginInvoke(new Action(notifier.SendResult));
                                 return;
                             }
                         }
@@ -89,6 +91,7 @@ namespace WCClient.Code.JSObjects
                 catch (Exception ex)
                 {
                     LogHelper.Log("CreateLeaveMessage Error:" + ex.ToString());
+                    Owner.frm.BeginInvoke(new Action(new ScriptNotifier { Parent = this, success = false }.SendResult));
                 }
             }
 
