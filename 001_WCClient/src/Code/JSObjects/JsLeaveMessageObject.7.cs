@@ -23,7 +23,7 @@ namespace WCClient.Code.JSObjects
                     var success = false;
                     var record = new JObject();
                     var param = new Dictionary<string, string>();
-                    param.Add("ReplyState", Owner.pageSize.ToString());
+                    param.Add("PageSize", Owner.pageSize.ToString());
                     param.Add("DateStart", Owner.StartTime.ToString("yyyy-MM-dd"));
                     param.Add("DateEnd", Owner.EndTime.ToString("yyyy-MM-dd"));
                     param.Add(nameof(pageindex), pageindex.ToString());
@@ -48,7 +48,7 @@ namespace WCClient.Code.JSObjects
                     if (string.Compare((string)LookupText(25788), text) != 0)
                     {
                         var json = JsonConvert.DeserializeObject(text) as JObject;
-                        if (!CheckData.Check_Bool(json[nameof(success)]))
+                        if (CheckData.Check_Bool(json[nameof(success)]))
                         {
                             success = true;
                             list = JsonConvert.DeserializeObject<List<LeaveMessageItem>>(json["List"].ToString());
