@@ -68,7 +68,7 @@ namespace WCClient.Code.JSObjects
                 }
                 // A missing "success" field gives a null token, which converts to false.
                 bool success = Convert.ToBoolean(apiJson["success"]);
-                if (success)
+                if (!success)
                 {
                     Owner.form.BeginInvoke(new Action(Owner.SendPageUpsilon));
                     return;
