@@ -131,7 +131,7 @@ namespace WCClient.Code.JSObjects
 					state.filename = Path.Combine((string)GetVoiceCacheDir(), GetMessageClientMsgId(state.msg) + ".wav");
 					frmRecorder uForm = new frmRecorder();
 					uForm.OutPutFile = state.filename;
-					// AudioLength is read before the recorder dialog is shown.
+					// AudioLength is read again once the recorder dialog has closed.
 					state.voicelength = uForm.AudioLength;
 					state.currentsession = null;
 					bool isWchatMan = kind == EnumSelectedKind.wchat;
@@ -188,6 +188,7 @@ namespace WCClient.Code.JSObjects
 						{
 							return;
 						}
+						state.voicelength = uForm.AudioLength;
 						FileInfo fw = new FileInfo(state.filename);
 						if (fw.Length > WCClient.Code.Config.Voice_Size_Max)
 						{
