@@ -70,8 +70,9 @@ namespace WCClient.Code.JSObjects
                         if (!File.Exists(mp3File))
                         {
                             byte[] voiceBytes = service.GetVoiceBytes(state.msgid);
-                            if (voiceBytes != null)
-                                File.WriteAllBytes(mp3File, voiceBytes);
+                            if (voiceBytes == null)
+                                return;
+                            File.WriteAllBytes(mp3File, voiceBytes);
                         }
                         state.success = true;
                     }
