@@ -115,7 +115,8 @@ namespace WCClient.Code.JSObjects
                         SessionCacheManager.UpdateCacheModel<SessionItem>(dic, "客户列表" + ss[0].id + GetResourceString(382));
                     }
 
-                    OwnerObject.mainForm.ExecuteJavascript("eval.change(" + AppContextProvider.RuntimeHelper.XvyJQBgdgD() + ")");
+                    string script = "eval.change(" + AppContextProvider.RuntimeHelper.XvyJQBgdgD() + ")";
+                    OwnerObject.mainForm.BeginInvoke(new Action(() => OwnerObject.mainForm.ExecuteJavascript(script)));
                 }
                 catch (Exception e)
                 {
