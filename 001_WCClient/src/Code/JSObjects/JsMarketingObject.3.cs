@@ -75,6 +75,8 @@ namespace WCClient.Code.JSObjects
 
             internal void ProcessVisitors()
             {
+                try
+                {
                 var phoneid = string.Empty;
                 // "phoneidlist" holds a JSON array as a string. Each item supplies a "phoneid".
                 var jArray = JsonConvert.DeserializeObject<JArray>(CheckData.Check_String(parent.data["phoneidlist"]));
@@ -128,6 +130,11 @@ namespace WCClient.Code.JSObjects
 
                 // The page status is refreshed only when the loop finishes without stopping.
                 parent.owner.marketingForm.BeginInvoke(new Action(parent.owner.NotifyBrowserStatus));
+                }
+                catch (Exception e)
+                {
+                    LogHelper.Log("ProcessVisitors 异常：" + e.ToString());
+                }
             }
         }
 
