@@ -114,6 +114,7 @@ namespace WCClient.Code.JSObjects
         {
             public Newtonsoft.Json.Linq.JObject data;
             public JsMarketingObject Owner;
+            public WCClient.Forms.frmMPShareMaterial frmmp;
 
             internal void SendShareContent()
             {

@@ -104,11 +104,6 @@ namespace WCClient.Code.JSObjects
             internal static string Get_Machine_Code() => "";
         }
 
-        private sealed partial class ShareMaterialState
-        {
-            public frmMPShareMaterial frmmp;
-        }
-
         private sealed partial class EvaluateState
         {
             public JObject data;
