@@ -22,7 +22,7 @@ namespace WCClient.Code.JSObjects
                 ofd.Multiselect = false;
                 if (ofd.ShowDialog() == DialogResult.OK)
                 {
-                    string filename = ofd.SafeFileName;
+                    string filename = ofd.FileName;
                     JObject data = new JObject();
                     TokenItem tokenItem = SettingCacheManager.GetWAccessToken(true);
                     // Without a token the import is dropped with no message.
