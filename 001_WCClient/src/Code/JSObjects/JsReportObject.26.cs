@@ -74,8 +74,8 @@ namespace WCClient.Code.JSObjects
                     }
 
                     report.Add("LineDataDate", paseCountDate);
-                    report.Add("LineDataChat", visitCount);
-                    report.Add("LineDataVisit", chatCount);
+                    report.Add("LineDataChat", chatCount);
+                    report.Add("LineDataVisit", visitCount);
                     report.Add("LineDataRate", chatRate);
                 }
 
