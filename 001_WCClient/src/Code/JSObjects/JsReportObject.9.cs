@@ -60,10 +60,10 @@ namespace WCClient.Code.JSObjects
                         begintime = DateTime.Now.AddDays(offset).ToString("yyyy-MM-dd");
                         endtime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                         // An offset of -1 means yesterday only: from yesterday's date up to the
-                        // current clock time on that day.
+                        // end of that day.
                         if (offset == -1)
                         {
-                            endtime = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss");
+                            endtime = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd") + " 23:59:59";
                         }
                     }
                 }
