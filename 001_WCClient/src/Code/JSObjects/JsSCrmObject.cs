@@ -163,7 +163,7 @@ namespace WCClient.Code.JSObjects
             int status = Convert.ToInt32(data["status"]);
             try
             {
-                if (!type.Equals("web", StringComparison.OrdinalIgnoreCase) && !type.Equals("h5", StringComparison.OrdinalIgnoreCase))
+                if (type.Equals("web", StringComparison.OrdinalIgnoreCase) || type.Equals("h5", StringComparison.OrdinalIgnoreCase))
                 {
                     type = string.Concat(new object[]
                     {
