@@ -211,6 +211,8 @@ namespace WCClient.Code.JSObjects
                     {
                         new Action(delegate
                         {
+                            try
+                            {
                             // All the conversation details except kfid and the message GUID come
                             // from this stored entry.
                             WXKFMemory cache_user = WXKFMemory.getMemoryByKFID(Convert.ToInt64(data["kfid"]));
@@ -237,6 +239,11 @@ namespace WCClient.Code.JSObjects
                                 cache_user.externalcontactName,
                                 cache_user.welcomeCode));
                             webBrowser.MainFrame.ExecuteJavaScriptAsyncExt(string.Format("WXKFSayGreetingCB({0})", reponse));
+                            }
+                            catch (Exception ex)
+                            {
+                                WriteDebug("OnWXKFSayGreeting" + ex.ToString());
+                            }
                         }).BeginInvoke(null, null);
                     }
 
