@@ -126,6 +126,10 @@ namespace WCClient.Code.JSObjects
                     LogHelper.Log("(微信接口访问出错)返回值jsonStr=" + content);
                 }
             }
+            if (jobj == null)
+            {
+                jobj = new Newtonsoft.Json.Linq.JObject();
+            }
             jobj.Add(LookupString(7436), success);
             return jobj;
         }
