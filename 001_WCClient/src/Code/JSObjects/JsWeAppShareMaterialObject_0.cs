@@ -120,6 +120,10 @@ namespace WCClient.Code.JSObjects
 					LogHelper.Log(LookupString(134444) + errorMessage);
 				}
 			}
+			if (result == null)
+			{
+				result = new JObject();
+			}
 			result.Add(LookupString(7436), success);
 			return result;
 		}
