@@ -159,15 +159,15 @@ namespace WCClient.Code.JSObjects
 
                                     if (Owner.mediaUrls != null)
                                     {
-                                        var ids = Convert.ToString(row[GetString(439172)]).Split(new[] { ',' });
+                                        var ids = Convert.ToString(row[GetString(439172)]).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
                                         foreach (var item in Owner.mediaUrls)
                                         {
                                             for (var n = 0; n < ids.Length; n++)
                                             {
-                                                // Every id in the row's comma-separated list is
-                                                // parsed with Convert.ToInt32, so an empty list or a
-                                                // non-numeric entry throws FormatException. A match
+                                                // Every non-empty id in the row's comma-separated list
+                                                // is parsed with Convert.ToInt32, so a non-numeric
+                                                // entry throws FormatException. A match
                                                 // appends the item's value plus a separator to the
                                                 // row.
                                                 if (Convert.ToInt32(ids[n]) == Convert.ToInt32(item[GetString(30548)]))
@@ -188,7 +188,7 @@ namespace WCClient.Code.JSObjects
                                     {
                                         // Same merge as the comma list above, but these ids are
                                         // split on '|', and the same parse and trim rules apply.
-                                        var ids = Convert.ToString(row[GetString(70162)]).Split(new[] { '|' });
+                                        var ids = Convert.ToString(row[GetString(70162)]).Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
                                         foreach (var item in Owner.mediaItems)
                                         {
