@@ -46,7 +46,14 @@ namespace WCClient.Code.JSObjects
                 step.Parent = this;
                 // A reply that is not a JSON object becomes null here and is handled as navigate
                 // back.
-                step.ResultJson = JsonConvert.DeserializeObject(res) as JObject;
+                try
+                {
+                    step.ResultJson = JsonConvert.DeserializeObject(res) as JObject;
+                }
+                catch (JsonException)
+                {
+                    step.ResultJson = null;
+                }
 
                 // BeginInvoke needs a live window handle; if the form is gone, the reply is
                 // dropped.
