@@ -148,6 +148,10 @@ namespace WCClient.Code.JSObjects
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SaveMediaToFile2(object sender, CfrV8HandlerExecuteEventArgs e) {
+            try {
+            if (e.Arguments == null || e.Arguments.Length == 0) {
+                return;
+            }
             SaveMediaState state = new SaveMediaState();
             state.Owner = this;
             state.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
@@ -169,6 +173,9 @@ namespace WCClient.Code.JSObjects
             // filename.
             state.filename = dialog.FileName;
             new Action(state.Run).BeginInvoke(null, null);
+            } catch (Exception ex) {
+                WriteLog(ex.ToString());
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
