@@ -129,6 +129,10 @@ namespace WCClient.Code.JSObjects
                     if (data == null) return;
                     // A true status skips the file picker entirely.
                     if (Convert.ToBoolean(SafeValue.SafeString(data["status"]))) return;
+                    Program.invokeUI(() =>
+                    {
+                        try
+                        {
                     OpenFileDialog ofd = new OpenFileDialog();
                     ofd.InitialDirectory = Application.StartupPath;
                     // Cancelling or closing the picker returns without any message.
@@ -168,6 +172,12 @@ namespace WCClient.Code.JSObjects
 
                     // The queued UI work runs only after the size check passes.
                     Program.invokeUI(() => { });
+                        }
+                        catch (Exception ex)
+                        {
+                            Log("fileBrowse异常" + ex.ToString());
+                        }
+                    });
                 }
             }
             catch (Exception ex)
