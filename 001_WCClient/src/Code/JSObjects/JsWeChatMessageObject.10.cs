@@ -145,7 +145,7 @@ namespace WCClient.Code.JSObjects
                 {
                     // The error code picks the message text; the first value is the default, and
                     // later matches overwrite earlier ones, so the last matching comparison wins.
-                    string code = CheckData.Check_String(jData[GetLocalString(25832)]);
+                    string code = CheckData.Check_String(jData != null ? jData[GetLocalString(25832)] : null);
                     string message = (string)AppSession.AppDataProvider.MEfvWk1I7m();
                     if (string.Compare(code, GetLocalString(423502)) == 0)
                         message = (string)AppSession.AppDataProvider.Q4yveHa1G6();
