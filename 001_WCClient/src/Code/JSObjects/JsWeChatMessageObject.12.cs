@@ -15,8 +15,8 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public void GetWeChatMessages(JObject data)
     {
-      // The whole request runs inside BeginInvoke, so the HTTP call blocks the form's UI thread
-      // until the server answers.
+      // The request runs on a thread pool thread, and only the answer is posted back to the
+      // form's UI thread with BeginInvoke.
       Action invokeMethod = delegate
       {
         try
@@ -103,7 +103,7 @@ namespace WCClient.Code.JSObjects
       // case the request is silently dropped.
       if (this.hostForm.IsHandleCreated && !this.hostForm.IsDisposed)
       {
-        this.hostForm.BeginInvoke(invokeMethod);
+        System.Threading.ThreadPool.QueueUserWorkItem(delegate { invokeMethod(); });
       }
     }
   }
