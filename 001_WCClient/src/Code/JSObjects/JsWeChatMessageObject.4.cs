@@ -109,7 +109,7 @@ namespace WCClient.Code.JSObjects
                 if (!string.IsNullOrEmpty(ret))
                 {
                     jData = JsonConvert.DeserializeObject(ret) as JObject;
-                    if (!CheckData.Check_Bool(jData["success"]))
+                    if (CheckData.Check_Bool(jData["success"]))
                     {
                         success = true;
                     }
