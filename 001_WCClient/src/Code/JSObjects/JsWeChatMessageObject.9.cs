@@ -93,7 +93,7 @@ namespace WCClient.Code.JSObjects
                     return;
                 }
 
-                string code = CheckData.Check_String(jData[LookupString(25832)]);
+                string code = jData == null ? null : CheckData.Check_String(jData[LookupString(25832)]);
                 string message = (string)AppSession.AppDataProvider.MEfvWk1I7m();
                 // The checks are independent ifs, so if more than one matched, the last match
                 // would win.
@@ -214,9 +214,9 @@ namespace WCClient.Code.JSObjects
                     return;
                 }
 
-                // When jData is null this indexer throws on the UI thread, because the failure
-                // branch has no reply to read.
-                string code = CheckData.Check_String(jData[LookupString(25832)]);
+                // When jData is null the failure branch has no reply to read, so no code is taken
+                // and the general text is shown.
+                string code = jData == null ? null : CheckData.Check_String(jData[LookupString(25832)]);
                 // Starts with the general error text; each known code that matches replaces it,
                 // and an unknown code keeps the general text.
                 string message = (string)GetAppValueOne();
