@@ -121,7 +121,24 @@ namespace WCClient.Code.JSObjects
                             PosterForm.Chromium.ExecuteJavascript(LookupString(430672) + CheckData.Check_String(jobj[LookupString(25868)]) + LookupString(19108));
                         }));
                     };
-                    act.BeginInvoke(null, null);
+                    act.BeginInvoke(ar =>
+                    {
+                        try
+                        {
+                            act.EndInvoke(ar);
+                        }
+                        catch (Exception ex)
+                        {
+                            LogHelper.Log("Transform_HTMLDocument_Execute:" + ex.ToString());
+                            if (PosterForm.IsHandleCreated && !PosterForm.IsDisposed)
+                            {
+                                PosterForm.BeginInvoke(new Action(() =>
+                                {
+                                    PosterForm.Chromium.ExecuteJavascript(LookupString(40680) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
+                                }));
+                            }
+                        }
+                    }, null);
                 }
             }
             catch (Exception ex)
