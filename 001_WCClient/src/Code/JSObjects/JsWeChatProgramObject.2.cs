@@ -233,9 +233,8 @@ namespace WCClient.Code.JSObjects
     }
 
     /// <summary>
-    /// Downloads a linked file to a path the user picks in a save dialog. This runs synchronously
-    /// in the script callback, so the dialog and the whole transfer block that thread until they
-    /// finish.
+    /// Downloads a linked file to a path the user picks in a save dialog. The dialog and the whole
+    /// transfer are queued onto the interface thread and block that thread until they finish.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void SaveRemoteFileViaDialog(object a, CfrV8HandlerExecuteEventArgs b)
@@ -249,6 +248,10 @@ namespace WCClient.Code.JSObjects
           JObject jobject = JsonConvert.DeserializeObject<JObject>(((object[]) b.Arguments)[0].ToString());
           if (jobject == null)
             return;
+          BeginInvokeDelegate(qcO0N16tUGp, new Action(() =>
+          {
+            try
+            {
           SaveFileDialog saveFileDialog = new SaveFileDialog();
           SetDialogFilter(saveFileDialog, LookupText(119474));
           SetDialogFilterIndex(saveFileDialog, 0);
@@ -285,6 +288,12 @@ namespace WCClient.Code.JSObjects
           if (!IsControlHandleCreated(qcO0N16tUGp) || IsControlDisposed(qcO0N16tUGp))
             return;
           BeginInvokeDelegate(qcO0N16tUGp, new Action(this.NotifyPageFailure));
+            }
+            catch (Exception ex)
+            {
+              LogMessage(ConcatStrings(LookupText(188364), ex.ToString()));
+            }
+          }));
         }
       }
       catch (Exception ex)
