@@ -6,6 +6,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace WCClient.Code.JSObjects
@@ -203,7 +204,20 @@ namespace WCClient.Code.JSObjects
                             JsCallbackHelper.Run(data, JsApiResultHelper.SuccessResult);
                         }
                     };
-                    action2.BeginInvoke(null, null);
+                    var thread = new Thread(() =>
+                    {
+                        try
+                        {
+                            action2();
+                        }
+                        catch (Exception threadEx)
+                        {
+                            LogUtil.WriteLogToFile(Lang.Exception_JsCall + "getVideoFile:" + threadEx.ToString());
+                        }
+                    });
+                    thread.SetApartmentState(ApartmentState.STA);
+                    thread.IsBackground = true;
+                    thread.Start();
                 }
             }
             catch (Exception ex)
