@@ -192,6 +192,8 @@ namespace WCClient.Code.JSObjects
                         {
                             qcO0N16tUGp.BeginInvoke(new Action(delegate
                             {
+                                try
+                                {
                                 JObject res = ParseWeAppMessage(result);
                                 bool success = CheckData.Check_Bool(res["success"]);
                                 // On a failed response nothing is written and the page gets no
@@ -258,6 +260,11 @@ namespace WCClient.Code.JSObjects
                                 string addstr = "我的小程序-客户管理-下载列表excel文件成功，请打开文件在查看";
                                 // The page-side clouddata_msgok function shows the success text.
                                 qcO0N16tUGp.Chromium.ExecuteJavascript( "clouddata_msgok('"+addstr+"')");
+                                }
+                                catch (Exception uiEx)
+                                {
+                                    LogHelper.Log("wxapplet_export" + uiEx.ToString());
+                                }
                             }));
                         }
                     }
