@@ -49,7 +49,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare(S45Axvd526ECp9KAtiyW(25788), final_data) != 0)
                 {
                     data = JsonConvert.DeserializeObject(final_data) as JObject;
-                    if (data[S45Axvd526ECp9KAtiyW(25814)] != null)
+                    if (data[S45Axvd526ECp9KAtiyW(25814)] != null && !(bool)data[S45Axvd526ECp9KAtiyW(25814)])
                     {
                         // settingParams is a field, not a local, so it holds the last list parsed
                         // by whichever of the three queries ran most recently.
@@ -102,7 +102,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare(S45Axvd526ECp9KAtiyW(25788), final_data) != 0)
                 {
                     data = JsonConvert.DeserializeObject(final_data) as JObject;
-                    if (data[S45Axvd526ECp9KAtiyW(25814)] != null)
+                    if (data[S45Axvd526ECp9KAtiyW(25814)] != null && !(bool)data[S45Axvd526ECp9KAtiyW(25814)])
                     {
                         settingParams = JsonConvert.DeserializeObject<List<SettingParam>>(data[S45Axvd526ECp9KAtiyW(25868)].ToString());
                         if (settingParams != null)
@@ -152,7 +152,7 @@ namespace WCClient.Code.JSObjects
                 if (string.Compare(S45Axvd526ECp9KAtiyW(25788), final_data) != 0)
                 {
                     data = JsonConvert.DeserializeObject(final_data) as JObject;
-                    if (data[S45Axvd526ECp9KAtiyW(25814)] != null)
+                    if (data[S45Axvd526ECp9KAtiyW(25814)] != null && !(bool)data[S45Axvd526ECp9KAtiyW(25814)])
                     {
                         settingParams = JsonConvert.DeserializeObject<List<SettingParam>>(data[S45Axvd526ECp9KAtiyW(25868)].ToString());
                         if (settingParams != null)
