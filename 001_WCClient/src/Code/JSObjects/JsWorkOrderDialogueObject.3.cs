@@ -108,7 +108,7 @@ namespace WCClient.Code.JSObjects
                         {
                             // Each handler is guarded with && so a page that lacks it does not
                             // raise a script error.
-                            YlT0NqptDM4.Chromium.Browser.GetFrame((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(18300)).ExecuteJavaScript(string.Format("jaltaZo.onWorkOrderUpdateFail && jaltaZo.onWorkOrderUpdateFail({0});", JsonConvert.SerializeObject(update, Formatting.None, Consts.DateTimeConverter)));
+                            YlT0NqptDM4.Chromium.Browser.GetFrame((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(18300)).ExecuteJavaScript(string.Format("jaltaZo.onWorkOrderUpdateSuccess && jaltaZo.onWorkOrderUpdateSuccess({0});", JsonConvert.SerializeObject(update, Formatting.None, Consts.DateTimeConverter)));
                             YlT0NqptDM4.Chromium.Browser.GetFrame((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(18344)).ExecuteJavaScript(string.Format("jaltaZo.onWorkOrderUpdateSuccess && jaltaZo.onWorkOrderUpdateSuccess({0});", JsonConvert.SerializeObject(updatemsg, Formatting.None, Consts.DateTimeConverter)));
                             YlT0NqptDM4.Chromium.ExecuteJavascript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(459524) + Session2.OperatorInfoProvider.o4bvCPPKs5() + global::StringTable.ResourceLookup.GDW0hjWIw4Y(7358));
                         }
