@@ -124,7 +124,7 @@ namespace WCClient.Code.JSObjects
 
                         // Export runs only when every page was fetched. After a failed request,
                         // the partly filled lists are dropped.
-                        if (result.success)
+                        if (result.success && !Owner.isCancelled)
                         {
                             result.success = Owner.ExportWorkOrders(filename, batchinfos, normalList, messageList, ref result.error);
                         }
