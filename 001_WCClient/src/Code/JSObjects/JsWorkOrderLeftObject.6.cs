@@ -127,7 +127,7 @@ namespace WCClient.Code.JSObjects
 
                     if (data[LookupString(24230)] != null)
                     {
-                        key = data[LookupString(24230)].ToString();
+                        key = data[LookupString(24230)].ToString().Replace("'", "''");
                         if (!string.IsNullOrEmpty(key))
                         {
                             Owner.whereClause += LookupString(462030) + key + LookupString(12684);
