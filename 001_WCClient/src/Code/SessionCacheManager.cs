@@ -565,7 +565,7 @@ namespace WCClient.Code
                         break;
                     case "VisitorItem":
                         if (ds.ChatSession == null || ds.ChatSession.Rows.Count == 0) return count;
-                        count = CheckData.Check_Int(ds.TransferSession.Compute("Count(id)", where));
+                        count = CheckData.Check_Int(ds.ChatSession.Compute("Count(id)", where));
                         break;
                 }
             }
