@@ -208,6 +208,11 @@ namespace WCClient.Code
 						LogHelper.Log(GetResourceString(71018) + result[1].ToString());
 						return;
 					}
+					if (isRunning)
+					{
+						TryStart();
+					}
+					return;
 				}
 				else if (string.Compare(result[0].ToString(), GetResourceString(67286)) == 0)
 				{
@@ -380,7 +385,12 @@ namespace WCClient.Code
 						// The response starts with a fixed 256-byte header. Everything after it is
 						// the payload.
 						byte[] headerBytes = new byte[256];
-						reader.BaseStream.Read(headerBytes, 0, 256);
+						int headerRead = 0;
+						int headerChunk;
+						while (headerRead < 256 && (headerChunk = reader.BaseStream.Read(headerBytes, headerRead, 256 - headerRead)) > 0)
+						{
+							headerRead += headerChunk;
+						}
 						string header = Encoding.UTF8.GetString(headerBytes).Replace(GetResourceString(1810), "");
 						if (string.IsNullOrEmpty(header))
 						{
@@ -423,7 +433,7 @@ namespace WCClient.Code
 								e.Result = new object[] { GetResourceString(67210), GetResourceString(71568) };
 								return;
 							}
-							CurrentFileNumber = CheckData.Check_Int(parts[2]);
+							CurrentFileNumber = CheckData.Check_Int(parts[3]);
 							if (string.Compare(step, GetResourceString(71152)) == 0)
 							{
 								ServerMaxFileNumber = CheckData.Check_Int(parts[4]);
