@@ -401,7 +401,7 @@ namespace WCClient.Code.WeiXin
                     try
                     {
                         qqFaceMap = new Hashtable();
-                        dynamic obj = Newtonsoft.Json.JsonConvert.DeserializeObject(qqFaceFilePath) as Newtonsoft.Json.Linq.JObject;
+                        dynamic obj = Newtonsoft.Json.JsonConvert.DeserializeObject(File.ReadAllText(qqFaceFilePath)) as Newtonsoft.Json.Linq.JObject;
                         if (obj != null)
                         {
                             IEnumerable<JProperty> properties = obj.Properties();
@@ -461,7 +461,7 @@ namespace WCClient.Code.WeiXin
                     emoticonFaceMap = new Hashtable();
                     emoticonValueFaceMap = new Hashtable();
                     //加载表情项
-                    dynamic obj = Newtonsoft.Json.JsonConvert.DeserializeObject(emoticonFilePath) as Newtonsoft.Json.Linq.JObject;
+                    dynamic obj = Newtonsoft.Json.JsonConvert.DeserializeObject(File.ReadAllText(emoticonFilePath)) as Newtonsoft.Json.Linq.JObject;
                     if (obj != null)
                     {
                         IEnumerable<JProperty> properties = obj.Properties();
