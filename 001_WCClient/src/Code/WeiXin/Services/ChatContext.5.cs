@@ -82,6 +82,9 @@ namespace WCClient.Code.WeiXin.Services
 
                         wXUser.NickName = ContactItem["NickName"].ToString();
 
+                        if (ContactItem["EncryChatRoomId"] != null)
+                            wXUser.EncryChatRoomId = ContactItem["EncryChatRoomId"].ToString();
+
                         // Skips entries that have neither an EncryChatRoomId nor a nickname. This
                         // runs before MemberCount is read, so a group with no name but with a chat
                         // room id still reaches the naming step below.
@@ -186,12 +189,12 @@ namespace WCClient.Code.WeiXin.Services
 
                                 wXUser2.AttrStatus = int.Parse(MemberItem2["AttrStatus"].ToString());
 
-                                if (wXUser.GroupMembers.ContainsKey(wXUser2.UserName))
+                                if (contactInAll.GroupMembers.ContainsKey(wXUser2.UserName))
                                 {
                                     continue;
                                 }
 
-                                wXUser.GroupMembers.Add(wXUser2.UserName, wXUser2);
+                                contactInAll.GroupMembers.Add(wXUser2.UserName, wXUser2);
                             }
                         }
                     }
