@@ -85,7 +85,6 @@ namespace WCClient.Code.WeiXin.Services
                     if (contactAllFormat != null) contactAllFormat.Clear();
                     else
                         contactAllFormat = new List<object>();
-                    contactAllFormat = new List<object>();
                     var list = new List<object>();
                     var categoryList = WeiXinApp.GetCategoryList();
                     var dictionary = new Dictionary<string, List<WXUser>>();
