@@ -182,7 +182,7 @@ EscapeJsonText(verifycontent)});
                 dynamic dataJson = JsonHelper.GetDataJson(post) as JObject;
 
                 if (dataJson == null) return false;
-                if (string.Compare(dataJson["BaseResponse"]["Ret"].ToString(), "0") <= 0)
+                if (dataJson["BaseResponse"]["Ret"].ToString() == "0")
                 {
                     return true;
                 }
