@@ -301,9 +301,8 @@ namespace WCClient.Controls.CaptureImage
             bmp = new Bitmap(dpiScaledSize.Width, dpiScaledSize.Height, PixelFormat.Format32bppArgb);
             bmp.SetResolution(ratioTmp, ratioTmp);
             graphics = Graphics.FromImage(bmp);
-            // The copy always starts at screen origin (0, 0) on both sides, whatever screen this
-            // form is on.
-            graphics.CopyFromScreen(0, 0, 0, 0, dpiScaledSize);
+            // The copy starts at the scaled origin of the screen that holds this form.
+            graphics.CopyFromScreen((int)(rect.X * ratio), (int)(rect.Y * ratio), 0, 0, dpiScaledSize);
             return bmp;
         }
 
@@ -329,7 +328,7 @@ namespace WCClient.Controls.CaptureImage
 
             // The copy size comes from the form's Width and Height, while the bitmap is sized from
             // the screen bounds.
-            NativeMethods.BitBlt(hMem, 0, 0, Width, Height, hScrDC, 0, 0, NativeMethods.RasterOperation.SRCCOPY);
+            NativeMethods.BitBlt(hMem, 0, 0, Width, Height, hScrDC, rect.X, rect.Y, NativeMethods.RasterOperation.SRCCOPY);
             // The desktop DC is released back to Windows before the bitmap's HDC is handed back to
             // GDI+.
             NativeMethods.ReleaseDC(hDesktop, hScrDC);
