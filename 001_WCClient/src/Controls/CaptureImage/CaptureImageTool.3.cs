@@ -21,12 +21,12 @@ namespace WCClient.Controls.CaptureImage
         /// <returns></returns>
         public static Bitmap GetDestopImage2()
         {
-            Rectangle rc2 = System.Windows.Forms.Screen.GetBounds(new Point(0, 0));
+            Rectangle rc2 = System.Windows.Forms.SystemInformation.VirtualScreen;
             Size fullSize = rc2.Size;
             Bitmap image2 = new Bitmap(fullSize.Width, fullSize.Height);
             using (Graphics g = Graphics.FromImage(image2))
             {
-                g.CopyFromScreen(new Point(0, 0), new Point(0, 0), fullSize);
+                g.CopyFromScreen(rc2.Location, new Point(0, 0), fullSize);
             }
             return image2;
         }
@@ -42,8 +42,8 @@ namespace WCClient.Controls.CaptureImage
         /// <returns></returns>
         private Rectangle CalculateSelectionRectangle(Point newPoint)
         {
-            // currentRectangle keeps the raw, possibly inverted rectangle so later drags can keep
-            // working from it; only the caller gets the normalized copy.
+            // currentRectangle keeps the raw, possibly inverted rectangle until the next hover
+            // normalizes it; only the caller gets the normalized copy.
             currentRectangle = Rectangle.FromLTRB(startPoint.X, startPoint.Y, newPoint.X, newPoint.Y);
 
             //将该矩形规范化后返回
@@ -106,6 +106,9 @@ namespace WCClient.Controls.CaptureImage
         {
             // Reset first so a hit from an earlier position never survives.
             SetHitPosition(SelectionHandles.HandlePosition.HitNothing);
+
+            // The hit is found against the normalized selection, so a following drag starts from it too.
+            currentRectangle = GetSelectionRectangle();
 
             // Handles are tested before the interior because each handle lies half inside the
             // selection. On a very small selection handles can overlap, and the first key
