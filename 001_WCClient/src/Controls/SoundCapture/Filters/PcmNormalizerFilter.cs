@@ -43,27 +43,27 @@ namespace WCClient.Controls.SoundCapture.Filters
 			byte b;
 			for (i = 0; i < length; i++)
 			{
-				if ((b = input.ReadByte()) > max)
-					max = b;
+				if (Math.Abs((b = input.ReadByte()) - 128) > max)
+					max = Math.Abs(b - 128);
 			}
 
 			// Two passes: the first finds the peak, so the stream must be seekable to read the
 			// data again.
 			inputStream.Seek(0, SeekOrigin.Begin);
 
-			// Silent input writes zeros and avoids dividing by zero.
+			// Silent input writes the midpoint and avoids dividing by zero.
 			if (max == 0)
 			{
 				for (i = 0; i < length; i++)
-					output.Write((byte) 0);
+					output.Write((byte) 128);
 				return;
 			}
 
 			for (i = 0; i < length; i++)
 			{
 				var selectedByte = input.ReadByte();
-				// Example: peak 128, sample 64 gives 255*64/128 = 127.
-				output.Write((byte) (byte.MaxValue * selectedByte / max));
+				// Example: peak deviation 64, sample 160 gives 128 + 127*32/64 = 191.
+				output.Write((byte) (128 + 127 * (selectedByte - 128) / max));
 			}
 		}
 
