@@ -339,6 +339,15 @@ namespace WCClient.Forms
                     catch (Exception ex)
                     {
                         LogHelper.Log("" + ex.ToString());
+
+                        if (IsHandleCreated && !IsDisposed)
+                        {
+                            BeginInvoke(new Action(() =>
+                            {
+                                AppGlobal.DisplayTip(OperationTips.GetFailed(), false);
+                            }
+                            ));
+                        }
                     }
                 }
                 ).BeginInvoke(null, null);
@@ -446,9 +455,9 @@ namespace WCClient.Forms
 
         private void frmAddWorkOrder_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // While the form is visible, closing is cancelled and the form hidden so the singleton
-            // survives. A hidden form closes normally.
-            if (this.Visible)
+            // While the form is visible, a user close is cancelled and the form hidden so the
+            // singleton survives. A hidden form, or any other close, closes normally.
+            if (this.Visible && e.CloseReason == CloseReason.UserClosing)
             {
                 this.Visible = false;
 
