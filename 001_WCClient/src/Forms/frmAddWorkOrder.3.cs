@@ -338,6 +338,8 @@ namespace WCClient.Forms
                     catch (Exception ex)
                     {
                         LogHelper.Log("发送工单出错" + ex.ToString());
+                        if (IsHandleCreated && !IsDisposed)
+                            BeginInvoke(new Action(() => AppGlobal.DisplayTip("操作失败！", false)));
                     }
                 };
                 save.BeginInvoke(null, null);
@@ -369,9 +371,10 @@ namespace WCClient.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void FormAddWorkOrder_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Closing a visible window hides it and cancels the close, so the instance survives. A
-            // hidden window is allowed to close, e.g. on application exit.
-            if (!Visible)
+            // A user closing a visible window hides it and cancels the close, so the instance
+            // survives. A hidden window, or any close not made by the user (e.g. application
+            // exit), is allowed to close.
+            if (!Visible || e.CloseReason != CloseReason.UserClosing)
                 return;
             Visible = false;
             e.Cancel = true;
