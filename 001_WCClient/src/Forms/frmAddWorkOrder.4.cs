@@ -346,6 +346,8 @@ namespace WCClient.Forms
                     catch (Exception ex)
                     {
                         LogHelper.Log("创建工单数据失败:" + ex.ToString());
+                        if (this.IsHandleCreated && !this.IsDisposed)
+                            this.BeginInvoke(new Action(() => AppGlobal.DisplayTip(FailureTexts.OperationFailed(), false)));
                     }
                 }).BeginInvoke(null, null);
 
@@ -476,9 +478,9 @@ namespace WCClient.Forms
         #region Override functions
         private void frmAddWorkOrder_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // While visible, closing only hides the form, so the singleton keeps its browser and
-            // page. A close while hidden proceeds normally.
-            if (Visible)
+            // While visible, a user close only hides the form, so the singleton keeps its browser
+            // and page. A close while hidden, or for any other reason, proceeds normally.
+            if (Visible && e.CloseReason == CloseReason.UserClosing)
             {
                 Visible = false;
                 e.Cancel = true;
