@@ -405,6 +405,10 @@ namespace WCClient.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("Function.SubmitWorkOrder:" + ex.ToString());
+                if (base.IsHandleCreated && !base.IsDisposed)
+                {
+                    base.BeginInvoke(new Action(() => AppGlobal.DisplayTip(Resources.Operation_Failed, false)));
+                }
             }
         }
 
@@ -486,9 +490,9 @@ namespace WCClient.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void frmAddWorkOrder_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // While the window is showing, a close request only hides it and is cancelled, which
-            // keeps the shared instance usable. A close request while it is hidden goes through.
-            bool flag = base.Visible;
+            // While the window is showing, a user close only hides it and is cancelled, which keeps
+            // the shared instance usable. Any other close, or one while it is hidden, goes through.
+            bool flag = base.Visible && e.CloseReason == CloseReason.UserClosing;
             if (flag)
             {
                 base.Visible = false;
