@@ -364,6 +364,8 @@ namespace WCClient.Forms
                     catch (Exception ex)
                     {
                         LogHelper.Log("关闭当前表单:" + ex.ToString());
+                        if (this.IsHandleCreated && !this.IsDisposed)
+                            this.BeginInvoke(new Action(() => AppGlobal.DisplayTip(vt8GGg77CnG5VY2j2L.BkWjmihiHD6XdZBDbY.v4sdAORZG0(), false)));
                     }
                 }).BeginInvoke(null, null);
             }
@@ -470,12 +472,12 @@ namespace WCClient.Forms
         }
 
         /// <summary>
-        /// The first close only hides the window. A close that arrives while the window is already
-        /// hidden goes ahead.
+        /// The first user close only hides the window. Any other close, or one that arrives while the
+        /// window is already hidden, goes ahead.
         /// </summary>
         private void frmAddWorkOrder_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (this.Visible == false)
+            if (this.Visible == false || e.CloseReason != CloseReason.UserClosing)
                 return;
 
             this.Visible = false;
