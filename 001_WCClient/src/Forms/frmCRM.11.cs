@@ -143,11 +143,11 @@ namespace WCClient.Forms
             {
                 // Single quotes in the keyword are doubled so that it cannot end the SQL string
                 // literal it is pasted into.
-                sql = sql + " AND (c.CustomerName like '%" + searchText.Replace("'", "''") + "%' OR c.PhoneNo like '%@CustomerName%' OR c.weixin like'%@CustomerName%') ";
+                sql = sql + " AND (c.CustomerName like '%" + searchText.Replace("'", "''") + "%' OR c.PhoneNo like '%" + searchText.Replace("'", "''") + "%' OR c.weixin like'%" + searchText.Replace("'", "''") + "%') ";
             }
             sql = sql + LookupText(10726);
             if (sql.EndsWith("AND "))
-            { sql = sql.Substring(0, sql.Length - 3); }
+            { sql = sql.Substring(0, sql.Length - 4); }
 
             // The sync runs on a thread pool thread so the UI stays responsive; results come back
             // through BeginInvoke.
@@ -240,6 +240,8 @@ namespace WCClient.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("frmCRM/frm_Load异常" + ex.ToString());
+                if (this.IsHandleCreated && !this.IsDisposed)
+                    this.BeginInvoke(new Action(LoadGroupTagData));
             }
         }
 
@@ -406,7 +408,7 @@ namespace WCClient.Forms
             // narrows the current search.
             if (!string.IsNullOrEmpty(searchText))//关键词搜索
             {
-                sql = sql + " AND (c.CustomerName like '%" + searchText.Replace("'", "''") + "%' OR c.PhoneNo like '%@CustomerName%' OR c.weixin like'%@CustomerName%') ";
+                sql = sql + " AND (c.CustomerName like '%" + searchText.Replace("'", "''") + "%' OR c.PhoneNo like '%" + searchText.Replace("'", "''") + "%' OR c.weixin like'%" + searchText.Replace("'", "''") + "%') ";
             }
             if (groupTagID > 0)
             {
@@ -418,7 +420,7 @@ namespace WCClient.Forms
             }
             sql = sql + LookupText(10726);
             if (sql.EndsWith("AND "))
-            { sql = sql.Substring(0, sql.Length - 3); }
+            { sql = sql.Substring(0, sql.Length - 4); }
 
             LoadTableData();
         }
