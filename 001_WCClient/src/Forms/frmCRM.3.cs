@@ -310,6 +310,8 @@ namespace WCClient.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("LoadCRMData:" + ex.ToString());
+                if (this.IsHandleCreated && !this.IsDisposed)
+                    this.BeginInvoke(new Action(SynchronizeCompleted));
             }
         }
 
@@ -331,7 +333,7 @@ namespace WCClient.Forms
 
                 if (!this.IsHandleCreated || this.IsDisposed)
                     return;
-                this.BeginInvoke(new Action(() => this.Chromium.ExecuteJavascript("load('" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + "');")));
+                this.BeginInvoke(new Action(() => this.Chromium.ExecuteJavascript("load('" + HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter)) + "');")));
             }
             catch (Exception ex)
             {
@@ -359,7 +361,7 @@ namespace WCClient.Forms
 
                 if (!this.IsHandleCreated || this.IsDisposed)
                     return;
-                this.BeginInvoke(new Action(() => this.Chromium.ExecuteJavascript("showtags('" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + "');")));
+                this.BeginInvoke(new Action(() => this.Chromium.ExecuteJavascript("showtags('" + HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter)) + "');")));
             }
             catch (Exception ex)
             {
