@@ -311,6 +311,10 @@ namespace WCClient.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("条件客户查询：" + ex.ToString());
+                if (IsHandleCreated && !IsDisposed)
+                {
+                    BeginInvoke(new Action(SyncCompleted));
+                }
             }
         }
 
