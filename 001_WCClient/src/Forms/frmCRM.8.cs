@@ -85,7 +85,7 @@ namespace WCClient.Forms
 
         public void BeginSearch(JObject data)
         {
-            this.Chromium.ExecuteJavascript("RouteTo('" + SessionHelper.Session.GetSessionKey() + "');");
+            this.Chromium.ExecuteJavascript("RouteTo('" + SessionHelper.Session.GetSessionId() + "');");
 
             // The key is cleared on every search. The group filter keeps its last value unless the
             // request carries groupvalueid.
@@ -327,6 +327,10 @@ namespace WCClient.Forms
             catch (Exception ex)
             {
                 LogHelper.Log(Resources.SettingUI.CRMUIError + ex.ToString());
+                if (this.IsHandleCreated && !this.IsDisposed)
+                {
+                    BeginInvoke(new Action(OnSyncCompleted));
+                }
             }
         }
 
