@@ -24,7 +24,7 @@ using File = System.IO.File;
 
 namespace WCClient.Forms
 {
-    public class frmContacts : WinFormium
+    public partial class frmContacts : WinFormium
     {
         private System.ComponentModel.IContainer components = null;
 
