@@ -40,7 +40,10 @@ namespace WCClient.Forms
                     Settings.Default.ShowGuidePage = false;
                     Settings.Default.Save();
                 }
-                Close();
+                if (InvokeRequired)
+                    BeginInvoke(new MethodInvoker(Close));
+                else
+                    Close();
             }
             catch (Exception ex)
             {
