@@ -190,7 +190,7 @@ namespace WCClient.Forms
                         {
                             this.BeginInvoke(new Action(delegate 
                             {
-                                Chromium.ExecuteJavascript("__PageIndex.ShowMessage('History List is too long,maximum 90-day data is displayed.')"); 
+                                Chromium.ExecuteJavascript("__PageIndex.ShowMessage('History List is too long,maximum 90-day data is displayed.');__Page.HideLoading();"); 
                             }));
                             return;
                         }
@@ -240,7 +240,7 @@ namespace WCClient.Forms
                     {
                         this.sql += " AND OperatorName='" + StringHelper.StripSQLInjection(data["operatorID"].ToString()) + "'";
                     }
-                    if (PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k56))
+                    if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k56))
                     {
                         this.sql += " AND MessageType<>600";
                     }
@@ -330,8 +330,7 @@ namespace WCClient.Forms
                 }
                 if (data["groupName"] != null && !string.IsNullOrEmpty(data["groupName"].ToString()))
                 {
-                    this.sql += " AND GroupName like '%" + StringHelper.StripSQLInjection(data["groupName"].ToString()) + "%' AND Email=''";
-                    this.sql += " AND GroupID like '%" + StringHelper.StripSQLInjection(data["groupName"].ToString()) + "%'";
+                    this.sql += " AND GroupName like '%" + StringHelper.StripSQLInjection(data["groupName"].ToString()) + "%'";
                 }
                 if (data["groupCategory"] != null && !string.IsNullOrEmpty(data["groupCategory"].ToString()))
                 {
