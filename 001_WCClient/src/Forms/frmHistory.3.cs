@@ -216,7 +216,7 @@ namespace WCClient.Forms
                     {
                         sql += " AND Operatorname LIKE '%" + StringHelper.StripSQLInjection(data["Operator"].ToString()) + "%'";
                     }
-                    if (PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k56))
+                    if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k56))
                     {
                         sql += " AND Customerid IN (SELECT ID FROM T_FILTER_CUSTOMER)";
                     }
@@ -315,8 +315,8 @@ namespace WCClient.Forms
                 }
                 if (data["Area"] != null && !string.IsNullOrEmpty(data["Area"].ToString()))
                 {
-                    sql += " AND Ipaddress LIKE '%" + StringHelper.StripSQLInjection(data["Area"].ToString()) + "%'";
-                    sql += " AND Customeraddress LIKE '%" + StringHelper.StripSQLInjection(data["Area"].ToString()) + "%'";
+                    sql += " AND (Ipaddress LIKE '%" + StringHelper.StripSQLInjection(data["Area"].ToString()) + "%'";
+                    sql += " OR Customeraddress LIKE '%" + StringHelper.StripSQLInjection(data["Area"].ToString()) + "%')";
                 }
                 if (data["System"] != null && !string.IsNullOrEmpty(data["System"].ToString()))
                 {
