@@ -405,7 +405,7 @@ namespace WCClient.Forms
 
             if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k4))
             {
-                sql += $" AND ({CacheDataKey.OPERATOR_TO_ID} = '" + Config.OperatorName + "') ";
+                sql += $" AND ({CacheDataKey.OPERATOR_TO_ID} = '" + Config.OperatorID + "') ";
             }
 
             sql = sql.EndsWith(" OR ") ? sql.Substring(0, sql.Length - 3) : sql;
