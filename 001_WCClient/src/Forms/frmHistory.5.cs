@@ -234,7 +234,7 @@ namespace WCClient.Forms
                         sql += " AND Operator LIKE \'%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data[Consts.Fld_NickName].ToString()) + "%\' ";
                     }
 
-                    if (PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k56)) //"显示已隐藏设备的会话" 权限为0时，将设备会话设为隐藏状态
+                    if (!PermissionHelper.CheckPermission(Config.Permission, EnumOperatorPermission.k56)) //"显示已隐藏设备的会话" 权限为0时，将设备会话设为隐藏状态
                     {
                         sql += " AND isEx = 0 ";
                     }
