@@ -395,7 +395,7 @@ namespace WCClient.Forms
                 bool flag24 = data["date1begintime"] != null && !string.IsNullOrEmpty(data["date1begintime"].ToString());
                 if (flag24)
                 {
-                    this.sql = this.sql + " AND session_time >='" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["date1begintime"].ToString()) + "' AND session_time <= '" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["date1begintime"].ToString()) + "'";
+                    this.sql = this.sql + " AND session_time >='" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["date1begintime"].ToString()) + "' AND session_time <= '" + WCClient.Code.Common.StringHelper.StripSQLInjection((data["date1endtime"] ?? data["date1begintime"]).ToString()) + "'";
                 }
                 bool flag31 = data["visitSubject"] != null && !string.IsNullOrEmpty(data["visitSubject"].ToString());
                 if (flag31)
