@@ -492,7 +492,7 @@ namespace WCClient.Forms
                 {
                     if (!this.Chromium.WebResources.ContainsKey(e.Request.Url))
                     {
-                        string voiceFile = Path.Combine(WCClient.Code.Config.CacheVoiceDir, e.Request.Url.Replace("http://public-voice.example:10010", ""));
+                        string voiceFile = Path.Combine(WCClient.Code.Config.CacheVoiceDir, e.Request.Url.Replace("http://public-voice.example:10010", "").TrimStart('/'));
                         if (File.Exists(voiceFile))
                         {
                             WebResource resource = this.Chromium.GetLocalFile(Path.Combine(WCClient.Code.Config.CacheVoiceDir, voiceFile));
@@ -507,7 +507,7 @@ namespace WCClient.Forms
                 {
                     if (!this.Chromium.WebResources.ContainsKey(e.Request.Url))
                     {
-                        string videoFile = Path.Combine(WCClient.Code.Config.CacheVideoDir, e.Request.Url.Replace("http://public-video.example:10011", ""));
+                        string videoFile = Path.Combine(WCClient.Code.Config.CacheVideoDir, e.Request.Url.Replace("http://public-video.example:10011", "").TrimStart('/'));
                         if (File.Exists(videoFile))
                         {
                             WebResource resource = this.Chromium.GetLocalFile(Path.Combine(WCClient.Code.Config.CacheVideoDir, videoFile));
