@@ -27,6 +27,11 @@ namespace WCClient.Forms
         /// </summary>
         private JObject queryData;
         /// <summary>
+        /// 正在同步的时间段
+        /// </summary>
+        private DateTime pendingSyncBegin = DateTime.MinValue;
+        private DateTime pendingSyncEnd = DateTime.MinValue;
+        /// <summary>
         ///开启调试
         /// </summary>
         void OnDevTools(object sender, CfrV8HandlerExecuteEventArgs e)
@@ -284,15 +289,38 @@ namespace WCClient.Forms
                 return;
             }
 
+            pendingSyncBegin = beginTime;
+            pendingSyncEnd = endTime;
             SynchHistoryData.Start(beginTime, endTime, "frmHistory");
-            if (AppGlobal.SyncHistoryMinTime == DateTime.MinValue || beginTime < AppGlobal.SyncHistoryMinTime)
+        }
+        /// <summary>
+        /// 记录已同步的时间段
+        /// </summary>
+        private void MarkSyncedRange()
+        {
+            if (pendingSyncBegin == DateTime.MinValue || pendingSyncEnd == DateTime.MinValue)
             {
-                AppGlobal.SyncHistoryMinTime = beginTime;
+                return;
             }
-            if (AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || endTime > AppGlobal.SyncHistoryMaxTime)
+            if (AppGlobal.SyncHistoryMinTime == DateTime.MinValue || AppGlobal.SyncHistoryMaxTime == DateTime.MinValue
+                || pendingSyncEnd < AppGlobal.SyncHistoryMinTime || pendingSyncBegin > AppGlobal.SyncHistoryMaxTime)
             {
-                AppGlobal.SyncHistoryMaxTime = endTime;
+                AppGlobal.SyncHistoryMinTime = pendingSyncBegin;
+                AppGlobal.SyncHistoryMaxTime = pendingSyncEnd;
             }
+            else
+            {
+                if (pendingSyncBegin < AppGlobal.SyncHistoryMinTime)
+                {
+                    AppGlobal.SyncHistoryMinTime = pendingSyncBegin;
+                }
+                if (pendingSyncEnd > AppGlobal.SyncHistoryMaxTime)
+                {
+                    AppGlobal.SyncHistoryMaxTime = pendingSyncEnd;
+                }
+            }
+            pendingSyncBegin = DateTime.MinValue;
+            pendingSyncEnd = DateTime.MinValue;
         }
         /// <summary>
         /// 分页
@@ -314,8 +342,10 @@ namespace WCClient.Forms
             beginTime = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
             rowIndex = 1;
             resultCount = 0;
-            sql = string.Empty;
+            sql = string.IsNullOrEmpty(name) ? string.Empty : " and C.NickName='" + EscapeSql(name) + "'";
             order = " ORDER BY A.BeginTime DESC";
+            pendingSyncBegin = DateTime.MinValue;
+            pendingSyncEnd = DateTime.MinValue;
             SynchHistoryData.Start(beginTime, endTime, "frmHistory");
         }
         /// <summary>
@@ -444,6 +474,8 @@ namespace WCClient.Forms
         /// </summary>
         private void OnSyncHistoryFail(object o)
         {
+            pendingSyncBegin = DateTime.MinValue;
+            pendingSyncEnd = DateTime.MinValue;
             History();
         }
         /// <summary>
@@ -451,6 +483,7 @@ namespace WCClient.Forms
         /// </summary>
         private void OnSyncHistoryCompleted()
         {
+            MarkSyncedRange();
             History();
         }
     }
