@@ -192,7 +192,7 @@ namespace WCClient.Forms
                         }
                     }
                     if (ss.Count > 0)
-                        this.sql += string.Format(" and ({0})", string.Join(" and ", ss));
+                        this.sql += string.Format(" and ({0})", string.Join(" or ", ss));
                 }
                 if (data["msgType"] != null)
                 {
@@ -455,7 +455,7 @@ namespace WCClient.Forms
         {
             try
             {
-                if (b.Request.Url.StartsWith("http://localhost/"))
+                if (b.Request.Url.StartsWith("http://localhost/") && File.Exists(Path.Combine(WCClient.Code.Config.CacheVoiceDir, b.Request.Url.Replace("http://localhost/", ""))))
                 {
                     if (!this.Chromium.WebResources.ContainsKey(b.Request.Url))
                     {
