@@ -33,7 +33,7 @@ namespace WCClient.Forms
     /// Hosts module pages in the embedded browser and exposes one script bridge to them under the
     /// name "winform".
     /// </summary>
-    public class frmInteractive : WinFormium
+    public partial class frmInteractive : WinFormium
     {
         private void Chromium_OnLoadEnd(object sender, Chromium.Event.CfxOnLoadEndEventArgs e)
         {
