@@ -181,7 +181,7 @@ namespace WCClient.Forms
             // parent notifications.
             if (m.Msg == PInvoke.WM_PARENTNOTIFY)
             {
-                if ((int)m.WParam == PInvoke.WM_RBUTTONDOWN)
+                if ((int)m.WParam == PInvoke.WM_RBUTTONDOWN && AppGlobal.DevToolsEnabled())
                 {
                     this.Chromium.ShowDevTools();
                 }
