@@ -16,7 +16,7 @@ using System.Management;
 
 namespace WCClient.Forms
 {
-    public class frmInteractive : WinFormium
+    public partial class frmInteractive : WinFormium
     {
         private System.ComponentModel.IContainer components = null;
 
