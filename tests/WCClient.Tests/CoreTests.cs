@@ -83,6 +83,21 @@ namespace WCClient.Tests
             Assert.Equal(text, ZipHelper.DeCompress(packed));
         }
 
+        [Fact]
+        public void ZipHelper_UnZipFile_ExtractsAnArchiveWithFolderEntries()
+        {
+            string dir = TempDir(), zip = Path.Combine(dir, "a.zip"), to = Path.Combine(dir, "out");
+            using (var s = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create(zip)))
+            {
+                s.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("sub/"));
+                s.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("sub/a.txt"));
+                byte[] data = Encoding.UTF8.GetBytes("hello");
+                s.Write(data, 0, data.Length);
+            }
+            Assert.True(ZipHelper.UnZipFile(zip, to));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(to, "sub", "a.txt")));
+        }
+
         // 25. Excel export (NPOIHelper)
         [Fact]
         public void NPOIHelper_ExportAndReadBack()
