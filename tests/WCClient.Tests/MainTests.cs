@@ -384,6 +384,21 @@ namespace WCClient.Tests
             }
         }
 
+        // 8. A media file fetched again (part or all of it already on disk) from a server that sends the whole file
+        [Fact]
+        public void Shell_MediaFetchedAgain_HoldsTheServersCopyOnce()
+        {
+            string name = "m" + Guid.NewGuid().ToString("N") + ".amr";
+            Directory.CreateDirectory(Path.Combine(global::Server.Store.Dir, "files"));
+            File.WriteAllText(Path.Combine(global::Server.Store.Dir, "files", name), "media");
+            string local = Path.Combine(Path.GetTempPath(), name);
+            File.WriteAllText(local, "me");
+            Assert.True(WCClient.Code.Common.DownLoadFile.DownloadFile(local, ServerUrl + "/download.ashx?file=" + name));
+            Assert.Equal("media", File.ReadAllText(local));
+            Assert.True(WCClient.Code.Common.DownLoadFile.DownloadFile(local, ServerUrl + "/download.ashx?file=" + name));
+            Assert.Equal("media", File.ReadAllText(local));
+        }
+
         [Fact]
         public void Shell_VisitorIdsAreEscapedBeforeTheyEnterAScript()
         {
