@@ -155,7 +155,7 @@ namespace WCClient.Code.Data.History
                             }
                             if (!string.IsNullOrEmpty(operatorids))
                             {
-                                oids = operatorids.Replace(Config.RobotID, "").Split('|').Distinct().ToArray();
+                                oids = operatorids.Split('|').Where(x => x != Config.RobotID).Distinct().ToArray();
                             }
                             if (oids == null)
                             {
@@ -341,7 +341,7 @@ namespace WCClient.Code.Data.History
                             }
                             if (!string.IsNullOrEmpty(operatorids))
                             {
-                                oids = operatorids.Replace(Config.RobotID, "").Split('|').Distinct().ToArray();
+                                oids = operatorids.Split('|').Where(x => x != Config.RobotID).Distinct().ToArray();
                             }
                             if (oids == null)
                             {
