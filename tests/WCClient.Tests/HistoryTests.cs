@@ -83,5 +83,24 @@ namespace WCClient.Tests
             try { Assert.Equal(new long[] { 21 }, HistoryData.GetHistoryRecord("v21").Keys.Select(s => s.sessionid).ToArray()); }
             finally { Config.Permission = permission; }
         }
+
+        // 11. operator state records: the total for paging counts only the records of the asked range
+        [Fact]
+        public void OperatorStates_RecordCountCoversOnlyTheRange()
+        {
+            UseFreshAccount();
+            HOperatorLogData log = new HOperatorLogData();
+            DateTime day = new DateTime(2024, 3, 5, 9, 0, 0);
+            Assert.True(log.SaveOperatorLogData(new List<HOperatorStatusItem>
+            {
+                new HOperatorStatusItem { operatorname = "op1", ip = "10.0.0.1", acttime = day, status = 0 },
+                new HOperatorStatusItem { operatorname = "op1", ip = "10.0.0.1", acttime = day.AddHours(8), status = 1 },
+                new HOperatorStatusItem { operatorname = "op1", ip = "10.0.0.1", acttime = day.AddDays(-10), status = 0 },
+            }));
+            int count = 0;
+            var table = log.GetStateStatisticsDataTable(day.Date, day.Date.AddDays(1), 1, 10, ref count);
+            Assert.Equal(2, table.Rows.Count);
+            Assert.Equal(2, count);
+        }
     }
 }
