@@ -230,6 +230,19 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void CRMData_TagCountCountsLiveTaggedCustomers()
+        {
+            UseFreshAccount();
+            CRMData crm = new CRMData();
+            crm.UpdateCustomItem(new CustomItem { customid = "c3" });
+            crm.UpdateCustomItem(new CustomItem { customid = "c4", isdel = 1 });
+            crm.AddCustomTagItem(new CustomTagItem { id = 1, tagid = 9, customid = "c3" });
+            crm.AddCustomTagItem(new CustomTagItem { id = 2, tagid = 9, customid = "c4" });
+            List<DictionaryItem> counted = crm.GetGroupTagCount(new List<DictionaryItem> { new DictionaryItem { dictid = 9, name = "new", kind = 2 } });
+            Assert.Equal(1, counted[0].num);
+        }
+
+        [Fact]
         public void WorkOrderData_AddAndCountUntreated()
         {
             UseFreshAccount();
