@@ -254,6 +254,17 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void WorkOrderData_CountsTheOrdersInHandOfTheGivenOperator()
+        {
+            UseFreshAccount();
+            WorkOrderData data = new WorkOrderData();
+            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = 1, state = 1, allotoperatorid = 5, content = "mine", createtime = DateTime.Now }));
+            Assert.True(data.AddWorkOrderItem(new WorkOrderItem { id = 2, state = 1, allotoperatorid = 3, content = "other", createtime = DateTime.Now }));
+            Assert.Equal(1, data.GetWorkOrderCount(5, 0).ccme);
+            Assert.Equal(1, data.GetCount(5)[1]);
+        }
+
+        [Fact]
         public void Config_UpdateSettingIsSavedPerAccount()
         {
             UseFreshAccount();
