@@ -102,5 +102,15 @@ namespace WCClient.Tests
             Assert.Equal(2, table.Rows.Count);
             Assert.Equal(2, count);
         }
+
+        // 12. a session's evaluation that cannot be written is reported as not saved
+        [Fact]
+        public void History_UpdateOfAnUnknownColumnIsReportedAsFailed()
+        {
+            UseFreshAccount();
+            HistoryData history = new HistoryData();
+            Assert.True(history.UpdateColumns(7, new Dictionary<string, object> { { "visitorname", "访客7" } }));
+            Assert.False(history.UpdateColumns(7, new Dictionary<string, object> { { "nosuchcolumn", 1 } }));
+        }
     }
 }
