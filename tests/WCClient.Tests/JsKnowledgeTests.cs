@@ -128,6 +128,33 @@ namespace WCClient.Tests
             File.Delete(file);
         }
 
+        // An export whose file cannot be written (its folder does not exist): the page gets the failure script, not the done one
+        [Fact]
+        public void Knowledge_ExportToAnUnwritableFile_ThePageIsToldItFailed()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "knowledge.xls");
+            Config.ServerURL = TestServer.Url + "/";
+            Config.Permission = -1;
+            var old = Console.Out; var sw = new StringWriter(); Console.SetOut(TextWriter.Synchronized(sw));
+            try
+            {
+                using (var setting = new frmSetting())
+                {
+                    var h = setting.Handle;
+                    PagePart.Call(setting, "frmSetting LoadModule [\"#39642\"]");
+                    var frame = setting.Chromium.GlobalObjectForFrame("JsSetting");
+                    var knowledge = (WCClient.Code.JSObjects.JsKnowledgeObject)frame.GetType().GetMethod("Get", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frame, new object[] { "#39666" });
+                    knowledge.createExcel(file);
+                    var end = DateTime.Now.AddSeconds(3);
+                    while (DateTime.Now < end && !sw.ToString().Contains("#135962") && !sw.ToString().Contains("#40680")) { Application.DoEvents(); Thread.Sleep(20); }
+                }
+            }
+            finally { Console.SetOut(old); }
+            Assert.False(File.Exists(file));
+            Assert.Contains("js> #40680", sw.ToString());
+            Assert.DoesNotContain("js> #435944", sw.ToString());
+        }
+
         // The editor closed without saving: nothing reaches the page's list
         [Fact]
         public void Knowledge_EditorClosedWithoutSaving_ListsNothing()
