@@ -101,6 +101,20 @@ namespace WCClient.Tests
             }
         }
 
+        // A voice message whose audio the server cannot give: the save fails and the page is told so
+        [Fact]
+        public void LeaveMessage_VoiceThatCannotBeDownloaded_ThePageIsToldTheSaveFailed()
+        {
+            Config.ServerURL = ServerUrl;
+            string name = "lmvoice" + Guid.NewGuid().ToString("N");
+            using (var frm = new frmLeaveMessage())
+            {
+                var js = Run(frm, null, "js> #437310", "JsLeaveMessageObject.#31192 [{\"#95594\":\"" + name + "\",\"#24230\":\"" + ServerUrl + "files/" + name + ".amr\"}]");
+                Assert.Contains("js> #437310", js);
+                Assert.DoesNotContain("onReceiveCreateLeaveMessageEntity(", js);
+            }
+        }
+
         // A search over more than 90 days is refused with the tip; nothing is loaded
         [Fact]
         public void LeaveMessage_SearchOverNinetyDays_ShowsTheTipOnly()
