@@ -32,7 +32,7 @@ namespace WCClient.Code.JSObjects
                 string message = AppSession.AppDataProvider.VGavuZlADC();
                 // The default failure message is replaced only when this response field equals one
                 // specific value.
-                if (CheckData.Check_String(jData[LookupString(25832)]) == LookupString(422664))
+                if (jData != null && CheckData.Check_String(jData[LookupString(25832)]) == LookupString(422664))
                     message = AppSession.AppDataProvider.Nwrvvt7UY0();
                 Helper.Owner.settingForm.Chromium.ExecuteJavascript(LookupString(40680) + message + LookupString(7358));
             }
