@@ -64,7 +64,7 @@ namespace WCClient.Code.JSObjects
             {
                 if (!success)
                 {
-                    string type = (string)CheckString(GetJsonValue(jData, GetStringById(25832)));
+                    string type = jData == null ? null : (string)CheckString(GetJsonValue(jData, GetStringById(25832)));
                     string message = (string)InvokeClosure.GetAppValueOne();
                     // Each type check runs in turn and overwrites message, so if more than one
                     // matched, the last match would win. A type matching none of them keeps the
