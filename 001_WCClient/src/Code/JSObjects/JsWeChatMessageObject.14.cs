@@ -25,7 +25,7 @@ namespace WCClient.Code.JSObjects
                     return;
                 }
 
-                string code = (string)CheckData.Check_String(jData[LookupString(25832)]);
+                string code = jData == null ? null : (string)CheckData.Check_String(jData[LookupString(25832)]);
                 string message = (string)AppSession.AppDataProvider.MEfvWk1I7m();
                 if (string.Compare(code, LookupString(423502)) == 0)
                 {
