@@ -243,9 +243,9 @@ namespace ScreenShot.CaptureImage
 			Bitmap bitmap = new Bitmap(size.Width, size.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			bitmap.SetResolution(dpi, dpi);
 			Graphics graphics = Graphics.FromImage(bitmap);
-			// Copying starts at the screen origin. The size is already scaled to match the
-			// physical pixels.
-			graphics.CopyFromScreen(0, 0, 0, 0, size);
+			// Copying starts at the scaled origin of the screen that holds this form. The size is
+			// already scaled to match the physical pixels.
+			graphics.CopyFromScreen((int)(bounds.X * scale), (int)(bounds.Y * scale), 0, 0, size);
 			return bitmap;
 		}
 	}
