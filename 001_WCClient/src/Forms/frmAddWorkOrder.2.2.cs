@@ -369,9 +369,10 @@ namespace WCClient.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void FormAddWorkOrder_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Closing a visible window hides it and cancels the close, so the instance survives. A
-            // hidden window is allowed to close, e.g. on application exit.
-            if (!Visible)
+            // A user closing a visible window hides it and cancels the close, so the instance
+            // survives. A hidden window, or any close not made by the user (e.g. application
+            // exit), is allowed to close.
+            if (!Visible || e.CloseReason != CloseReason.UserClosing)
                 return;
             Visible = false;
             e.Cancel = true;
