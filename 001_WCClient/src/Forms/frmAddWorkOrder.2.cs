@@ -485,9 +485,9 @@ namespace WCClient.Forms
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnFormClosing(object sender, FormClosingEventArgs e)
         {
-            // While visible, closing only hides the window. Once hidden, a close request goes
-            // through.
-            if (this.Visible)
+            // While visible, a user close only hides the window. Once hidden, or for any other
+            // reason, a close request goes through.
+            if (this.Visible && e.CloseReason == CloseReason.UserClosing)
             {
                 this.Visible = false;
 
