@@ -324,9 +324,9 @@ namespace WCClient.Forms
 
 		private void WindowClosing(object sender, FormClosingEventArgs e)
 		{
-			// While visible, closing only hides the form, so Instance keeps reusing it. Once
-			// hidden, a close goes ahead.
-			if (!this.Visible)
+			// While visible, a user close only hides the form, so Instance keeps reusing it. Once
+			// hidden, or for any other reason, a close goes ahead.
+			if (!this.Visible || e.CloseReason != CloseReason.UserClosing)
 				return;
 
 			this.Visible = false;
