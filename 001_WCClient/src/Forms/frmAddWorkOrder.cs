@@ -465,12 +465,12 @@ namespace WCClient.Forms
         }
 
         /// <summary>
-        /// Closing a visible window only hides it and cancels the close, so the single Instance
-        /// survives for reuse. Once the window is already hidden, the close is allowed to go ahead.
+        /// A user closing a visible window only hides it and cancels the close, so the single Instance
+        /// survives for reuse. Any other close, or one once the window is hidden, is allowed to go ahead.
         /// </summary>
         private void frmAddWorkOrder_FormClosing(object sender, FormClosingEventArgs e)
         {
-            bool success = Visible;
+            bool success = Visible && e.CloseReason == CloseReason.UserClosing;
             if (!success)
                 return;
             else
