@@ -279,6 +279,8 @@ namespace WCClient.Forms
             catch (Exception ex)
             {
                 LogHelper.Log((string)((string)"添加工单 Contact_Selected 异常" + ex.ToString()));
+                if (IsHandleCreated && !IsDisposed)
+                    BeginInvoke(new Action(() => WCClient.Code.AppGlobal.DisplayTip((string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ(), false)));
             }
         }
 
