@@ -338,6 +338,8 @@ namespace WCClient.Forms
                     catch (Exception ex)
                     {
                         LogHelper.Log("发送工单出错" + ex.ToString());
+                        if (IsHandleCreated && !IsDisposed)
+                            BeginInvoke(new Action(() => AppGlobal.DisplayTip("操作失败！", false)));
                     }
                 };
                 save.BeginInvoke(null, null);
