@@ -476,6 +476,8 @@ namespace WCClient.Forms
             catch (Exception ex)
             {
                 LogHelper.Log(GetString(8368) + ex.ToString());
+                if (this.IsHandleCreated && !this.IsDisposed)
+                    this.BeginInvoke(new Action(() => AppGlobal.DisplayTip((string)HhfSsONxjPd21najXT.VWbebHTvp54m42ZHA5.XCPPEUAuuJ(), false)));
             }
         }
 
