@@ -250,6 +250,8 @@ namespace WCClient.Forms
 				}));
 			} catch (Exception ex) {
 				LogHelper.Log("SendMessage: " + ex.ToString());
+				if (IsHandleCreated && !IsDisposed)
+					this.BeginInvoke(new Action(() => AppGlobal.DisplayTip(Language.OperateFailed(), false)));
 			}
 		}
 
