@@ -252,6 +252,8 @@ namespace WCClient.Forms
             catch (Exception ex)
             {
                 LogHelper.Log("LoadDataInit>>>" + ex.ToString());
+                if (this.IsHandleCreated && !this.IsDisposed)
+                    this.BeginInvoke(new Action(LoadPageWithTags));
             }
         }
 
