@@ -255,7 +255,7 @@ namespace WCClient.Forms
                     {
                         this.sql = this.sql + " AND original_id LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["customer"].ToString()) + "%'";
                     }
-                    bool flag7 = PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k56);
+                    bool flag7 = !PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k56);
                     if (flag7)
                     {
                         this.sql += " AND data_source =1 ";
