@@ -222,6 +222,24 @@ namespace WCClient.Tests
             finally { Console.SetOut(old); }
         }
 
+        // 14. Work orders: a user close only hides the shown window, an application exit lets it close
+        [Fact]
+        public void WorkOrder_ShownWindow_DoesNotBlockApplicationExit()
+        {
+            using (var add = new frmAddWorkOrder())
+            {
+                add.Show();
+                var onClosing = typeof(Form).GetMethod("OnFormClosing", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                var exit = new FormClosingEventArgs(CloseReason.ApplicationExitCall, false);
+                onClosing.Invoke(add, new object[] { exit });
+                Assert.False(exit.Cancel);
+                var user = new FormClosingEventArgs(CloseReason.UserClosing, false);
+                onClosing.Invoke(add, new object[] { user });
+                Assert.True(user.Cancel);
+                Assert.False(add.Visible);
+            }
+        }
+
         // 9. Settings centre: settings the window updates on the server are read back by the same window
         [Fact]
         public void Setting_Updated_IsReadBack()
