@@ -90,6 +90,20 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void SearchWithTheShowHiddenPermissionKeepsHiddenDeviceSessions()
+        {
+            FreshSessions();
+            long permission = Config.Permission;
+            Config.Permission = -1;  // sees every operator's sessions, the hidden devices' ones too (k56)
+            string js;
+            try { js = Run("frmHistory JsHistoryObject.#117776 [{\"timetype\":0,\"begintime\":\"2024-03-01 00:00:00\",\"endtime\":\"2024-03-02 00:00:00\",\"customer\":\"bob\"}]", "finishList("); }
+            finally { Config.Permission = permission; }
+            string list = js.Substring(js.IndexOf("finishList("));
+            Assert.Contains("\"total\":3", list);
+            Assert.Contains("\"sessionid\":12", list);
+        }
+
+        [Fact]
         public void HistoryDetailOpensTheVisitorsRecordAndItsVoiceBecomesMp3()
         {
             FreshSessions();
