@@ -16,6 +16,8 @@ namespace WCClient.Tests
     [Collection("Config")]
     public class JsKnowledgeTests
     {
+        static readonly string ServerUrl = TestServer.Url + "/";
+
         // 9. The page's LoadModule call registers the module's object in the JsSetting frame and loads its script;
         //    the next module replaces it.
         [Fact]
@@ -48,7 +50,7 @@ namespace WCClient.Tests
         // Opens the knowledge module, lets the editor (frmQuestion) run its page lines, calls the module's function.
         static string Knowledge(string call, params string[] questionLines)
         {
-            Config.ServerURL = TestServer.Url + "/";
+            Config.ServerURL = ServerUrl;
             Config.AccountID = 700000 + new Random().Next(99999);
             Config.Permission = -1;
             string calls = Path.GetTempFileName();
@@ -99,13 +101,10 @@ namespace WCClient.Tests
             Assert.Single(Server.Store.All("knowledgedownloads"), q => (string)q["json"] == ids);
         }
 
-        // The export the page's SaveFile runs (after its save dialog): the server's knowledge is written to the chosen file
-        [Fact]
-        public void Knowledge_Export_WritesTheServersKnowledgeToTheFile()
+        // The export the page's SaveFile runs (after its save dialog) into the given file; gives the scripts the page got
+        static string Export(string file)
         {
-            string question = "export" + new Random().Next(99999), file = Path.GetTempFileName() + ".xls";
-            Server.Store.Put("knowledge", new Newtonsoft.Json.Linq.JObject { ["accountid"] = Server.Program.Accounts[0]["accountid"], ["question"] = question, ["answer"] = "a", ["typeid"] = 1 });
-            Config.ServerURL = TestServer.Url + "/";
+            Config.ServerURL = ServerUrl;
             Config.Permission = -1;
             var old = Console.Out; var sw = new StringWriter(); Console.SetOut(TextWriter.Synchronized(sw));
             try
@@ -118,13 +117,23 @@ namespace WCClient.Tests
                     var knowledge = (WCClient.Code.JSObjects.JsKnowledgeObject)frame.GetType().GetMethod("Get", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frame, new object[] { "#39666" });
                     knowledge.createExcel(file);
                     var end = DateTime.Now.AddSeconds(3);
-                    while (DateTime.Now < end && !sw.ToString().Contains("#135962")) { Application.DoEvents(); Thread.Sleep(20); }
+                    while (DateTime.Now < end && !sw.ToString().Contains("#135962") && !sw.ToString().Contains("#40680")) { Application.DoEvents(); Thread.Sleep(20); }
                 }
             }
             finally { Console.SetOut(old); }
+            return sw.ToString();
+        }
+
+        // The export: the server's knowledge is written to the chosen file
+        [Fact]
+        public void Knowledge_Export_WritesTheServersKnowledgeToTheFile()
+        {
+            string question = "export" + new Random().Next(99999), file = Path.GetTempFileName() + ".xls";
+            Server.Store.Put("knowledge", new Newtonsoft.Json.Linq.JObject { ["accountid"] = Server.Program.Accounts[0]["accountid"], ["question"] = question, ["answer"] = "a", ["typeid"] = 1 });
+            string js = Export(file);
             var rows = WCClient.Code.Common.NPOIHelper.ReadToDataTable(file, "sheet1");
             Assert.Contains(rows.Rows.Cast<System.Data.DataRow>(), r => (string)r["question"] == question);
-            Assert.Contains("js> #435944", sw.ToString());
+            Assert.Contains("js> #435944", js);
             File.Delete(file);
         }
 
@@ -133,26 +142,10 @@ namespace WCClient.Tests
         public void Knowledge_ExportToAnUnwritableFile_ThePageIsToldItFailed()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "knowledge.xls");
-            Config.ServerURL = TestServer.Url + "/";
-            Config.Permission = -1;
-            var old = Console.Out; var sw = new StringWriter(); Console.SetOut(TextWriter.Synchronized(sw));
-            try
-            {
-                using (var setting = new frmSetting())
-                {
-                    var h = setting.Handle;
-                    PagePart.Call(setting, "frmSetting LoadModule [\"#39642\"]");
-                    var frame = setting.Chromium.GlobalObjectForFrame("JsSetting");
-                    var knowledge = (WCClient.Code.JSObjects.JsKnowledgeObject)frame.GetType().GetMethod("Get", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frame, new object[] { "#39666" });
-                    knowledge.createExcel(file);
-                    var end = DateTime.Now.AddSeconds(3);
-                    while (DateTime.Now < end && !sw.ToString().Contains("#135962") && !sw.ToString().Contains("#40680")) { Application.DoEvents(); Thread.Sleep(20); }
-                }
-            }
-            finally { Console.SetOut(old); }
+            string js = Export(file);
             Assert.False(File.Exists(file));
-            Assert.Contains("js> #40680", sw.ToString());
-            Assert.DoesNotContain("js> #435944", sw.ToString());
+            Assert.Contains("js> #40680", js);
+            Assert.DoesNotContain("js> #435944", js);
         }
 
         // The editor closed without saving: nothing reaches the page's list
