@@ -116,10 +116,11 @@ namespace WCClient.Forms
                     }
                 }
 
-                // The request continues whether or not a local copy was registered.
-                args.Callback.Continue(true);
             } catch (Exception e) {
                 LogHelper.Log("event_OnBeforeResourceLoad" + e.ToString());
+            } finally {
+                // The request continues whether or not a local copy was registered.
+                args.Callback.Continue(true);
             }
         }
         /// <summary>
