@@ -37,7 +37,7 @@ namespace WCClient.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (m.Msg == (int)SystemMsgDefine.WM_NCLBUTTONDBLCLK && (int)m.WParam == (int)SystemMsgDefine.HTCAPTION)
+            if (AppGlobal.DevToolsEnabled() && m.Msg == (int)SystemMsgDefine.WM_NCLBUTTONDBLCLK && (int)m.WParam == (int)SystemMsgDefine.HTCAPTION)
             {
                 Chromium.ShowDevTools();
             }
@@ -195,7 +195,7 @@ namespace WCClient.Forms
             var operators = OperatorCacheManager.GetOperators();
             tempArgs.Add("Operators", operators == null ? null : JToken.FromObject(operators));
 
-            this.ExecuteJavascript("layoutFrame.GetScriptValue('" + JsonConvert.SerializeObject(tempArgs, Formatting.None) + "')");
+            this.ExecuteJavascript("layoutFrame.GetScriptValue(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(tempArgs, Formatting.None)) + ")");
         }
     }
 }
