@@ -54,7 +54,7 @@ namespace WCClient.Forms
 						// The path after the prefix is kept, so ".../voice/a/b.amr" maps to
 						// "a/b.amr" under the voice cache folder.
 						string text = Path.Combine(WCClient.Code.Config.CacheVoiceDir, url.Replace("https://res.wx.qq.com/mmtalkmood/plugins/voice/", ""));
-						if (File.Exists(text))
+						if (File.Exists(text) && IsInsideDir(text, WCClient.Code.Config.CacheVoiceDir))
 						{
 							WebResource file = browser.GetLocalFile(Path.Combine(WCClient.Code.Config.CacheVoiceDir, text));
 							if (file != null)
@@ -69,7 +69,7 @@ namespace WCClient.Forms
 					if (!browser.WebResources.ContainsKey(url))
 					{
 						string text3 = Path.Combine(Config.CacheVideoDir, url.Replace("https://res.wx.qq.com/", ""));
-						if (File.Exists(text3))
+						if (File.Exists(text3) && IsInsideDir(text3, Config.CacheVideoDir))
 						{
 							WebResource file = browser.GetLocalFile(Path.Combine(Config.CacheVideoDir, text3));
 							if (file != null)
@@ -86,6 +86,19 @@ namespace WCClient.Forms
 			catch (Exception ex)
 			{
 				LogHelper.Log(":LMRuleLoadResource" + ex.ToString());
+			}
+		}
+
+		private static bool IsInsideDir(string path, string dir)
+		{
+			try
+			{
+				string root = Path.GetFullPath(dir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+				return Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase);
+			}
+			catch (Exception)
+			{
+				return false;
 			}
 		}
 
