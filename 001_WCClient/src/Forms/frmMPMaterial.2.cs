@@ -15,7 +15,7 @@ namespace WCClient.Forms
 	/// <summary>
 	/// 微信素材
 	/// </summary>
-	public class frmMPMaterial : WinFormium
+	public partial class frmMPMaterial : WinFormium
 	{
 		private System.ComponentModel.IContainer components = null;
 
