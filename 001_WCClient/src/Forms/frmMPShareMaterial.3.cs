@@ -45,7 +45,7 @@ namespace WCClient.Forms
 
             const int WM_NCLBUTTONDBLCLK = 0xA3;
 
-            if (m.Msg == WM_NCLBUTTONDBLCLK && (int)m.WParam == (int)HitTest.HTCAPTION)
+            if (m.Msg == WM_NCLBUTTONDBLCLK && (int)m.WParam == (int)HitTest.HTCAPTION && AppGlobal.DevToolsEnabled())
             {
                 this.Chromium.ShowDevTools();
             }
