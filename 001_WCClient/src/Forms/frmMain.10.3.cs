@@ -68,11 +68,11 @@ namespace WCClient.Forms
                                 if (success)
                                 {
                                     // Single quotes in clientmsgid are doubled so they cannot end
-                                    // the literal. For example, a'b becomes a''b inside the
-                                    // closing quote added here.
+                                    // the literal. For example, a'b becomes 'a''b' in the
+                                    // quoted filter.
                                     MessageCacheManager.UpdateCacheModel<MessageItem>(
                                         new Dictionary<string, object>() { { "bcache", 0 } },
-                                        SqlHelper.Key_Message + "clientmsgid" + EscapeSqlLiteral(clientmsgid) + "'");
+                                        SqlHelper.Key_Message + "clientmsgid='" + EscapeSqlLiteral(clientmsgid) + "'");
                                 }
                                 else
                                 {
