@@ -94,7 +94,7 @@ namespace WCClient.Forms
             internal void RefreshSession()
             {
                 // Single quotes are doubled so the value stays inside the quoted filter literal.
-                session = SessionCacheManager.GetCacheModel<SessionItem>("sessionid = '" + (session.visitorid ?? string.Empty).Replace("'", "''") + "'", "");
+                session = SessionCacheManager.GetCacheModel<SessionItem>("sessionid = '" + (Convert.ToString(session.sessionid) ?? string.Empty).Replace("'", "''") + "'", "");
                 cdm.Chromium.Browser.GetFrame("MsgView").ExecuteJavaScript("ChatListManager.UpdateChatTranslate(" + JsonConvert.SerializeObject(session, Formatting.None) + ");");
             }
         }
