@@ -24,7 +24,7 @@ using ThoughtWorks.QRCode.Codec;
 
 namespace WCClient.Forms
 {
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
         public void RefreshChatList(List<KeyValuePair<long, string>> dics = null)
         {
