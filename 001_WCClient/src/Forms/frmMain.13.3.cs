@@ -31,10 +31,17 @@ namespace WCClient.Forms
 				JObject webRequest = null;
 				if (string.Compare("", result) != 0)
 				{
-					webRequest = JsonConvert.DeserializeObject(result) as JObject;
-					if (!CheckData.Check_Bool(webRequest["success"]))
+					try
 					{
-						success = true;
+						webRequest = JsonConvert.DeserializeObject(result) as JObject;
+						if (webRequest != null && !CheckData.Check_Bool(webRequest["success"]))
+						{
+							success = true;
+						}
+					}
+					catch (Exception)
+					{
+						success = false;
 					}
 				}
 				Action checkContact = delegate
