@@ -163,7 +163,9 @@ namespace WCClient.Forms
                                         // runs first on the UI thread. Both share the captured
                                         // session variable, so the lastmessagetick update below is
                                         // applied to the refreshed session.
-                                        session = SessionCacheManager.GetCacheModel<SessionItem>("visitorid='" + (session.visitorid + "").Replace("'", "''") + "'", "");
+                                        var refreshed = SessionCacheManager.GetCacheModel<SessionItem>("visitorid='" + (session.visitorid + "").Replace("'", "''") + "'", "");
+                                        if (refreshed != null)
+                                            session = refreshed;
                                         this.Chromium.Browser.GetFrame("sessionframe").ExecuteJavaScript("updateSessionItem(" + JsonConvert.SerializeObject(session, Formatting.None) + ")");
                                     }));
                                 }
@@ -174,6 +176,8 @@ namespace WCClient.Forms
                             return;
                         this.BeginInvoke(new Action(() =>
                         {
+                            msg.state = success ? 0 : 2;
+                            MessageCacheManager.UpdateCacheModel<MessageItem>(new Dictionary<string, object>() { { "state", msg.state } }, "clientmsgid='" + (msg.clientmsgid ?? "").Replace("'", "''") + "'");
                             jsHelper.UpdateMessageItem(msg);
                             DateTime dateTime = DateTime.Now;
                             session.lastmessagetick = dateTime.Ticks;
