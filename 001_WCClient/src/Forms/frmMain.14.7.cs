@@ -93,6 +93,8 @@ namespace WCClient.Forms
 		{
 			new System.Threading.Thread(() =>
 			{
+				try
+				{
 				var arrParam = new Dictionary<string, string>();
 				//租外线id
 				arrParam.Add("sessionids", sessionids);
@@ -125,6 +127,11 @@ namespace WCClient.Forms
 							}
 						}
 					}));
+				}
+				}
+				catch (Exception ex)
+				{
+					LogHelper.Log("租外线认领会话异常:" + ex.ToString());
 				}
 			}).Start();
 		}
