@@ -25,6 +25,8 @@ namespace WCClient.Forms
             // alive after the main window closes.
             new Thread(() =>
             {
+                try
+                {
                 Dictionary<string, string> dicMsg = new Dictionary<string, string>();
                 dicMsg.Add("sessionids", sessionids);
                 // Ticks changes on every call, so no two request URLs are identical.
@@ -52,6 +54,8 @@ namespace WCClient.Forms
                     {
                     }
                 }));
+                }
+                catch (Exception ex) { LogHelper.Log("GroupSend error:" + ex.ToString()); }
             }) { IsBackground = true }.Start();
         }
 
