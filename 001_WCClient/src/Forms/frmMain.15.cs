@@ -89,7 +89,7 @@ namespace WCClient.Forms
                     SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, Object>()
                     {
                         {"unreadcount",0}
-                    }, "sessionid=" + currentsession.visitorid + "");
+                    }, "sessionid=" + currentsession.sessionid + "");
 
                     browser.GetFrame(FrameName.MAIN).ExecuteJavaScript("OnLoadSessionMessages(" + JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, Consts.DateTimeConverter) + ",1)");
                     UpdateUnreadTip();
