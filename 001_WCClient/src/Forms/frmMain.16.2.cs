@@ -78,7 +78,7 @@ namespace WCClient.Forms
                     {
                         success = true;
                         visitor = Newtonsoft.Json.JsonConvert.DeserializeObject<Code.Models.CustomItem>(
-                            cfw["DemoContact"]["VisitorID"].ToString());
+                            cfw["DemoContact"].ToString());
 
                         if (visitor != null)
                         {
