@@ -32,9 +32,10 @@ namespace WCClient.Forms
         {
             Task.Factory.StartNew(() =>
             {
+                MessageItem msg = null;
                 try
                 {
-                    var msg = new MessageItem();
+                    msg = new MessageItem();
                     msg.content = content;
                     msg.sessionid = session.sessionid;
                     msg.msgtype = 2;
@@ -121,9 +122,18 @@ namespace WCClient.Forms
                 }
                 catch (Exception ex)
                 {
-                    // Errors are only logged; nothing is shown to the agent and the cached state
-                    // is left as it was.
+                    // Errors are logged and nothing is shown to the agent; the cached message, if
+                    // any, is marked failed (state 2).
                     Code.Common.LogHelper.Log("send error:" + ex.ToString());
+                    if (msg != null && this.IsHandleCreated && !this.IsDisposed)
+                    {
+                        this.BeginInvoke(new Action(() =>
+                        {
+                            Dictionary<string, object> values = new Dictionary<string, object>();
+                            values.Add("state", 2);
+                            MessageCacheManager.UpdateCacheModel<MessageItem>(values, "msgid='" + EscapeSql(msg.msgid) + "'");
+                        }));
+                    }
                 }
             });
         }
