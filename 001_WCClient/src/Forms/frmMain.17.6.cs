@@ -22,7 +22,7 @@ namespace WCClient.Forms
     /// <summary>
     /// 主界面
     /// </summary>
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
         /// <summary>
         /// 获取当前访客卡数据
