@@ -12,7 +12,7 @@ using System.Web;
 
 namespace WCClient.Forms
 {
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
 
         #region 检测客户标签
