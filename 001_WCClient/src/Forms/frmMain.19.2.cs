@@ -62,9 +62,13 @@ namespace WCClient.Forms
             {
                 return;
             }
-            // Queues the request on the form's message loop, so this method returns before it is
+            // Queues the request on a pool thread, so this method returns before it is
             // sent.
-            this.BeginInvoke(a);
+            System.Threading.ThreadPool.QueueUserWorkItem(state =>
+            {
+                try { a(); }
+                catch (Exception ex) { LogHelper.Log("evaluate:" + ex.ToString()); }
+            });
         }
         void blockStatus(string visitorid, SessionItem session)
         {
@@ -109,7 +113,11 @@ namespace WCClient.Forms
             {
                 return;
             }
-            this.BeginInvoke(a);
+            System.Threading.ThreadPool.QueueUserWorkItem(state =>
+            {
+                try { a(); }
+                catch (Exception ex) { LogHelper.Log("blockStatus:" + ex.ToString()); }
+            });
         }
     }
 }
