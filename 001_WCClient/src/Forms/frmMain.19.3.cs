@@ -38,7 +38,7 @@ using WCClient.Code.CreateImg;
 
 namespace WCClient.Forms
 {
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
         #region 绑定CRM
         /// <summary>
