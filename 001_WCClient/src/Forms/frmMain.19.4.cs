@@ -12,7 +12,7 @@ using Newtonsoft.Json;
 
 namespace WCClient.Forms
 {
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
         private void UpdateVisitorInfo(string visitorid, string column, string value, string tagact, int tagid)
         {
