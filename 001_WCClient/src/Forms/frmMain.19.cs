@@ -508,6 +508,8 @@ var div=document.querySelector('#menubar');if(div){ setTimeout(()=>div.classList
                 {
                     Thread t = new Thread(delegate ()
                     {
+                        try
+                        {
                         string mealsdir = WCClient.Utility.GetSepcialData("LocalImageCacheDir") + "\\" + Config.AccountID + "\\Yulu_CAI" + path;
                         if (mealsdir == null)
                         {
@@ -570,6 +572,11 @@ var div=document.querySelector('#menubar');if(div){ setTimeout(()=>div.classList
                             data = true;
                             this.window.InputPage.Invoke(callback, path);
                         }
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine(ex.ToString());
+                        }
                     });
                     t.IsBackground = true;
                     t.Start();
@@ -619,7 +626,7 @@ var div=document.querySelector('#menubar');if(div){ setTimeout(()=>div.classList
                                     + "document.getElementById('byte_data').innerText='" + byte_data + "';\r\n"
                                     + "} "
                                     + "if (ActiveXObject) {\r\n"
-                                    + script + ";\r\n"
+                                    + "eval('" + script + "');\r\n"
                                     + "document.getElementById('byte_data').innerText='" + byte_data + "';\r\n"
                                     + "}";
                                 this.ExecuteScript(pamt);
@@ -762,7 +769,7 @@ var div=document.querySelector('#menubar');if(div){ setTimeout(()=>div.classList
                         + "document.getElementById('byte_data').innerText='" + byte_data + "';\r\n"
                         + "} "
                         + "if (ActiveXObject) {\r\n"
-                        + pamt + ";\r\n"
+                        + "eval('" + pamt + "');\r\n"
                         + "document.getElementById('byte_data').innerText='" + byte_data + "';\r\n"
                         + "}";
                         ExecuteScript(pamt1);
@@ -777,7 +784,7 @@ var div=document.querySelector('#menubar');if(div){ setTimeout(()=>div.classList
                 + "document.getElementById('byte_data').innerText='" + byte_data + "';\r\n"
                 + "} "
                 + "if (ActiveXObject) {\r\n"
-                + pamt + ";\r\n"
+                + "eval('" + pamt + "');\r\n"
                 + "document.getElementById('byte_data').innerText='" + byte_data + "';\r\n"
                 + "}";
                 ExecuteScript(pamt1);
@@ -795,7 +802,7 @@ var div=document.querySelector('#menubar');if(div){ setTimeout(()=>div.classList
                     + "document.getElementById('byte_data').innerText='" + byte_data + "';\r\n"
                     + "} "
                     + "if (ActiveXObject) {\r\n"
-                    + pamt + ";\r\n"
+                    + "eval('" + pamt + "');\r\n"
                     + "document.getElementById('byte_data').innerText='" + byte_data + "';\r\n"
                     + "}";
                 ExecuteScript(pamt1);
@@ -879,7 +886,7 @@ var div=document.querySelector('#menubar');if(div){ setTimeout(()=>div.classList
             /// <param name="path"></param>
             public void file_tcp_Fail(string callback, string tip,int i,string path_file,string path,string byte_data,bool state,int file_type,string file_url,string err_info)
         {
-              var  ret = string.Format("{{ success: false ,errInfo:{0}}}", "upload server error");
+              var  ret = string.Format("{{ success: false ,errInfo:{0}}}", JsonConvert.SerializeObject("upload server error"));
               if(state)
             {
 
@@ -888,27 +895,27 @@ var div=document.querySelector('#menubar');if(div){ setTimeout(()=>div.classList
                
                 if (i == 3)
                 {
-                    ret = string.Format("{{ success: false ,errInfo:{0}}}", "您选择的此文件已经在上传服务器有同名文件,不需要重复上传!");
+                    ret = string.Format("{{ success: false ,errInfo:{0}}}", JsonConvert.SerializeObject("您选择的此文件已经在上传服务器有同名文件,不需要重复上传!"));
                 }
                 else if (i == 4)
                 {
-                    ret = string.Format("{{ success: false ,errInfo:{0}}}", "文件注册失败 ！");
+                    ret = string.Format("{{ success: false ,errInfo:{0}}}", JsonConvert.SerializeObject("文件注册失败 ！"));
                 }
                 else if (i == 5)
                 {
-                    ret = string.Format("{{ success: false ,errInfo:{0}}}", "服务器错误！");
+                    ret = string.Format("{{ success: false ,errInfo:{0}}}", JsonConvert.SerializeObject("服务器错误！"));
                 }
                 else if (i == 10000)
                 {
-                    ret = string.Format("{{ success: false ,errInfo:{0}}}", "传输文件:" + tip + "上传不成功，服务器传输繁忙！");
+                    ret = string.Format("{{ success: false ,errInfo:{0}}}", JsonConvert.SerializeObject("传输文件:" + tip + "上传不成功，服务器传输繁忙！"));
                 }
                 else if (i == 10001)
                 {
-                    ret = string.Format("{{ success: false ,errInfo:{0}}}", err_info);
+                    ret = string.Format("{{ success: false ,errInfo:{0}}}", JsonConvert.SerializeObject(err_info));
                 }
                 else if (i == 10002)
                 {
-                    ret = string.Format("{{ success: false ,errInfo:{0}}}", "传输文件:" + tip + "上传到通讯中心不成功！");
+                    ret = string.Format("{{ success: false ,errInfo:{0}}}", JsonConvert.SerializeObject("传输文件:" + tip + "上传到通讯中心不成功！"));
                 }
                 }
             else
@@ -918,7 +925,7 @@ var div=document.querySelector('#menubar');if(div){ setTimeout(()=>div.classList
                     string script = string.Format("{0}('" + tip + "',true)", callback);
                     script = script.Replace("\\", "\\\\");
                     script = script.Replace("\'", "\\\'");
-                    this.Chromium.Browser.GetFrame("@FRM/gallery").ExecuteJavaScript(script);
+                    this.Chromium.Browser.GetFrame("@FRM/gallery").ExecuteJavaScript("eval('" + script + "')");
                 }));
             }
 
@@ -930,7 +937,7 @@ var div=document.querySelector('#menubar');if(div){ setTimeout(()=>div.classList
                     + "document.getElementById('byte_data').innerText='" + byte_data + "';\r\n"
                     + "} "
                     + "if (ActiveXObject) {\r\n"
-                    + callback + "," + ret + ";\r\n"
+                    + callback + "(" + ret + ");\r\n"
                     + "document.getElementById('byte_data').innerText='" + byte_data + "';\r\n"
                     + "}";
                     ExecuteScript(pamt);
