@@ -269,8 +269,8 @@ namespace WCClient.Forms
                     }
 
                 }
-                dics.Add(1, "自己");
-                dics.Add(2, "未读");
+                dics[1] = "自己";
+                dics[2] = "未读";
             }
             return dics;
         }
