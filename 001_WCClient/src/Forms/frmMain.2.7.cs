@@ -31,8 +31,9 @@ namespace WCClient.Forms
             //显示标题
             this.Text = String.Format(Resources.MainTitleFormat, Resources.AppName, WCClient.Code.Config.AccountID, WCClient.Code.Config.OperatorName);
             // NotifyIcon.Text throws once it exceeds 63 characters on .NET Framework, so a long
-            // account or operator name ends up in the catch of the caller.
-            this.notifyIcon.Text = String.Format(Resources.NotifyTitleFormat, Resources.AppName, WCClient.Code.Config.AccountID, WCClient.Code.Config.OperatorName);
+            // account or operator name is cut to that length.
+            string notifyText = String.Format(Resources.NotifyTitleFormat, Resources.AppName, WCClient.Code.Config.AccountID, WCClient.Code.Config.OperatorName);
+            this.notifyIcon.Text = notifyText.Length > 63 ? notifyText.Substring(0, 63) : notifyText;
 
             //初始化并注册事件
             this.InitMain();
