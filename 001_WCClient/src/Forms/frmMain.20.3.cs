@@ -21,7 +21,7 @@ using WCClient.Code.WeiXin.Models;
 
 namespace WCClient.Forms
 {
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
 
 
