@@ -12,7 +12,7 @@ using WCClient.Code.WeiXin.Services;
 
 namespace WCClient.Forms
 {
-    public class frmMain : Formium
+    public partial class frmMain : Formium
     {
         private sealed class MarkTask
         {
