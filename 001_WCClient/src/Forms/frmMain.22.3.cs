@@ -37,14 +37,21 @@ namespace WCClient.Forms
                 // The literal "error" marks a failed request; any other reply is parsed as JSON.
                 if (string.Compare("error", retstr) != 0)
                 {
-                    o = JsonConvert.DeserializeObject(retstr) as Newtonsoft.Json.Linq.JObject;
+                    try
+                    {
+                        o = JsonConvert.DeserializeObject(retstr) as Newtonsoft.Json.Linq.JObject;
+                    }
+                    catch (JsonException)
+                    {
+                        o = null;
+                    }
 
-                    bool isnormal = CheckData.Check_Bool(o["Success"]);
+                    bool isnormal = o == null || CheckData.Check_Bool(o["Success"]);
                     if (!isnormal)
                     {
                         success = true;
                     }
-                    else
+                    else if (o != null)
                     {
                         msg = Convert.ToString(o["Message"]);
                         // A Message of "ok" is not shown; any other text is added to the session.
