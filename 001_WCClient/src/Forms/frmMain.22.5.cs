@@ -189,7 +189,7 @@ namespace WCClient.Forms
 				}
 				BeginInvoke((Action)delegate
 				{
-					int block = 0;
+					int block = (blockStatusMsg != null) ? Convert.ToInt32(blockStatusMsg.block) : 0;
 					if (success)
 					{
 						int seessioblocked = ((block > 0) ? 1 : 0);
