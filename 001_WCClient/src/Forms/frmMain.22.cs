@@ -116,12 +116,14 @@ namespace WCClient.Forms
 					// An empty response is treated as failure and stops the remaining uploads.
 					if (string.Compare("", url) == 0)
 					{
+						success = false;
 						break;
 					}
 
 					jobj = JsonConvert.DeserializeObject(url) as JObject;
 					if (CheckData.Check_Bool(jobj["error"]))
 					{
+						success = false;
 						break;
 					}
 
