@@ -39,10 +39,10 @@ namespace WCClient.Forms
 
                 JObject jo = null;
                 // An empty reply counts as failure and nothing local is changed.
-                if (string.Compare("", rpc) != 0)
+                if (!string.IsNullOrEmpty(rpc))
                 {
-                    jo = JsonConvert.DeserializeObject(rpc) as JObject;
-                    if (CheckData.Check_Bool(jo["Success"]))
+                    try { jo = JsonConvert.DeserializeObject(rpc) as JObject; } catch (JsonException) { jo = null; }
+                    if (jo != null && CheckData.Check_Bool(jo["Success"]))
                     {
                         success = true;
                         // The caches are updated only after the server confirms success. The same
@@ -88,10 +88,10 @@ namespace WCClient.Forms
 
                 JObject jo = null;
                 Dictionary<string, object> UpdateList = null;
-                if (string.Compare("", rpc) != 0)
+                if (!string.IsNullOrEmpty(rpc))
                 {
-                    jo = JsonConvert.DeserializeObject(rpc) as JObject;
-                    if (CheckData.Check_Bool(jo["Success"]))
+                    try { jo = JsonConvert.DeserializeObject(rpc) as JObject; } catch (JsonException) { jo = null; }
+                    if (jo != null && CheckData.Check_Bool(jo["Success"]))
                     {
                         success = true;
                         // Success without a Data payload still shows the marker but leaves the
