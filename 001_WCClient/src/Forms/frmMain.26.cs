@@ -89,7 +89,7 @@ namespace WCClient.Forms
                     if (!this.Chromium.WebResources.ContainsKey(b.Request.Url))
                     {
                         var name = b.Request.Url.Replace("http://res.example/", "");
-                        var rr = this.Chromium.LoadFileResource(Path.Combine(Config.ResourcePath, name));
+                        var rr = IsUnder(Config.ResourcePath, Path.Combine(Config.ResourcePath, name)) ? this.Chromium.LoadFileResource(Path.Combine(Config.ResourcePath, name)) : null;
                         if (rr == null)
                         {
                             rr = this.Chromium.LoadDataResource(ImageResources.DefaultResource, "image/jpeg");
@@ -170,7 +170,7 @@ namespace WCClient.Forms
                     if (!this.Chromium.WebResources.ContainsKey(b.Request.Url))
                     {
                         var path = Path.Combine(Config.FilePath, b.Request.Url.Replace("http://file.example/", ""));
-                        if (File.Exists(path))
+                        if (File.Exists(path) && IsUnder(Config.FilePath, path))
                         {
                             var res = this.Chromium.LoadFileResource(Path.Combine(Config.FilePath, path));
                             if (res != null)
@@ -185,7 +185,7 @@ namespace WCClient.Forms
                     if (!this.Chromium.WebResources.ContainsKey(b.Request.Url))
                     {
                         var path = Path.Combine(Config.EmojiPath, b.Request.Url.Replace("http://emoji.example/", ""));
-                        if (File.Exists(path))
+                        if (File.Exists(path) && IsUnder(Config.EmojiPath, path))
                         {
                             var res = this.Chromium.LoadFileResource(Path.Combine(Config.EmojiPath, path));
                             if (res != null)
@@ -239,6 +239,13 @@ namespace WCClient.Forms
                 result = frmLogin.ShowDialog(this) == DialogResult.OK;
             }
             return result;
+        }
+
+        private static bool IsUnder(string root, string path)
+        {
+            var full = Path.GetFullPath(path);
+            var dir = Path.GetFullPath(root).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            return full.StartsWith(dir, StringComparison.OrdinalIgnoreCase);
         }
     }
 }
