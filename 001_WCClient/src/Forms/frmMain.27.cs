@@ -27,11 +27,16 @@ namespace WCClient.Forms {
       // prefix comparison.
       return System.IO.Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase);
     }
+    private static bool IsWebSchemeUrl(object url) {
+      Uri uri;
+      return Uri.TryCreate(url as string, UriKind.Absolute, out uri)
+        && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps || uri.Scheme == Uri.UriSchemeMailto);
+    }
     private void OnBeforePopup(object sender, CfxOnBeforePopupEventArgs e) {
       try {
         // This call comes first, so it has already been made if reading the url below throws.
         Q0mBhvJSDCMuYkjZZlY(e, true);
-        if (!GoEGOnJZfAs2BeLnCid(FjinYYJHPybxFyYEoOo(e)))
+        if (!GoEGOnJZfAs2BeLnCid(FjinYYJHPybxFyYEoOo(e)) && IsWebSchemeUrl(FjinYYJHPybxFyYEoOo(e)))
           Rq18QVJdnuXaPk6Y9Mn(FjinYYJHPybxFyYEoOo(e));
       } catch (Exception ex) {
         VMcXfiJNRjIHeNrsVKG(Tp2fvGJCnDJ5DDnKEXd(d778ouJfwF9EejPQe6L(19036), ex.ToString()));
