@@ -33,8 +33,10 @@ namespace WCClient.Forms
             try
             {
                 e.SetReturnValue(true);
-                if (!e.TargetUrl.IsNullOrEmpty())
-                    System.Diagnostics.Process.Start(e.TargetUrl);
+                Uri target;
+                if (!e.TargetUrl.IsNullOrEmpty() && Uri.TryCreate(e.TargetUrl, UriKind.Absolute, out target)
+                    && (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps || target.Scheme == Uri.UriSchemeMailto))
+                    System.Diagnostics.Process.Start(target.AbsoluteUri);
             }
             catch (Exception ex)
             {
