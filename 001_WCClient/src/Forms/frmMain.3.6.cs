@@ -312,8 +312,8 @@ namespace WCClient.Forms
 						}
 					}
 				}
-				dictionary.Add(1L, "手机登录用户");
-				dictionary.Add(2L, "电脑监控用户");
+				dictionary[1L] = "手机登录用户";
+				dictionary[2L] = "电脑监控用户";
 				dictionary2 = dictionary;
 			}
 			return dictionary2;
