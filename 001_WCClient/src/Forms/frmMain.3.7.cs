@@ -77,7 +77,7 @@ namespace WCClient.Forms
 		{
 			try
 			{
-				this.Browser.GlobalObject.Object("Global").InvokeVoid("Apps.refreshChatList" + entryName);
+				this.Browser.GlobalObject.Object("Global").InvokeVoid("Apps.refreshChatList", entryName);
 			}
 			catch (Exception ex)
 			{
@@ -147,11 +147,11 @@ namespace WCClient.Forms
 						// refreshes the chat list keyed by the user's wxid.
 						if (tt == 0)
 						{
-							this.Browser.GlobalObject.Object("Global").InvokeVoid("Apps.modifyChatItem" + JsonConvert.SerializeObject(user.ToChatItem(), Formatting.None));
+							this.Browser.GlobalObject.Object("Global").InvokeVoid("Apps.modifyChatItem", JsonConvert.SerializeObject(user.ToChatItem(), Formatting.None));
 						}
 						else
 						{
-							this.Browser.GlobalObject.Object("Global").InvokeVoid("Apps.refreshChatList" + user.Wxid);
+							this.Browser.GlobalObject.Object("Global").InvokeVoid("Apps.refreshChatList", user.Wxid);
 						}
 					}
 				}
@@ -324,8 +324,8 @@ namespace WCClient.Forms
 						}
 					}
 				}
-				result.Add(1L, "我自己的");
-				result.Add(2L, "最近的");
+				result[1L] = "我自己的";
+				result[2L] = "最近的";
 			}
 			return result;
 		}
