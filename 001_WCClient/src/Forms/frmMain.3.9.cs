@@ -300,10 +300,16 @@ namespace WCClient.Forms
                         }
                     }
                 }
-                // These fixed entries are added after the loop, so they always come after the
-                // permitted accounts.
-                dictionary.Add(1L, AccountService.LabelProvider.GetFirstExtraLabel());
-                dictionary.Add(2L, AccountService.LabelProvider.GetSecondExtraLabel());
+                // These fixed entries are added after the loop, when their keys are not already
+                // taken, so they come after the permitted accounts.
+                if (!dictionary.ContainsKey(1L))
+                {
+                    dictionary.Add(1L, AccountService.LabelProvider.GetFirstExtraLabel());
+                }
+                if (!dictionary.ContainsKey(2L))
+                {
+                    dictionary.Add(2L, AccountService.LabelProvider.GetSecondExtraLabel());
+                }
             }
 
             return dictionary;
