@@ -160,7 +160,8 @@ namespace WCClient.Forms
                     MessageBox.Show(EnumLanguage.GetStringValue(246));
                 }
 
-                Config.LogonUser = result;
+                if (result != null)
+                    Config.LogonUser = result;
             }).BeginInvoke(null, null);
         }
 
