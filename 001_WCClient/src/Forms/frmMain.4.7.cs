@@ -84,7 +84,6 @@ namespace WCClient.Forms
         {
             try
             {
-                ShowMainWindow(false);
             }
             catch (Exception ex)
             {
