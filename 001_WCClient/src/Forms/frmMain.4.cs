@@ -114,7 +114,7 @@ namespace WCClient.Forms
 
                 values = new Dictionary<string, object>();
                 values.Add(LookupStringById(10974), 0);
-                WCClient.Code.SessionCacheManager.UpdateCacheModel<WCClient.Code.Models.SessionItem>(values, string.Concat(LookupStringById(7592), item.visitorid, LookupStringById(382)));
+                WCClient.Code.SessionCacheManager.UpdateCacheModel<WCClient.Code.Models.SessionItem>(values, string.Format(LookupStringById(23434), sessionId) ?? "");
                 return;
             }
 
