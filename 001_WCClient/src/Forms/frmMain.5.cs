@@ -185,7 +185,7 @@ namespace WCClient.Forms
 		{
 			new Action(() =>
 			{
-				this.Execute("$KF.emit('client.chat_started', '" + sessionId + "', true);");
+				this.Execute("$KF.emit('client.chat_closed', '" + sessionId + "', true);");
 			}).BeginInvoke(null, null);
 		}
 
@@ -213,7 +213,7 @@ namespace WCClient.Forms
 				var column = (string)data[VisitKeys.column.ToString()];
 				new Action(() =>
 				{
-					this.Execute("$KF.emit('client.customer_info_saved', '" + visitorid + "', '" + tagact + "', '" + value + "', " + (int)enumkind + ");");
+					this.Execute("$KF.emit('client.customer_info_saved', '" + visitorid + "', '" + tagact + "', '" + HttpUtility.JavaScriptStringEncode(value) + "', " + (int)enumkind + ");");
 				}).BeginInvoke(null, null);
 			}
 			catch (Exception ex)
@@ -258,7 +258,7 @@ namespace WCClient.Forms
 				}
 				new Action(() =>
 				{
-					this.Execute("$KF.emit('client.customer_info_saved', '" + wx.UserKey + "', '" + tagact + "', '" + value + "');");
+					this.Execute("$KF.emit('client.customer_info_saved', '" + wx.UserKey + "', '" + tagact + "', '" + HttpUtility.JavaScriptStringEncode(value) + "');");
 				}).BeginInvoke(null, null);
 			}
 			catch (Exception ex)
