@@ -161,7 +161,7 @@ namespace WCClient.Forms
 				}
 				dictionary = new Dictionary<string, object>();
 				dictionary.Add("status", 0);
-				SessionCacheManager.UpdateCacheModel<SessionItem>(dictionary, GetString(8320) + dummySession.visitorid + "");
+				SessionCacheManager.UpdateCacheModel<SessionItem>(dictionary, GetString(24174) + sessionid + "");
 			}
 			else if (string.Compare(GetString(25054), type) == 0)
 			{
