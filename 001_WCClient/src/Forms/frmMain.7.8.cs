@@ -121,10 +121,13 @@ namespace WCClient.Forms
             this.m_fbox = new frmConfirmBox((string)Localization.ConfirmCaption,
                 (string)Localization.ConfirmLogout, 200, 560);
             if (this.m_fbox.ShowDialog(this) == DialogResult.OK)
+            {
+                this.m_fbox = null;
                 this.Logout();
+            }
             else
             {
-                // The held box is cleared only when the dialog is not confirmed.
+                // The held box is cleared once the dialog closes.
                 this.m_fbox = null;
             }
         }
@@ -220,7 +223,7 @@ namespace WCClient.Forms
                 {
                     values = new Dictionary<string, object>();
                     values.Add(FieldUnread, 0);
-                    SessionCacheManager.UpdateCacheModel<SessionItem>(values, FlagOfOpenID + session.OpenID + FlagOfOpenIDEnd);
+                    SessionCacheManager.UpdateCacheModel<SessionItem>(values, FlagOfSessionID + sessionID);
                     return;
                 }
                 // A session found in the shared data is added to the cache as a new entry.
