@@ -28,13 +28,20 @@ namespace WCClient.Forms
             {
                 StateSynchItem stateitem = null;
                 // The loop stops only when the form is disposed or an exception escapes; a failed
-                // UpdateQueue call ends the whole loop, not just that item.
+                // UpdateQueue call is logged and affects only that item, not the whole loop.
                 while (true)
                 {
                     //竞争消息队列 
                     if (GlobalData.MsgSynchQueue.TryDequeue(out stateitem))
                     {
-                        GlobalData.DBManger.UpdateQueue(stateitem);
+                        try
+                        {
+                            GlobalData.DBManger.UpdateQueue(stateitem);
+                        }
+                        catch (Exception ex)
+                        {
+                            Log.Error("线程sql ：" + ex.ToString());
+                        }
                     }
                     // Checked after the dequeue, so an item already taken is still written before
                     // the thread exits.
