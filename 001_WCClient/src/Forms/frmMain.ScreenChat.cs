@@ -36,10 +36,7 @@ namespace WCClient.Forms
 
                 new System.Action(() => {
                     WCClient.Code.Models.CustomInfo custom = new WCClient.Code.Models.CustomInfo { IsAdd = tagid == 0, Id = tagid, TagValue = value, Column = column, Visitorid = visitorid, TagAct = tagact };
-                    if (custom.IsAdd == false)
-                    {
-                        int type = this.MasterClient.EditCustomInfo(custom);
-                    }
+                    int type = this.MasterClient.EditCustomInfo(custom);
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex) { Logger.Error("浏览器客户端数据保存出错：" + ex.ToString()); }
@@ -80,10 +77,7 @@ namespace WCClient.Forms
                     // Visitorid is fixed to "0" because the messenger user is identified by the
                     // user name and nickname taken from the chat context.
                     WCClient.Code.Models.CustomInfo custom = new WCClient.Code.Models.CustomInfo { IsAdd = tagid == 0, Id = tagid, TagValue = value, Column = column, Visitorid = "0", TagAct = tagact, WeChatUserName = user.UserName, WeChatNickName = user.NickName };
-                    if (custom.IsAdd == false)
-                    {
-                        int type = this.MasterClient.EditCustomInfo(custom);
-                    }
+                    int type = this.MasterClient.EditCustomInfo(custom);
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex) { Logger.Error("浏览器客户端数据保存出错：" + ex.ToString()); }
