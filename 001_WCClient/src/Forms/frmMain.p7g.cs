@@ -326,8 +326,14 @@ namespace WCClient.Forms
 						}
 					}
 				}
-				dictionary.Add(1L, ChatListTitles.First());
-				dictionary.Add(2L, ChatListTitles.Second());
+				if (!dictionary.ContainsKey(1L))
+				{
+					dictionary.Add(1L, ChatListTitles.First());
+				}
+				if (!dictionary.ContainsKey(2L))
+				{
+					dictionary.Add(2L, ChatListTitles.Second());
+				}
 			}
 			return dictionary;
 		}
