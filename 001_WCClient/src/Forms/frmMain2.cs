@@ -129,7 +129,10 @@ namespace WCClient.Forms
                 if (CheckData.StringIsNullOrEmpty(CheckData.GetMessageItemCustom(msg)) == false
                     && CheckData.GetMessageItemCustom(msg) == Config.OperatorID.ToString())
                 {
-                    OnCreateCustomChatForm(custom);
+                    this.InvokeIfNeeded(() =>
+                    {
+                        OnCreateCustomChatForm(custom);
+                    });
                 }
             }
             catch (Exception ex)
