@@ -84,8 +84,8 @@ namespace WCClient.Forms
             base.WndProc(ref m);
 
             // A child window reports a left mouse press to this form through WM_PARENTNOTIFY, and
-            // that press opens the developer tools.
-            if (m.Msg == NativeMethods.WM_PARENTNOTIFY && (int)m.WParam == NativeMethods.WM_LBUTTONDOWN)
+            // that press opens the developer tools when they are enabled.
+            if (m.Msg == NativeMethods.WM_PARENTNOTIFY && (int)m.WParam == NativeMethods.WM_LBUTTONDOWN && AppGlobal.DevToolsEnabled())
             {
                 Chromium.ShowDevTools();
             }
@@ -204,6 +204,7 @@ namespace WCClient.Forms
             {
                 stream = request.GetRequestStream();
                 stream.Write(bytes, 0, bytes.Length);
+                stream.Close();
             }
             catch (Exception)
             {
@@ -214,6 +215,8 @@ namespace WCClient.Forms
             var reader = new System.IO.StreamReader(response.GetResponseStream(), encoding);
 
             var result = reader.ReadToEnd();
+            reader.Close();
+            response.Close();
 
             return result;
         }
