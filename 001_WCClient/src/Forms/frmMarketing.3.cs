@@ -216,15 +216,18 @@ public partial class frmMarketing : WinFormium
             request.ContentLength = data.Length;
             outstream = request.GetRequestStream();
             outstream.Write(data, 0, data.Length);
-            var response = (HttpWebResponse)request.GetResponse();
-            StreamReader sr;
-            sr = new StreamReader(response.GetResponseStream(), encoding);
+            using var response = (HttpWebResponse)request.GetResponse();
+            using var sr = new StreamReader(response.GetResponseStream(), encoding);
             var result = sr.ReadToEnd();
             return result;
         }
         catch (Exception)
         {
             throw;
+        }
+        finally
+        {
+            outstream?.Dispose();
         }
     }
 
