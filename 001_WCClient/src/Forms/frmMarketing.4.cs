@@ -168,18 +168,20 @@ namespace WCClient.Forms
             WebRequest request = WebRequest.Create(posturl);
             request.Method = "POST";
             byte[] data = encoding.GetBytes(strParam);
-            request.ContentType = "application/x-www-urlencoded";
+            request.ContentType = "application/x-www-form-urlencoded";
             // ContentLength must be set before GetRequestStream. It cannot be changed once the
             // request has started.
             request.ContentLength = data.Length;
             try
             {
-                requestStream = request.GetRequestStream();
-                requestStream.Write(data, 0, data.Length);
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                StreamReader reader = new StreamReader(response.GetResponseStream(), encoding);
-                string result = reader.ReadToEnd();
-                return result;
+                using (requestStream = request.GetRequestStream())
+                    requestStream.Write(data, 0, data.Length);
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream(), encoding))
+                {
+                    string result = reader.ReadToEnd();
+                    return result;
+                }
             }
             catch (Exception)
             {
