@@ -180,6 +180,10 @@ namespace WCClient.Forms
             {
                 token = WCClient.Code.SettingCacheManager.GetMPAccessToken(true);
             }
+            if (token == null)
+            {
+                return "";
+            }
             param = new Dictionary<string, string>();
             param.Add("data", obj == null ? null : HttpUtility.UrlEncode(obj.ToString(Formatting.None)));
             String url = WCClient.Code.Config.MPHost + "wxappapi/cloud?ct=" + WCClient.Code.Config.AccountID + "&t=" + DateTime.Now.Ticks + "&token=" + token.token;
