@@ -158,8 +158,8 @@ namespace WCClient.Forms
                 json.Add("AutoSynchHistory", Properties.Settings.Default.AutoSynchHistory);//自动同步会话记录到聊天列表
 
                 // All settings reach the page in one call after loading ends, as a single JSON
-                // string wrapped in single quotes.
-                this.ExecuteJavascript("load_control_state('" + JsonConvert.SerializeObject(json, Formatting.None) + "');");
+                // string passed as an escaped string literal.
+                this.ExecuteJavascript("load_control_state(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(json, Formatting.None)) + ");");
             }
             catch (Exception ex) { LogHelper.Log("WinPersonalForm load settings error:" + ex.ToString()); }
         }
@@ -228,7 +228,7 @@ namespace WCClient.Forms
                 Config.UpdateSettings(dic);
 
                 //游览器通知更新铃声状态
-                this.ExecuteJavascript("reset_selected_path('" + JsonConvert.SerializeObject(json, Formatting.None) + "');");
+                this.ExecuteJavascript("reset_selected_path(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(json, Formatting.None)) + ");");
             }
             catch (Exception ex) { LogHelper.Log("WinPersonalForm select sound file error:" + ex.ToString()); }
         }
