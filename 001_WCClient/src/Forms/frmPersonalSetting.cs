@@ -127,7 +127,7 @@ namespace WCClient.Forms
                     // for the same key, which would throw.
                     if (andriodMode && !this.Chromium.WebResources.ContainsKey(args.Request.Url))
                     {
-                        String resPath = Path.Combine(Config.CacheVoiceDir, args.Request.Url.Replace("http://client.example", ""));
+                        String resPath = Path.Combine(Config.CacheVoiceDir, args.Request.Url.Replace("http://client.example", "").TrimStart('/'));
                         // If the cached file does not exist, nothing is registered and the request
                         // continues unchanged.
                         if (File.Exists(resPath))
