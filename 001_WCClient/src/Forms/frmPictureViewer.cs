@@ -1299,9 +1299,17 @@ namespace WCClient.Forms
             /// </summary>
             internal void ApplyDownloadedImage()
             {
-                SetControlText(this.request.owner, GetDownloadingText());
-                this.request.owner.currentImage = (Image)LoadImageFromFile(this.imgfile);
-                this.request.owner.ShowCurrentImage();
+                try
+                {
+                    SetControlText(this.request.owner, GetDownloadingText());
+                    this.request.owner.currentImage = (Image)LoadImageFromFile(this.imgfile);
+                    this.request.owner.ShowCurrentImage();
+                }
+                catch (Exception exception)
+                {
+                    LogError(ConcatMessage(GetResourceString(33580), exception.ToString()));
+                    this.request.owner.ShowDownloadErrorStatus();
+                }
             }
 
             internal static bool TryDownloadImage(object obj0, object obj1)
