@@ -91,6 +91,10 @@ namespace WCClient.Forms
             {
                 mpt = WCClient.Code.SettingCacheManager.GetMPAccessToken(true);
             }
+            if (mpt == null)
+            {
+                return "";
+            }
             
             Dictionary<string, string> dic = new Dictionary<string, string>();
             // A null obj still adds the "data" key, with a null value.
