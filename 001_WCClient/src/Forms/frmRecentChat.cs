@@ -146,6 +146,10 @@ namespace WCClient.Forms
 			{
 				token = SettingCacheManager.GetMPAccessToken(true);
 			}
+			if (token == null)
+			{
+				return "";
+			}
 
 			Dictionary<string, string> dicdata = new Dictionary<string, string>();
 			// datastr is URL-encoded compact JSON; a null obj sends a null value.
