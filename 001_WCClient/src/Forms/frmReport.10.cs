@@ -201,6 +201,12 @@ namespace WCClient.Forms
         }
 
         #region 历史消息下载
+        // True only once the sync for HistoryStartTime..HistoryEndTime has completed.
+        private bool historyRangeSynced;
+        // The range of the sync this window started; the stored bounds widen to it on completion.
+        private DateTime syncBegin = DateTime.MinValue;
+        private DateTime syncEnd = DateTime.MinValue;
+
         /// <summary>
         /// Asks the page's reportFrame to run CallBackJS once the sync for this range is finished,
         /// already done or not started. The page's callback is the only completion signal it
@@ -208,21 +214,21 @@ namespace WCClient.Forms
         /// </summary>
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            // Asking again for exactly the range last requested from this window skips the sync
-            // and answers at once.
-            if (begin == HistoryStartTime && end == HistoryEndTime)//同步过这个时间，不再重新同步
+            // Asking again for exactly the range last requested from this window, once its sync
+            // has completed, skips the sync and answers at once.
+            if (historyRangeSynced && begin == HistoryStartTime && end == HistoryEndTime)//同步过这个时间，不再重新同步
             {
                 Chromium.Browser.GetFrame("reportFrame").ExecuteJavaScript(CallBackJS);
                 return;
             }
+            historyRangeSynced = false;
             HistoryStartTime = begin;
             HistoryEndTime = end;
             if (AppGlobal.SyncHistoryMinTime != DateTime.MinValue && AppGlobal.SyncHistoryMaxTime != DateTime.MinValue)
             {
-                // A fresh sync is skipped when the stored lower bound already reaches back to
-                // begin and the last sync finished less than 3 minutes ago. Only begin is compared
-                // here.
-                if (AppGlobal.SyncHistoryMinTime <= begin && AppGlobal.LastSyncCompleteTime.AddMinutes(3) > DateTime.Now)//同步过这个时间，不再重新同步
+                // A fresh sync is skipped when the stored bounds already reach back to begin and
+                // forward to end, and the last sync finished less than 3 minutes ago.
+                if (AppGlobal.SyncHistoryMinTime <= begin && AppGlobal.SyncHistoryMaxTime >= end && AppGlobal.LastSyncCompleteTime.AddMinutes(3) > DateTime.Now)//同步过这个时间，不再重新同步
                 {
                     Chromium.Browser.GetFrame("reportFrame").ExecuteJavaScript(CallBackJS);
                     return;
@@ -240,20 +246,12 @@ namespace WCClient.Forms
                 AppGlobal.HistorySyncCompleted += new WCClient.Code.HistorySyncCompletedHandler(AppGlobal_SyncHistoryCompleted);
                 AppGlobal.HistorySyncFail += new WCClient.Code.HistorySyncFailHandler(AppGlobal_SyncHistoryFail);
                 AppGlobal.HistorySyncProgress += new WCClient.Code.HistorySyncProgressHandler(AppGlobal_SyncHistoryProgress);
+                syncBegin = begin;
+                syncEnd = end;
             }
             else
             {
                 Chromium.Browser.GetFrame("reportFrame").ExecuteJavaScript(CallBackJS);
-            }
-            // The stored min/max bounds widen on every request that reaches this point, whether or
-            // not Start succeeded.
-            if (AppGlobal.SyncHistoryMinTime == DateTime.MinValue || begin < AppGlobal.SyncHistoryMinTime)
-            {
-                AppGlobal.SyncHistoryMinTime = begin;
-            }
-            if (AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || end > AppGlobal.SyncHistoryMaxTime)
-            {
-                AppGlobal.SyncHistoryMaxTime = end;
             }
         }
         #endregion
@@ -292,6 +290,16 @@ namespace WCClient.Forms
         /// </summary>
         private void AppGlobal_SyncHistoryCompleted()
         {
+            // The stored min/max bounds widen only once a started sync has completed.
+            if (AppGlobal.SyncHistoryMinTime == DateTime.MinValue || syncBegin < AppGlobal.SyncHistoryMinTime)
+            {
+                AppGlobal.SyncHistoryMinTime = syncBegin;
+            }
+            if (AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || syncEnd > AppGlobal.SyncHistoryMaxTime)
+            {
+                AppGlobal.SyncHistoryMaxTime = syncEnd;
+            }
+            historyRangeSynced = true;
             Chromium.Browser.GetFrame("reportFrame").ExecuteJavaScript(CallBackJS);
         }
 
