@@ -83,6 +83,15 @@ namespace WCClient.Forms
         /// 记录下载结束时间
         /// </summary>
         public DateTime HistoryEndTime = new DateTime();
+        /// <summary>
+        /// True only once the sync for HistoryStartTime..HistoryEndTime has completed
+        /// </summary>
+        private bool historyRangeSynced;
+        /// <summary>
+        /// The range of the sync this window started; the recorded range widens to it on completion
+        /// </summary>
+        private DateTime syncBegin = DateTime.MinValue;
+        private DateTime syncEnd = DateTime.MinValue;
 
         #endregion
         #region 重写方法
@@ -316,22 +325,25 @@ namespace WCClient.Forms
         public void StartDownLoad(DateTime begin, DateTime end)
         {
             //与当前下载的开始时间和结束时间一样时直接回调
-            if (begin == this.HistoryStartTime && end == this.HistoryEndTime)
+            if (historyRangeSynced && begin == this.HistoryStartTime && end == this.HistoryEndTime)
             {
                 this.Chromium.Browser.GetFrame("").ExecuteJavaScript(CallBackJS);
                 return;
             }
             // The range is recorded before the sync starts. A later request for the same range
-            // then gets its callback at once, whatever this sync's outcome.
+            // gets its callback at once only after this sync has completed.
+            historyRangeSynced = false;
             this.HistoryStartTime = begin;
             this.HistoryEndTime = end;
 
             //已下载过且距上次同步完成不足三分钟，不再重新下载
             if (AppGlobal.SyncHistoryMinTime != DateTime.MinValue && AppGlobal.SyncHistoryMaxTime != DateTime.MinValue
-                && AppGlobal.SyncHistoryMinTime <= begin && AppGlobal.LastSyncCompleteTime.AddMinutes(3) > DateTime.Now)
+                && AppGlobal.SyncHistoryMinTime <= begin && end <= AppGlobal.SyncHistoryMaxTime
+                && AppGlobal.LastSyncCompleteTime.AddMinutes(3) > DateTime.Now)
             {
                 // For example, if the last sync finished at 10:00, a request at 10:02 whose start
-                // is not earlier than SyncHistoryMinTime is answered from the existing data. At
+                // is not earlier than SyncHistoryMinTime and whose end is not later than
+                // SyncHistoryMaxTime is answered from the existing data. At
                 // 10:03 it downloads again.
                 this.Chromium.Browser.GetFrame("").ExecuteJavaScript(CallBackJS);
                 return;
@@ -348,22 +360,12 @@ namespace WCClient.Forms
                 AppGlobal.HistorySyncCompleted += new HistorySyncCompletedHandler(HistorySyncFinish);
                 AppGlobal.HistorySyncFail += new HistorySyncFailHandler(HistorySyncFail);
                 AppGlobal.HistorySyncProgress += new HistorySyncProgressHandler(HistorySyncProgress);
+                syncBegin = begin;
+                syncEnd = end;
             }
             else
             {
                 this.Chromium.Browser.GetFrame("").ExecuteJavaScript(CallBackJS);
-            }
-
-            // The recorded range only ever widens to cover each requested range. This happens
-            // whether or not Start returned true. For example, a stored minimum of the 5th and a
-            // request from the 3rd give a new minimum of the 3rd.
-            if (AppGlobal.SyncHistoryMinTime == DateTime.MinValue || begin < AppGlobal.SyncHistoryMinTime)
-            {
-                AppGlobal.SyncHistoryMinTime = begin;
-            }
-            if (AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || end > AppGlobal.SyncHistoryMaxTime)
-            {
-                AppGlobal.SyncHistoryMaxTime = end;
             }
         }
 
@@ -391,6 +393,18 @@ namespace WCClient.Forms
         /// </summary>
         private void HistorySyncFinish()
         {
+            // The recorded range only ever widens, and only to a range whose sync has completed.
+            // For example, a stored minimum of the 5th and a sync from the 3rd give a new minimum
+            // of the 3rd.
+            if (AppGlobal.SyncHistoryMinTime == DateTime.MinValue || syncBegin < AppGlobal.SyncHistoryMinTime)
+            {
+                AppGlobal.SyncHistoryMinTime = syncBegin;
+            }
+            if (AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || syncEnd > AppGlobal.SyncHistoryMaxTime)
+            {
+                AppGlobal.SyncHistoryMaxTime = syncEnd;
+            }
+            historyRangeSynced = true;
             this.Chromium.Browser.GetFrame("").ExecuteJavaScript(CallBackJS);
         }
     }
