@@ -161,20 +161,28 @@ namespace WCClient.Forms
             return result;
         }
 
+        // True only once the sync for HistoryStartTime..HistoryEndTime has completed.
+        private bool historyRangeSynced;
+        // The range of the sync this window started, MinValue when Start refused or the sync failed.
+        private DateTime syncBegin = DateTime.MinValue;
+        private DateTime syncEnd = DateTime.MinValue;
+
         /// <summary>
-        /// Reruns the page callback without fetching again when the range matches the last request.
-        /// Otherwise it records the range, and serves from the shared sync window when that window
-        /// starts on the same day as begin and its max reaches within 10 minutes of end. Example:
+        /// Reruns the page callback without fetching again when the range matches the last request
+        /// and its sync has completed. Otherwise it records the range, and serves from the shared
+        /// sync window when that window starts on the same day as begin and its max reaches within
+        /// 10 minutes of end. Example:
         /// end 23:59:59 against max 23:50:00 gives 23:49:59 &lt;= 23:50:00, so no download.
         /// </summary>
         public void StartDownLoad(DateTime begin,DateTime end)
         {
-            if(begin==HistoryStartTime && end == HistoryEndTime)
+            if(historyRangeSynced && begin==HistoryStartTime && end == HistoryEndTime)
             {
                 this.Chromium.Browser.GetFrame("form").ExecuteJavaScript(CallBackJS);
                 return;
             }
 
+            historyRangeSynced = false;
             this.HistoryStartTime = begin;
             this.HistoryEndTime = end;            
             if (AppGlobal.SyncHistoryMinTime != DateTime.MinValue && AppGlobal.SyncHistoryMaxTime != DateTime.MinValue
@@ -186,16 +194,9 @@ namespace WCClient.Forms
             }
 
             //从远程下载
-            SynchHistoryData.Start(begin, end, "报告历史单据");
-            // Widens the shared window as soon as the download starts, not when it completes.
-            if(AppGlobal.SyncHistoryMinTime == DateTime.MinValue || begin < AppGlobal.SyncHistoryMinTime)
-            {
-                AppGlobal.SyncHistoryMinTime = begin;
-            }
-            if(AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || end > AppGlobal.SyncHistoryMaxTime)
-            {
-                AppGlobal.SyncHistoryMaxTime = end;
-            }
+            bool started = SynchHistoryData.Start(begin, end, "报告历史单据");
+            syncBegin = started ? begin : DateTime.MinValue;
+            syncEnd = started ? end : DateTime.MinValue;
         }
         #endregion
 
@@ -224,11 +225,27 @@ namespace WCClient.Forms
         /// </summary>
         private void OnHistorySyncFail(Object sender)
         {
+            syncBegin = DateTime.MinValue;
             this.Chromium.Browser.GetFrame("form").ExecuteJavaScript(CallBackJS);
         }
 
         private void OnHistorySyncCompleted()
         {
+            // Widens the shared window only once this window's download completes. The handler runs
+            // for every window's sync; syncBegin is MinValue unless this window's last Start was
+            // accepted and its sync has not failed.
+            if(syncBegin != DateTime.MinValue)
+            {
+                if(AppGlobal.SyncHistoryMinTime == DateTime.MinValue || syncBegin < AppGlobal.SyncHistoryMinTime)
+                {
+                    AppGlobal.SyncHistoryMinTime = syncBegin;
+                }
+                if(AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || syncEnd > AppGlobal.SyncHistoryMaxTime)
+                {
+                    AppGlobal.SyncHistoryMaxTime = syncEnd;
+                }
+                historyRangeSynced = syncBegin == HistoryStartTime && syncEnd == HistoryEndTime;
+            }
             this.Chromium.Browser.GetFrame("form").ExecuteJavaScript(CallBackJS);
         }
 
