@@ -240,7 +240,7 @@ namespace WCClient.Forms
                         pairs.Add("operator", Properties.Settings.Default.Language == "CHN" ? "操作员" : "操作員");
                         pairs.Add("chatgroup", Properties.Settings.Default.Language == "CHN" ? "分组" : "分組");
                         pairs.Add("statusname", Properties.Settings.Default.Language == "CHN" ? "状态" : "狀態");
-                        pairs.Add("QQ", "QQ");
+                        pairs.Add("webchatname", "QQ");
                         pairs.Add("exstatename", Properties.Settings.Default.Language == "CHN" ? "异常" : "異常");
                         pairs.Add("remark", Properties.Settings.Default.Language == "CHN" ? "备注" : "備註");
 
@@ -331,6 +331,7 @@ namespace WCClient.Forms
 
         private void OnHistorySyncCompleted()
         {
+            historyRangeSynced = true;
             Chromium.ExecuteJavascript(CallBackJS);
         }
         private void frmReport_FormClosing(object sender, FormClosingEventArgs e)
@@ -436,16 +437,20 @@ namespace WCClient.Forms
             }
         }
 
+        // True only after the sync for HistoryStartTime..HistoryEndTime has completed.
+        private bool historyRangeSynced;
+
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            // The same range as the last sync already has its history, so the page callback runs
-            // at once without downloading again.
-            if (begin == HistoryStartTime && end == HistoryEndTime)
+            // The same range as the last completed sync already has its history, so the page
+            // callback runs at once without downloading again.
+            if (historyRangeSynced && begin == HistoryStartTime && end == HistoryEndTime)
             {
                 Chromium.ExecuteJavascript(CallBackJS);
                 return;
             }
             // The export reads these fields as its query range.
+            historyRangeSynced = false;
             HistoryStartTime = begin;
             HistoryEndTime = end;
             // Handlers are removed before being added, so repeated starts never stack duplicate
