@@ -326,9 +326,9 @@ namespace WCClient.Forms
                     jsonobj.Add(P483H8zrE7D90GefQr.dWyccaRTAJL6ifu31W.hb2ExTRHyO("N7g37xknOpL4ZefPrh9cJQ==", null), role == null ? "" : (string)PermissionHelper.GetOperatorPermissionString(role.permission));
                     jsonobj.Add(P483H8zrE7D90GefQr.dWyccaRTAJL6ifu31W.hb2ExTRHyO("yCkW3e0Udh8uoGW2Ihs++g==", null), PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
                     List<DictionaryItem> tag = SettingCacheManager.GetCacheList<DictionaryItem>(P483H8zrE7D90GefQr.dWyccaRTAJL6ifu31W.hb2ExTRHyO("TzRA5V7C2K54PsqJsPLxzAz17b2H7+VDnGnIfY/pJmA=", null) + 4, "");
-                    jsonobj.Add(P483H8zrE7D90GefQr.dWyccaRTAJL6ifu31W.hb2ExTRHyO("Wl7DjZL+5ETYhgUgc/vtzw==", null), JToken.FromObject(tag));
+                    jsonobj.Add(P483H8zrE7D90GefQr.dWyccaRTAJL6ifu31W.hb2ExTRHyO("Wl7DjZL+5ETYhgUgc/vtzw==", null), tag == null ? null : JToken.FromObject(tag));
                     List<OperatorGroupItem> groups = OperatorCacheManager.GetCacheList<OperatorGroupItem>(null, "");
-                    // A missing group or operator list is sent as JSON null, so the page must
+                    // A missing tag, group or operator list is sent as JSON null, so the page must
                     // handle null as well as an array.
                     jsonobj.Add(P483H8zrE7D90GefQr.dWyccaRTAJL6ifu31W.hb2ExTRHyO("pfI5TlimOJzpguBk6cWLHg==", null), groups == null ? null : JToken.FromObject(groups));
                     List<SimpleOperatorItem> operators = OperatorCacheManager.GetOperators();
