@@ -481,17 +481,22 @@ namespace WCClient.Forms
             }
         }
 
+        // True only once the sync for HistoryStartTime..HistoryEndTime has completed.
+        private bool historyRangeSynced;
+
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            // The same range as the last accepted request skips the sync and only runs the
+            // The same range as the last completed sync skips the sync and only runs the
             // callback.
-            if (HistoryStartTime == begin && HistoryEndTime == end)
+            if (historyRangeSynced && HistoryStartTime == begin && HistoryEndTime == end)
             {
                 this.Chromium.ExecuteJavascript(CallBackJS);
                 return;
             }
-            // The range is stored before Start, so a repeated request matches even if this Start
-            // fails.
+            // The range is stored before Start, as the export reads it as its query range, but
+            // counts as synced only on completion, so a repeated request after a refused or failed
+            // sync runs the sync again.
+            historyRangeSynced = false;
             this.HistoryStartTime = begin;
             this.HistoryEndTime = end;
             // Handlers are removed before being added, so repeated downloads never attach them
@@ -528,6 +533,7 @@ namespace WCClient.Forms
 
         private void AppGlobal_HistorySyncCompleted()
         {
+            historyRangeSynced = true;
             this.Chromium.ExecuteJavascript(CallBackJS);
         }
         #endregion
