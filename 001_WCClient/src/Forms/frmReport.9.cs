@@ -129,6 +129,12 @@ namespace WCClient.Forms
             }
         }
 
+        // True only once the sync for HistoryStartTime..HistoryEndTime has completed.
+        private bool historyRangeSynced;
+        // The range of the sync this window started; the cached bounds widen to it on completion.
+        private DateTime syncBegin = DateTime.MinValue;
+        private DateTime syncEnd = DateTime.MinValue;
+
         /// <summary>
         /// 下载本地历史数据
         /// </summary>
@@ -136,20 +142,22 @@ namespace WCClient.Forms
         /// <param name="end"></param>
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            // Same range as the previous request: no new sync is started and the page callback
-            // runs at once.
-            if (begin == HistoryStartTime && end == HistoryEndTime)
+            // Same range as the previous request, once its sync has completed: no new sync is
+            // started and the page callback runs at once.
+            if (historyRangeSynced && begin == HistoryStartTime && end == HistoryEndTime)
             {
                 (this.Chromium.Browser.GetFrame("mainFrame")).ExecuteJavaScript(CallBackJS);
                 return;
             }
+            historyRangeSynced = false;
             HistoryStartTime = begin;
             HistoryEndTime = end;
-            // Reuses earlier data when a range was recorded, its start is at or before begin, and
-            // the last sync completed under 3 minutes ago. Completed at 10:00, a request at 10:02
-            // reuses it and one at 10:03 does not.
+            // Reuses earlier data when a range was recorded, its start is at or before begin, its
+            // end is at or after end, and the last sync completed under 3 minutes ago. Completed at
+            // 10:00, a request at 10:02 reuses it and one at 10:03 does not.
             if (AppGlobal.SyncHistoryMinTime != DateTime.MinValue && AppGlobal.SyncHistoryMaxTime != DateTime.MinValue
-                && AppGlobal.SyncHistoryMinTime <= begin && AppGlobal.LastSyncCompleteTime.AddMinutes(3) > DateTime.Now)
+                && AppGlobal.SyncHistoryMinTime <= begin && AppGlobal.SyncHistoryMaxTime >= end
+                && AppGlobal.LastSyncCompleteTime.AddMinutes(3) > DateTime.Now)
             {
                 (this.Chromium.Browser.GetFrame("mainFrame")).ExecuteJavaScript(CallBackJS);
                 return;
@@ -166,20 +174,12 @@ namespace WCClient.Forms
                 AppGlobal.HistorySyncCompleted += OnHistorySyncCompleted;/// 下载完成时回调
                 AppGlobal.HistorySyncFail += OnHistorySyncFail;/// 下载失败时回调
                 AppGlobal.HistorySyncProgress += OnHistorySyncProgress;/// 下载进度回调
+                syncBegin = begin;
+                syncEnd = end;
             }
             else
             {
                 (this.Chromium.Browser.GetFrame("mainFrame")).ExecuteJavaScript(CallBackJS);
-            }
-            // Widens the recorded range whether or not Start succeeded; MinValue means nothing is
-            // recorded yet.
-            if (AppGlobal.SyncHistoryMinTime == DateTime.MinValue || begin < AppGlobal.SyncHistoryMinTime)
-            {
-                AppGlobal.SyncHistoryMinTime = begin;
-            }
-            if (AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || end > AppGlobal.SyncHistoryMaxTime)
-            {
-                AppGlobal.SyncHistoryMaxTime = end;
             }
         }
 
@@ -195,6 +195,17 @@ namespace WCClient.Forms
 
         private void OnHistorySyncCompleted()
         {
+            // Widens the recorded range only once a started sync has completed; MinValue means
+            // nothing is recorded yet.
+            if (AppGlobal.SyncHistoryMinTime == DateTime.MinValue || syncBegin < AppGlobal.SyncHistoryMinTime)
+            {
+                AppGlobal.SyncHistoryMinTime = syncBegin;
+            }
+            if (AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || syncEnd > AppGlobal.SyncHistoryMaxTime)
+            {
+                AppGlobal.SyncHistoryMaxTime = syncEnd;
+            }
+            historyRangeSynced = true;
             (this.Chromium.Browser.GetFrame("mainFrame")).ExecuteJavaScript(CallBackJS);
         }
 
