@@ -279,10 +279,10 @@ namespace WCClient.Forms
                             }
                             if (sqlOars.Count > 0)
                             {
-                                // This gives an operator list such as ('Ann','Bob'). A status then
+                                // This gives an operator filter such as operatorname in ('Ann','Bob'). A status then
                                 // appends " and Status='1'", or the filter is the status alone
                                 // when no operators are given.
-                                oarstrs = "(" + string.Join(",", sqlOars) + ")";
+                                oarstrs = "operatorname in (" + string.Join(",", sqlOars) + ")";
                             }
 
                             if (!string.IsNullOrEmpty(status))
