@@ -130,6 +130,10 @@ namespace WCClient.Forms
         /// before earlier sync events arrive.
         /// </summary>
         string CallBackJS = "";
+        private DateTime syncBegin = DateTime.MinValue;
+        private DateTime syncEnd = DateTime.MinValue;
+        // True only once the sync for HistoryStartTime..HistoryEndTime has completed.
+        private bool historyRangeSynced;
         private void btnDownload_Click(object sender, CfrV8HandlerExecuteEventArgs e1)
         {
             try
@@ -157,18 +161,19 @@ namespace WCClient.Forms
 
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            if (begin == HistoryStartTime && end == HistoryEndTime)
+            if (historyRangeSynced && begin == HistoryStartTime && end == HistoryEndTime)
             {
                 this.Chromium.Browser.GetFrame("HideReportExport").ExecuteJavaScript(CallBackJS);
                 return;
             }
+            historyRangeSynced = false;
             HistoryStartTime = begin;
             HistoryEndTime = end;
             // Data already synced is reused when the cached start covers the requested start and
-            // the last sync finished under 3 minutes ago. Only the start is compared; the cached
-            // end is not checked here.
+            // the cached end covers the requested end and the last sync finished under 3 minutes ago.
             if (WCClient.Code.AppGlobal.SyncHistoryMinTime != DateTime.MinValue && WCClient.Code.AppGlobal.SyncHistoryMaxTime != DateTime.MinValue &&
-                WCClient.Code.AppGlobal.SyncHistoryMinTime <= begin && WCClient.Code.AppGlobal.LastSyncCompleteTime.AddMinutes(3) > DateTime.Now)
+                WCClient.Code.AppGlobal.SyncHistoryMinTime <= begin && WCClient.Code.AppGlobal.SyncHistoryMaxTime >= end &&
+                WCClient.Code.AppGlobal.LastSyncCompleteTime.AddMinutes(3) > DateTime.Now)
             {
                 this.Chromium.Browser.GetFrame("HideReportExport").ExecuteJavaScript(CallBackJS);
                 return;
@@ -185,16 +190,13 @@ namespace WCClient.Forms
                 WCClient.Code.AppGlobal.HistorySyncCompleted += new WCClient.Code.HistorySyncCompletedHandler(AppGlobal_SyncHistoryCompleted);
                 WCClient.Code.AppGlobal.HistorySyncFail += new WCClient.Code.HistorySyncFailHandler(AppGlobal_SyncHistorySyncFail);
                 WCClient.Code.AppGlobal.HistorySyncProgress += new WCClient.Code.HistorySyncProgressHandler(AppGlobal_SyncHistorySyncProgress);
+                syncBegin = begin;
+                syncEnd = end;
             }
             else
             {
                 this.Chromium.Browser.GetFrame("HideReportExport").ExecuteJavaScript(CallBackJS);
             }
-            // The cached bounds only ever widen, and they widen whether or not the sync started.
-            if (WCClient.Code.AppGlobal.SyncHistoryMinTime == DateTime.MinValue || begin < WCClient.Code.AppGlobal.SyncHistoryMinTime)
-                WCClient.Code.AppGlobal.SyncHistoryMinTime = begin;
-            if (WCClient.Code.AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || end > WCClient.Code.AppGlobal.SyncHistoryMaxTime)
-                WCClient.Code.AppGlobal.SyncHistoryMaxTime = end;
         }
         private void AppGlobal_SyncHistorySyncProgress(int value, string progress)
         {
@@ -208,6 +210,12 @@ namespace WCClient.Forms
 
         private void AppGlobal_SyncHistoryCompleted()
         {
+            // The cached bounds only ever widen, and only once a started sync has completed.
+            if (syncBegin != DateTime.MinValue && (WCClient.Code.AppGlobal.SyncHistoryMinTime == DateTime.MinValue || syncBegin < WCClient.Code.AppGlobal.SyncHistoryMinTime))
+                WCClient.Code.AppGlobal.SyncHistoryMinTime = syncBegin;
+            if (syncEnd != DateTime.MinValue && (WCClient.Code.AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || syncEnd > WCClient.Code.AppGlobal.SyncHistoryMaxTime))
+                WCClient.Code.AppGlobal.SyncHistoryMaxTime = syncEnd;
+            historyRangeSynced = true;
             this.Chromium.Browser.GetFrame("HideReportExport").ExecuteJavaScript(CallBackJS);
         }
 
