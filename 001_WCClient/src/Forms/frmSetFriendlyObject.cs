@@ -16,7 +16,7 @@ using WCClient.Code.Models;
 
 namespace WCClient.Forms
 {
-    public class frmSetFriendlyObject : Formium
+    public partial class frmSetFriendlyObject : Formium
     {
         private System.ComponentModel.IContainer components = null;
 
