@@ -33,7 +33,7 @@ namespace WCClient.Forms
 							if (File.Exists(text))
 							{
 								WebResource webResource;
-								this.Chromium.WebResources.TryGetValue(text, out webResource);
+								webResource = this.Chromium.GetLocalFile(text);
 								if (webResource != null)
 								{
 									this.Chromium.WebResources.Add(url, webResource);
@@ -49,7 +49,7 @@ namespace WCClient.Forms
 							if (File.Exists(text2))
 							{
 								WebResource webResource2;
-								this.Chromium.WebResources.TryGetValue(text2, out webResource2);
+								webResource2 = this.Chromium.GetLocalFile(text2);
 								if (webResource2 != null)
 								{
 									this.Chromium.WebResources.Add(url, webResource2);
