@@ -343,13 +343,18 @@ namespace WCClient.Forms
                 }
                 else
                 {
-                    // Permissions are checked here only for sysSetting. Every other module in this
-                    // branch is exposed to any operator, including system_safety, which registers
-                    // the same JsSecuritySetting as sysSetting.
+                    // Permissions are checked here only for sysSetting and system_safety, which
+                    // registers the same JsSecuritySetting as sysSetting under the same k11 rule.
+                    // Every other module in this branch is exposed to any operator.
                     switch (module)
                     {
                         case "system_safety":
-                            RegisterJSObject("external", "WebSiteObject", (object)new WCClient.Code.JSObjects.JsSecuritySetting(this));
+                            if (Code.Config.Permission.Exists(WCClient.Code.EnumOperatorPermission.k11))
+                                RegisterJSObject("external", "WebSiteObject", (object)new WCClient.Code.JSObjects.JsSecuritySetting(this));
+                            else
+                            {
+                                this.ShowAlert(null, "你无此操作权限");
+                            }
                             break;
                         case "bpanel_label":
                                 RegisterJSObject("external", "WebSiteObject", new WCClient.Code.JSObjects.JsLabelObject(this));
