@@ -435,6 +435,8 @@ namespace WCClient.Forms
             e.SetReturnValue(handler);
         }
 
+        private readonly Dictionary<object, int> mReadOffsets = new Dictionary<object, int>();
+
         private void handler_ProcessRequest(object sender, Chromium.Event.CfxProcessRequestEventArgs e)
         {
             e.Callback.Continue();
@@ -444,8 +446,20 @@ namespace WCClient.Forms
         private void handler_ReadResponse(object sender, Chromium.Event.CfxReadResponseEventArgs e)
         {
             byte[] buffer = mBuffer;
-            System.Runtime.InteropServices.Marshal.Copy(buffer, 0, e.DataOut, buffer.Length);
-            e.BytesRead = buffer.Length;
+            int offset;
+            lock (mReadOffsets) { mReadOffsets.TryGetValue(sender, out offset); }
+            int remaining = buffer.Length - offset;
+            if (remaining <= 0)
+            {
+                lock (mReadOffsets) { mReadOffsets.Remove(sender); }
+                e.BytesRead = 0;
+                e.SetReturnValue(false);
+                return;
+            }
+            int count = Math.Min(remaining, e.BytesToRead);
+            System.Runtime.InteropServices.Marshal.Copy(buffer, offset, e.DataOut, count);
+            lock (mReadOffsets) { mReadOffsets[sender] = offset + count; }
+            e.BytesRead = count;
             e.SetReturnValue(true);
         }
         private void handler_GetResponseHeaders(object sender, Chromium.Event.CfxGetResponseHeadersEventArgs e)
@@ -508,7 +522,7 @@ namespace WCClient.Forms
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("GroupID", groupid.ToString());
             param.Add("data", JsonConvert.SerializeObject(parms, Newtonsoft.Json.Formatting.None));
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "GetSettings", param);
         }
 
@@ -517,7 +531,7 @@ namespace WCClient.Forms
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("GroupID", groupid.ToString());
             param.Add("data", JsonConvert.SerializeObject(parms, Newtonsoft.Json.Formatting.None));
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "GetChannelSettings", param);
         }
 
@@ -526,7 +540,7 @@ namespace WCClient.Forms
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("GroupID", groupid.ToString());
             param.Add("data", JsonConvert.SerializeObject(parms, Newtonsoft.Json.Formatting.None));
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "GetRobotSettings", param);
         }
 
@@ -536,7 +550,7 @@ namespace WCClient.Forms
         /// <returns>设置数据</returns>
         public string GetKeywordReplySettings(int accessway = 0)
         {
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("accessway", accessway.ToString());
             return RequestCommon.HttpGetData(url, "GetKeywordReplySettings", param);
@@ -547,13 +561,13 @@ namespace WCClient.Forms
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("GroupID", groupid.ToString());
             param.Add("data", HttpUtility.UrlEncode(JsonConvert.SerializeObject(parms, Newtonsoft.Json.Formatting.None)));
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "UpdateSettings", param);
         }
 
         public string GetAllotOperatorList()
         {
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "GetAllotOperatorList", null);
         }
 
@@ -624,7 +638,7 @@ namespace WCClient.Forms
         /// </summary>
         public string BindMiYun(JObject obj)
         {
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("data", HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
             return RequestCommon.HttpGetData(url, "BindMiYun", param);
@@ -637,19 +651,19 @@ namespace WCClient.Forms
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("data", HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "CancelBindMiYun", param);
         }
 
         public string LoadMiYunBind()
         {
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "LoadMiYunBind", null);
         }
 
         public string MiYunBindAdd(JObject obj)
         {
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("data", HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
             return RequestCommon.HttpGetData(url, "MiYunBindAdd", param);
@@ -659,7 +673,7 @@ namespace WCClient.Forms
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("data", HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "MiYunBindCancel", param);
         }
 
@@ -669,7 +683,7 @@ namespace WCClient.Forms
         /// <returns></returns>
         public string LoadAppList()
         {
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "LoadAppList", null);
         }
 
@@ -677,7 +691,7 @@ namespace WCClient.Forms
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("appkey", appkey);
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "DelApp", param);
         }
 
@@ -686,7 +700,7 @@ namespace WCClient.Forms
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("appname", appname);
             param.Add("appurl", appurl);
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "AddApp", param);
         }
 
@@ -696,7 +710,7 @@ namespace WCClient.Forms
             param.Add("appkey", appkey);
             param.Add("appname", appname);
             param.Add("appurl", appurl);
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "EditApp", param);
         }
         /// <summary>
@@ -705,7 +719,7 @@ namespace WCClient.Forms
         /// <returns></returns>
         public string LoadMPBind()
         {
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "LoadMPBind", null);
         }
 
@@ -715,26 +729,26 @@ namespace WCClient.Forms
         /// <returns></returns>
         public string LoadMPs()
         {
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "LoadMPs", null);
         }
 
         public string LoadAllBind()
         {
 
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "LoadAllBind", null);
         }
 
         public string LoadWBBind()
         {
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "LoadWBBind", null);
         }
 
         public string LoadBlackList()
         {
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, "LoadBlackList", null);
         }
 
@@ -749,7 +763,7 @@ namespace WCClient.Forms
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, act, param, file);
         }
 
@@ -769,7 +783,7 @@ namespace WCClient.Forms
             {
                 Dictionary<string, string> param = new Dictionary<string, string>();
                 param.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
-                string url = "http://" + Config.MPHost + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks + "&token=" + model.token;
+                string url = "http://" + Config.MPHost + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks + "&token=" + model.token;
                 res = RequestCommon.HttpGetData(url, act, param, file);
             }
             else
@@ -790,7 +804,7 @@ namespace WCClient.Forms
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
-            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks;
+            string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
             return RequestCommon.HttpGetData(url, act, param, file);
         }
 
@@ -810,7 +824,7 @@ namespace WCClient.Forms
             {
                 Dictionary<string, string> param = new Dictionary<string, string>();
                 param.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
-                string url = "http://" + Config.MPHost + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks + "&token=" + model.token;
+                string url = "http://" + Config.MPHost + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks + "&token=" + model.token;
                 res = RequestCommon.HttpGetData(url, act, param, file);
             }
             else
@@ -837,7 +851,7 @@ namespace WCClient.Forms
             {
                 Dictionary<string, string> param = new Dictionary<string, string>();
                 param.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
-                string url = "http://" + Config.WeChatHost + "/Other/userapi/" + method + "/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks + "&token=" + model.token;
+                string url = "http://" + Config.WeChatHost + "/Other/userapi/" + method + "/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks + "&token=" + model.token;
                 res = RequestCommon.HttpGet(url, act, param, file);
             }
             else
@@ -863,7 +877,7 @@ namespace WCClient.Forms
             {
                 Dictionary<string, string> param = new Dictionary<string, string>();
                 param.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
-                string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "t=" + DateTime.Now.Ticks + "&token=" + model.token;
+                string url = Config.ServerURL + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&t=" + DateTime.Now.Ticks + "&token=" + model.token;
                 res = RequestCommon.HttpGetData(url, act, param, file);
             }
             else
@@ -888,7 +902,7 @@ namespace WCClient.Forms
             {
                 Dictionary<string, string> param = new Dictionary<string, string>();
                 param.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
-                string url = "http://" + Config.WeiboHost + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&OperatorID=" + Config.OperatorID + "t=" + DateTime.Now.Ticks + "&token=" + model.token;
+                string url = "http://" + Config.WeiboHost + "/Other/Setting.ashx?AccountID=" + Config.AccountID + "&OperatorID=" + Config.OperatorID + "&t=" + DateTime.Now.Ticks + "&token=" + model.token;
                 res = RequestCommon.HttpGet(url, act, param, file);
             }
             else
