@@ -843,10 +843,28 @@ namespace WCClient.Forms
         private void ResourceHandler_ReadResponse(object sender, CfxReadResponseEventArgs e)
         {
             byte[] data = defaultImageBytes;
-            e.BytesRead = data.Length;
-            System.Runtime.InteropServices.Marshal.Copy(data, 0, e.DataOut, data.Length);
+            lock (readOffsets)
+            {
+                int offset;
+                readOffsets.TryGetValue(sender, out offset);
+                int count = Math.Min(e.BytesToRead, data.Length - offset);
+                if (count <= 0)
+                {
+                    readOffsets.Remove(sender);
+                    e.BytesRead = 0;
+                    e.SetReturnValue(false);
+                    return;
+                }
+                System.Runtime.InteropServices.Marshal.Copy(data, offset, e.DataOut, count);
+                e.BytesRead = count;
+                readOffsets[sender] = offset + count;
+            }
             e.SetReturnValue(true);
         }
+        /// <summary>
+        /// 各资源处理器已读取的字节数
+        /// </summary>
+        private readonly Dictionary<object, int> readOffsets = new Dictionary<object, int>();
         /// <summary>
         /// 获取响应头信息
         /// </summary>
