@@ -197,6 +197,7 @@ namespace WCClient.Forms
                     {
                         if (param.key == "softwareVersions")
                         {
+                            i++;
                             continue;
                         }
                         else
@@ -218,11 +219,12 @@ namespace WCClient.Forms
                             obj.Add(new JProperty(param.key, pvalues[i].value));
                         }
                         var sub = ParamsToJObject(param.subFields, pvalues[i].subFields);
-                        // Copies this entry's subFields onto every later value entry, so later
-                        // params that have sub-fields recurse over the same values as this one.
+                        // Copies this entry's subFields onto later value entries that have none,
+                        // so those params recurse over the same values as this one.
                         for (int j = i + 1; j < pnames.Count; j++)
                         {
-                            pvalues[j].subFields = pvalues[i].subFields;
+                            if (pvalues[j].subFields == null)
+                                pvalues[j].subFields = pvalues[i].subFields;
                         }
                         // The sub-object is serialized to a JSON string, so the page gets a string
                         // property named key + "List" rather than a nested object.
@@ -230,8 +232,8 @@ namespace WCClient.Forms
 
                     }
                 }
-                // i only advances at the end of the loop body, so the "softwareVersions" continue
-                // leaves it unchanged and later params read the value at that same index.
+                // i advances at the end of the loop body, and also before the "softwareVersions"
+                // continue, so later params read the value at their own index.
                 i++;
             }
             return obj;
