@@ -19,13 +19,6 @@ namespace WCClient.Forms
 {
     public class frmSetting : WinFormium
     {
-        /// <summary>
-        /// This one buffer is shared by the lookup and the header and read handlers of an
-        /// intercepted request. Each new "/api/" request overwrites it, so it only holds the data
-        /// of the latest request.
-        /// </summary>
-        private byte[] GetData;
-
         private void frmSetting_StringKey(string a)
         {
             // Single-quote escaping keeps any quotes or line breaks in the value from breaking the
@@ -57,18 +50,44 @@ namespace WCClient.Forms
             try
             {
                 String url = e.Request.Url;
+                Uri uri;
+                String path = Uri.TryCreate(url, UriKind.Absolute, out uri) ? uri.AbsolutePath : url;
 
-                if (url.StartsWith("/api/"))
+                if (path.StartsWith("/api/"))
                 {
                     var handler = new CfxResourceHandler();
                     handler.ProcessRequest += new CfxProcessRequestEventHandler(handler_ProcessRequest);
 
-                    // The resource name is the URL minus its leading slash with every "/" turned
+                    // The resource name is the URL path minus its leading slash with every "/" turned
                     // into "_", so "/api/user/list" looks up "api_user_list". The headers and read
                     // handlers then serve whatever this lookup stored.
-                    this.GetData = (byte[])Config.Global_Resource.ResourceManager.GetObject(e.Request.Url.Substring(1).Replace("/", "_"));
-                    handler.GetResponseHeaders += new CfxGetResponseHeadersEventHandler(response_GetResponseHeaders);
-                    handler.ReadResponse += new CfxReadResponseEventHandler(handler_ReadResponse);
+                    byte[] data = (byte[])Config.Global_Resource.ResourceManager.GetObject(path.Substring(1).Replace("/", "_"));
+                    if (data == null)
+                    {
+                        e.SetReturnValue(null);
+                        return;
+                    }
+                    int offset = 0;
+                    handler.GetResponseHeaders += (s, a) =>
+                    {
+                        a.Response.Status = 200;
+                        a.ResponseLength = data.Length;
+                        a.Response.MimeType = "json";
+                    };
+                    handler.ReadResponse += (s, a) =>
+                    {
+                        int count = Math.Min(a.BytesToRead, data.Length - offset);
+                        if (count <= 0)
+                        {
+                            a.BytesRead = 0;
+                            a.SetReturnValue(false);
+                            return;
+                        }
+                        System.Runtime.InteropServices.Marshal.Copy(data, offset, a.DataOut, count);
+                        offset += count;
+                        a.BytesRead = count;
+                        a.SetReturnValue(true);
+                    };
                     e.SetReturnValue(handler);
                 }
                 else
@@ -92,25 +111,6 @@ namespace WCClient.Forms
             // The data is already in memory, so the request can continue at once.
             e.Callback.Continue();
             e.SetReturnValue(true);
-        }
-        private void handler_ReadResponse(object sender, CfxReadResponseEventArgs e)
-        {
-            byte[] data;
-            data = this.GetData;
-
-            // The whole payload is handed over in a single read. The length set in the response
-            // headers tells Chromium when the body is complete.
-            e.BytesRead = data.Length;
-            System.Runtime.InteropServices.Marshal.Copy(data, 0, e.DataOut, data.Length);
-
-            e.SetReturnValue(true);
-        }
-        private void response_GetResponseHeaders(object sender, Chromium.Event.CfxGetResponseHeadersEventArgs e)
-        {
-
-            e.Response.Status = 200;//设置返回状态码
-            e.ResponseLength = this.GetData.Length; //设置返回的数据长度
-            e.Response.MimeType = "json";
         }
         private void frmSetting_LoadEnd(object sender, CfxOnLoadEndEventArgs e)
         {
