@@ -605,10 +605,10 @@ namespace WCClient.Forms
                         }
                         else
                         {
-                            // When the operator lacks k59, this branch registers a bridge but runs
-                            // no navigation. The bridge is attached to whatever page is already
-                            // loaded in this form.
+                            // When the operator lacks k59, this branch registers a bridge and
+                            // opens the same page as the permitted branch.
                             this.RegisterJsObject("jsSettingObject", new JsSelfMenuObject(this));
+                            ExecuteJavaScript("window.location.href=\"./JS/workMomentMediaMC/workMomentmediamc_mc.html\"");
                         }
                         break;
 					case "WorkMomentDataAssist":
@@ -618,9 +618,10 @@ namespace WCClient.Forms
                         }
                         else
                         {
-                            // When the operator lacks k57, a bridge is registered but nothing is
-                            // navigated. The page shown before this call stays loaded.
+                            // When the operator lacks k57, a bridge is registered and the same
+                            // page as the permitted branch is opened.
                             this.RegisterJsObject("jsSettingObject", new JsSelfMenuObject(this));
+                            ExecuteJavaScript("window.location.href=\"./JS/workMomentDataAssist/workMomentDataAssist.html\"");
                         }
                         break;
 						
