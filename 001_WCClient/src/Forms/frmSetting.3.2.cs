@@ -235,6 +235,7 @@ namespace WCClient.Forms
         }
 
         private byte[] responseData;
+        private readonly Dictionary<object, int> responseOffsets = new Dictionary<object, int>();
         private void _H_OnProcessRequest(object sender, CfxProcessRequestEventArgs e)
         {
             responseData = Encoding.UTF8.GetBytes("<html>" + jsresult + "</html>"); ;
@@ -246,7 +247,16 @@ namespace WCClient.Forms
         {
             byte[] tdata;
             tdata = responseData;
-            e.DataRead = tdata.Length;
+            int responseOffset;
+            lock (responseOffsets) { responseOffsets.TryGetValue(sender, out responseOffset); }
+            int count = Math.Min(tdata.Length - responseOffset, e.BytesToRead);
+            e.DataRead = count;
+            if (count <= 0)
+            {
+                lock (responseOffsets) { responseOffsets.Remove(sender); }
+                e.SetReturnValue(false);
+                return;
+            }
 
             if (0 == e.DataOut.ToInt32())
             {
@@ -254,7 +264,8 @@ namespace WCClient.Forms
             }
 
             //告诉浏览器已读取数据，并将dataRead设置为数据大小数据
-            Marshal.Copy(tdata, 0, e.DataOut, tdata.Length);
+            Marshal.Copy(tdata, responseOffset, e.DataOut, count);
+            lock (responseOffsets) { responseOffsets[sender] = responseOffset + count; }
 
             //设置返回;
             e.SetReturnValue(true);
