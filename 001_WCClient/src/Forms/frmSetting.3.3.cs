@@ -79,6 +79,7 @@ namespace WCClient.Forms
         }
 
         byte[] byteCount;
+        readonly Dictionary<object, int> readOffsets = new Dictionary<object, int>();
         void ResourceHandler_ProcessRequest(object sender, CfxProcessRequestEventArgs e)
         {
             // The bytes are already in memory, so the request is accepted at once with nothing to
@@ -94,8 +95,20 @@ namespace WCClient.Forms
                 bytes = byteCount;
 
 
-            e.BytesRead = bytes.Length;
-            Marshal.Copy(bytes, 0, e.DataOut, bytes.Length);
+            int readOffset;
+            lock (readOffsets) { readOffsets.TryGetValue(sender, out readOffset); }
+            int remaining = bytes.Length - readOffset;
+            if (remaining <= 0)
+            {
+                lock (readOffsets) { readOffsets.Remove(sender); }
+                e.BytesRead = 0;
+                e.ReturnValue = false;
+                return;
+            }
+            int count = Math.Min(remaining, e.BytesToRead);
+            Marshal.Copy(bytes, readOffset, e.DataOut, count);
+            lock (readOffsets) { readOffsets[sender] = readOffset + count; }
+            e.BytesRead = count;
             e.ReturnValue = true;
         }
         void ResourceHandler_GetResponseHeaders(object sender, CfxGetResponseHeadersEventArgs e)
