@@ -26,6 +26,21 @@ namespace WCClient.Forms
         private byte[] data;
 
         /// <summary>
+        /// 每个资源处理器各自的资源数据
+        /// </summary>
+        private readonly Dictionary<object, MemoryStream> resourceStreams = new Dictionary<object, MemoryStream>();
+
+        private MemoryStream GetResourceStream(object handler)
+        {
+            lock (resourceStreams)
+            {
+                MemoryStream stream;
+                resourceStreams.TryGetValue(handler, out stream);
+                return stream;
+            }
+        }
+
+        /// <summary>
         /// 增加一行日志
         /// </summary>
         /// <param name="msg"></param>
@@ -81,7 +96,17 @@ namespace WCClient.Forms
                 CfxResourceHandler handler = new CfxResourceHandler();
                 handler.OnProcessRequest += new CfxProcessRequestEventHandler(ProcessResourceRequest);
                 // 从资源中读取字节集
-                data = (byte[])Resources.ResourceManager.GetObject(Path.GetFileNameWithoutExtension(e.Request.Url));
+                byte[] resdata = (byte[])Resources.ResourceManager.GetObject(Path.GetFileNameWithoutExtension(e.Request.Url));
+                if (resdata == null)
+                {
+                    e.SetReturnValue(null);
+                    return;
+                }
+                data = resdata;
+                lock (resourceStreams)
+                {
+                    resourceStreams[handler] = new MemoryStream(resdata, false);
+                }
                 // 设置响应信息
                 handler.OnGetResponseHeaders += new CfxGetResponseHeadersEventHandler(GetResourceResponseHeaders);
                 handler.OnReadResponse += new CfxReadResponseEventHandler(ReadResourceResponse);
@@ -117,13 +142,23 @@ namespace WCClient.Forms
         /// <param name="e"></param>
         private void ReadResourceResponse(object sender, CfxReadResponseEventArgs e)
         {
-            // Every read hands over the whole of data in one call and reports its full length,
-            // matching the ResponseLength set in the headers. data holds the bytes of the latest
-            // resource request, and both callbacks read it when they run.
-            byte[] buffer = data;
-            e.BytesRead = buffer.Length;
+            // Each read hands over at most BytesToRead bytes of this handler's own resource,
+            // and the reads together match the ResponseLength set in the headers.
+            MemoryStream stream = GetResourceStream(sender);
+            byte[] buffer = new byte[e.BytesToRead];
+            int count = stream.Read(buffer, 0, buffer.Length);
+            e.BytesRead = count;
             // 读取字节数
-            Marshal.Copy(buffer, 0, e.DataOut, buffer.Length);
+            if (count == 0)
+            {
+                lock (resourceStreams)
+                {
+                    resourceStreams.Remove(sender);
+                }
+                e.SetReturnValue(false);
+                return;
+            }
+            Marshal.Copy(buffer, 0, e.DataOut, count);
             // 拷贝到缓冲区
             e.SetReturnValue(true);
             // 返回成功
@@ -133,7 +168,7 @@ namespace WCClient.Forms
         {
             // The browser reads exactly this many bytes as the body, so it must equal the length
             // copied in ReadResourceResponse.
-            e.ResponseLength = data.Length;
+            e.ResponseLength = GetResourceStream(sender).Length;
             // 设置响应长度
             // 设置最常见的响应状态码200
             e.Response.Status = 200;
