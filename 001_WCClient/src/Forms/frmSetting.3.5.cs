@@ -277,7 +277,7 @@ namespace WCClient.Forms
 
                 // The serialized JObject is inserted as a raw object literal. Formatting.None
                 // keeps it on one line inside the script.
-                this.SendMessageToWeb("callFunction(\"FormAPP_InitParam\"," + modalret.ToString(Newtonsoft.Json.Formatting.None) + ");");
+                this.MainWebBrowser.ExecuteJavascript("callFunction(\"FormAPP_InitParam\"," + modalret.ToString(Newtonsoft.Json.Formatting.None) + ");");
             }
             catch (Exception ex)
             {
@@ -302,10 +302,9 @@ namespace WCClient.Forms
                 {
                     CfxResourceHandler handler = new CfxResourceHandler();
 
-                    // fileData is one field shared by all three handler callbacks. It holds the
-                    // file most recently fetched here, so the headers and body come from whatever
-                    // this line last stored.
-                    fileData = WCClient.Code.FileCache.Instance.GetFile(e.Request.Url);
+                    // Each handler keeps its own copy of the file and read position, so the
+                    // headers and body always come from the file this request asked for.
+                    resourceStates.Add(handler, new ResourceState { Data = WCClient.Code.FileCache.Instance.GetFile(e.Request.Url) });
 
                     handler.GetResponseHeaders += new CfxGetResponseHeadersEventHandler(handler_GetResponseHeaders);
                     handler.ReadResponse += new CfxReadResponseEventHandler(handler_ReadResponse);
@@ -336,14 +335,28 @@ namespace WCClient.Forms
 
         byte[] fileData;
 
+        private class ResourceState { public byte[] Data; public int Offset; }
+
+        private readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, ResourceState> resourceStates = new System.Runtime.CompilerServices.ConditionalWeakTable<object, ResourceState>();
+
         private void handler_ReadResponse(object sender, CfxReadResponseEventArgs e)
         {
-            byte[] bytes = fileData;
+            ResourceState state;
+            resourceStates.TryGetValue(sender, out state);
+            byte[] bytes = state.Data;
 
-            // The whole cached file is copied in a single call. BytesRead reports that full length
-            // back to the browser.
-            Marshal.Copy(bytes, 0, e.DataOut, bytes.Length);
-            e.BytesRead = bytes.Length;
+            // The cached file is copied in chunks no larger than the browser asks for. BytesRead
+            // reports each chunk's length back to the browser.
+            int count = Math.Min(e.BytesToRead, bytes.Length - state.Offset);
+            if (count <= 0)
+            {
+                e.BytesRead = 0;
+                e.SetReturnValue(false);
+                return;
+            }
+            Marshal.Copy(bytes, state.Offset, e.DataOut, count);
+            state.Offset += count;
+            e.BytesRead = count;
 
             e.SetReturnValue(true);
         }
@@ -353,9 +366,11 @@ namespace WCClient.Forms
         private void handler_GetResponseHeaders(object sender, CfxGetResponseHeadersEventArgs e)
         {
             // ResponseLength must equal the byte count ReadResponse writes. Both take it from the
-            // same fileData.
-            e.ResponseLength = fileData.Length;
-            e.Response.MimeType = "WeChatSvr";
+            // same per-handler data.
+            ResourceState state;
+            resourceStates.TryGetValue(sender, out state);
+            e.ResponseLength = state.Data.Length;
+            e.Response.MimeType = "text/html";
             e.Response.Status = 200;
         }
 
