@@ -162,10 +162,13 @@ namespace WCClient.Forms
         #region 处理请求相关
 
         /// <summary>
-        /// This holds the bytes of the most recently matched image request. HandleResponseHeaders
-        /// and HandleReadResponse read it after HandleResourceRequest has set it.
+        /// The handlers below do not read this field; each handler's bytes are kept in imgStreams.
         /// </summary>
         byte[] imgData;
+        /// <summary>
+        /// The image bytes and read position of each resource handler, keyed by the handler.
+        /// </summary>
+        private readonly Dictionary<object, MemoryStream> imgStreams = new Dictionary<object, MemoryStream>();
         private void OnCfxLoadEnd(object sender, CfxOnLoadEndEventArgs e)
         {
             try
@@ -241,10 +244,12 @@ namespace WCClient.Forms
                 if (hello)
                 {
                     // The resource name is the request URL's file name without its extension, so a
-                    // URL ending in "/logo.png" looks up the resource "logo". The bytes go into
-                    // imgData for the handlers below.
-                    imgData = (byte[])Resources.ResourceManager.GetObject(Path.GetFileNameWithoutExtension(e.Request.Url));
+                    // URL ending in "/logo.png" looks up the resource "logo". The bytes are kept
+                    // per handler for the handlers below.
+                    byte[] data = (byte[])Resources.ResourceManager.GetObject(Path.GetFileNameWithoutExtension(e.Request.Url));
+                    MemoryStream stream = new MemoryStream(data);
                     handler = new CfxResourceHandler();
+                    lock (imgStreams) imgStreams[handler] = stream;
                     handler.ProcessRequest += new CfxProcessRequestEventHandler(HandleProcessRequest);
                     handler.GetResponseHeaders += new CfxGetResponseHeadersEventHandler(HandleResponseHeaders);
                     handler.ReadResponse += new CfxReadResponseEventHandler(HandleReadResponse);
@@ -271,18 +276,26 @@ namespace WCClient.Forms
         {
             // The full array length is declared here, so the browser expects exactly this many
             // bytes from HandleReadResponse.
-            e.ResponseLength = imgData.Length;
+            MemoryStream stream;
+            lock (imgStreams) stream = imgStreams[sender];
+            e.ResponseLength = (int)stream.Length;
             e.Response.MimeType = Helpers.CacheKeyBuilder.GetString(42222);
             e.Response.Status = 200;
         }
 
         void HandleReadResponse(object sender, CfxReadResponseEventArgs e)
         {
-            byte[] data = imgData;
-            // The whole buffer is handed over in a single read.
-            e.BytesRead = data.Length;
-            Marshal.Copy(data, 0, e.DataOut, data.Length);
-            e.SetReturnValue(true);
+            MemoryStream stream;
+            lock (imgStreams) stream = imgStreams[sender];
+            // Each read hands over at most the number of bytes the browser asked for.
+            byte[] data = new byte[e.BytesToRead];
+            int count = stream.Read(data, 0, data.Length);
+            e.BytesRead = count;
+            if (count > 0)
+                Marshal.Copy(data, 0, e.DataOut, count);
+            else
+                lock (imgStreams) imgStreams.Remove(sender);
+            e.SetReturnValue(count > 0);
         }
         #endregion
     }
