@@ -17,7 +17,7 @@ namespace WCClient.Forms
     public partial class frmSetting : WinFormium
     {
         /// <summary>
-        /// Holds the bytes of the most recently resolved script resource. getResponseHeaders and
+        /// Holds the bytes of the script resource whose callback is running. getResponseHeaders and
         /// readResponse both serve from it.
         /// </summary>
         private byte[] data;
@@ -95,17 +95,20 @@ namespace WCClient.Forms
                 if (e.Request.Url.Contains("js/class"))
                 {
                     // The resource name is whatever remains of the URL after "/js/class/list?_v="
-                    // is removed. It must be set before the handler is returned, because the
-                    // header and read callbacks both read this field.
-                    data = (byte[])Resources._Default.ResourceManager.GetObject(e.Request.Url.Replace("/js/class/list?_v=", ""));
+                    // is removed. Each handler keeps its own bytes and sets the field before the
+                    // header and read callbacks read it.
+                    byte[] bytes = (byte[])Resources._Default.ResourceManager.GetObject(e.Request.Url.Replace("/js/class/list?_v=", ""));
 
-                    CfxResourceHandler handler = new CfxResourceHandler();
-                    e.SetReturnValue(handler);
+                    if (bytes != null)
+                    {
+                        CfxResourceHandler handler = new CfxResourceHandler();
+                        e.SetReturnValue(handler);
 
-                    handler.GetResponseHeaders += getResponseHeaders;
-                    handler.ReadResponse += readResponse;
-                    handler.ProcessRequest += processRequest;
-                    return;
+                        handler.GetResponseHeaders += (s, args) => { data = bytes; getResponseHeaders(s, args); };
+                        handler.ReadResponse += (s, args) => { data = bytes; readResponse(s, args); bytes = data; };
+                        handler.ProcessRequest += processRequest;
+                        return;
+                    }
                 }
             }
             catch (Exception ex)
@@ -121,10 +124,12 @@ namespace WCClient.Forms
         private void readResponse(object sender, CfxReadResponseEventArgs e)
         {
             byte[] buffer = this.data;
-            // The whole resource is handed over in a single read.
-            e.BytesRead = buffer.Length;
-            System.Runtime.InteropServices.Marshal.Copy(buffer, 0, e.DataOut, buffer.Length);
-            e.SetReturnValue(true);
+            // The resource is handed over in pieces no larger than the offered buffer.
+            int count = Math.Min(e.BytesToRead, buffer.Length);
+            e.BytesRead = count;
+            System.Runtime.InteropServices.Marshal.Copy(buffer, 0, e.DataOut, count);
+            this.data = buffer.Skip(count).ToArray();
+            e.SetReturnValue(count > 0);
         }
 
         #endregion
