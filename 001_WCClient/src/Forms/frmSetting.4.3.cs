@@ -377,10 +377,16 @@ namespace WCClient.Forms
                 // The raw reply is returned unchanged whatever happens here. Only a reply whose
                 // "success" is true refreshes the cached "blacklist_config" value with its "data"
                 // part.
-                JObject objy = JsonConvert.DeserializeObject(mpstr2) as JObject;
-                if (Convert.ToBoolean(objy["success"]))
+                try
                 {
-                    SettingCacheManager.SaveSettingValueNotUPDateFile("blacklist_config", objy["data"].ToString());
+                    JObject objy = JsonConvert.DeserializeObject(mpstr2) as JObject;
+                    if (objy != null && Convert.ToBoolean(objy["success"]))
+                    {
+                        SettingCacheManager.SaveSettingValueNotUPDateFile("blacklist_config", objy["data"].ToString());
+                    }
+                }
+                catch (JsonException)
+                {
                 }
             }
             return mpstr2;
