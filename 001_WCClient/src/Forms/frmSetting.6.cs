@@ -119,9 +119,10 @@ namespace WCClient.Forms
             {
                // Any other first segment names a subfolder of CacheDir, so "img/x.png" maps to
                // CacheDir\img\x.png.
-               string str3 = str1.Substring(0, str1.IndexOf("/"));
+               int slash = str1.IndexOf("/");
+               string str3 = slash < 0 ? "" : str1.Substring(0, slash);
                baseDir = Config.CacheDir;
-               str2 = Path.Combine(baseDir, str3, str1.Substring(str3.Length + 1));
+               str2 = Path.Combine(baseDir, str3, str1.Substring(slash + 1));
             }
 
             // The path comes from the page URL, so it has to stay under the chosen cache root as
@@ -131,6 +132,8 @@ namespace WCClient.Forms
                this.LoadRequest(e.Request.Url, str2);
                e.Callback.Continue(true);
             }
+            else
+               e.Callback.Continue(true);
          }
          else
             e.Callback.Continue(true);
@@ -202,11 +205,24 @@ namespace WCClient.Forms
          e.SetReturnValue(true);
       }
 
+      private readonly System.Collections.Generic.Dictionary<object, int> readOffsets = new System.Collections.Generic.Dictionary<object, int>();
+
       private void cfxResourceHandler_ReadResponse(object sender, CfxReadResponseEventArgs e)
       {
-         e.BytesRead = this.bytes.Length;
-         Marshal.Copy(this.bytes, 0, e.DataOut, Encoding.UTF8.GetBytes(this.html).Length);
-         e.SetReturnValue(true);
+         int offset;
+         lock (this.readOffsets) this.readOffsets.TryGetValue(sender, out offset);
+         int count = Math.Min(e.BytesToRead, this.bytes.Length - offset);
+         if (count > 0)
+            Marshal.Copy(this.bytes, offset, e.DataOut, count);
+         lock (this.readOffsets)
+         {
+            if (count > 0)
+               this.readOffsets[sender] = offset + count;
+            else
+               this.readOffsets.Remove(sender);
+         }
+         e.BytesRead = Math.Max(count, 0);
+         e.SetReturnValue(count > 0);
       }
 
       private void FrmSetting_OnContextMenuCommand(object sender, CfxOnContextMenuCommandEventArgs e)
