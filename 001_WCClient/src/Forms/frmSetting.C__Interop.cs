@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Collections.Generic;
 using System.Web;
 using System.Web.Configuration;
 using Net.HtmlUI;
@@ -40,6 +41,9 @@ namespace WCClient.Forms
 
 
         #region CfxRequestHandler
+
+        //每个资源处理器已读取的字节数
+        private readonly Dictionary<object, int> readOffsets = new Dictionary<object, int>();
 
         //在加载资源前拦截
         private void Chromium_OnBeforeResourceLoad(object sender, CfxOnBeforeResourceLoadEventArgs e)
@@ -149,9 +153,19 @@ namespace WCClient.Forms
             // The string itself is the response body, encoded as UTF-8.
             byte[] content = Encoding.UTF8.GetBytes(path);
 
-
-            Marshal.Copy(content, 0, e.DataOut, content.Length);
-            e.BytesRead = content.Length;
+            int offset;
+            lock (readOffsets) { readOffsets.TryGetValue(sender, out offset); }
+            int count = Math.Min(content.Length - offset, e.BytesToRead);
+            if (count <= 0)
+            {
+                lock (readOffsets) { readOffsets.Remove(sender); }
+                e.BytesRead = 0;
+                e.SetReturnValue(false);
+                return;
+            }
+            Marshal.Copy(content, offset, e.DataOut, count);
+            e.BytesRead = count;
+            lock (readOffsets) { readOffsets[sender] = offset + count; }
             e.SetReturnValue(true);
         }
 
