@@ -39,7 +39,7 @@ namespace WCClient.Forms
             {
                 CheckData.OpenBrowser(Url);
             }
-            e.SetReturnValue(false);
+            e.SetReturnValue(string.IsNullOrEmpty(Url) == false);
         }
 
         private void SendMessage(string fn, object obj1, object obj2)
