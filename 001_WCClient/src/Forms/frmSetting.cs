@@ -384,6 +384,8 @@ namespace WCClient.Forms
             }
         }
 
+        private readonly Dictionary<object, int> readOffsets = new Dictionary<object, int>();
+
         private void ResourceHandler_ProcessRequest(object sender, CfxProcessRequestEventArgs e)
         {
             e.Callback.Continue();
@@ -393,8 +395,19 @@ namespace WCClient.Forms
         private void ResourceHandler_ReadResponse(object sender, CfxReadResponseEventArgs e)
         {
             byte[] outdata = pXPxF5g7Bk;
-            e.BytesRead = outdata.Length;
-            Marshal.Copy(outdata, 0, e.DataOut, outdata.Length);
+            int offset;
+            lock (readOffsets) { readOffsets.TryGetValue(sender, out offset); }
+            int count = Math.Min(e.BytesToRead, outdata.Length - offset);
+            if (count <= 0)
+            {
+                lock (readOffsets) { readOffsets.Remove(sender); }
+                e.BytesRead = 0;
+                e.SetReturnValue(false);
+                return;
+            }
+            Marshal.Copy(outdata, offset, e.DataOut, count);
+            e.BytesRead = count;
+            lock (readOffsets) { readOffsets[sender] = offset + count; }
             e.SetReturnValue(true);
         }
 
