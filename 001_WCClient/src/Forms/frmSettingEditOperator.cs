@@ -73,9 +73,9 @@ namespace WCClient.Forms
         {
             try
             {
-                // JSource and WinTitle are placed inside single-quoted JavaScript literals, so a
-                // single quote in either would end the string early and break the setInit call.
-                this.Chromium.ExecuteJavascript(string.Concat(new string[] { "setInit('", JsonConvert.SerializeObject(JSource, Formatting.None), "','", WinTitle, "')" }));
+                // JSource and WinTitle are passed as JSON-encoded JavaScript string literals, so
+                // quotes in either are escaped and cannot end the string early.
+                this.Chromium.ExecuteJavascript(string.Concat(new string[] { "setInit(", JsonConvert.SerializeObject(JsonConvert.SerializeObject(JSource, Formatting.None)), ",", JsonConvert.SerializeObject(WinTitle ?? string.Empty), ")" }));
             }
             catch (Exception error)
             {
