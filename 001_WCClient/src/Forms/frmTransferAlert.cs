@@ -200,8 +200,9 @@ namespace WCClient.Forms
         private void frmTransferAlert_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             // A visible window is hidden and the close is cancelled, which keeps the singleton
-            // usable. The close goes through only when the window is already hidden.
-            if (this.Visible)
+            // usable. The close goes through when the window is already hidden or the close
+            // was not started by the user on this window.
+            if (this.Visible && e.CloseReason == System.Windows.Forms.CloseReason.UserClosing)
             {
                 this.Visible = false;
                 e.Cancel = true;
