@@ -17,7 +17,7 @@ using App.SystemMenu;
 
 namespace WCClient.Forms
 {
-    public class frmWeAppShareMaterial : WinFormium
+    public partial class frmWeAppShareMaterial : WinFormium
     {
         private IContainer _Components = null;
 
