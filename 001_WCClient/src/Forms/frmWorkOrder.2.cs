@@ -83,7 +83,7 @@ namespace WCClient.Forms
                 data.Add(@"detailFieldsName", Config.CustomerFieldsName);
                 data.Add(@"tableType", Config.CustomerVisibleFields);
                 var status = SettingCacheManager.GetCacheList<DictionaryItem>(@"dict_" + 4, @"");
-                data.Add(@"statuss", JToken.FromObject(status));
+                data.Add(@"statuss", status == null ? null : JToken.FromObject(status));
                 data.Add(@"selected", Selected);
 
                 // This runs off the UI thread, and the window may have closed while the data was
