@@ -125,6 +125,7 @@ namespace WCClient.MassLabelScripts
             {
                 SettingCacheManager.ResetMPAccessToken();
                 myfrm.Chromium.ExecuteJavascript((string)GetResourceString(125020) + (string)AppContextProvider.RuntimeHelper.Ur7GXqiOax() + (string)GetResourceString(7358));
+                return;
             }
 
             // The result goes back through the form's BeginInvoke onto its UI thread; if the form
@@ -148,9 +149,21 @@ namespace WCClient.MassLabelScripts
 
             internal void ProcessTokenResponse()
             {
-                // A response that is not a JSON object leaves resultJson null, and the indexer
-                // then throws on the UI thread.
-                JObject resultJson = JsonConvert.DeserializeObject(Response) as JObject;
+                // A response that is not a JSON object is logged or ignored.
+                JObject resultJson;
+                try
+                {
+                    resultJson = JsonConvert.DeserializeObject(Response) as JObject;
+                }
+                catch (Exception err)
+                {
+                    LogHelper.Log(err.ToString());
+                    return;
+                }
+                if (resultJson == null)
+                {
+                    return;
+                }
                 if (CheckData.Check_Bool(resultJson[(string)GetResourceString(25814)]))
                 {
                     return;
