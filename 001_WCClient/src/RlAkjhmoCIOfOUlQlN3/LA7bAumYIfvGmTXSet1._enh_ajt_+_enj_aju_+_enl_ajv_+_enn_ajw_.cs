@@ -50,8 +50,9 @@ namespace RlAkjhmoCIOfOUlQlN3
 
                     if (callback.jobj == null)
                     {
-                        // Posted before the apply step, so on the UI thread it runs first.
+                        // Posted instead of the apply step.
                         this.enh.X3OJsK8Xiux.BeginInvoke(new Action(this.enh.RmqJs2wG9F6));
+                        return;
                     }
                     this.enh.X3OJsK8Xiux.BeginInvoke(new Action(callback.ApplySavedRule));
                 }
@@ -138,6 +139,7 @@ namespace RlAkjhmoCIOfOUlQlN3
                     if (callback.jobj == null)
                     {
                         this.enl.X3OJsK8Xiux.BeginInvoke(new Action(this.enl.N3YJsPrXo7V));
+                        return;
                     }
                     this.enl.X3OJsK8Xiux.BeginInvoke(new Action(callback.ApplyAddedRule));
                 }
