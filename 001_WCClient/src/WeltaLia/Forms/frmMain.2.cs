@@ -104,9 +104,19 @@ namespace WeltaLia.Forms
                                 // blank.
                                 if (!string.IsNullOrEmpty(currentsession.accesskey))
                                     para12.Add("accesskey", currentsession.accesskey);
-                                // This post runs inside BeginInvoke, on the UI thread, so the form
-                                // waits until it returns.
-                                var req12 = RequestCommon.HttpGetData(url12, "post", para12);
+                                // The post is queued to the thread pool so the UI thread does not
+                                // wait for it.
+                                ThreadPool.QueueUserWorkItem(_ =>
+                                {
+                                    try
+                                    {
+                                        var req12 = RequestCommon.HttpGetData(url12, "post", para12);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        LogHelper.Log("选择会话接口   ====" + ex.ToString());
+                                    }
+                                });
                             }
                         }));
                     }
