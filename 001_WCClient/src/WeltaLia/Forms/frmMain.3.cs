@@ -34,12 +34,12 @@ namespace WeltaLia.Forms
                 // The script touches the embedded view, so it runs on the UI thread.
                 InvokeOnUIThread(() =>
                 {
-                    StringBuilder script = new StringBuilder("viewModel.uinit()");
+                    StringBuilder script = new StringBuilder();
                     script.AppendLine("if(viewModel){");
                     foreach (NoticeItem item in list)
                     {
                         // The sender ID in Base64 gives each sender its own script variable name.
-                        string id = Convert.ToBase64String(System.Text.UTF8Encoding.UTF8.GetBytes(item.NA_SENDER));
+                        string id = Convert.ToBase64String(System.Text.UTF8Encoding.UTF8.GetBytes(item.NA_SENDER)).Replace('+', '_').Replace('/', '$').Replace("=", "");
                         // For a known user, TID takes the notice ID and the unread count rises by
                         // one. The operator's own side is then reset through the sender and
                         // receiver choices.
