@@ -313,8 +313,10 @@ namespace WCClient.Forms
                 , WCClient.Code.Config.OperatorName);
 
             //任务栏
-            this.trayIcon.Text = string.Format(Resource.TrayTextFormat, Config.AppName, (object)WCClient.Code.Config.AccountID
+            string trayText = string.Format(Resource.TrayTextFormat, Config.AppName, (object)WCClient.Code.Config.AccountID
                 , WCClient.Code.Config.OperatorName);
+            // A tray icon takes at most 63 characters; a longer text throws.
+            this.trayIcon.Text = trayText.Length > 63 ? trayText.Substring(0, 63) : trayText;
 
             // Runs last, after the titles already show the account and operator.
             InitializeWorkspace();
