@@ -176,6 +176,25 @@ namespace WCClient.Tests
             }
         }
 
+        // 1. A long operator name: the tray text keeps to the 63 characters a tray icon takes, and the window starts.
+        [Fact]
+        public void Start_LongOperatorNameStillStartsTheWindow()
+        {
+            var sent = Ask("/visitor/send?accountid=10001&visitorid=long1&text=hello&name=Cy");
+            using (frmMain main = OpenMain())
+            {
+                Config.OperatorName = "Customer Service Team Leader Alexandra Montgomery-Smith";
+                try
+                {
+                    main.Show();
+                    Pump(() => SessionCacheManager.GetCacheList<Code.Models.DummySessionItem>("visitorid = 'long1'", "")?.Count > 0);
+                    var s = SessionCacheManager.GetCacheList<Code.Models.DummySessionItem>("visitorid = 'long1'", "").Single();
+                    Assert.Equal((long)sent["sessionid"], s.sessionid);
+                }
+                finally { Config.OperatorName = "Tester"; }
+            }
+        }
+
         // 3. Receiving: a visitor writes in while the window runs; SynchData's poll brings the message and its session
         // into the caches and the window pushes the session list to the page again.
         [Fact]
