@@ -36,7 +36,8 @@ namespace WCClient.Forms
             WindowState = FormWindowState.Maximized;
             RefreshOperatorStatus();
             Text = string.Format(Localization.MainTitleFormat, Localization.AppName, WCClient.Code.Config.AccountID, WCClient.Code.Config.OperatorName);
-            notifyIcon.Text = string.Format(Localization.TrayTitleFormat, Localization.AppName, WCClient.Code.Config.AccountID, WCClient.Code.Config.OperatorName);
+            string trayText = string.Format(Localization.TrayTitleFormat, Localization.AppName, WCClient.Code.Config.AccountID, WCClient.Code.Config.OperatorName);
+            notifyIcon.Text = trayText.Length > 63 ? trayText.Substring(0, 63) : trayText;
             RegisterServiceHandlers();
         }
 
