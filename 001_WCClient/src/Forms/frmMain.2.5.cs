@@ -28,7 +28,8 @@ namespace WCClient.Forms
             // Both format strings take the same three values: app name, account ID and operator
             // name.
             this.Text = string.Format(Config.MainTitleFormat, Config.AppName, Config.AccountID, Config.OperatorName);
-            notifyIcon1.Text = string.Format(Config.TrayTitleFormat, Config.AppName, Config.AccountID, Config.OperatorName);
+            string trayText = string.Format(Config.TrayTitleFormat, Config.AppName, Config.AccountID, Config.OperatorName);
+            notifyIcon1.Text = trayText.Length > 63 ? trayText.Substring(0, 63) : trayText;
             LoadMainFromLoginCompleted();
         }
 
