@@ -337,8 +337,8 @@ namespace WCClient.Forms
                         }
                     }
                     //系统消息
-                    result.Add(1L, Wording.System);
-                    result.Add(2L, Wording.Global);
+                    result[1L] = Wording.System;
+                    result[2L] = Wording.Global;
                     break;
             }
             return result;
