@@ -289,6 +289,31 @@ namespace WCClient.Tests
             }
         }
 
+        // Closing a completed chat tells the page its session is closed.
+        [Fact]
+        public void Sessions_CloseChatOfACompletedSessionClosesIt()
+        {
+            SessionCacheManager.AddCacheModel(new Code.Models.DummySessionItem { sessionid = 987201, visitorid = "cc1", status = (int)EnumSessionStatus.completed });
+            using (frmMain main = OpenMain())
+            {
+                var handle = main.Handle;
+                string page = PageOutput(() => main.CloseChat("cc1"));
+                Assert.Contains("$KF.emit('client.chat_closed', '987201', true);", page);
+            }
+        }
+
+        // A saved customer value with an apostrophe reaches the page as one script string.
+        [Fact]
+        public void VisitorPanel_SavedCustomValueWithAnApostropheStaysOneString()
+        {
+            using (frmMain main = OpenMain())
+            {
+                var handle = main.Handle;
+                string page = PageOutput(() => main.SaveCustomInfo(JObject.Parse("{\"visitorid\":\"ci1\",\"value\":\"O'Brien\",\"enumkind\":0,\"column\":\"name\"}")));
+                Assert.Contains("$KF.emit('client.customer_info_saved', 'ci1', '', 'O\\u0027Brien', 0);", page);
+            }
+        }
+
         // 5. Messages: undo marks the visitor's message undone on the server.
         [Fact]
         public void Messages_UndoMarksTheMessageOnTheServer()
