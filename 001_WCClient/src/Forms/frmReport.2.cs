@@ -197,6 +197,8 @@ namespace WCClient.Forms
                 LogHelper.Log("frmReport.ExecuteChatHistoryData excepion =>" + ex.ToString());
             }
         }
+        // True only once the sync for HistoryStartTime..HistoryEndTime has completed.
+        private bool historyRangeSynced;
         /// <summary>
         /// 开始查询机器人聊天记录.
         /// </summary>
@@ -204,8 +206,9 @@ namespace WCClient.Forms
         /// <param name="end"></param>
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            if (begin != HistoryStartTime || end != HistoryEndTime)
+            if (!historyRangeSynced || begin != HistoryStartTime || end != HistoryEndTime)
             {
+                historyRangeSynced = false;
                 HistoryStartTime = begin;
 
                 HistoryEndTime = end;
@@ -258,7 +261,7 @@ namespace WCClient.Forms
             SynchHistoryData.Instance.CancelDownload("ChatHistoryData.html");
 
         }
-        private void MySyncCompleted() { Chromium.ExecuteJavascript(CallBackJS); }
+        private void MySyncCompleted() { historyRangeSynced = true; Chromium.ExecuteJavascript(CallBackJS); }
         private void MySyncFail(object result) { Chromium.ExecuteJavascript(CallBackJS); }
 
         /// <summary>
