@@ -426,19 +426,22 @@ namespace WCClient.Forms
                 LogHelper.Log(P483H8zrE7D90GefQr.dWyccaRTAJL6ifu31W.hb2ExTRHyO("sldBZ0BTwDAU3ioKesJpko7n", null) + ex.ToString());
             }
         }
+        // True only once the sync for HistoryStartTime..HistoryEndTime has completed.
+        private bool historyRangeSynced;
         /// <summary>
         /// Every path either runs the callback now or leaves handlers attached that will run it
         /// later.
         /// </summary>
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            // If the range is unchanged, the sync is skipped and the page is answered at once.
-            // Each range is therefore fetched only once per window.
-            if (begin == HistoryStartTime && end == HistoryEndTime)
+            // If the range is unchanged and its sync has completed, the sync is skipped and the
+            // page is answered at once. Each range is therefore fetched only once per window.
+            if (historyRangeSynced && begin == HistoryStartTime && end == HistoryEndTime)
             {
                 this.Chromium.ExecuteJavascript(this.CallBackJS);
                 return;
             }
+            historyRangeSynced = false;
             this.HistoryStartTime = begin;
             this.HistoryEndTime = end;
             // The handlers are removed before being added again, so repeated calls never attach
@@ -470,6 +473,7 @@ namespace WCClient.Forms
         }
         void AppGlobal_HistorySyncCompleted()
         {
+            historyRangeSynced = true;
             this.Chromium.ExecuteJavascript(this.CallBackJS);
         }
         private void rb_ReportChartRefresh(object sender, EventArgs e)
