@@ -391,6 +391,7 @@ namespace WCClient.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HistorySyncCompleted_Handler()
         {
+            historyRangeSynced = true;
             Chromium.ExecuteJavascript(CallBackJS);
         }
 
@@ -448,6 +449,9 @@ namespace WCClient.Forms
             return true;
         }
 
+        // True only once the sync for HistoryStartTime..HistoryEndTime has completed.
+        private bool historyRangeSynced;
+
         /// <summary>
         /// 获取图表数据
         /// </summary>
@@ -456,9 +460,9 @@ namespace WCClient.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            // Asking again for the range already held skips the sync and refreshes the page
-            // straight away.
-            if (begin == HistoryStartTime && end == HistoryEndTime)
+            // Asking again for the range already held, once its sync has completed, skips the sync
+            // and refreshes the page straight away.
+            if (historyRangeSynced && begin == HistoryStartTime && end == HistoryEndTime)
             {
                 Chromium.ExecuteJavascript(CallBackJS);
                 return;
@@ -466,6 +470,7 @@ namespace WCClient.Forms
 
             // The range is recorded before the sync starts. The export handler later queries with
             // these same fields.
+            historyRangeSynced = false;
             HistoryStartTime = begin;
             HistoryEndTime = end;
             // The handlers are removed before they are added, so repeated requests never attach
