@@ -72,9 +72,13 @@ namespace WCClient.Forms
         //定义回调方法 执行方法
         string CallBackJS;
 
+        // True only once the sync for HistoryStartTime..HistoryEndTime has completed.
+        private bool historyRangeSynced;
+
         //下载完成 回调js
         private void OnHistorySyncCompleted()
         {
+            historyRangeSynced = true;
             // Completion and failure both run the same CallBackJS, so the page gets the same call
             // either way.
             Chromium.ExecuteJavascript(CallBackJS);

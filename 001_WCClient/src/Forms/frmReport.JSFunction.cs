@@ -112,15 +112,16 @@ namespace WCClient.Forms
         //执行下载
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            // Same range as the last request: no new sync is started, and the callback runs at
-            // once.
-            if (begin == HistoryStartTime && end == HistoryEndTime)
+            // Same range as the last request, once its sync has completed: no new sync is started,
+            // and the callback runs at once.
+            if (historyRangeSynced && begin == HistoryStartTime && end == HistoryEndTime)
             {
                 Chromium.ExecuteJavascript(CallBackJS);
                 return;
             }
-            // The range is recorded before Start even if Start returns false, so repeating that
-            // range then takes the early return above.
+            // The range is recorded before Start, but counts as synced only on completion, so
+            // repeating it after Start returned false or the sync failed syncs again.
+            historyRangeSynced = false;
             HistoryStartTime = begin;
             HistoryEndTime = end;
             // Removing first keeps one subscription per handler across repeated calls; removing a
