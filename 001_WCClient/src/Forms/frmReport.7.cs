@@ -415,13 +415,17 @@ namespace WCClient.Forms
             }
         }
 
+        //记录的时间段同步完成后才不再重新同步
+        private bool historyRangeSynced;
+
         public void StartDownLoad(DateTime begin, DateTime end)
         {
-            if (begin == this.HistoryStartTime && end == this.HistoryEndTime)
+            if (historyRangeSynced && begin == this.HistoryStartTime && end == this.HistoryEndTime)
             {
                 this.Chromium.ExecuteJavascript(CallBackJS);
                 return;
             }
+            historyRangeSynced = false;
             this.HistoryStartTime = begin;
             this.HistoryEndTime = end;
             WCClient.Code.AppGlobal.HistorySyncCompleted -= new Code.HistorySyncCompletedHandler(OnHistorySyncCompleted);
@@ -441,6 +445,7 @@ namespace WCClient.Forms
         }
         private void OnHistorySyncCompleted()
         {
+            historyRangeSynced = true;
             this.Chromium.ExecuteJavascript(CallBackJS);
         }
         /// <summary>
