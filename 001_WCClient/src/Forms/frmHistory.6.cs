@@ -440,7 +440,7 @@ namespace WCClient.Forms
                 {
                     this.sql = this.sql.Substring(0, this.sql.Length - 3);
                 }
-                bool flag39 = this.HistoryStartTime == this.beginTime && this.HistoryEndTime == this.endTime;
+                bool flag39 = this.historyRangeSynced && this.HistoryStartTime == this.beginTime && this.HistoryEndTime == this.endTime;
                 if (flag39)
                 {
                     this.BeginSearch();
@@ -460,6 +460,8 @@ namespace WCClient.Forms
                 {
                     this.BeginSearch();
                 }
+                // The range counts as synced only once its sync has completed.
+                this.historyRangeSynced = false;
                 this.HistoryStartTime = this.beginTime;
                 this.HistoryEndTime = this.endTime;
             }
@@ -524,6 +526,7 @@ namespace WCClient.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AppGlobal_HistorySyncCompleted()
         {
+            this.historyRangeSynced = true;
             this.BeginSearch();
         }
 
@@ -603,6 +606,8 @@ namespace WCClient.Forms
         internal DateTime beginTime;
 
         internal DateTime endTime;
+
+        private bool historyRangeSynced;
 
         private JObject queryData;
 
