@@ -135,5 +135,47 @@ namespace WCClient.Tests
                 Assert.True(new FileInfo(Path.Combine(Config.CacheVoiceDir, "v1.mp3")).Length > 1000);
             }
         }
+
+        [Fact]
+        public void ASearchWhoseSyncCouldNotStartIsSyncedWhenRunAgain()
+        {
+            // the history server takes another window's sync request and has not answered yet
+            var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            server.Start();
+            string url = Config.ServerURL;
+            Config.ServerURL = "http://127.0.0.1:" + ((System.Net.IPEndPoint)server.LocalEndpoint).Port + "/";
+            Config.AccountID = 700000 + new Random().Next(99999);
+            Func<Func<bool>, bool> wait = done =>
+            {
+                var end = DateTime.Now.AddSeconds(10);
+                while (DateTime.Now < end && !done()) { Application.DoEvents(); Thread.Sleep(20); }
+                return done();
+            };
+            try
+            {
+                using (var frm = new frmHistory())
+                {
+                    var h = frm.Handle;
+                    Assert.True(SynchHistoryData.Start(new DateTime(2024, 3, 1), new DateTime(2024, 3, 2), "frmReport"));
+                    Assert.True(wait(() => server.Pending()));
+                    var held = server.AcceptTcpClient();
+                    // the window's own account: under Mono a named mutex outlives Close while the pool thread that
+                    // took it lives, so a second sync of one account in one process would end before its request
+                    Config.AccountID++;
+                    string search = "frmHistory JsHistoryObject.#117776 [{\"timetype\":0,\"begintime\":\"2024-03-05 00:00:00\",\"endtime\":\"2024-03-06 00:00:00\"}]";
+                    PagePart.Call(frm, search);   // refused while the other sync runs: the local records are listed at once
+                    held.Close();                 // the other sync ends without data
+                    Assert.True(wait(() => !SynchHistoryData.Instance.IsBusy));
+                    PagePart.Call(frm, search);   // the same search again: its sync now asks the server
+                    Assert.True(wait(() => server.Pending()));
+                }
+            }
+            finally
+            {
+                Config.ServerURL = url;
+                server.Stop();
+                wait(() => !SynchHistoryData.Instance.IsBusy);
+            }
+        }
     }
 }
