@@ -14,7 +14,7 @@ using WCClient.Code.Models;
 using WCClient.Properties;
 namespace WCClient.Forms
 {
-	public class frmWeAppShareMaterial : WinFormium
+	public partial class frmWeAppShareMaterial : WinFormium
 	{
 		private IContainer components = null;
 		public string AppID
