@@ -134,12 +134,14 @@ namespace WCClient.Forms
                         }
                     }
                 }
-
-                e.Callback.Continue(true);
             }
             catch (Exception ex)
             {
                 LogHelper.Log("HandlerOnBeforeResourceLoad: " + ex.ToString());
+            }
+            finally
+            {
+                e.Callback.Continue(true);
             }
         }
 
