@@ -88,13 +88,16 @@ namespace WCClient.Forms
                         }
                     }
                 }
-                // The request always continues; a missing or rejected file is simply not
-                // registered under that URL.
-                e.Callback.Continue(true);
             }
             catch (Exception ex)
             {
                 Code.Common.LogHelper.Log("frmLeaveMessage OnBeforeResourceLoad error: " + ex.ToString());
+            }
+            finally
+            {
+                // The request always continues; a missing or rejected file is simply not
+                // registered under that URL.
+                e.Callback.Continue(true);
             }
         }
 
