@@ -220,6 +220,10 @@ namespace WCClient.Forms
             {
                 token = SettingCacheManager.GetMPAccessToken(true);
             }
+            if (token == null)
+            {
+                return "";
+            }
 
             Dictionary<string, string> dict = null;
             dict = new Dictionary<string, string>();
