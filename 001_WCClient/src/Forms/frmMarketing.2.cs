@@ -153,6 +153,10 @@ namespace WCClient.Forms
             {
                 token = SettingCacheManager.GetMPAccessToken(true);
             }
+            if (token == null)
+            {
+                return "";
+            }
             Dictionary<string, string> parame = null;
             string url = string.Format("{0}/User.ashx?act=WeChatProgramClientHttpRequest&Digest={1}&Ticks={2}&token={3}",
                 Config.MPHost,
