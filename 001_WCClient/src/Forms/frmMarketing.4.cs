@@ -131,6 +131,8 @@ namespace WCClient.Forms
             TokenItem tokenItem = SettingCacheManager.GetMPAccessToken(false);
             if (tokenItem == null)
                 tokenItem = SettingCacheManager.GetMPAccessToken(true);
+            if (tokenItem == null)
+                return "";
 
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("Data", ((object)obj == null ? (string)null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None))));
