@@ -98,6 +98,10 @@ namespace WCClient.Forms
 			{
 				result = SettingCacheManager.GetMPAccessToken(true);
 			}
+			if (result == null)
+			{
+				return "";
+			}
 			Dictionary<string, string> dic = new Dictionary<string, string>();
 			// When obj is null, "data" is still sent, with a null value.
 			dic.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
