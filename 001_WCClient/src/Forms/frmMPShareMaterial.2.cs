@@ -86,6 +86,10 @@ namespace WCClient.Forms
             {
                 token = SettingCacheManager.GetMPAccessToken(true);
             }
+            if (token == null)
+            {
+                return "";
+            }
             Dictionary<string, string> postdata = new Dictionary<string, string>();
             // The parameters go as compact, URL-encoded JSON, and a null obj sends a null value.
             postdata.Add("obj", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
