@@ -134,6 +134,10 @@ namespace WCClient.Forms
             {
                 val = SettingCacheManager.GetMPAccessToken(true);
             }
+            if (val == null)
+            {
+                return "";
+            }
             // "item" holds the URL-encoded compact JSON of obj, or null when obj is null.
             Dictionary<string, string> parameters = new Dictionary<string, string> { 
             { 
