@@ -95,6 +95,10 @@ namespace WCClient.Forms
             {
                 _API_Token = WCClient.Code.SettingCacheManager.GetMPAccessToken(true);
             }
+            if (_API_Token == null)
+            {
+                return "";
+            }
             Dictionary<string, string> param = new Dictionary<string, string>();
             // Data stays null for a null obj; otherwise it is compact JSON, URL-encoded.
             param.Add("Data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None)));
