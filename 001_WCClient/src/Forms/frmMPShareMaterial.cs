@@ -123,6 +123,10 @@ namespace WCClient.Forms {
                 // The call is retried with true only when the first call returned null.
                 token = WCClient.Code.SettingCacheManager.GetMPAccessToken(true);
             }
+            if (token == null)
+            {
+                return "";
+            }
 
             data = new Dictionary<string, string>();
 
