@@ -79,6 +79,10 @@ namespace WCClient.Forms
             {
                 token = SettingCacheManager.GetMPAccessToken(true);
             }
+            if (token == null)
+            {
+                return "";
+            }
 
             Dictionary<string, string> param = new Dictionary<string, string>();
             // The JSON is URL-encoded; when obj is null the data value is null.
