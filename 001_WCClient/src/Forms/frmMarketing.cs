@@ -282,11 +282,13 @@ namespace WCClient.Forms
             request.ContentLength = bytes.Length;
             try
             {
-                stream = request.GetRequestStream();
-                stream.Write(bytes, 0, bytes.Length);
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                StreamReader streamReader = new StreamReader(response.GetResponseStream(), encoding);
-                return streamReader.ReadToEnd();
+                using (stream = request.GetRequestStream())
+                    stream.Write(bytes, 0, bytes.Length);
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (StreamReader streamReader = new StreamReader(response.GetResponseStream(), encoding))
+                {
+                    return streamReader.ReadToEnd();
+                }
             }
             catch (Exception ex)
             {
