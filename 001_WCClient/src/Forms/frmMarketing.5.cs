@@ -184,12 +184,14 @@ namespace WCClient.Forms
             Stream reqstream = null;
             try
             {
-                reqstream = req.GetRequestStream();
-                reqstream.Write(data, 0, data.Length);
-                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+                using (reqstream = req.GetRequestStream())
+                    reqstream.Write(data, 0, data.Length);
+                using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
                 // The response is always decoded as UTF-8, whatever charset the server declares.
-                StreamReader reader = new StreamReader(resp.GetResponseStream(), Encoding.UTF8);
-                result = reader.ReadToEnd();
+                using (StreamReader reader = new StreamReader(resp.GetResponseStream(), Encoding.UTF8))
+                {
+                    result = reader.ReadToEnd();
+                }
 
             }
             catch (Exception)
