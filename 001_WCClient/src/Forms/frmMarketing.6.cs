@@ -238,17 +238,17 @@ namespace WCClient.Forms
             //把数据写进stream 完成
             try
             {
-                writer = req.GetRequestStream();
-                writer.Write(bs, 0, bs.Length);
+                using (writer = req.GetRequestStream())
+                    writer.Write(bs, 0, bs.Length);
                 //得到请求响应
-                HttpWebResponse httpResp = (HttpWebResponse)req.GetResponse();
-
+                using (HttpWebResponse httpResp = (HttpWebResponse)req.GetResponse())
                 //把响应进Stream中
-                StreamReader strm = new StreamReader(httpResp.GetResponseStream(), encoding);
+                using (StreamReader strm = new StreamReader(httpResp.GetResponseStream(), encoding))
+                {
+                    string strContent = strm.ReadToEnd();
 
-                string strContent = strm.ReadToEnd();
-
-                return strContent;
+                    return strContent;
+                }
             }
             catch (Exception)
             {
