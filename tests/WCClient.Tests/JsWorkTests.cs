@@ -101,6 +101,25 @@ namespace WCClient.Tests
             }
         }
 
+        // An operator name with an apostrophe reaches the leave-message page intact as the config's JSON text
+        [Fact]
+        public void LeaveMessage_OperatorNameWithAnApostrophe_ReachesThePage()
+        {
+            string old = Config.OperatorName;
+            Config.OperatorName = "O'Brien";
+            try
+            {
+                using (var frm = new frmLeaveMessage())
+                {
+                    var js = Run(frm, () => frm.Show(), "GetScriptValue(");
+                    string line = js.Substring(js.IndexOf("layoutFrame.GetScriptValue(") + "layoutFrame.GetScriptValue(".Length).Split('\n')[0].TrimEnd('\r');
+                    string text = JsonConvert.DeserializeObject<string>(line.Substring(0, line.Length - 1));
+                    Assert.Equal("O'Brien", (string)JObject.Parse(text)["op"]);
+                }
+            }
+            finally { Config.OperatorName = old; }
+        }
+
         // A voice message whose audio the server cannot give: the save fails and the page is told so
         [Fact]
         public void LeaveMessage_VoiceThatCannotBeDownloaded_ThePageIsToldTheSaveFailed()
