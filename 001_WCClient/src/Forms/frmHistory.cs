@@ -277,7 +277,7 @@ namespace WCClient.Forms
 
                 if (WCClient.Code.AppGlobal.SyncHistoryMinTime != DateTime.MinValue && WCClient.Code.AppGlobal.SyncHistoryMaxTime != DateTime.MinValue)
                 {
-                    if (WCClient.Code.AppGlobal.SyncHistoryMinTime <= this.beginTime && (WCClient.Code.AppGlobal.LastSyncCompleteTime.AddMinutes(3) > DateTime.Now))
+                    if (WCClient.Code.AppGlobal.SyncHistoryMinTime <= this.beginTime && WCClient.Code.AppGlobal.SyncHistoryMaxTime >= this.endTime && (WCClient.Code.AppGlobal.LastSyncCompleteTime.AddMinutes(3) > DateTime.Now))
                     {
                         BindData();
                         return;
@@ -289,6 +289,8 @@ namespace WCClient.Forms
 
                 if (WCClient.Code.SynchHistoryData.Start(beginTime, endTime, "frmHistory"))
                 {
+                    syncBegin = this.beginTime;
+                    syncEnd = this.endTime;
                     WCClient.Code.AppGlobal.HistorySyncCompleted += OnHistorySyncCompleted;
                     WCClient.Code.AppGlobal.HistorySyncFail += OnHistorySyncFail;
                     WCClient.Code.AppGlobal.HistorySyncProgress += OnHistorySyncProgress;
@@ -296,15 +298,6 @@ namespace WCClient.Forms
                 else
                 {
                     BindData();
-                }
-
-                if (WCClient.Code.AppGlobal.SyncHistoryMinTime == DateTime.MinValue || beginTime < WCClient.Code.AppGlobal.SyncHistoryMinTime)
-                {
-                    WCClient.Code.AppGlobal.SyncHistoryMinTime = beginTime;
-                }
-                if (WCClient.Code.AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || endTime > WCClient.Code.AppGlobal.SyncHistoryMaxTime)
-                {
-                    WCClient.Code.AppGlobal.SyncHistoryMaxTime = endTime;
                 }
             }
             catch (Exception ex)
@@ -407,11 +400,23 @@ namespace WCClient.Forms
             BindData();
         }
 
+        private DateTime syncBegin = DateTime.MinValue;
+        private DateTime syncEnd = DateTime.MinValue;
+
         /// <summary>
         /// 增量同步完成绑定
         /// </summary>
         private void OnHistorySyncCompleted()
         {
+            // The synced bounds widen only once a started sync has completed.
+            if (WCClient.Code.AppGlobal.SyncHistoryMinTime == DateTime.MinValue || syncBegin < WCClient.Code.AppGlobal.SyncHistoryMinTime)
+            {
+                WCClient.Code.AppGlobal.SyncHistoryMinTime = syncBegin;
+            }
+            if (WCClient.Code.AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || syncEnd > WCClient.Code.AppGlobal.SyncHistoryMaxTime)
+            {
+                WCClient.Code.AppGlobal.SyncHistoryMaxTime = syncEnd;
+            }
             BindData();
         }
 
