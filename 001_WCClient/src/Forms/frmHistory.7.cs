@@ -279,7 +279,7 @@ namespace WCClient.Forms
                 }
                 if (AppGlobal.SyncHistoryMinTime != DateTime.MinValue && AppGlobal.SyncHistoryMaxTime != DateTime.MinValue)
                 {
-                    if (AppGlobal.SyncHistoryMinTime <= this.beginTime && AppGlobal.LastSyncCompleteTime.AddMinutes(3.0) > DateTime.Now)
+                    if (AppGlobal.SyncHistoryMinTime <= this.beginTime && AppGlobal.SyncHistoryMaxTime >= this.endTime && AppGlobal.LastSyncCompleteTime.AddMinutes(3.0) > DateTime.Now)
                     {
                         this.SearchData();
                         return;
@@ -291,6 +291,8 @@ namespace WCClient.Forms
                 AppGlobal.HistorySyncProgress -= new HistorySyncProgressHandler(this.AppGlobal_HistorySyncProgress);
                 if (SynchHistoryData.Start(this.beginTime, this.endTime, "frmHistory"))
                 {
+                    syncBegin = this.beginTime;
+                    syncEnd = this.endTime;
                     AppGlobal.HistorySyncCompleted += new HistorySyncCompletedHandler(this.AppGlobal_HistorySyncCompleted);
                     AppGlobal.HistorySyncFail += new HistorySyncFailHandler(this.AppGlobal_HistorySyncFail);
                     AppGlobal.HistorySyncProgress += new HistorySyncProgressHandler(this.AppGlobal_HistorySyncProgress);
@@ -298,14 +300,6 @@ namespace WCClient.Forms
                 else
                 {
                     this.SearchData();
-                }
-                if (AppGlobal.SyncHistoryMinTime == DateTime.MinValue || this.beginTime < AppGlobal.SyncHistoryMinTime)
-                {
-                    AppGlobal.SyncHistoryMinTime = this.beginTime;
-                }
-                if (AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || this.endTime > AppGlobal.SyncHistoryMaxTime)
-                {
-                    AppGlobal.SyncHistoryMaxTime = this.endTime;
                 }
             }
             catch (Exception ex2)
@@ -369,11 +363,23 @@ namespace WCClient.Forms
             this.SearchData();
         }
 
+        private DateTime syncBegin = DateTime.MinValue;
+        private DateTime syncEnd = DateTime.MinValue;
+
         /// <summary>
         /// 数据采集接口GetSyncHistory执行完毕回调
         /// </summary>
         private void AppGlobal_HistorySyncCompleted()
         {
+            // The synced bounds widen only once a started sync has completed.
+            if (AppGlobal.SyncHistoryMinTime == DateTime.MinValue || syncBegin < AppGlobal.SyncHistoryMinTime)
+            {
+                AppGlobal.SyncHistoryMinTime = syncBegin;
+            }
+            if (AppGlobal.SyncHistoryMaxTime == DateTime.MinValue || syncEnd > AppGlobal.SyncHistoryMaxTime)
+            {
+                AppGlobal.SyncHistoryMaxTime = syncEnd;
+            }
             this.SearchData();
         }
 
