@@ -367,7 +367,7 @@ namespace WCClient.Forms
                 {
                     this.sql = this.sql.Substring(0, this.sql.Length - 3);
                 }
-                if (this.HistoryStartTime == beginTime && this.HistoryEndTime == endTime)
+                if (this.historyRangeSynced && this.HistoryStartTime == beginTime && this.HistoryEndTime == endTime)
                 {
                     RefreshRecords();
                     return;
@@ -385,6 +385,7 @@ namespace WCClient.Forms
                 {
                     RefreshRecords();
                 }
+                this.historyRangeSynced = false;
                 this.HistoryStartTime = beginTime;
                 this.HistoryEndTime = endTime;
             }
@@ -404,8 +405,11 @@ namespace WCClient.Forms
             RefreshRecords();
         }
 
+        private bool historyRangeSynced;
+
         private void historyData_Completed()
         {
+            this.historyRangeSynced = true;
             RefreshRecords();
         }
 
