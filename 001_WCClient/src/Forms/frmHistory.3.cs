@@ -353,7 +353,7 @@ namespace WCClient.Forms
                 {
                     sql = sql.Substring(0, sql.Length - 3);
                 }
-                if (HistoryStartTime == beginTime && HistoryEndTime == endTime)
+                if (historyRangeSynced && HistoryStartTime == beginTime && HistoryEndTime == endTime)
                 {
                     ResolveResult();
                 }
@@ -372,6 +372,7 @@ namespace WCClient.Forms
                     {
                         ResolveResult();
                     }
+                    historyRangeSynced = false;
                     HistoryStartTime = beginTime;
                     HistoryEndTime = endTime;
                 }
@@ -426,8 +427,11 @@ namespace WCClient.Forms
             ResolveResult();
         }
 
+        private bool historyRangeSynced;
+
         private void HistorySyncCompleted()
         {
+            historyRangeSynced = true;
             ResolveResult();
         }
 
