@@ -348,7 +348,7 @@ namespace WCClient.Forms
                 sql = sql.EndsWith(" OR ") ? sql.Substring(0, sql.Length - 3) : sql;
 
                 // 条件未变更,则不须再次检索
-                if (HistoryStartTime == beginTime && HistoryEndTime == endTime)
+                if (historyRangeSynced && HistoryStartTime == beginTime && HistoryEndTime == endTime)
                 {
                     Search_History();
                     return;
@@ -368,6 +368,7 @@ namespace WCClient.Forms
                 {
                     Search_History();
                 }
+                historyRangeSynced = false;
                 HistoryStartTime = beginTime;
                 HistoryEndTime = endTime;
 
@@ -454,8 +455,11 @@ namespace WCClient.Forms
             Search_History();
         }
 
+        private bool historyRangeSynced;
+
         void SynchHistoryData_HistorySyncCompleted()
         {
+            historyRangeSynced = true;
             Search_History();
         }
 
