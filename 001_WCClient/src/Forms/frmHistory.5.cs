@@ -398,7 +398,7 @@ namespace WCClient.Forms
                     sql = sql.Substring(0, sql.Length - 3);
                 }
 
-                if (HistoryStartTime == beginTime && HistoryEndTime == endTime)
+                if (historyRangeSynced && HistoryStartTime == beginTime && HistoryEndTime == endTime)
                 {
                     LoadData();
                     return;
@@ -419,6 +419,7 @@ namespace WCClient.Forms
                     LoadData();
                 }
 
+                historyRangeSynced = false;
                 HistoryStartTime = beginTime;
                 HistoryEndTime = endTime;
             }
@@ -504,8 +505,11 @@ namespace WCClient.Forms
             LoadData();
         }
 
+        private bool historyRangeSynced;
+
         private void AppPageHistory_HistorySyncCompleted()
         {
+            historyRangeSynced = true;
             LoadData();
         }
 
