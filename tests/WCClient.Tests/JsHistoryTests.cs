@@ -164,7 +164,8 @@ namespace WCClient.Tests
                     Config.AccountID++;
                     string search = "frmHistory JsHistoryObject.#117776 [{\"timetype\":0,\"begintime\":\"2024-03-05 00:00:00\",\"endtime\":\"2024-03-06 00:00:00\"}]";
                     PagePart.Call(frm, search);   // refused while the other sync runs: the local records are listed at once
-                    held.Close();                 // the other sync ends without data
+                    SynchHistoryData.Instance.Stop();   // the other sync is stopped, so it retries no more
+                    held.Close();                 // and ends without data
                     Assert.True(wait(() => !SynchHistoryData.Instance.IsBusy));
                     PagePart.Call(frm, search);   // the same search again: its sync now asks the server
                     Assert.True(wait(() => server.Pending()));

@@ -103,7 +103,8 @@ namespace WCClient.Tests
                     Config.AccountID++;
                     string ask = "frmReport report.startDownload [{\"datetype\":0,\"dtbegin\":\"2024-03-05 00:00:00\",\"dtend\":\"2024-03-06 00:00:00\",\"cbf\":\"done()\"}]";
                     PagePart.Call(frm, ask);   // refused while the other sync runs: the page is answered at once
-                    held.Close();              // the other sync ends without data
+                    SynchHistoryData.Instance.Stop();   // the other sync is stopped, so it retries no more
+                    held.Close();              // and ends without data
                     Assert.True(wait(() => !SynchHistoryData.Instance.IsBusy));
                     PagePart.Call(frm, ask);   // the same range again: its sync now asks the server
                     Assert.True(wait(() => server.Pending()));
