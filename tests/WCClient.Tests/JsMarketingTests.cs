@@ -79,6 +79,28 @@ namespace WCClient.Tests
             Assert.Contains("SetInterface({\"items\":[", js);
         }
 
+        // A downloaded file that is not a picture ends as a failed download does, with no exception on the UI thread
+        [Fact]
+        public void PictureViewer_DownloadedFileThatIsNoPicture_EndsAsAFailedDownload()
+        {
+            Config.AccountID = 900000 + new Random().Next(99999);
+            Directory.CreateDirectory(Config.CacheImageDir);
+            Directory.CreateDirectory(Path.Combine(global::Server.Store.Dir, "files"));
+            string name = "t" + Guid.NewGuid().ToString("N") + ".png";
+            File.WriteAllText(Path.Combine(global::Server.Store.Dir, "files", name), "not a picture");
+            var viewer = frmPictureViewer.Instance;
+            Func<string, string> title = url =>
+            {
+                viewer.ShowPicture(url);
+                string before = viewer.Text;
+                Pump(() => viewer.Text != before, 10000);
+                return viewer.Text;
+            };
+            string failed = title(TestServer.Url + "/files/none" + name);   // the server has no such file
+            Assert.Equal(failed, title(TestServer.Url + "/files/" + name));
+            viewer.Hide();
+        }
+
         static void Pump(Func<bool> done, int ms = 20000)
         {
             for (var end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end && !done();) { Application.DoEvents(); Thread.Sleep(20); }
