@@ -108,6 +108,9 @@ namespace WCClient.Tests
                     Assert.True(wait(() => !SynchHistoryData.Instance.IsBusy));
                     PagePart.Call(frm, ask);   // the same range again: its sync now asks the server
                     Assert.True(wait(() => server.Pending()));
+                    SynchHistoryData.Instance.Stop();   // its own sync ends while the window is still open
+                    server.Stop();
+                    wait(() => !SynchHistoryData.Instance.IsBusy);
                 }
             }
             finally
