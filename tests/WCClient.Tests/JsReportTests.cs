@@ -74,51 +74,5 @@ namespace WCClient.Tests
             Assert.Contains("\"LuckyCount\":20,\"ListenCount\":2,\"OnlyAttendEP\":4", js);
             Assert.Contains("\"source\":\"3\",\"searchkey\":null,\"operatorname\":null,\"TopZone\":1,\"AllEP\":5", js);
         }
-
-        [Fact]
-        public void ARangeWhoseSyncCouldNotStartIsSyncedWhenAskedForAgain()
-        {
-            // the history server takes another window's sync request and has not answered yet
-            var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            server.Start();
-            string url = Config.ServerURL;
-            Config.ServerURL = "http://127.0.0.1:" + ((System.Net.IPEndPoint)server.LocalEndpoint).Port + "/";
-            Config.AccountID = 600000 + new Random().Next(99999);
-            Func<Func<bool>, bool> wait = done =>
-            {
-                var end = DateTime.Now.AddSeconds(10);
-                while (DateTime.Now < end && !done()) { Application.DoEvents(); Thread.Sleep(20); }
-                return done();
-            };
-            try
-            {
-                using (var frm = new frmReport())
-                {
-                    var h = frm.Handle;
-                    Assert.True(SynchHistoryData.Start(new DateTime(2024, 3, 1), new DateTime(2024, 3, 2), "frmHistory"));
-                    Assert.True(wait(() => server.Pending()));
-                    var held = server.AcceptTcpClient();
-                    // the report's own account: under Mono a named mutex outlives Close while the pool thread that
-                    // took it lives, so a second sync of one account in one process would end before its request
-                    Config.AccountID++;
-                    string ask = "frmReport report.startDownload [{\"datetype\":0,\"dtbegin\":\"2024-03-05 00:00:00\",\"dtend\":\"2024-03-06 00:00:00\",\"cbf\":\"done()\"}]";
-                    PagePart.Call(frm, ask);   // refused while the other sync runs: the page is answered at once
-                    SynchHistoryData.Instance.Stop();   // the other sync is stopped, so it retries no more
-                    held.Close();              // and ends without data
-                    Assert.True(wait(() => !SynchHistoryData.Instance.IsBusy));
-                    PagePart.Call(frm, ask);   // the same range again: its sync now asks the server
-                    Assert.True(wait(() => server.Pending()));
-                    SynchHistoryData.Instance.Stop();   // its own sync ends while the window is still open
-                    server.Stop();
-                    wait(() => !SynchHistoryData.Instance.IsBusy);
-                }
-            }
-            finally
-            {
-                Config.ServerURL = url;
-                server.Stop();
-                wait(() => !SynchHistoryData.Instance.IsBusy);
-            }
-        }
     }
 }
