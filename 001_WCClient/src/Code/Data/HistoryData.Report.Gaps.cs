@@ -7,7 +7,7 @@ using WCClient.Code.Models;
 namespace WCClient.Code.Data
 {
     /// <summary>
-    /// Helpers HistoryData.7 (GetOverviewStatistic, brought in for the report window) calls and no copy declares,
+    /// Helpers HistoryData.OverviewStatistic (GetOverviewStatistic, brought in for the report window) calls and no copy declares,
     /// written from its lines. Its texts and SQL are hidden strings: LookupText answers the placeholder.
     /// </summary>
     public partial class HistoryData

@@ -127,7 +127,7 @@ CREATE TABLE IF NOT EXISTS tb_tmp_message (
   postdatetime DATETIME, other TEXT, sender TEXT, sendername TEXT, receiver TEXT, receivername TEXT,
   isdel INTEGER, ticks INTEGER, logtype INTEGER, appdata TEXT, visitorid TEXT, interrupt INTEGER);
 
--- Read by HistoryData.8 GetSourceStatistics (the report window's statistics); nothing in the code fills them.
+-- Read by HistoryData.SourceStatistics GetSourceStatistics (the report window's statistics); nothing in the code fills them.
 -- add/del/online are the conditions JsReportObject.6 hands it, applied to both tables.
 CREATE TABLE IF NOT EXISTS t_SourceStatistics (
   zone TEXT, sTime DATETIME, times INTEGER, totalTime INTEGER, positionType INTEGER, isUsed INTEGER,

@@ -42,7 +42,7 @@ namespace WCClient.Code.JSObjects
 
         // .6: its filter goes through the page-list rule of the constructor file
         private string PrepareCondition(string where) { return ResolvePageList(where); }
-        // .6: one-row source and channel queries; the source row is HistoryData.8 GetSourceStatistics,
+        // .6: one-row source and channel queries; the source row is HistoryData.SourceStatistics GetSourceStatistics,
         // no copy holds a one-row channel query
         private static object GetSourceStatistics2(WCClient.Code.Data.HistoryData data, DateTime begin, DateTime end, string where) { return data.GetSourceStatistics(begin, end, where); }
         private static object GetChannelStatisticsData(WCClient.Code.Data.HistoryData data, DateTime begin, DateTime end, string where) { NoBody("GetChannelStatisticsData", where); return null; }
@@ -269,7 +269,7 @@ namespace WCClient.Code.JSObjects
 
 namespace Localization.Messages
 {
-    /// <summary>Hidden texts HistoryData.24 reads (date formats of the conversation statistics); answered as placeholders.</summary>
+    /// <summary>Hidden texts HistoryData.AppraiseVConversationStatistics reads (date formats of the conversation statistics); answered as placeholders.</summary>
     internal static class MessageStrings
     {
         public static string GetNote() { return "#GetNote"; }

@@ -1,4 +1,4 @@
-// Members of StatisticsItem that HistoryData.8 (GetSourceStatistics, the statistics report's source rows) sets and no copy declares; types from its lines.
+// Members of StatisticsItem that HistoryData.SourceStatistics (GetSourceStatistics, the statistics report's source rows) sets and no copy declares; types from its lines.
 namespace WCClient.Code.Models
 {
     public partial class StatisticsItem
