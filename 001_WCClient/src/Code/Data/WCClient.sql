@@ -128,7 +128,7 @@ CREATE TABLE IF NOT EXISTS tb_tmp_message (
   isdel INTEGER, ticks INTEGER, logtype INTEGER, appdata TEXT, visitorid TEXT, interrupt INTEGER);
 
 -- Read by HistoryData.SourceStatistics GetSourceStatistics (the report window's statistics); nothing in the code fills them.
--- add/del/online are the conditions JsReportObject.6 hands it, applied to both tables.
+-- add/del/online are the conditions JsReportObject.StatisticsReports hands it, applied to both tables.
 CREATE TABLE IF NOT EXISTS t_SourceStatistics (
   zone TEXT, sTime DATETIME, times INTEGER, totalTime INTEGER, positionType INTEGER, isUsed INTEGER,
   isAttended INTEGER, isPaomo INTEGER, isWechat INTEGER, "add" TEXT, del TEXT, online TEXT);

@@ -14,7 +14,7 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public partial class JsReportObject
     {
-        // the report window (set by the constructor; .6/.7 call it ReportDateValidator, so do the others now)
+        // the report window (set by the constructor; StatisticsReports and PageAppletOverviewStatistics call it ReportDateValidator, so do the others now)
         private frmReport ReportDateValidator;
 
         private static string LookupString(int id) { return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id); }
@@ -26,10 +26,10 @@ namespace WCClient.Code.JSObjects
         private static string CheckStringValue(object value) { return CheckData.Check_String(value); }
         private static void BeginInvokeAction(Action action, AsyncCallback callback, object state) { action.BeginInvoke(callback, state); }
 
-        // .3's handlers hand their filter on under a hidden event name (172942): no copy says which report that is
+        // CallbackHandlers' handlers hand their filter on under a hidden event name (172942): no copy says which report that is
         private void EventCallback(string name, string where) { LogHelper.Log("JsReportObject event " + name + " where=" + where + ": no copy names its report"); }
 
-        // .7: calls a page function with the given arguments as JSON
+        // PageAppletOverviewStatistics: calls a page function with the given arguments as JSON
         private void ExecuteScriptAsync(string function, params object[] args) { ReportDateValidator.ExecuteScriptAsync(function, args); }
 
         private static class PublicClass
@@ -40,14 +40,14 @@ namespace WCClient.Code.JSObjects
         private static void NoBody(string what, string where) { LogHelper.Log("JsReportObject " + what + " where=" + where + ": no copy holds its body"); }
 
 
-        // .6: its filter goes through the page-list rule of the constructor file
+        // StatisticsReports: its filter goes through the page-list rule of the constructor file
         private string PrepareCondition(string where) { return ResolvePageList(where); }
-        // .6: one-row source and channel queries; the source row is HistoryData.SourceStatistics GetSourceStatistics,
+        // StatisticsReports: one-row source and channel queries; the source row is HistoryData.SourceStatistics GetSourceStatistics,
         // no copy holds a one-row channel query
         private static object GetSourceStatistics2(WCClient.Code.Data.HistoryData data, DateTime begin, DateTime end, string where) { return data.GetSourceStatistics(begin, end, where); }
         private static object GetChannelStatisticsData(WCClient.Code.Data.HistoryData data, DateTime begin, DateTime end, string where) { NoBody("GetChannelStatisticsData", where); return null; }
 
-        // ---- field accessors .6 calls
+        // ---- field accessors StatisticsReports calls
         private static int GetAccessWay(StatisticsChannelItem item) { return item.accessway; }
         private static int GetAppletChatCount(StatisticsChannelTotalItem item) { return item.appletchatcount; }
         private static int GetAppletVisitCount(StatisticsChannelTotalItem item) { return item.appletvisitcount; }
@@ -158,7 +158,7 @@ namespace WCClient.Code.JSObjects
             public void BuildQualityReport() { Host.GetTotalTemplate(mode, where, parent); }
         }
 
-        // ---- .2
+        // ---- ViewHandlers
         private class ModeContext
         {
             public JsReportObject Owner; public int mode; public string parent, where;
@@ -178,7 +178,7 @@ namespace WCClient.Code.JSObjects
             public void BuildReport() { NoBody("BuildReport", where); }
         }
 
-        // ---- .4
+        // ---- DisplayHandlers
         private sealed class ReportDisplayContext
         {
             public JsReportObject Owner; public string where;
@@ -220,7 +220,7 @@ namespace WCClient.Code.JSObjects
             public void BuildVisitReport() { owner.StatisticVisitByDayAndHour(parent, mode, where); }
         }
 
-        // ---- JSReportObject.5
+        // ---- BuildHandlers
         private sealed class ChatReportBuilder
         {
             public JsReportObject owner; public int mode; public string parent, where;
@@ -248,7 +248,7 @@ namespace WCClient.Code.JSObjects
         }
     }
 
-    /// <summary>Script calls .6/.7 make on the report window: a page function called with JSON arguments.</summary>
+    /// <summary>Script calls StatisticsReports and PageAppletOverviewStatistics make on the report window: a page function called with JSON arguments.</summary>
     internal static class ReportScriptExtensions
     {
         public static void ExecuteScriptAsync(this frmReport form, string function, params object[] args)
