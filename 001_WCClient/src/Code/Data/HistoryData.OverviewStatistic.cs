@@ -15,11 +15,8 @@ namespace WCClient.Code.Data
         {
             OverviewItem result = null;
 
-            bool b;
-
             // Without a connection string nothing is queried and null is returned.
-            b = IsEmptyText(_ConnectionString);
-            if (b)
+            if (IsEmptyText(_ConnectionString))
             {
                 LogMessage2(LookupText(220766));
                 return result;
@@ -45,26 +42,26 @@ namespace WCClient.Code.Data
                                     // The same two named parameters are passed to every query, so
                                     // each query text must use these names.
                                     Dictionary<string, object> param = new Dictionary<string, object>();
-                                    param.Add((string)LookupText(14208), begin);
-                                    param.Add((string)LookupText(14222), end);
+                                    param.Add(LookupText(14208), begin);
+                                    param.Add(LookupText(14222), end);
 
                                     string sql;
 
                                     result = new OverviewItem();
 
-                                    sql = (string)LookupText(220856);
+                                    sql = LookupText(220856);
                                     SetOverviewVisitorCount(result, helper.ExecuteScalar<int>(sql, param));
 
-                                    sql = (string)LookupText(221076);
+                                    sql = LookupText(221076);
                                     SetOverviewVisitCount(result, helper.ExecuteScalar<int>(sql, param));
 
-                                    sql = (string)LookupText(221264);
+                                    sql = LookupText(221264);
                                     // The chat count goes through ToCheckedInt rather than the
                                     // typed scalar call; it is also the divisor for both per-chat
                                     // averages below.
                                     SetOverviewChatCount(result, ToCheckedInt(helper.ExecuteScalar(sql, param)));
 
-                                    sql = (string)LookupText(221478);
+                                    sql = LookupText(221478);
                                     SetOverviewValidChatCount(result, helper.ExecuteScalar<int>(sql, param));
 
                                     bool hasVisitors = GetOverviewVisitorCount(result) > 0;
@@ -74,11 +71,11 @@ namespace WCClient.Code.Data
                                     {
                                         // For example, 30 chats and 120 visitors give 25,
                                         // formatted and then followed by the suffix text.
-                                        double chatRate = (double)(ToDouble(GetOverviewChatCount(result)) / ToDouble(GetOverviewVisitorCount(result))) * 100d;
-                                        SetOverviewChatRate(result, ConcatStrings(chatRate.ToString((string)LookupText(175524)), LookupText(85878)));
+                                        double chatRate = (ToDouble(GetOverviewChatCount(result)) / ToDouble(GetOverviewVisitorCount(result))) * 100d;
+                                        SetOverviewChatRate(result, ConcatStrings(chatRate.ToString(LookupText(175524)), LookupText(85878)));
                                     }
 
-                                    sql = (string)LookupText(221704);
+                                    sql = LookupText(221704);
                                     SetOverviewInviteCount(result, helper.ExecuteScalar<int>(sql, param));
 
                                     // The visitor count cannot change since the first check; with
@@ -87,20 +84,20 @@ namespace WCClient.Code.Data
                                     hasVisitors = GetOverviewVisitorCount(result) > 0;
                                     if (hasVisitors)
                                     {
-                                        double inviteRate = (double)(ToDouble(GetOverviewInviteCount(result)) / ToDouble(GetOverviewVisitorCount(result))) * 100d;
-                                        SetOverviewInviteRate(result, ConcatStrings(inviteRate.ToString((string)LookupText(175524)), LookupText(85878)));
+                                        double inviteRate = (ToDouble(GetOverviewInviteCount(result)) / ToDouble(GetOverviewVisitorCount(result))) * 100d;
+                                        SetOverviewInviteRate(result, ConcatStrings(inviteRate.ToString(LookupText(175524)), LookupText(85878)));
                                     }
 
-                                    sql = (string)LookupText(221930);
+                                    sql = LookupText(221930);
                                     int firstMessageCount = ToCheckedInt(helper.ExecuteScalar(sql, param));
 
-                                    sql = (string)LookupText(222124);
+                                    sql = LookupText(222124);
                                     int secondMessageCount = ToCheckedInt(helper.ExecuteScalar(sql, param));
 
                                     // The message count is the sum of two separate query results.
                                     SetOverviewMessageCount(result, firstMessageCount + secondMessageCount);
 
-                                    sql = (string)LookupText(222318);
+                                    sql = LookupText(222318);
                                     // The per-chat average is taken from this separate total, not
                                     // from the message count summed above.
                                     int totalMessages = ToCheckedInt(helper.ExecuteScalar(sql, param));
@@ -113,7 +110,7 @@ namespace WCClient.Code.Data
                                         SetOverviewAverageMessageCount(result, RoundUpValue((double)totalMessages / (double)GetOverviewChatCount(result)));
                                     }
 
-                                    sql = (string)LookupText(222564);
+                                    sql = LookupText(222564);
                                     int totalDuration = ToCheckedInt(helper.ExecuteScalar(sql, param));
 
                                     hasChats = GetOverviewChatCount(result) > 0;
