@@ -94,12 +94,12 @@ namespace WCClient.Code.Data
                                     //会话率
                                     if (stat.visitcount > 0)
                                     {
-                                        stat.chatrate = (((double)CheckData.Check_Double(stat.chatcount) / (double)CheckData.Check_Double(stat.visitcount)) * 100d).ToString("F2") + "%";
+                                        stat.chatrate = ((CheckData.Check_Double(stat.chatcount) / CheckData.Check_Double(stat.visitcount)) * 100d).ToString("F2") + "%";
                                     }
                                     //有效对话率
                                     if (stat.visitcount > 0)
                                     {
-                                        stat.validrate = (((double)CheckData.Check_Double(stat.validchat) / (double)CheckData.Check_Double(stat.visitcount)) * 100d).ToString("F2") + "%";
+                                        stat.validrate = ((CheckData.Check_Double(stat.validchat) / CheckData.Check_Double(stat.visitcount)) * 100d).ToString("F2") + "%";
                                     }
                                     //发言人次
                                     sql = "SELECT sum(usermsgcount) FROM tb_website WHERE searchengine_domain=@domain";
@@ -129,7 +129,7 @@ namespace WCClient.Code.Data
                                         sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + " ";
                                         stat.scorebad = _SQLiteHelper.ExecuteScalar<int>(sql, pars);
                                         //评价率
-                                        stat.scorerate = (((double)CheckData.Check_Double(stat.scoregood + stat.scoregeneral + stat.scorebad) / (double)CheckData.Check_Double(stat.chatcount)) * 100d).ToString("F2") + "%";
+                                        stat.scorerate = ((CheckData.Check_Double(stat.scoregood + stat.scoregeneral + stat.scorebad) / CheckData.Check_Double(stat.chatcount)) * 100d).ToString("F2") + "%";
                                     }
                                     #region 接待类型量
                                     sql = "SELECT COUNT(*) FROM tb_website WHERE searchengine_domain=@domain";
@@ -243,7 +243,7 @@ namespace WCClient.Code.Data
                                         sql += string.IsNullOrEmpty(where) ? "" : " AND " + where + " ";
                                         stat.scorebad = _SQLiteHelper.ExecuteScalar<int>(sql, pars);
                                         //评价率
-                                        stat.scorerate = (((double)CheckData.Check_Double(stat.scoregood + stat.scoregeneral + stat.scorebad) / (double)CheckData.Check_Double(stat.chatcount)) * 100d).ToString("F2") + "%";
+                                        stat.scorerate = ((CheckData.Check_Double(stat.scoregood + stat.scoregeneral + stat.scorebad) / CheckData.Check_Double(stat.chatcount)) * 100d).ToString("F2") + "%";
                                     }
                                     stats.Add(stat);
                                 }

@@ -129,11 +129,11 @@ namespace WCClient.Code.Data
 
                                 //会话产生率
                                 if (si.visitcount > 0)
-                                    si.chatrate = ((double)(CheckData.Check_Double(si.chatcount) / CheckData.Check_Double(si.visitcount)) * 100).ToString("F2") + "%";
+                                    si.chatrate = ((CheckData.Check_Double(si.chatcount) / CheckData.Check_Double(si.visitcount)) * 100).ToString("F2") + "%";
 
                                 //有效会话率
                                 if (si.visitcount > 0)
-                                    si.validrate = ((double)(CheckData.Check_Double(si.validchat) / CheckData.Check_Double(si.visitcount)) * 100).ToString("F2") + "%";
+                                    si.validrate = ((CheckData.Check_Double(si.validchat) / CheckData.Check_Double(si.visitcount)) * 100).ToString("F2") + "%";
 
 
                                 //消息数
@@ -172,7 +172,7 @@ namespace WCClient.Code.Data
 
                                     sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                                     si.scorebad = db.ExecuteScalar<int>(sql, dicArgs);
-                                    si.scorerate = ((double)(CheckData.Check_Double(si.scoregood + si.scoregeneral + si.scorebad) / CheckData.Check_Double(si.chatcount)) * 100).ToString("F2") + "%";
+                                    si.scorerate = ((CheckData.Check_Double(si.scoregood + si.scoregeneral + si.scorebad) / CheckData.Check_Double(si.chatcount)) * 100).ToString("F2") + "%";
                                 }
 
                                 //无效会话

@@ -97,12 +97,12 @@ namespace WCClient.Code.Data
                                 //对话率
                                 if (statisticsItem.visitcount > 0)
                                 {
-                                    statisticsItem.chatrate = ((double)(CheckData.Check_Double(statisticsItem.chatcount) / CheckData.Check_Double(statisticsItem.visitcount)) * 100).ToString(StringTable.ResourceLookup.GetString(175524)) + StringTable.ResourceLookup.GetString(85878);
+                                    statisticsItem.chatrate = ((CheckData.Check_Double(statisticsItem.chatcount) / CheckData.Check_Double(statisticsItem.visitcount)) * 100).ToString(StringTable.ResourceLookup.GetString(175524)) + StringTable.ResourceLookup.GetString(85878);
                                 }
                                 //有效对话
                                 if (statisticsItem.visitcount > 0)
                                 {
-                                    statisticsItem.validrate = ((double)(CheckData.Check_Double(statisticsItem.validchat) / CheckData.Check_Double(statisticsItem.visitcount)) * 100).ToString(StringTable.ResourceLookup.GetString(175524)) + StringTable.ResourceLookup.GetString(85878);
+                                    statisticsItem.validrate = ((CheckData.Check_Double(statisticsItem.validchat) / CheckData.Check_Double(statisticsItem.visitcount)) * 100).ToString(StringTable.ResourceLookup.GetString(175524)) + StringTable.ResourceLookup.GetString(85878);
                                 }
 
                                 //主动聊天
@@ -132,7 +132,7 @@ namespace WCClient.Code.Data
                                     sql += string.IsNullOrEmpty(where) ? "" : StringTable.ResourceLookup.GetString(172898) + where + StringTable.ResourceLookup.GetString(19108);
                                     statisticsItem.scorebad = helper.ExecuteScalar<int>(sql, parameters);
 
-                                    statisticsItem.scorerate = ((double)(CheckData.Check_Double(statisticsItem.scoregood + statisticsItem.scoregeneral + statisticsItem.scorebad) / CheckData.Check_Double(statisticsItem.chatcount)) * 100).ToString(StringTable.ResourceLookup.GetString(175524)) + StringTable.ResourceLookup.GetString(85878);
+                                    statisticsItem.scorerate = ((CheckData.Check_Double(statisticsItem.scoregood + statisticsItem.scoregeneral + statisticsItem.scorebad) / CheckData.Check_Double(statisticsItem.chatcount)) * 100).ToString(StringTable.ResourceLookup.GetString(175524)) + StringTable.ResourceLookup.GetString(85878);
                                 }
 
                                 //未接入

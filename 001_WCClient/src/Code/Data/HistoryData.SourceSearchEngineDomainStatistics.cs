@@ -78,11 +78,11 @@ namespace WCClient.Code.Data
                                 item.validchat = helper.ExecuteScalar<int>(sql, parms);
                                 if (item.visitcount > 0)
                                 {
-                                    item.chatrate = ((double)(Common.CheckData.Check_Double(item.chatcount) / Common.CheckData.Check_Double(item.visitcount)) * 100).ToString("f2") + "%";
+                                    item.chatrate = ((Common.CheckData.Check_Double(item.chatcount) / Common.CheckData.Check_Double(item.visitcount)) * 100).ToString("f2") + "%";
                                 }
                                 if (item.visitcount > 0)
                                 {
-                                    item.validrate = ((double)(Common.CheckData.Check_Double(item.validchat) / Common.CheckData.Check_Double(item.visitcount)) * 100).ToString("f2") + "%";
+                                    item.validrate = ((Common.CheckData.Check_Double(item.validchat) / Common.CheckData.Check_Double(item.visitcount)) * 100).ToString("f2") + "%";
                                 }
                                 sql = @"select count([09fd6980]) from visit_history where [09fd6980]>0 and _source=@source ";
                                 sql += string.IsNullOrEmpty(where) ? "" : @" and " + where;
@@ -105,7 +105,7 @@ namespace WCClient.Code.Data
                                     sql = @"select count(score) from visit_history where score=1 and _source=@source ";
                                     sql += string.IsNullOrEmpty(where) ? "" : @" and " + where;
                                     item.scorebad = helper.ExecuteScalar<int>(sql, parms);
-                                    item.scorerate = ((double)(Common.CheckData.Check_Double(item.scoregood + item.scoregeneral + item.scorebad) / Common.CheckData.Check_Double(item.chatcount)) * 100).ToString("f2") + "%";
+                                    item.scorerate = ((Common.CheckData.Check_Double(item.scoregood + item.scoregeneral + item.scorebad) / Common.CheckData.Check_Double(item.chatcount)) * 100).ToString("f2") + "%";
                                 }
                                 sql = @"select count(hasChat) from visit_history where hasChat=3 and _source=@source ";
                                 sql += string.IsNullOrEmpty(where) ? "" : @" and " + where;
