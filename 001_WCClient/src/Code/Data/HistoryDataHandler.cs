@@ -66,17 +66,17 @@ namespace WCClient.Code.Data
                             }
 
                             list = new List<StatisticsItem>();
-                            var x = string.Empty;
+                            var domain = string.Empty;
                             foreach (DataRow row in dt.Rows)
                             {
-                                x = row["Land_page_domain"].ToString();
+                                domain = row["Land_page_domain"].ToString();
                                 // The same parameter dictionary is reused for every query on this
                                 // row. Overwriting @domain here retargets all the following
                                 // per-domain counts to this group.
-                                dic["@domain"] = x;
+                                dic["@domain"] = domain;
 
                                 StatisticsItem si = new StatisticsItem();
-                                si.source = x;
+                                si.source = domain;
 
                                 // 访客数
                                 sql = @"select count(1) as cnt from history where Land_page_domain=@domain ";
@@ -138,13 +138,13 @@ namespace WCClient.Code.Data
                                 // 发送消息数
                                 sql = @"select sum(message_send_count) as cnt from history where Land_page_domain=@domain ";
                                 sql += string.IsNullOrEmpty(where) ? "" : @"and " + where + " ";
-                                var a = CheckData.Check_Int(DBHelper.ExecuteScalar(sql, dic));
+                                var messageSendCount = CheckData.Check_Int(DBHelper.ExecuteScalar(sql, dic));
                                 sql = @"select sum(wechat_send_count) as cnt from history where Land_page_domain=@domain ";
                                 sql += string.IsNullOrEmpty(where) ? "" : @"and " + where + " ";
-                                var b = CheckData.Check_Int(DBHelper.ExecuteScalar(sql, dic));
+                                var wechatSendCount = CheckData.Check_Int(DBHelper.ExecuteScalar(sql, dic));
                                 // Messages sent counts both ordinary and WeChat sends, each summed
                                 // separately and null-checked before adding.
-                                si.msgcount = a + b;
+                                si.msgcount = messageSendCount + wechatSendCount;
 
                                 // 满意度评价数
                                 sql = @"select count(1) as cnt from history where visit_score is not null and visit_score<>'' and Land_page_domain=@domain ";
