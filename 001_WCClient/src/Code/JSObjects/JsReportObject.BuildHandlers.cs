@@ -39,8 +39,8 @@ namespace WCClient.Code.JSObjects
                 // The chat report takes no date range, unlike the channel and domain handlers, so
                 // startDate and endDate keep whatever an earlier call left in them.
                 builder.mode = CheckIntValue(GetJObjectValue(jobj, LookupString(172914)));
-                builder.parent = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172926))));
-                builder.where = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172942))));
+                builder.parent = CheckStringValue(GetJObjectValue(jobj, LookupString(172926)));
+                builder.where = CheckStringValue(GetJObjectValue(jobj, LookupString(172942)));
                 // The builder is a fresh instance per call and its values are set before queuing,
                 // so a later call cannot change the values this queued build sees.
                 BeginInvokeAction(new Action(builder.BuildChatReport), null, null);
@@ -81,7 +81,7 @@ namespace WCClient.Code.JSObjects
                 // every queued build and a later call can overwrite it before an earlier build
                 // runs.
                 ResultCode = CheckIntValue(GetJObjectValue(jobj, LookupString(14878)));
-                builder.where = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172942))));
+                builder.where = CheckStringValue(GetJObjectValue(jobj, LookupString(172942)));
                 BeginInvokeAction(new Action(builder.BuildChannelReport), null, null);
             }
             catch (Exception ex3)
@@ -111,7 +111,7 @@ namespace WCClient.Code.JSObjects
                     return;
                 }
                 ResultCode = CheckIntValue(GetJObjectValue(jobj, LookupString(14878)));
-                builder.where = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172942))));
+                builder.where = CheckStringValue(GetJObjectValue(jobj, LookupString(172942)));
                 BeginInvokeAction(new Action(builder.BuildDomainReport), null, null);
             }
             catch (Exception ex3)
@@ -141,7 +141,7 @@ namespace WCClient.Code.JSObjects
                 // This where value is read into a local and not passed on;
                 // BuildChannelMobileReport is a member method, so it works only from the shared
                 // date fields and other state of this object.
-                string where1 = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172942))));
+                string where1 = CheckStringValue(GetJObjectValue(jobj, LookupString(172942)));
                 BeginInvokeAction(new Action(BuildChannelMobileReport), null, null);
             }
             catch (Exception ex3)
@@ -170,7 +170,7 @@ namespace WCClient.Code.JSObjects
                 }
                 // As in the share handler, the where value is read but not handed to the queued
                 // build.
-                string where1 = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172942))));
+                string where1 = CheckStringValue(GetJObjectValue(jobj, LookupString(172942)));
                 BeginInvokeAction(new Action(BuildChannelMobileDomainReport), null, null);
             }
             catch (Exception ex3)
@@ -199,7 +199,7 @@ namespace WCClient.Code.JSObjects
                 }
                 // The where value stays local here too; LoadChannelPageStatistics gets only the
                 // shared date range.
-                string where1 = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172942))));
+                string where1 = CheckStringValue(GetJObjectValue(jobj, LookupString(172942)));
                 BeginInvokeAction(new Action(LoadChannelPageStatistics), null, null);
             }
             catch (Exception ex3)
@@ -228,7 +228,7 @@ namespace WCClient.Code.JSObjects
                 }
                 // The where value stays local; LoadChannelAppletStatistics gets only the shared
                 // date range.
-                string where1 = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172942))));
+                string where1 = CheckStringValue(GetJObjectValue(jobj, LookupString(172942)));
                 BeginInvokeAction(new Action(LoadChannelAppletStatistics), null, null);
             }
             catch (Exception ex3)
@@ -255,8 +255,8 @@ namespace WCClient.Code.JSObjects
                     return;
                 }
                 builder.mode = CheckIntValue(GetJObjectValue(jobj, LookupString(172914)));
-                builder.parent = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172926))));
-                builder.where = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172942))));
+                builder.parent = CheckStringValue(GetJObjectValue(jobj, LookupString(172926)));
+                builder.where = CheckStringValue(GetJObjectValue(jobj, LookupString(172942)));
                 BeginInvokeAction(new Action(builder.BuildStatisticsReport), null, null);
             }
             catch (Exception ex3)
@@ -281,8 +281,8 @@ namespace WCClient.Code.JSObjects
                     return;
                 }
                 builder.mode = CheckIntValue(GetJObjectValue(jobj, LookupString(172914)));
-                builder.parent = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172926))));
-                builder.where = (string)(CheckStringValue(GetJObjectValue(jobj, LookupString(172942))));
+                builder.parent = CheckStringValue(GetJObjectValue(jobj, LookupString(172926)));
+                builder.where = CheckStringValue(GetJObjectValue(jobj, LookupString(172942)));
                 BeginInvokeAction(new Action(builder.BuildVisitStatistics), null, null);
             }
             catch (Exception ex3)

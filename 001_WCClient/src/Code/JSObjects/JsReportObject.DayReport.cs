@@ -79,7 +79,7 @@ namespace WCClient.Code.JSObjects
                 // runs later on the UI thread, outside this try block.
                 if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
                 this.ReportDateValidator.BeginInvoke(new Action(() => 
-                    this.ReportDateValidator.Chromium.Browser.GetFrame("frameReport").ExecuteJavaScript("Lf_setChart(" + JsonConvert.ToString((string)JsonConvert.SerializeObject(report, Formatting.None), '\'') + ");")));
+                    this.ReportDateValidator.Chromium.Browser.GetFrame("frameReport").ExecuteJavaScript("Lf_setChart(" + JsonConvert.ToString(JsonConvert.SerializeObject(report, Formatting.None), '\'') + ");")));
             }
             catch (Exception ex)
             {
@@ -118,12 +118,12 @@ namespace WCClient.Code.JSObjects
                     // dictionary's enumeration order.
                     foreach (KeyValuePair<string, StatisticsQualityItem> kv in day)
                     {
-                        times.Add((string)kv.Key);
+                        times.Add(kv.Key);
                         // The page reads bestcount under the key "total".
-                        total.Add((int)kv.Value.bestcount);
-                        good.Add((int)kv.Value.goodcount);
-                        general.Add((int)kv.Value.generalcount);
-                        invalid.Add((int)kv.Value.invalidcount);
+                        total.Add(kv.Value.bestcount);
+                        good.Add(kv.Value.goodcount);
+                        general.Add(kv.Value.generalcount);
+                        invalid.Add(kv.Value.invalidcount);
                     }
                     report.Add("times", times);
                     report.Add("total", total);
@@ -136,7 +136,7 @@ namespace WCClient.Code.JSObjects
                 // function that receives the JSON string.
                 if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
                 this.ReportDateValidator.BeginInvoke(new Action(() =>
-                    this.ReportDateValidator.Chromium.Browser.GetFrame("frameReport").ExecuteJavaScript(parent + "(" + JsonConvert.ToString((string)JsonConvert.SerializeObject(report, Formatting.None), '\'') + ");")));
+                    this.ReportDateValidator.Chromium.Browser.GetFrame("frameReport").ExecuteJavaScript(parent + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(report, Formatting.None), '\'') + ");")));
 
             }
             catch (Exception ex)

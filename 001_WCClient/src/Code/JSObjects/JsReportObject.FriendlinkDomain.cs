@@ -53,8 +53,8 @@ namespace WCClient.Code.JSObjects
             statisticsTotalItem.validrate = ((double)statisticsTotalItem.validchat / (double)statisticsTotalItem.visitcount * 100.0).ToString(StringTable.ResourceLookup.GetString(175524)) + StringTable.ResourceLookup.GetString(85878);
           if (statisticsTotalItem.scorecount > 0 && statisticsTotalItem.chatcount > 0)
             statisticsTotalItem.scorerate = ((double)(statisticsTotalItem.scoregood + statisticsTotalItem.scoregeneral + statisticsTotalItem.scorebad) / (double)statisticsTotalItem.chatcount * 100.0).ToString(StringTable.ResourceLookup.GetString(175524)) + StringTable.ResourceLookup.GetString(85878);
-          report.Add(StringTable.ResourceLookup.GetString(175538), friendLinkDomainStatisticsList == null ? (JToken) null : JToken.FromObject((object) friendLinkDomainStatisticsList));
-          report.Add(StringTable.ResourceLookup.GetString(175550), JToken.FromObject((object) statisticsTotalItem));
+          report.Add(StringTable.ResourceLookup.GetString(175538), friendLinkDomainStatisticsList == null ? (JToken) null : JToken.FromObject(friendLinkDomainStatisticsList));
+          report.Add(StringTable.ResourceLookup.GetString(175550), JToken.FromObject(statisticsTotalItem));
           if (!this.ReportDateValidator.IsHandleCreated || this.ReportDateValidator.IsDisposed)
             return;
           this.ReportDateValidator.BeginInvoke((Action) (() => this.ReportDateValidator.Chromium.Browser.GetFrame(StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(StringTable.ResourceLookup.GetString(450048) + JsonConvert.SerializeObject((object) report, Formatting.None) + StringTable.ResourceLookup.GetString(500))));

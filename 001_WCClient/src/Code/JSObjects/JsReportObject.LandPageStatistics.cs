@@ -56,11 +56,11 @@ namespace WCClient.Code.JSObjects
 
                 // Rates are set only when there are visits. Otherwise they keep the default from
                 // StatisticsTotalItem. Example: 12 chats over 400 visits gives "3.00%".
-                if (totalitem.visitcount > 0) totalitem.chatrate = ((double)CheckData.Check_Double(totalitem.chatcount) / (CheckData.Check_Double(totalitem.visitcount)) * 100).ToString("0.00") + "%";
-                if (totalitem.visitcount > 0) totalitem.validrate = ((double)CheckData.Check_Double(totalitem.validchat) / (CheckData.Check_Double(totalitem.visitcount)) * 100).ToString("0.00") + "%";
+                if (totalitem.visitcount > 0) totalitem.chatrate = (CheckData.Check_Double(totalitem.chatcount) / (CheckData.Check_Double(totalitem.visitcount)) * 100).ToString("0.00") + "%";
+                if (totalitem.visitcount > 0) totalitem.validrate = (CheckData.Check_Double(totalitem.validchat) / (CheckData.Check_Double(totalitem.visitcount)) * 100).ToString("0.00") + "%";
                 // The rating rate adds the good, general and bad ratings and divides by chats.
                 // Example: 5+2+1 ratings over 40 chats gives "20.00%".
-                if (totalitem.scorecount > 0 && totalitem.chatcount > 0) totalitem.scorerate = ((double)CheckData.Check_Double(totalitem.scoregood + totalitem.scoregeneral + totalitem.scorebad) / CheckData.Check_Double(totalitem.chatcount) * 100).ToString("0.00") + "%";
+                if (totalitem.scorecount > 0 && totalitem.chatcount > 0) totalitem.scorerate = (CheckData.Check_Double(totalitem.scoregood + totalitem.scoregeneral + totalitem.scorebad) / CheckData.Check_Double(totalitem.chatcount) * 100).ToString("0.00") + "%";
 
                 // A null list is sent as null, but the zeroed totals are still sent.
                 report.Add("list", ret == null ? null : JToken.FromObject(ret));

@@ -86,8 +86,8 @@ namespace WCClient.Code.JSObjects
                     // division by zero. For example, 3 chats over 40 visits gives "7.50%".
                     totalItem.chatrate = ((CheckData.Check_Double(totalItem.chatcount) / CheckData.Check_Double(totalItem.visitcount)) * 100).ToString("0.00") + "%";
                 }
-                report.Add("ChartDataTable", chatItems == null ? null : (JToken)Newtonsoft.Json.Linq.JToken.FromObject(chatItems));
-                report.Add("Total", (JToken)Newtonsoft.Json.Linq.JToken.FromObject(totalItem));
+                report.Add("ChartDataTable", chatItems == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(chatItems));
+                report.Add("Total", Newtonsoft.Json.Linq.JToken.FromObject(totalItem));
 
                 // BeginInvoke needs a live window handle. If the form is not ready or is closed,
                 // the chart update is dropped without notice.
@@ -127,7 +127,7 @@ namespace WCClient.Code.JSObjects
 
 
                     // A null list is sent to the page as JSON null.
-                    report.Add("ChartDataTable", detailItems == null ? null : (JToken)Newtonsoft.Json.Linq.JToken.FromObject(detailItems));
+                    report.Add("ChartDataTable", detailItems == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(detailItems));
 
 
                     if (!this.ReportDateValidator.IsHandleCreated || this.ReportDateValidator.IsDisposed) return;
