@@ -72,8 +72,7 @@ namespace WCClient.Code.JSObjects
                 // VerifyDateTime writes into the shared startDate and endDate fields by reference;
                 // on failure the handler returns before queuing anything, but the fields may
                 // already have been updated.
-                bool is_error2 = !ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate);
-                if (is_error2)
+                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -105,8 +104,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                bool is_error2 = !ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate);
-                if (is_error2)
+                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -133,8 +131,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                bool is_error2 = !ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate);
-                if (is_error2)
+                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -163,8 +160,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                bool is_error2 = !ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate);
-                if (is_error2)
+                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -192,8 +188,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                bool is_error2 = !ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate);
-                if (is_error2)
+                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -221,8 +216,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                bool is_error2 = !ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate);
-                if (is_error2)
+                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -304,8 +298,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                bool is_error2 = !ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate);
-                if (is_error2)
+                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
