@@ -103,7 +103,7 @@ namespace WCClient.Code
 
 		private static string GetResourceString(int id)
 		{
-			return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+			return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
 		}
 
 		/// <summary>
@@ -506,7 +506,7 @@ namespace WCClient.Code
 							{
 								// The progress total is the history file count plus the three log
 								// steps. For example, ServerMaxFileNumber 5 gives a total of 8.
-								backgroundWorker.ReportProgress(0, string.Format((string)SessionServices.SessionProvider.dyxi9gJwS6(), DataMonthStr, (ServerMaxFileNumber + 3).ToString(), CurrentFileNumber.ToString()));
+								backgroundWorker.ReportProgress(0, string.Format(SessionServices.SessionProvider.dyxi9gJwS6(), DataMonthStr, (ServerMaxFileNumber + 3).ToString(), CurrentFileNumber.ToString()));
 								// A new file number invalidates the old read line, so resuming
 								// starts at the top of that file.
 								if (markItem.historynumber != CurrentFileNumber)
@@ -541,7 +541,7 @@ namespace WCClient.Code
 							else if (string.Compare(step, GetResourceString(71326)) == 0)
 							{
 								CurrentFileNumber++;
-								backgroundWorker.ReportProgress(0, string.Format((string)SessionServices.SessionProvider.dyxi9gJwS6(), DataMonthStr, (ServerMaxFileNumber + 3).ToString(), CurrentFileNumber.ToString()));
+								backgroundWorker.ReportProgress(0, string.Format(SessionServices.SessionProvider.dyxi9gJwS6(), DataMonthStr, (ServerMaxFileNumber + 3).ToString(), CurrentFileNumber.ToString()));
 								markItem.editlogticks = ticks;
 								saved = historyData.SaveEditLogData(data, markItem);
 								data.Close();
@@ -550,7 +550,7 @@ namespace WCClient.Code
 							else if (string.Compare(step, GetResourceString(71344)) == 0)
 							{
 								CurrentFileNumber++;
-								backgroundWorker.ReportProgress(0, string.Format((string)SessionServices.SessionProvider.dyxi9gJwS6(), DataMonthStr, (ServerMaxFileNumber + 3).ToString(), CurrentFileNumber.ToString()));
+								backgroundWorker.ReportProgress(0, string.Format(SessionServices.SessionProvider.dyxi9gJwS6(), DataMonthStr, (ServerMaxFileNumber + 3).ToString(), CurrentFileNumber.ToString()));
 								markItem.operatorlogticks = ticks;
 								saved = historyData.SaveOperatorLogData(data, markItem);
 								data.Close();
@@ -559,7 +559,7 @@ namespace WCClient.Code
 							else if (string.Compare(step, GetResourceString(71370)) == 0)
 							{
 								CurrentFileNumber++;
-								backgroundWorker.ReportProgress(0, string.Format((string)SessionServices.SessionProvider.dyxi9gJwS6(), DataMonthStr, (ServerMaxFileNumber + 3).ToString(), CurrentFileNumber.ToString()));
+								backgroundWorker.ReportProgress(0, string.Format(SessionServices.SessionProvider.dyxi9gJwS6(), DataMonthStr, (ServerMaxFileNumber + 3).ToString(), CurrentFileNumber.ToString()));
 								markItem.replylogticks = ticks;
 								// The reply log is the last step, so its save result is not
 								// checked.
