@@ -72,7 +72,7 @@ namespace WCClient.Code.JSObjects
                 // VerifyDateTime writes into the shared startDate and endDate fields by reference;
                 // on failure the handler returns before queuing anything, but the fields may
                 // already have been updated.
-                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
+                if (!reportForm.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -104,7 +104,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
+                if (!reportForm.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -131,7 +131,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
+                if (!reportForm.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -160,7 +160,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
+                if (!reportForm.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -188,7 +188,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
+                if (!reportForm.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -216,7 +216,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
+                if (!reportForm.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }
@@ -298,7 +298,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                if (!ReportDateValidator.VerifyDateTime(jobj, ref startDate, ref endDate))
+                if (!reportForm.VerifyDateTime(jobj, ref startDate, ref endDate))
                 {
                     return;
                 }

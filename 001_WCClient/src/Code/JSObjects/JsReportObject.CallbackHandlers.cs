@@ -34,7 +34,7 @@ namespace WCClient.Code.JSObjects
                     // startDate and endDate are passed by ref before any other field is read. A
                     // rejected range returns early, so ResultCode and reportName keep their
                     // earlier values.
-                    if (!ReportDateValidator.VerifyDateTime(Params, ref startDate, ref endDate))
+                    if (!reportForm.VerifyDateTime(Params, ref startDate, ref endDate))
                         return;
 
                     // A missing key or a value that cannot convert to int throws here. By then the
@@ -78,7 +78,7 @@ namespace WCClient.Code.JSObjects
                     if (Params == null)
                         return;
 
-                    if (!ReportDateValidator.VerifyDateTime(Params, ref startDate, ref endDate))
+                    if (!reportForm.VerifyDateTime(Params, ref startDate, ref endDate))
                         return;
 
                     ResultCode = (int)(Params[LookupString(14878)]);
@@ -114,7 +114,7 @@ namespace WCClient.Code.JSObjects
                     if (Params == null)
                         return;
 
-                    if (!ReportDateValidator.VerifyDateTime(Params, ref startDate, ref endDate))
+                    if (!reportForm.VerifyDateTime(Params, ref startDate, ref endDate))
                         return;
 
                     ResultCode = (int)(Params[LookupString(14878)]);
@@ -150,7 +150,7 @@ namespace WCClient.Code.JSObjects
                     if (Params == null)
                         return;
 
-                    if (!ReportDateValidator.VerifyDateTime(Params, ref startDate, ref endDate))
+                    if (!reportForm.VerifyDateTime(Params, ref startDate, ref endDate))
                         return;
 
                     // BuildStatisticsReport takes no arguments, so it must read ResultCode,
@@ -186,7 +186,7 @@ namespace WCClient.Code.JSObjects
                     if (Params == null)
                         return;
 
-                    if (!ReportDateValidator.VerifyDateTime(Params, ref startDate, ref endDate))
+                    if (!reportForm.VerifyDateTime(Params, ref startDate, ref endDate))
                         return;
 
                     ResultCode = (int)(Params[LookupString(14878)]);
@@ -223,7 +223,7 @@ namespace WCClient.Code.JSObjects
                     if (Params == null)
                         return;
 
-                    if (!ReportDateValidator.VerifyDateTime(Params, ref startDate, ref endDate))
+                    if (!reportForm.VerifyDateTime(Params, ref startDate, ref endDate))
                         return;
 
                     ResultCode = (int)(Params[LookupString(14878)]);
@@ -258,7 +258,7 @@ namespace WCClient.Code.JSObjects
                     if (Params == null)
                         return;
 
-                    if (!ReportDateValidator.VerifyDateTime(Params, ref startDate, ref endDate))
+                    if (!reportForm.VerifyDateTime(Params, ref startDate, ref endDate))
                         return;
 
                     ResultCode = (int)(Params[LookupString(14878)]);
@@ -293,7 +293,7 @@ namespace WCClient.Code.JSObjects
                     if (Params == null)
                         return;
 
-                    if (!ReportDateValidator.VerifyDateTime(Params, ref startDate, ref endDate))
+                    if (!reportForm.VerifyDateTime(Params, ref startDate, ref endDate))
                         return;
 
                     ResultCode = (int)(Params[LookupString(14878)]);

@@ -77,9 +77,9 @@ namespace WCClient.Code.JSObjects
                 // BeginInvoke needs a created window handle. The report goes to Lf_setChart as a
                 // single-quoted JavaScript string holding the JSON, not as an object. The delegate
                 // runs later on the UI thread, outside this try block.
-                if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
-                this.ReportDateValidator.BeginInvoke(new Action(() => 
-                    this.ReportDateValidator.Chromium.Browser.GetFrame("frameReport").ExecuteJavaScript("Lf_setChart(" + JsonConvert.ToString(JsonConvert.SerializeObject(report, Formatting.None), '\'') + ");")));
+                if (this.reportForm.IsHandleCreated && !this.reportForm.IsDisposed)
+                this.reportForm.BeginInvoke(new Action(() => 
+                    this.reportForm.Chromium.Browser.GetFrame("frameReport").ExecuteJavaScript("Lf_setChart(" + JsonConvert.ToString(JsonConvert.SerializeObject(report, Formatting.None), '\'') + ");")));
             }
             catch (Exception ex)
             {
@@ -134,9 +134,9 @@ namespace WCClient.Code.JSObjects
                 }
                 // If there is no result, an empty object is still sent. parent names the page
                 // function that receives the JSON string.
-                if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
-                this.ReportDateValidator.BeginInvoke(new Action(() =>
-                    this.ReportDateValidator.Chromium.Browser.GetFrame("frameReport").ExecuteJavaScript(parent + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(report, Formatting.None), '\'') + ");")));
+                if (this.reportForm.IsHandleCreated && !this.reportForm.IsDisposed)
+                this.reportForm.BeginInvoke(new Action(() =>
+                    this.reportForm.Chromium.Browser.GetFrame("frameReport").ExecuteJavaScript(parent + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(report, Formatting.None), '\'') + ");")));
 
             }
             catch (Exception ex)

@@ -53,11 +53,11 @@ namespace WCClient.Code.JSObjects
 
                 report.Add("total", JToken.FromObject(total));
 
-                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
+                if (reportForm.IsHandleCreated && !reportForm.IsDisposed)
                 {
-                    ReportDateValidator.BeginInvoke(new Action(() =>
+                    reportForm.BeginInvoke(new Action(() =>
                     {
-                        ReportDateValidator.Chromium.Browser.GetFrame("").ExecuteJavaScript("setReportData(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
+                        reportForm.Chromium.Browser.GetFrame("").ExecuteJavaScript("setReportData(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
                     }));
                 }
                 
@@ -104,11 +104,11 @@ namespace WCClient.Code.JSObjects
 
                 report.Add("total", JToken.FromObject(total));
 
-                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
+                if (reportForm.IsHandleCreated && !reportForm.IsDisposed)
                 {
-                    ReportDateValidator.BeginInvoke(new Action(() =>
+                    reportForm.BeginInvoke(new Action(() =>
                     {
-                        ReportDateValidator.Chromium.Browser.GetFrame("").ExecuteJavaScript("setReportData(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
+                        reportForm.Chromium.Browser.GetFrame("").ExecuteJavaScript("setReportData(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
                     }));
                 }
                     

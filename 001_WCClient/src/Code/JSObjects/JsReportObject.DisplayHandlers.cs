@@ -26,7 +26,7 @@ namespace WCClient.Code.JSObjects
                         JObject hubParams = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
 
                         if (hubParams == null) return;
-                        if (!ReportDateValidator.VerifyDateTime(hubParams, ref startDate, ref endDate))
+                        if (!reportForm.VerifyDateTime(hubParams, ref startDate, ref endDate))
                         {
                             return;
                         }
@@ -56,7 +56,7 @@ namespace WCClient.Code.JSObjects
                         context.Host = this;
                         JObject hubParams = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                         if (hubParams == null) return;
-                        if (!ReportDateValidator.VerifyDateTime(hubParams, ref startDate, ref endDate))
+                        if (!reportForm.VerifyDateTime(hubParams, ref startDate, ref endDate))
                         {
                             return;
                         }
@@ -86,7 +86,7 @@ namespace WCClient.Code.JSObjects
                         context.Host = this;
                         JObject hubParams = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                         if (hubParams == null) return;
-                        if (!ReportDateValidator.VerifyDateTime(hubParams, ref startDate, ref endDate))
+                        if (!reportForm.VerifyDateTime(hubParams, ref startDate, ref endDate))
                         {
                             return;
                         }
@@ -115,7 +115,7 @@ namespace WCClient.Code.JSObjects
                         JObject hubParams = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
 
                         if (hubParams == null) return;
-                        if (!ReportDateValidator.VerifyDateTime(hubParams, ref startDate, ref endDate))
+                        if (!reportForm.VerifyDateTime(hubParams, ref startDate, ref endDate))
                         {
                             return;
                         }
@@ -144,7 +144,7 @@ namespace WCClient.Code.JSObjects
                         JObject hubParams = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
 
                         if (hubParams == null) return;
-                        if (!ReportDateValidator.VerifyDateTime(hubParams, ref startDate, ref endDate))
+                        if (!reportForm.VerifyDateTime(hubParams, ref startDate, ref endDate))
                         {
                             return;
                         }
@@ -172,7 +172,7 @@ namespace WCClient.Code.JSObjects
                         context.Owner = this;
                         JObject hubParams = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                         if (hubParams == null) return;
-                        if (!ReportDateValidator.VerifyDateTime(hubParams, ref startDate, ref endDate))
+                        if (!reportForm.VerifyDateTime(hubParams, ref startDate, ref endDate))
                         {
                             return;
                         }
@@ -203,7 +203,7 @@ namespace WCClient.Code.JSObjects
                         if(hubParams == null) return;
                         context.mode = (int)hubParams["mode"];
                         context.where = (string)hubParams["where"];
-                        if (!ReportDateValidator.VerifyDateTime(hubParams, ref startDate, ref endDate))
+                        if (!reportForm.VerifyDateTime(hubParams, ref startDate, ref endDate))
                         {
                             return;
                         }
@@ -228,7 +228,7 @@ namespace WCClient.Code.JSObjects
                     {
                         JObject hubParams = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                         if(hubParams == null) return;
-                        if (!ReportDateValidator.VerifyDateTime(hubParams, ref startDate, ref endDate))
+                        if (!reportForm.VerifyDateTime(hubParams, ref startDate, ref endDate))
                         {
                             return;
                         }

@@ -93,12 +93,12 @@ namespace WCClient.Code.JSObjects
                 dataobj.Add("chatcount", chatsum);
                 // Once the form is closed or has no handle yet, BeginInvoke cannot be used, so the
                 // report is dropped.
-                if (!ReportDateValidator.IsHandleCreated || ReportDateValidator.IsDisposed) return;
+                if (!reportForm.IsHandleCreated || reportForm.IsDisposed) return;
                 // The browser call is queued to the form's UI thread and runs after this method
                 // returns.
-                ReportDateValidator.BeginInvoke((Action)(() =>
+                reportForm.BeginInvoke((Action)(() =>
                 {
-                    ReportDateValidator.Chromium.Browser.GetFrame("").ExecuteJavaScript("showEvaluateReport(" + JsonConvert.SerializeObject(dataobj, Newtonsoft.Json.Formatting.None) + ")");
+                    reportForm.Chromium.Browser.GetFrame("").ExecuteJavaScript("showEvaluateReport(" + JsonConvert.SerializeObject(dataobj, Newtonsoft.Json.Formatting.None) + ")");
                 }));
             }
             catch (Exception ex)

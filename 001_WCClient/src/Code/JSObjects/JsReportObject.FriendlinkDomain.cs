@@ -55,9 +55,9 @@ namespace WCClient.Code.JSObjects
             statisticsTotalItem.scorerate = ((double)(statisticsTotalItem.scoregood + statisticsTotalItem.scoregeneral + statisticsTotalItem.scorebad) / (double)statisticsTotalItem.chatcount * 100.0).ToString(StringTable.ResourceLookup.GetString(175524)) + StringTable.ResourceLookup.GetString(85878);
           report.Add(StringTable.ResourceLookup.GetString(175538), friendLinkDomainStatisticsList == null ? (JToken) null : JToken.FromObject(friendLinkDomainStatisticsList));
           report.Add(StringTable.ResourceLookup.GetString(175550), JToken.FromObject(statisticsTotalItem));
-          if (!this.ReportDateValidator.IsHandleCreated || this.ReportDateValidator.IsDisposed)
+          if (!this.reportForm.IsHandleCreated || this.reportForm.IsDisposed)
             return;
-          this.ReportDateValidator.BeginInvoke((Action) (() => this.ReportDateValidator.Chromium.Browser.GetFrame(StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(StringTable.ResourceLookup.GetString(450048) + JsonConvert.SerializeObject((object) report, Formatting.None) + StringTable.ResourceLookup.GetString(500))));
+          this.reportForm.BeginInvoke((Action) (() => this.reportForm.Chromium.Browser.GetFrame(StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(StringTable.ResourceLookup.GetString(450048) + JsonConvert.SerializeObject((object) report, Formatting.None) + StringTable.ResourceLookup.GetString(500))));
         }
         catch (Exception ex)
         {

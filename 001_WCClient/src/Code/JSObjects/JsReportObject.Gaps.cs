@@ -14,8 +14,8 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public partial class JsReportObject
     {
-        // the report window (set by the constructor; StatisticsReports and PageAppletOverviewStatistics call it ReportDateValidator, so do the others now)
-        private frmReport ReportDateValidator;
+        // the report window (set by the constructor)
+        private frmReport reportForm;
 
         private static string LookupString(int id) { return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id); }
         private static string mUc1gxWAOMJIsgCjEZE(int id) { return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id); }
@@ -30,7 +30,7 @@ namespace WCClient.Code.JSObjects
         private void EventCallback(string name, string where) { LogHelper.Log("JsReportObject event " + name + " where=" + where + ": no copy names its report"); }
 
         // PageAppletOverviewStatistics: calls a page function with the given arguments as JSON
-        private void ExecuteScriptAsync(string function, params object[] args) { ReportDateValidator.ExecuteScriptAsync(function, args); }
+        private void ExecuteScriptAsync(string function, params object[] args) { reportForm.ExecuteScriptAsync(function, args); }
 
         private static class PublicClass
         {

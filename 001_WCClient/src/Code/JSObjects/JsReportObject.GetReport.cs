@@ -69,11 +69,11 @@ namespace WCClient.Code.JSObjects
                     // with zero counts if there are no rows.
                     report.Add("search", statisticsItems == null ? null : JToken.FromObject(statisticsItems));
                     report.Add("total", JToken.FromObject(statisticsTotalItem));
-                    if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
+                    if (this.reportForm.IsHandleCreated && !this.reportForm.IsDisposed)
                     {
                         // The frame is reached only from the control's UI thread.
-                        this.ReportDateValidator.BeginInvoke(new Action(() => {
-                            this.ReportDateValidator.Chromium.Browser.GetFrame("reporttong").ExecuteJavaScript("window.RefreshView(" + JsonConvert.SerializeObject(report, Newtonsoft.Json.Formatting.None) + ");");
+                        this.reportForm.BeginInvoke(new Action(() => {
+                            this.reportForm.Chromium.Browser.GetFrame("reporttong").ExecuteJavaScript("window.RefreshView(" + JsonConvert.SerializeObject(report, Newtonsoft.Json.Formatting.None) + ");");
                         }));
                     }
 

@@ -62,11 +62,11 @@ namespace WCClient.Code.JSObjects
                 report.Add("total", JToken.FromObject(totalItem));//总和
                 // BeginInvoke throws without a window handle, so results are dropped if the form
                 // is not yet created or already disposed.
-                if (!this.ReportDateValidator.IsHandleCreated || this.ReportDateValidator.IsDisposed)
+                if (!this.reportForm.IsHandleCreated || this.reportForm.IsDisposed)
                     return;
                 // BeginInvoke runs the script on the form's UI thread, and the report JSON is
                 // passed inline as the showReport argument.
-                this.ReportDateValidator.BeginInvoke(new Action(() => { this.ReportDateValidator.Chromium.Browser.GetFrame("MainFrame").ExecuteJavaScript("showReport(" + JsonConvert.SerializeObject(report, Formatting.None) + ");"); }));
+                this.reportForm.BeginInvoke(new Action(() => { this.reportForm.Chromium.Browser.GetFrame("MainFrame").ExecuteJavaScript("showReport(" + JsonConvert.SerializeObject(report, Formatting.None) + ");"); }));
             }
             catch (Exception ex)
             {

@@ -47,10 +47,10 @@ namespace WCClient.Code.JSObjects
                 report.Add("list", list==null?null:JToken.FromObject(list));
                 report.Add("total", JToken.FromObject(total));
                 
-                if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
+                if (this.reportForm.IsHandleCreated && !this.reportForm.IsDisposed)
                 {
-                    this.ReportDateValidator.BeginInvoke(new Action(()=>{
-                        this.ReportDateValidator.Chromium.Browser.GetFrame("tool").ExecuteJavaScript("if(window.OnGetStatisticsComplete){" + JsonConvert.SerializeObject(report, Formatting.None) + "}");
+                    this.reportForm.BeginInvoke(new Action(()=>{
+                        this.reportForm.Chromium.Browser.GetFrame("tool").ExecuteJavaScript("if(window.OnGetStatisticsComplete){" + JsonConvert.SerializeObject(report, Formatting.None) + "}");
                     }));
                 }
             }

@@ -80,11 +80,11 @@ namespace WCClient.Code.JSObjects
                 report.Add("today", JToken.FromObject(total));
                 // BeginInvoke needs a live window handle, so the report is dropped if the form has
                 // no handle yet or is disposed.
-                if (ReportDateValidator.IsHandleCreated && (ReportDateValidator.IsDisposed == false))
+                if (reportForm.IsHandleCreated && (reportForm.IsDisposed == false))
                 {
-                    ReportDateValidator.BeginInvoke(new Action(delegate
+                    reportForm.BeginInvoke(new Action(delegate
                     {
-                        ReportDateValidator.Chromium.Browser.GetFrame("CN").ExecuteJavaScript(("CreatePageHtml(" + JsonConvert.SerializeObject(report, Formatting.None)) + ")");
+                        reportForm.Chromium.Browser.GetFrame("CN").ExecuteJavaScript(("CreatePageHtml(" + JsonConvert.SerializeObject(report, Formatting.None)) + ")");
                     }));
                 }
             }

@@ -66,13 +66,13 @@ namespace WCClient.Code.JSObjects
 
                 // If the form has no handle yet or has been disposed, the report is dropped
                 // without being sent.
-                if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
+                if (this.reportForm.IsHandleCreated && !this.reportForm.IsDisposed)
                 {
                     // Work on the browser frame is passed to the form's UI thread.
-                    this.ReportDateValidator.BeginInvoke(new Action(
+                    this.reportForm.BeginInvoke(new Action(
                         () =>
                         {
-                            var frame = this.ReportDateValidator.Chromium.Browser.GetFrame("reportFrame");
+                            var frame = this.reportForm.Chromium.Browser.GetFrame("reportFrame");
 
                             frame.ExecuteJavaScript("__initData(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
                         }));

@@ -67,10 +67,10 @@ namespace WCClient.Code.JSObjects
                 report.Add("total", JToken.FromObject(totalitem));
 
                 // Skips the post if the browser control has no handle or is disposed.
-                if (!ReportDateValidator.IsHandleCreated || ReportDateValidator.IsDisposed) return;
+                if (!reportForm.IsHandleCreated || reportForm.IsDisposed) return;
 
-                ReportDateValidator.BeginInvoke(new Action(() => {
-                    ReportDateValidator.Chromium.Browser.GetFrame("report").ExecuteJavaScript("jsObj.loadPageReport(" + JsonConvert.SerializeObject(report) + ")");
+                reportForm.BeginInvoke(new Action(() => {
+                    reportForm.Chromium.Browser.GetFrame("report").ExecuteJavaScript("jsObj.loadPageReport(" + JsonConvert.SerializeObject(report) + ")");
                 }));
             }
             catch (Exception e)

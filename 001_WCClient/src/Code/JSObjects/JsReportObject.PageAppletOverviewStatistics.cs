@@ -49,11 +49,11 @@ namespace WCClient.Code.JSObjects
 				report.Add("total", JToken.FromObject(total));
 				// BeginInvoke needs a created, undisposed handle. Without one, the function is
 				// never registered and the data is dropped without a log entry.
-				if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
+				if (reportForm.IsHandleCreated && !reportForm.IsDisposed)
                 {
-                    // The callback is registered on the UI thread that owns ReportDateValidator,
+                    // The callback is registered on the UI thread that owns reportForm,
                     // and BeginInvoke returns before it runs.
-                    ReportDateValidator.BeginInvoke(new System.Action(
+                    reportForm.BeginInvoke(new System.Action(
                     delegate ()
                     {
                         // The handler captures this call's report, so the table shows it only
@@ -112,9 +112,9 @@ namespace WCClient.Code.JSObjects
 				}
 				report.Add("list", list == null? null : JToken.FromObject(list));
 				report.Add("total", JToken.FromObject(total));
-				if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
+				if (reportForm.IsHandleCreated && !reportForm.IsDisposed)
                 {
-                    ReportDateValidator.BeginInvoke(new System.Action(
+                    reportForm.BeginInvoke(new System.Action(
                     delegate ()
                     {
                         JSFunction reportTable = base.AddFunction("reportTable");
@@ -150,9 +150,9 @@ namespace WCClient.Code.JSObjects
             try
             {
                 JObject reportOverview = JObject.FromObject(new HistoryData().GetOverviewStatistic(this.startDate, this.endDate));
-                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
+                if (reportForm.IsHandleCreated && !reportForm.IsDisposed)
                 {
-                    ReportDateValidator.BeginInvoke(new System.Action(
+                    reportForm.BeginInvoke(new System.Action(
                     delegate ()
                     {
                         JSFunction reportOverviewTable = base.AddFunction("reportOverviewTable");

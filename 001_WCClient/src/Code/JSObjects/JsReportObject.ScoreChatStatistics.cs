@@ -51,13 +51,13 @@ namespace WCClient.Code.JSObjects
                 }
                 // BeginInvoke needs a window handle. Until one exists, the result is dropped and
                 // no script is called.
-                if (ReportDateValidator.IsHandleCreated)
+                if (reportForm.IsHandleCreated)
                 {
                     // The script runs later on the UI thread, so errors thrown there are not
                     // caught by this try block.
-                    if (!ReportDateValidator.IsDisposed) ReportDateValidator.BeginInvoke(new Action(delegate
+                    if (!reportForm.IsDisposed) reportForm.BeginInvoke(new Action(delegate
                     {
-                        ((Chromium.CfxBrowser)ReportDateValidator.Chromium.Browser).GetFrame(global::StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(parent + global::StringTable.ResourceLookup.GetString(448454) + JsonConvert.SerializeObject(report, Newtonsoft.Json.Formatting.None) + global::StringTable.ResourceLookup.GetString(500));
+                        ((Chromium.CfxBrowser)reportForm.Chromium.Browser).GetFrame(global::StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(parent + global::StringTable.ResourceLookup.GetString(448454) + JsonConvert.SerializeObject(report, Newtonsoft.Json.Formatting.None) + global::StringTable.ResourceLookup.GetString(500));
                     }));
                 }
             }
@@ -101,11 +101,11 @@ namespace WCClient.Code.JSObjects
                     report.Add("chatrate", af);
                     report.Add("validrate", aa);
                 }
-                if (ReportDateValidator.IsHandleCreated)
+                if (reportForm.IsHandleCreated)
                 {
-                    if (!ReportDateValidator.IsDisposed) ReportDateValidator.BeginInvoke(new Action(delegate
+                    if (!reportForm.IsDisposed) reportForm.BeginInvoke(new Action(delegate
                     {
-                        ((Chromium.CfxBrowser)ReportDateValidator.Chromium.Browser).GetFrame(global::StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(parent + global::StringTable.ResourceLookup.GetString(448612) + JsonConvert.SerializeObject(report, Newtonsoft.Json.Formatting.None) + global::StringTable.ResourceLookup.GetString(500));
+                        ((Chromium.CfxBrowser)reportForm.Chromium.Browser).GetFrame(global::StringTable.ResourceLookup.GetString(18260)).ExecuteJavaScript(parent + global::StringTable.ResourceLookup.GetString(448612) + JsonConvert.SerializeObject(report, Newtonsoft.Json.Formatting.None) + global::StringTable.ResourceLookup.GetString(500));
                     }));
                 }
             }

@@ -75,13 +75,13 @@ namespace WCClient.Code.JSObjects
 
                 // Skipping when the handle is missing or disposed drops the update rather than
                 // throwing; BeginInvoke moves the script call onto the UI thread.
-                if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
-                    this.ReportDateValidator.BeginInvoke(new Action(() =>
+                if (this.reportForm.IsHandleCreated && !this.reportForm.IsDisposed)
+                    this.reportForm.BeginInvoke(new Action(() =>
                     {
                         // The report is serialized twice, so the page receives a quoted JSON
                         // string literal that it must parse itself, and the quoting keeps the text
                         // from breaking out of the script call.
-                        this.ReportDateValidator.Chromium.Browser.GetFrame("childControl").ExecuteJavaScript("setReportValue(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(report, Formatting.None)) + ");");
+                        this.reportForm.Chromium.Browser.GetFrame("childControl").ExecuteJavaScript("setReportValue(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(report, Formatting.None)) + ");");
                     }));
             }
             catch (Exception ex)

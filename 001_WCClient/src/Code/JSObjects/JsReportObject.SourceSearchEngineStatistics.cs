@@ -72,15 +72,15 @@ namespace WCClient.Code.JSObjects
 
                 // BeginInvoke needs a live window handle; without one the report is dropped
                 // without logging.
-                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
+                if (reportForm.IsHandleCreated && !reportForm.IsDisposed)
                 {
                     // Quoting the compact JSON as a single-quoted JavaScript string literal
                     // escapes it for the call below, so the page gets a string to parse, not an
                     // object.
                     string reportLiteral = JsonConvert.ToString(JsonConvert.SerializeObject(report, Formatting.None), '\'');
-                    ReportDateValidator.BeginInvoke(new Action(() =>
+                    reportForm.BeginInvoke(new Action(() =>
                         {
-                            ReportDateValidator.Chromium.Browser.GetFrame("setSourceSearchEngineReport").ExecuteJavaScript("setSourceSearchEngineReport(" + reportLiteral + ");");
+                            reportForm.Chromium.Browser.GetFrame("setSourceSearchEngineReport").ExecuteJavaScript("setSourceSearchEngineReport(" + reportLiteral + ");");
                         }));
                 }
 

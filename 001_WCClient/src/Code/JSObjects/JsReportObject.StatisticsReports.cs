@@ -99,19 +99,19 @@ namespace WCClient.Code.JSObjects
                 // Invoke throws when the control has no window handle, so the report is only
                 // pushed once the handle exists and the control is not disposed. Otherwise the
                 // built report is dropped without notice.
-                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
+                if (reportForm.IsHandleCreated && !reportForm.IsDisposed)
                 {
                     // The browser control is driven from the UI thread, so the script calls are
                     // marshalled there. Invoke blocks this thread until the page call has been
                     // queued.
-                    ReportDateValidator.Invoke(new Action(() =>
+                    reportForm.Invoke(new Action(() =>
                     {
                         // The progress panel is shown before the page function gets the data. The
                         // page is expected to hide it when it has finished rendering.
-                        ReportDateValidator.ExecuteScriptAsync("ProgressPanel.show()");
+                        reportForm.ExecuteScriptAsync("ProgressPanel.show()");
                         // The page must define window.showReportStatistics. The function is called
                         // with a null this and the report object as its only argument.
-                        var result = ReportDateValidator.EvaluateScript("window.showReportStatistics").AsFunction();
+                        var result = reportForm.EvaluateScript("window.showReportStatistics").AsFunction();
                         result.InvokeAsync(null, report);
                     }));
                 }
@@ -225,14 +225,14 @@ namespace WCClient.Code.JSObjects
                 report.Add("ReportList", JArray.FromObject(statisticsTotalList));
                 report.Add("ReportTotal", JObject.FromObject(statisticsItemTotal));
 
-                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
+                if (reportForm.IsHandleCreated && !reportForm.IsDisposed)
                 {
-                    ReportDateValidator.Invoke(new Action(() =>
+                    reportForm.Invoke(new Action(() =>
                     {
-                        ReportDateValidator.ExecuteScriptAsync("ProgressPanel.show()");
+                        reportForm.ExecuteScriptAsync("ProgressPanel.show()");
                         // The page must define window.showReportChannelStatistics to receive this
                         // report.
-                        var result = ReportDateValidator.EvaluateScript("window.showReportChannelStatistics").AsFunction();
+                        var result = reportForm.EvaluateScript("window.showReportChannelStatistics").AsFunction();
                         result.InvokeAsync(null, report);
                     }));
                 }
@@ -278,13 +278,13 @@ namespace WCClient.Code.JSObjects
                 report.Add("ReportList", statisticsChannelItemList == null ? null : JArray.FromObject(statisticsChannelItemList));
                 report.Add("ReportTotal", JObject.FromObject(statisticsTotalItem));
 
-                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
+                if (reportForm.IsHandleCreated && !reportForm.IsDisposed)
                 {
-                    ReportDateValidator.Invoke(new Action(() =>
+                    reportForm.Invoke(new Action(() =>
                     {
-                        ReportDateValidator.ExecuteScriptAsync("ProgressPanel.show()");
+                        reportForm.ExecuteScriptAsync("ProgressPanel.show()");
                         // The page must define window.showReportChannelReceiveNano.
-                        var result = ReportDateValidator.EvaluateScript("window.showReportChannelReceiveNano").AsFunction();
+                        var result = reportForm.EvaluateScript("window.showReportChannelReceiveNano").AsFunction();
                         result.InvokeAsync(null, report);
                     }));
                 }
@@ -328,13 +328,13 @@ namespace WCClient.Code.JSObjects
                 report.Add("ReportList", statisticsChannelItemList == null ? null : JArray.FromObject(statisticsChannelItemList));
                 report.Add("ReportTotal", JObject.FromObject(statisticsTotalItem));
 
-                if (ReportDateValidator.IsHandleCreated && !ReportDateValidator.IsDisposed)
+                if (reportForm.IsHandleCreated && !reportForm.IsDisposed)
                 {
-                    ReportDateValidator.Invoke(new Action(() =>
+                    reportForm.Invoke(new Action(() =>
                     {
-                        ReportDateValidator.ExecuteScriptAsync("ProgressPanel.show()");
+                        reportForm.ExecuteScriptAsync("ProgressPanel.show()");
                         // The page must define window.showReportChannelReceiveNanoDomain.
-                        var result = ReportDateValidator.EvaluateScript("window.showReportChannelReceiveNanoDomain").AsFunction();
+                        var result = reportForm.EvaluateScript("window.showReportChannelReceiveNanoDomain").AsFunction();
                         result.InvokeAsync(null, report);
                     }));
                 }

@@ -91,14 +91,14 @@ namespace WCClient.Code.JSObjects
 
                 // BeginInvoke needs a live window handle. If the form is not ready or is closed,
                 // the chart update is dropped without notice.
-                if (!this.ReportDateValidator.IsHandleCreated || this.ReportDateValidator.IsDisposed) return;
+                if (!this.reportForm.IsHandleCreated || this.reportForm.IsDisposed) return;
                 // This runs the browser call on the UI thread. The report has already been built
                 // here, so the delegate only sends it.
-                this.ReportDateValidator.BeginInvoke(new Action(delegate()
+                this.reportForm.BeginInvoke(new Action(delegate()
                 {
                     // The compact JSON text is placed into the script as an object literal
                     // argument of load_chart in the "main" frame.
-                    this.ReportDateValidator.Chromium.Browser.GetFrame("main").ExecuteJavaScript("load_chart(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
+                    this.reportForm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("load_chart(" + JsonConvert.SerializeObject(report, Formatting.None) + ")");
                 }));
             }
             catch (Exception ex)
@@ -130,12 +130,12 @@ namespace WCClient.Code.JSObjects
                     report.Add("ChartDataTable", detailItems == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(detailItems));
 
 
-                    if (!this.ReportDateValidator.IsHandleCreated || this.ReportDateValidator.IsDisposed) return;
-                    this.ReportDateValidator.BeginInvoke(new Action(delegate()
+                    if (!this.reportForm.IsHandleCreated || this.reportForm.IsDisposed) return;
+                    this.reportForm.BeginInvoke(new Action(delegate()
                     {
                         // The detail items are serialized with Consts.DateTimeConverter, so their
                         // date values follow that converter's format.
-                        this.ReportDateValidator.Chromium.Browser.GetFrame("main").ExecuteJavaScript("load_chart(" + JsonConvert.SerializeObject(report, Formatting.None, Consts.DateTimeConverter) + ")");
+                        this.reportForm.Chromium.Browser.GetFrame("main").ExecuteJavaScript("load_chart(" + JsonConvert.SerializeObject(report, Formatting.None, Consts.DateTimeConverter) + ")");
                     }));
 
                 

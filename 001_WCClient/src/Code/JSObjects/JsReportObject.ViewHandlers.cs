@@ -126,7 +126,7 @@ namespace WCClient.Code.JSObjects
 
                 // VerifyDateTime takes the owner's startDate and endDate by ref, so those fields
                 // are what the report work sees as its range.
-                bool validate = ReportDateValidator.VerifyDateTime(JObject, ref startDate, ref endDate);
+                bool validate = reportForm.VerifyDateTime(JObject, ref startDate, ref endDate);
                 if (!validate)
                     return;
 
@@ -154,7 +154,7 @@ namespace WCClient.Code.JSObjects
                 var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (JObject == null) return;
 
-                bool validate = ReportDateValidator.VerifyDateTime(JObject, ref startDate, ref endDate);
+                bool validate = reportForm.VerifyDateTime(JObject, ref startDate, ref endDate);
                 if (!validate)
                     return;
 
@@ -180,7 +180,7 @@ namespace WCClient.Code.JSObjects
                 var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (JObject == null) return;
 
-                bool validate = ReportDateValidator.VerifyDateTime(JObject, ref startDate, ref endDate);
+                bool validate = reportForm.VerifyDateTime(JObject, ref startDate, ref endDate);
                 if (!validate)
                     return;
 
@@ -210,7 +210,7 @@ namespace WCClient.Code.JSObjects
                 var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (JObject == null) return;
 
-                bool validate = ReportDateValidator.VerifyDateTime(JObject, ref startDate, ref endDate);
+                bool validate = reportForm.VerifyDateTime(JObject, ref startDate, ref endDate);
                 if (!validate)
                     return;
 
@@ -236,7 +236,7 @@ namespace WCClient.Code.JSObjects
                 var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                 if (JObject == null) return;
 
-                bool validate = ReportDateValidator.VerifyDateTime(JObject, ref startDate, ref endDate);
+                bool validate = reportForm.VerifyDateTime(JObject, ref startDate, ref endDate);
                 if (!validate)
                     return;
 

@@ -63,15 +63,15 @@ namespace WCClient.Code.JSObjects
 
                     // BeginInvoke needs a created handle. If the control is gone, the result is
                     // dropped without a callback.
-                    if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
+                    if (this.reportForm.IsHandleCreated && !this.reportForm.IsDisposed)
                     {
                         // The browser frame is used only on the control's UI thread. parent and
                         // the JSON are joined into script text, so parent must be valid script
                         // there.
-                        this.ReportDateValidator.BeginInvoke((Action)(() =>
+                        this.reportForm.BeginInvoke((Action)(() =>
                         {
                             //执行其他工作线程数据操作
-                            this.ReportDateValidator.Chromium.Browser.GetFrame(global::StringTable.ResourceLookup.GDW0hjWIw4Y(18260)).ExecuteJavaScript(parent + global::StringTable.ResourceLookup.GDW0hjWIw4Y(448714) + JsonConvert.SerializeObject(report, Formatting.None) + global::StringTable.ResourceLookup.GDW0hjWIw4Y(500));
+                            this.reportForm.Chromium.Browser.GetFrame(global::StringTable.ResourceLookup.GDW0hjWIw4Y(18260)).ExecuteJavaScript(parent + global::StringTable.ResourceLookup.GDW0hjWIw4Y(448714) + JsonConvert.SerializeObject(report, Formatting.None) + global::StringTable.ResourceLookup.GDW0hjWIw4Y(500));
 
                         }));
 
@@ -132,12 +132,12 @@ namespace WCClient.Code.JSObjects
                     }
 
 
-                    if (this.ReportDateValidator.IsHandleCreated && !this.ReportDateValidator.IsDisposed)
+                    if (this.reportForm.IsHandleCreated && !this.reportForm.IsDisposed)
                     {
-                        this.ReportDateValidator.BeginInvoke((Action)(() =>
+                        this.reportForm.BeginInvoke((Action)(() =>
                         {
                             //执行其他工作线程数据操作
-                            this.ReportDateValidator.Chromium.Browser.GetFrame(global::StringTable.ResourceLookup.GDW0hjWIw4Y(18260)).ExecuteJavaScript(parent + global::StringTable.ResourceLookup.GDW0hjWIw4Y(448790) + JsonConvert.SerializeObject(report, Formatting.None) + global::StringTable.ResourceLookup.GDW0hjWIw4Y(500));
+                            this.reportForm.Chromium.Browser.GetFrame(global::StringTable.ResourceLookup.GDW0hjWIw4Y(18260)).ExecuteJavaScript(parent + global::StringTable.ResourceLookup.GDW0hjWIw4Y(448790) + JsonConvert.SerializeObject(report, Formatting.None) + global::StringTable.ResourceLookup.GDW0hjWIw4Y(500));
 
                         }));
                         

@@ -24,7 +24,7 @@ namespace WCClient.Code.JSObjects
             ResultCode = -1;
             reportName = string.Empty;
             history = null;
-            ReportDateValidator = frm;
+            reportForm = frm;
             history = new HistoryData();
             AddFunction(LookupString(170858)).Execute += new CfrV8HandlerExecuteEventHandler(HandleRefreshReport2);
             AddFunction(LookupString(170896)).Execute += new CfrV8HandlerExecuteEventHandler(HandleFilterReport);
