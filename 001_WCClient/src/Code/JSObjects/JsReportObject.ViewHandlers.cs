@@ -24,15 +24,15 @@ namespace WCClient.Code.JSObjects
 
                 // The first argument is expected to hold JSON text. JSON that is just null
                 // deserializes to null, which the next line turns into a quiet return.
-                var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                if (JObject == null) return;
+                var jobj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (jobj == null) return;
 
                 // The explicit casts throw if mode is missing or not numeric. The catch below then
                 // logs the error, and no background work is started. A missing parent or where
                 // becomes null instead.
-                context.mode = (int)JObject["mode"];
-                context.parent = (string)JObject["parent"];
-                context.where = (string)JObject["where"];
+                context.mode = (int)jobj["mode"];
+                context.parent = (string)jobj["parent"];
+                context.where = (string)jobj["where"];
 
                 // BeginInvoke runs Run on a thread-pool thread so the browser callback returns at
                 // once. An exception thrown inside Run is not caught by the try around it.
@@ -51,12 +51,12 @@ namespace WCClient.Code.JSObjects
                 var context = new HideReportContext();
                 context.Owner = this;
 
-                var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                if (JObject == null) return;
+                var jobj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (jobj == null) return;
 
-                context.mode = (int)JObject["mode"];
-                context.parent = (string)JObject["parent"];
-                context.where = (string)JObject["where"];
+                context.mode = (int)jobj["mode"];
+                context.parent = (string)jobj["parent"];
+                context.where = (string)jobj["where"];
 
                 new System.Action(context.Run).BeginInvoke(null, null);
             } catch (System.Exception ex) {
@@ -73,12 +73,12 @@ namespace WCClient.Code.JSObjects
                 var context = new SetReportModeContext();
                 context.Owner = this;
 
-                var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                if (JObject == null) return;
+                var jobj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (jobj == null) return;
 
-                context.mode = (int)JObject["mode"];
-                context.parent = (string)JObject["parent"];
-                context.where = (string)JObject["where"];
+                context.mode = (int)jobj["mode"];
+                context.parent = (string)jobj["parent"];
+                context.where = (string)jobj["where"];
 
                 new System.Action(context.Run).BeginInvoke(null, null);
             } catch (System.Exception ex) {
@@ -95,12 +95,12 @@ namespace WCClient.Code.JSObjects
                 var context = new ReportPositionContext();
                 context.Owner = this;
 
-                var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                if (JObject == null) return;
+                var jobj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (jobj == null) return;
 
-                context.mode = (int)JObject["mode"];
-                context.parent = (string)JObject["parent"];
-                context.where = (string)JObject["where"];
+                context.mode = (int)jobj["mode"];
+                context.parent = (string)jobj["parent"];
+                context.where = (string)jobj["where"];
 
                 new System.Action(context.Run).BeginInvoke(null, null);
             } catch (System.Exception ex) {
@@ -121,20 +121,20 @@ namespace WCClient.Code.JSObjects
                 var context = new ReportDateRangeContext();
                 context.Owner = this;
 
-                var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                if (JObject == null) return;
+                var jobj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (jobj == null) return;
 
                 // VerifyDateTime takes the owner's startDate and endDate by ref, so those fields
                 // are what the report work sees as its range.
-                bool validate = reportForm.VerifyDateTime(JObject, ref startDate, ref endDate);
+                bool validate = reportForm.VerifyDateTime(jobj, ref startDate, ref endDate);
                 if (!validate)
                     return;
 
                 // From here on, mode and parent go onto this object rather than the context, so
                 // every report context owned by it reads the values from the latest call.
-                ResultCode = (int)JObject["mode"];
-                reportName = (string)JObject["parent"];
-                context.where = (string)JObject["where"];
+                ResultCode = (int)jobj["mode"];
+                reportName = (string)jobj["parent"];
+                context.where = (string)jobj["where"];
 
                 new System.Action(context.Run).BeginInvoke(null, null);
             } catch (System.Exception ex) {
@@ -151,16 +151,16 @@ namespace WCClient.Code.JSObjects
                 var context = new ReportUpdateContext();
                 context.Owner = this;
 
-                var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                if (JObject == null) return;
+                var jobj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (jobj == null) return;
 
-                bool validate = reportForm.VerifyDateTime(JObject, ref startDate, ref endDate);
+                bool validate = reportForm.VerifyDateTime(jobj, ref startDate, ref endDate);
                 if (!validate)
                     return;
 
-                ResultCode = (int)JObject["mode"];
-                reportName = (string)JObject["parent"];
-                context.where = (string)JObject["where"];
+                ResultCode = (int)jobj["mode"];
+                reportName = (string)jobj["parent"];
+                context.where = (string)jobj["where"];
 
                 new System.Action(context.Run).BeginInvoke(null, null);
             } catch (System.Exception ex) {
@@ -177,16 +177,16 @@ namespace WCClient.Code.JSObjects
                 var context = new ReportExportContext();
                 context.Owner = this;
 
-                var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                if (JObject == null) return;
+                var jobj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (jobj == null) return;
 
-                bool validate = reportForm.VerifyDateTime(JObject, ref startDate, ref endDate);
+                bool validate = reportForm.VerifyDateTime(jobj, ref startDate, ref endDate);
                 if (!validate)
                     return;
 
-                ResultCode = (int)JObject["mode"];
-                reportName = (string)JObject["parent"];
-                context.where = (string)JObject["where"];
+                ResultCode = (int)jobj["mode"];
+                reportName = (string)jobj["parent"];
+                context.where = (string)jobj["where"];
 
                 // Export starts BuildReport instead of Run, which makes it the one handler here
                 // with a different entry point.
@@ -207,16 +207,16 @@ namespace WCClient.Code.JSObjects
                 var context = new ReportFilter();
                 context.Owner = this;
 
-                var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                if (JObject == null) return;
+                var jobj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (jobj == null) return;
 
-                bool validate = reportForm.VerifyDateTime(JObject, ref startDate, ref endDate);
+                bool validate = reportForm.VerifyDateTime(jobj, ref startDate, ref endDate);
                 if (!validate)
                     return;
 
-                ResultCode = (int)JObject["mode"];
-                reportName = (string)JObject["parent"];
-                context.where = (string)JObject["where"];
+                ResultCode = (int)jobj["mode"];
+                reportName = (string)jobj["parent"];
+                context.where = (string)jobj["where"];
 
                 new System.Action(context.Run).BeginInvoke(null, null);
             } catch (System.Exception ex) {
@@ -233,16 +233,16 @@ namespace WCClient.Code.JSObjects
                 var context = new ReportRefreshContext();
                 context.Owner = this;
 
-                var JObject = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
-                if (JObject == null) return;
+                var jobj = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
+                if (jobj == null) return;
 
-                bool validate = reportForm.VerifyDateTime(JObject, ref startDate, ref endDate);
+                bool validate = reportForm.VerifyDateTime(jobj, ref startDate, ref endDate);
                 if (!validate)
                     return;
 
-                ResultCode = (int)JObject["mode"];
-                reportName = (string)JObject["parent"];
-                context.where = (string)JObject["where"];
+                ResultCode = (int)jobj["mode"];
+                reportName = (string)jobj["parent"];
+                context.where = (string)jobj["where"];
 
                 new System.Action(context.Run).BeginInvoke(null, null);
             } catch (System.Exception ex) {
