@@ -10,7 +10,7 @@ namespace Server
     {
         static readonly Dictionary<string, Func<Req, object>> fastreplyRoutes = new Dictionary<string, Func<Req, object>>
         {
-            // JsFastReplyObject.7 ReplyIdContext.FetchAndDispatch: POST /fastreply/get?r={accountid} account_id={reply id}: the
+            // JsFastReplyObject.ReplyIdContext.FetchAndDispatch: POST /fastreply/get?r={accountid} account_id={reply id}: the
             // reply is deleted (kept with isdel=1 and new ticks, so SynchReply carries it); {state:false} = done
             ["/fastreply/get"] = DeleteReply,
             // JsFastReplyObject.Gaps ImportReply (moved from .3): POST /api/fastreply/getfastreply?serverkey={accountid}
