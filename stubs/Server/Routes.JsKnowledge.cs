@@ -11,17 +11,17 @@ namespace Server
     {
         static readonly Dictionary<string, Func<Req, object>> jsknowledgeRoutes = new Dictionary<string, Func<Req, object>>
         {
-            // JsKnowledgeObject.4 FetchState.RunRequest: POST /userclient/api/initknow?accountid=.. ids=..: the request is kept and
+            // JsKnowledgeObject.FetchState.RunRequest: POST /userclient/api/initknow?accountid=.. ids=..: the request is kept and
             // the knowledge is ready for the client's SynchKnowledge; {success:false} = done
             ["/userclient/api/initknow"] = q => string.IsNullOrEmpty(q.P("ids"))
                 ? new JObject { ["success"] = true, ["message"] = "ids needed" }
                 : new JObject { ["success"] = false, ["data"] = Store.Put("knowledgeinit", Stamp(q, Fields(q))) },
-            // JsKnowledgeObject.5 DeleteRequest.FetchKnowledge: POST weixin/mobilephone/newweixin.aspx?action=extdownload&accid=..
+            // JsKnowledgeObject.DeleteRequest.FetchKnowledge: POST weixin/mobilephone/newweixin.aspx?action=extdownload&accid=..
             // json={ids '|'-separated}: the request is kept; {sucess:true} = done (the client then drops those study items)
             ["/weixin/mobilephone/newweixin.aspx"] = q => q.P("action") != "extdownload" || string.IsNullOrEmpty(q.P("json"))
                 ? new JObject { ["sucess"] = false, ["error"] = "json needed" }
                 : new JObject { ["sucess"] = true, ["data"] = Store.Put("knowledgedownloads", Stamp(q, Fields(q))) },
-            // JsKnowledgeObject.6 createExcel (the export of .2 SaveFile): POST /interface/Knowledge.ashx?a={accountid} action=gettype:
+            // JsKnowledgeObject.ExcelExport createExcel (the export of JsKnowledgeObject.PageHandlers SaveFile): POST /interface/Knowledge.ashx?a={accountid} action=gettype:
             // the kept knowledge and its types; {ret:false} = done
             ["/interface/knowledge.ashx"] = q => q.P("action") != "gettype"
                 ? new JObject { ["ret"] = true }

@@ -1,4 +1,4 @@
-// KnowledgeRepository: the local knowledge store's delete that JsKnowledgeObject.3 HandleConfirmBoxRequest calls; written from that caller over Code/Data's database.
+// KnowledgeRepository: the local knowledge store's delete that JsKnowledgeObject.QuestionHandlers HandleConfirmBoxRequest calls; written from that caller over Code/Data's database.
 using System.Collections.Generic;
 using System.Data.SQLite;
 using WCClient.Code.Common;

@@ -1,4 +1,4 @@
-// KnowledgeContent: the knowledge base as the server hands it to JsKnowledgeObject.6 createExcel; written from that caller.
+// KnowledgeContent: the knowledge base as the server hands it to JsKnowledgeObject.ExcelExport createExcel; written from that caller.
 using System.Collections.Generic;
 
 namespace WCClient.Code.Models
