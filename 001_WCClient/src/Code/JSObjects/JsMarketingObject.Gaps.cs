@@ -84,7 +84,7 @@ namespace WCClient.Code.JSObjects
 
         private void NotifyBrowserStatus() => LogHelper.Log("JsMarketingObject: visitors done");
 
-        // The data source of the page loaders in JsMarketingObject.2.cs (nothing calls those loaders);
+        // The data source of the page loaders in JsMarketingObject.ShareHandlers.cs (nothing calls those loaders);
         // no file holds it, so each answers a JavaScript null.
         private readonly MarketingPageData _IfJdJIUngn = new MarketingPageData();
 
