@@ -93,7 +93,7 @@ namespace WCClient.Code.JSObjects
             public JsInterRedObject owner;
             public JObject data;
 
-            // JsInterRedObject.3.cs names the owner Owner, JsInterRedObject.cs sets it as owner.
+            // JsInterRedObject.CallbackContexts.cs names the owner Owner, JsInterRedObject.cs sets it as owner.
             public JsInterRedObject Owner => owner;
         }
     }
