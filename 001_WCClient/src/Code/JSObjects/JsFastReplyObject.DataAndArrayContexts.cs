@@ -60,14 +60,14 @@ namespace WCClient.Code.JSObjects
 
                     // If the control has no window handle or is already disposed, BeginInvoke
                     // cannot be used, so the result is dropped and the page gets no reply.
-                    if (!Owner.JG70GJSAbRA.IsHandleCreated || Owner.JG70GJSAbRA.IsDisposed)
+                    if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed)
                     {
                         return;
                     }
 
                     // Queues the page update onto the thread that owns the control instead of
                     // touching the browser from this thread.
-                    Owner.JG70GJSAbRA.BeginInvoke(new System.Action(state.SendResultToPage));
+                    Owner.settingForm.BeginInvoke(new System.Action(state.SendResultToPage));
                 }
                 catch (Exception ex)
                 {
@@ -96,13 +96,13 @@ namespace WCClient.Code.JSObjects
                 {
                     // The request data is serialized without indentation into the script for the
                     // named frame, then a second script runs in the main browser.
-                    Request.Owner.JG70GJSAbRA.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(433580) + JsonConvert.SerializeObject(Request.data, Newtonsoft.Json.Formatting.None) + LookupString(500));
-                    Request.Owner.JG70GJSAbRA.Chromium.ExecuteJavascript(LookupString(135962) + global::AppContextProvider.RuntimeHelper.WE68tYN8QQ() + LookupString(7358));
+                    Request.Owner.settingForm.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(433580) + JsonConvert.SerializeObject(Request.data, Newtonsoft.Json.Formatting.None) + LookupString(500));
+                    Request.Owner.settingForm.Chromium.ExecuteJavascript(LookupString(135962) + global::AppContextProvider.RuntimeHelper.WE68tYN8QQ() + LookupString(7358));
                 }
                 else
                 {
                     string text = global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + string.Empty;
-                    Request.Owner.JG70GJSAbRA.Chromium.ExecuteJavascript(LookupString(40680) + text + LookupString(7358));
+                    Request.Owner.settingForm.Chromium.ExecuteJavascript(LookupString(40680) + text + LookupString(7358));
                 }
             }
 
@@ -156,12 +156,12 @@ namespace WCClient.Code.JSObjects
 
                     // If the control has no window handle or is already disposed, BeginInvoke
                     // cannot be used, so the result is dropped and the page gets no reply.
-                    if (!Owner.JG70GJSAbRA.IsHandleCreated || Owner.JG70GJSAbRA.IsDisposed)
+                    if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed)
                     {
                         return;
                     }
 
-                    Owner.JG70GJSAbRA.BeginInvoke(new System.Action(state.SendAckResult));
+                    Owner.settingForm.BeginInvoke(new System.Action(state.SendAckResult));
                 }
                 catch (Exception ex)
                 {
@@ -185,8 +185,8 @@ namespace WCClient.Code.JSObjects
             {
                 if (success)
                 {
-                    ExecuteFrameScript(GetFrame46(GetBrowser(Request.Owner.JG70GJSAbRA.Chromium), GetResourceText(18260)), ConcatStrings(GetResourceText(433666), SerializeJson(Request.data, Newtonsoft.Json.Formatting.None), GetResourceText(500)));
-                    ExecuteBrowserScript(Request.Owner.JG70GJSAbRA.Chromium, ConcatStrings(GetResourceText(135962), GetDataSnapshot(), GetResourceText(7358)));
+                    ExecuteFrameScript(GetFrame46(GetBrowser(Request.Owner.settingForm.Chromium), GetResourceText(18260)), ConcatStrings(GetResourceText(433666), SerializeJson(Request.data, Newtonsoft.Json.Formatting.None), GetResourceText(500)));
+                    ExecuteBrowserScript(Request.Owner.settingForm.Chromium, ConcatStrings(GetResourceText(135962), GetDataSnapshot(), GetResourceText(7358)));
                     RequestSyncReply();
                 }
                 else
@@ -197,7 +197,7 @@ namespace WCClient.Code.JSObjects
                     {
                         message = (string)GetCommonDataValue();
                     }
-                    ExecuteBrowserScript(Request.Owner.JG70GJSAbRA.Chromium, ConcatStrings(GetResourceText(40680), message, GetResourceText(7358)));
+                    ExecuteBrowserScript(Request.Owner.settingForm.Chromium, ConcatStrings(GetResourceText(40680), message, GetResourceText(7358)));
                 }
             }
         }

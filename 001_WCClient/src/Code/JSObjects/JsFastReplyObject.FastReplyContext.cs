@@ -30,15 +30,15 @@ namespace WCClient.Code.JSObjects
             {
                 if (success)
                 {
-                    Helpers.Owner.JG70GJSAbRA.Chromium.ExecuteJavascript(GetLiteralText(135962) + GetClientInfo() + GetLiteralText(7358));
-                    Helpers.Owner.JG70GJSAbRA.Chromium.Browser.GetFrame(GetLiteralText(18260)).ExecuteJavaScript(GetLiteralText(433360) + Helpers.kind + GetLiteralText(500));
+                    Helpers.Owner.settingForm.Chromium.ExecuteJavascript(GetLiteralText(135962) + GetClientInfo() + GetLiteralText(7358));
+                    Helpers.Owner.settingForm.Chromium.Browser.GetFrame(GetLiteralText(18260)).ExecuteJavaScript(GetLiteralText(433360) + Helpers.kind + GetLiteralText(500));
                     // Resync comes after both page calls, so the page is updated before the reply
                     // data changes.
                     SynchCommonData.SynchReply();
                 }
                 else
                 {
-                    Helpers.Owner.JG70GJSAbRA.Chromium.ExecuteJavascript(GetLiteralText(40680) + GetServiceValue() + GetLiteralText(7358));
+                    Helpers.Owner.settingForm.Chromium.ExecuteJavascript(GetLiteralText(40680) + GetServiceValue() + GetLiteralText(7358));
                 }
             }
 
@@ -105,9 +105,9 @@ namespace WCClient.Code.JSObjects
                     }
                     // BeginInvoke needs a live window handle. Without one, the page is never told
                     // the outcome.
-                    if (Owner.JG70GJSAbRA.IsHandleCreated && !Owner.JG70GJSAbRA.IsDisposed)
+                    if (Owner.settingForm.IsHandleCreated && !Owner.settingForm.IsDisposed)
                     {
-                        Owner.JG70GJSAbRA.BeginInvoke(new Action(scope.SendReply));
+                        Owner.settingForm.BeginInvoke(new Action(scope.SendReply));
                     }
                 }
                 catch (Exception ex)

@@ -14,8 +14,8 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsFastReplyObject : JSObject
     {
-        // The settings window that creates the module (the copies name it settingForm, JG70GJSAbRA, HostForm, FComponents, hostForm).
-        private frmSetting JG70GJSAbRA;
+        // The settings window that creates the module (the copies name it settingForm, HostForm, FComponents, hostForm).
+        private frmSetting settingForm;
 
         /// <summary>
         /// 从IM服务器下载用户回复定义
@@ -75,22 +75,22 @@ namespace WCClient.Code.JSObjects
 
                         // BeginInvoke throws without a window handle. If the form is gone, the
                         // result is dropped without notice.
-                        if (this.JG70GJSAbRA.IsHandleCreated && (!this.JG70GJSAbRA.IsDisposed))
+                        if (this.settingForm.IsHandleCreated && (!this.settingForm.IsDisposed))
                         {
                             // The script call and the data sync run on the UI thread, in the order
                             // shown.
-                            this.JG70GJSAbRA.BeginInvoke(new Action(() =>
+                            this.settingForm.BeginInvoke(new Action(() =>
                             {
                                 if (success)
                                 {
-                                    this.JG70GJSAbRA.Chromium.ExecuteJavascript("event4method('import_reply_cb', true);");
+                                    this.settingForm.Chromium.ExecuteJavascript("event4method('import_reply_cb', true);");
 
                                     //数据同步回复
                                     SynchCommonData.SynchReply();
                                 }
                                 else
                                 {
-                                    this.JG70GJSAbRA.Chromium.ExecuteJavascript("event4method('import_reply_cb', false);");
+                                    this.settingForm.Chromium.ExecuteJavascript("event4method('import_reply_cb', false);");
                                 }
                             }));
                         }

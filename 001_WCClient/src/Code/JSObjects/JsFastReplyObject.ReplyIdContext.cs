@@ -25,11 +25,11 @@ namespace WCClient.Code.JSObjects
    {
     if (success)
     {
-     Logger.Owner.JG70GJSAbRA.Chromium.Browser.GetFrame("content")
+     Logger.Owner.settingForm.Chromium.Browser.GetFrame("content")
       .ExecuteJavaScript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(433406) +
       JsonConvert.SerializeObject(Logger.data, Formatting.None) + ");");
 
-     Logger.Owner.JG70GJSAbRA.
+     Logger.Owner.settingForm.
      Chromium.ExecuteJavascript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(135962) +
      AppContextProvider.RuntimeHelper.WE68tYN8QQ() +
      global::StringTable.ResourceLookup.GDW0hjWIw4Y(7358));
@@ -40,7 +40,7 @@ namespace WCClient.Code.JSObjects
     {
      string message = AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
 
-     Logger.Owner.JG70GJSAbRA.
+     Logger.Owner.settingForm.
      Chromium.ExecuteJavascript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(40680) +
      message + global::StringTable.ResourceLookup.GDW0hjWIw4Y(7358));
     }
@@ -98,12 +98,12 @@ namespace WCClient.Code.JSObjects
      }
 
      // BeginInvoke throws without a live handle, so the page isn't updated after the form closes.
-     if (!Owner.JG70GJSAbRA.IsHandleCreated || Owner.JG70GJSAbRA.IsDisposed)
+     if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed)
      {
       return;
      }
 
-     Owner.JG70GJSAbRA.BeginInvoke(new Action(responder.ApplyResult));
+     Owner.settingForm.BeginInvoke(new Action(responder.ApplyResult));
     }
     catch (Exception ex)
     {
@@ -124,11 +124,11 @@ namespace WCClient.Code.JSObjects
    {
     if (success)
     {
-     Parent.Owner.JG70GJSAbRA.Chromium.Browser.GetFrame("content")
+     Parent.Owner.settingForm.Chromium.Browser.GetFrame("content")
       .ExecuteJavaScript("currentFastReply = $.extend(currentFastReply, " +
       JsonConvert.SerializeObject(Parent.data, Formatting.None) + ");");
 
-     Parent.Owner.JG70GJSAbRA.
+     Parent.Owner.settingForm.
      Chromium.ExecuteJavascript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(135962) +
      AppContextProvider.RuntimeHelper.DfeJKmVs6p() +
      global::StringTable.ResourceLookup.GDW0hjWIw4Y(7358));
@@ -145,7 +145,7 @@ namespace WCClient.Code.JSObjects
       message = AppContextProvider.RuntimeHelper.eKwJ63YWXG();
      }
 
-     Parent.Owner.JG70GJSAbRA.
+     Parent.Owner.settingForm.
      Chromium.ExecuteJavascript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(40680) +
      message + global::StringTable.ResourceLookup.GDW0hjWIw4Y(7358));
     }

@@ -22,13 +22,13 @@ namespace WCClient.Code.JSObjects
 				JsFastReplyObject owner = this.Helpers.Owner;
 				if (this.success)
 				{
-					owner.JG70GJSAbRA.Chromium.Browser.GetFrame("fastReplyPanel").ExecuteJavaScript(string.Concat(new object[] { GetResourceText(433810), JsonConvert.SerializeObject(this.jData[GetResourceText(25868)], Formatting.None), ");" }));
-					owner.JG70GJSAbRA.Chromium.ExecuteJavascript(string.Concat(GetResourceText(135962), (string)global::AppContextProvider.RuntimeHelper.OEbGBLQAyb(), GetResourceText(7358)));
+					owner.settingForm.Chromium.Browser.GetFrame("fastReplyPanel").ExecuteJavaScript(string.Concat(new object[] { GetResourceText(433810), JsonConvert.SerializeObject(this.jData[GetResourceText(25868)], Formatting.None), ");" }));
+					owner.settingForm.Chromium.ExecuteJavascript(string.Concat(GetResourceText(135962), (string)global::AppContextProvider.RuntimeHelper.OEbGBLQAyb(), GetResourceText(7358)));
 				}
 				else
 				{
 					string config = (string)global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
-					owner.JG70GJSAbRA.Chromium.ExecuteJavascript(string.Concat(GetResourceText(40680), config, GetResourceText(7358)));
+					owner.settingForm.Chromium.ExecuteJavascript(string.Concat(GetResourceText(40680), config, GetResourceText(7358)));
 				}
 			}
 
@@ -80,10 +80,10 @@ namespace WCClient.Code.JSObjects
 					// BeginInvoke throws if the handle doesn't exist yet, and posting to a
 					// disposed control fails, so the browser update is dropped in either case and
 					// neither script runs.
-					if (this.Owner.JG70GJSAbRA.IsHandleCreated
-						&& !this.Owner.JG70GJSAbRA.IsDisposed)
+					if (this.Owner.settingForm.IsHandleCreated
+						&& !this.Owner.settingForm.IsDisposed)
 					{
-						this.Owner.JG70GJSAbRA.BeginInvoke(new Action(state.SendReplyToBrowser));
+						this.Owner.settingForm.BeginInvoke(new Action(state.SendReplyToBrowser));
 					}
 				}
 				catch (Exception ex)
@@ -111,11 +111,11 @@ namespace WCClient.Code.JSObjects
 				{
 					// Single-line JSON becomes the argument of the prefixed call, which the
 					// literal ");" closes.
-					owner.JG70GJSAbRA.Chromium.Browser.GetFrame("fastReplyPanel").ExecuteJavaScript(string.Concat(new object[] { GetResourceText(434030), JsonConvert.SerializeObject(this.data, Formatting.None), ");" }));
+					owner.settingForm.Chromium.Browser.GetFrame("fastReplyPanel").ExecuteJavaScript(string.Concat(new object[] { GetResourceText(434030), JsonConvert.SerializeObject(this.data, Formatting.None), ");" }));
 				}
 				else
 				{
-					owner.JG70GJSAbRA.Chromium.ExecuteJavascript(string.Concat(GetResourceText(40680), (string)global::AppContextProvider.RuntimeHelper.Ur7GXqiOax(), GetResourceText(7358)));
+					owner.settingForm.Chromium.ExecuteJavascript(string.Concat(GetResourceText(40680), (string)global::AppContextProvider.RuntimeHelper.Ur7GXqiOax(), GetResourceText(7358)));
 				}
 			}
 

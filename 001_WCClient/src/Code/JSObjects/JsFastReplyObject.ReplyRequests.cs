@@ -83,27 +83,27 @@ namespace WCClient.Code.JSObjects
 
                 // BeginInvoke needs a live window handle. Without one the result is dropped
                 // silently.
-                if (!JG70GJSAbRA.IsHandleCreated || JG70GJSAbRA.IsDisposed)
+                if (!settingForm.IsHandleCreated || settingForm.IsDisposed)
                 {
                     return;
                 }
 
                 // BeginInvoke returns without waiting, so an exception inside this delegate is
                 // raised on the UI thread and is not logged by the catch below.
-                JG70GJSAbRA.BeginInvoke(new Action(() =>
+                settingForm.BeginInvoke(new Action(() =>
                 {
                     // A transport failure and a refusal from the server both end up here and show
                     // the same message.
                     if (success)
                     {
-                        ((WinFormium)JG70GJSAbRA).Chromium.Browser.GetFrame("fast_reply_body").ExecuteJavaScript("dxSynchData(" + JsonConvert.SerializeObject(jData[ResourceLookup.GetString(25868)], Formatting.None) + ",false)");
-                        ((WinFormium)JG70GJSAbRA).Chromium.ExecuteJavascript(ResourceLookup.GetString(135962) + (string)AppContextProvider.RuntimeHelper.GetSessionData() + ResourceLookup.GetString(7358));
+                        ((WinFormium)settingForm).Chromium.Browser.GetFrame("fast_reply_body").ExecuteJavaScript("dxSynchData(" + JsonConvert.SerializeObject(jData[ResourceLookup.GetString(25868)], Formatting.None) + ",false)");
+                        ((WinFormium)settingForm).Chromium.ExecuteJavascript(ResourceLookup.GetString(135962) + (string)AppContextProvider.RuntimeHelper.GetSessionData() + ResourceLookup.GetString(7358));
                         SynchCommonData.SynchReply();
                     }
                     else
                     {
                         string message = (string)AppContextProvider.RuntimeHelper.GetCommonDataRecord();
-                        ((WinFormium)JG70GJSAbRA).Chromium.ExecuteJavascript(ResourceLookup.GetString(40680) + message + ResourceLookup.GetString(7358));
+                        ((WinFormium)settingForm).Chromium.ExecuteJavascript(ResourceLookup.GetString(40680) + message + ResourceLookup.GetString(7358));
                     }
                 }));
             }
@@ -156,14 +156,14 @@ namespace WCClient.Code.JSObjects
                     }
                 }
 
-                if (!JG70GJSAbRA.IsHandleCreated || JG70GJSAbRA.IsDisposed)
+                if (!settingForm.IsHandleCreated || settingForm.IsDisposed)
                 {
                     return;
                 }
 
                 // Invoke blocks until SendReply finishes on the UI thread and rethrows its
                 // exceptions here, where the catch below logs them.
-                JG70GJSAbRA.Invoke(new Action(() => SendReply(success, jData)));
+                settingForm.Invoke(new Action(() => SendReply(success, jData)));
             }
             catch (Exception ex)
             {

@@ -28,7 +28,7 @@ namespace WCClient.Code.JSObjects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal JsFastReplyObject(frmSetting frm)
         {
-            this.JG70GJSAbRA = frm;
+            this.settingForm = frm;
             this.AddFunction(GetStringResource(110240)).Execute += OnReplyIndexExecute;
             this.AddFunction(GetStringResource(141788)).Execute += OnReplyFilterExecute;
             this.AddFunction(GetStringResource(142806)).Execute += OnReplyArrayExecute;
@@ -88,7 +88,7 @@ namespace WCClient.Code.JSObjects
             // dialog opens.
             if (currentReply == null)
             {
-                ExecuteJavascript2(GetChromiumBrowser(JG70GJSAbRA), (string)GetStringResource(40680) + GetAppContext() + GetStringResource(7358));
+                ExecuteJavascript2(GetChromiumBrowser(settingForm), (string)GetStringResource(40680) + GetAppContext() + GetStringResource(7358));
                 return;
             }
             JObject xReq = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
