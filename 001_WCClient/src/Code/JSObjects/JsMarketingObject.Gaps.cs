@@ -86,7 +86,7 @@ namespace WCClient.Code.JSObjects
 
         // The data source of the page loaders in JsMarketingObject.ShareHandlers.cs (nothing calls those loaders);
         // no file holds it, so each answers a JavaScript null.
-        private readonly MarketingPageData _IfJdJIUngn = new MarketingPageData();
+        private readonly MarketingPageData pageData = new MarketingPageData();
 
         private sealed class MarketingPageData
         {
@@ -137,10 +137,10 @@ namespace WCClient.Code.JSObjects
             public JObject data;
             public OpenFileDialog ofd;
             public string filename;
-            public JsMarketingObject cny;
+            public JsMarketingObject Owner;
 
             // No copy holds the body of the picture upload.
-            internal void cnz() => LogHelper.Log("JsMarketingObject.PictureUploadState: no body in the code");
+            internal void Upload() => LogHelper.Log("JsMarketingObject.PictureUploadState: no body in the code");
         }
 
         private sealed partial class JsHelpers

@@ -138,7 +138,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     PictureUploadState state = new PictureUploadState();
-                    state.cny = this;
+                    state.Owner = this;
                     state.data = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
                     if (state.data == null)
                     {
@@ -164,7 +164,7 @@ namespace WCClient.Code.JSObjects
                         return;
                     }
 
-                    new Action(state.cnz).BeginInvoke(null, null);
+                    new Action(state.Upload).BeginInvoke(null, null);
                 }
             }
             catch (Exception ex) { LogHelper.Log("JS_AddShareMaterial_SM_Error:" + ex.ToString()); }
@@ -172,7 +172,7 @@ namespace WCClient.Code.JSObjects
 
         private void LoadUsedShare()
         { 
-            marketingForm.Chromium.ExecuteJavascript("usedShare(" + this._IfJdJIUngn.GetShareNews() + ");");
+            marketingForm.Chromium.ExecuteJavascript("usedShare(" + this.pageData.GetShareNews() + ");");
             // This runs only after usedShare has received the share list, because scripts execute
             // in the order they are sent.
             marketingForm.Chromium.ExecuteJavascript("taskEvernden();");
@@ -181,23 +181,23 @@ namespace WCClient.Code.JSObjects
         { 
             // The returned text is spliced in unquoted, so it must already be a valid JavaScript
             // expression such as a JSON literal.
-            marketingForm.Chromium.ExecuteJavascript("account_proxy_over(" + this._IfJdJIUngn.GetAccountProxy(""+ Config.DownloadURL) + ");");
+            marketingForm.Chromium.ExecuteJavascript("account_proxy_over(" + this.pageData.GetAccountProxy(""+ Config.DownloadURL) + ");");
         }
         private void ShowUserProperty()
         {
-            marketingForm.Chromium.ExecuteJavascript("PageJump('user-property-page'," + this._IfJdJIUngn.GetAccountOne("" + Config.DownloadURL) + ");");
+            marketingForm.Chromium.ExecuteJavascript("PageJump('user-property-page'," + this.pageData.GetAccountOne("" + Config.DownloadURL) + ");");
         }
         private void LoadLicenseSettings()
         {
-            marketingForm.Chromium.ExecuteJavascript("settingLicense(" + this._IfJdJIUngn.GetSetParam("" + Config.DownloadURL) + ");");
+            marketingForm.Chromium.ExecuteJavascript("settingLicense(" + this.pageData.GetSetParam("" + Config.DownloadURL) + ");");
         }
         private void LoadTagGroups()
         {
-            marketingForm.Chromium.ExecuteJavascript("tagGroup(" + this._IfJdJIUngn.getOtherGroup("") + ");");
+            marketingForm.Chromium.ExecuteJavascript("tagGroup(" + this.pageData.getOtherGroup("") + ");");
         }
         private void LoadScheduleTasks()
         {
-            marketingForm.Chromium.ExecuteJavascript("schedule_task_load(" + this._IfJdJIUngn.GetScheduleTask() + ");");
+            marketingForm.Chromium.ExecuteJavascript("schedule_task_load(" + this.pageData.GetScheduleTask() + ");");
         }
         private void ResetMachineCode()
         {
@@ -209,7 +209,7 @@ namespace WCClient.Code.JSObjects
         {
             // This is also quoted as a string, unlike the other loaders that pass their data as a
             // bare expression.
-            marketingForm.Chromium.ExecuteJavascript("account_setting('" + this._IfJdJIUngn.getAccountInfor_Setting_js() + "');");
+            marketingForm.Chromium.ExecuteJavascript("account_setting('" + this.pageData.getAccountInfor_Setting_js() + "');");
         }
 
         /// <summary>
