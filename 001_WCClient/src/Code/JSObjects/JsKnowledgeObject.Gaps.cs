@@ -118,11 +118,11 @@ namespace WCClient.Code.JSObjects
         private sealed class CallbackState2
         {
             public bool success;
-            public LookupRequest doo;
+            public LookupRequest Request;
 
-            internal void dop()
+            internal void SendResult()
             {
-                LogHelper.Log("JsKnowledgeObject.LookupRequest " + doo.RequestId + " success=" + success + ": its page call stands in no file");
+                LogHelper.Log("JsKnowledgeObject.LookupRequest " + Request.RequestId + " success=" + success + ": its page call stands in no file");
             }
         }
 

@@ -158,7 +158,7 @@ namespace WCClient.Code.JSObjects
                 try
                 {
                     CallbackState2 callback = new CallbackState2();
-                    callback.doo = this;
+                    callback.Request = this;
 
                     Dictionary<string, string> dic = new Dictionary<string, string>();
                     dic.Add(LookupString(30548), this.RequestId.ToString());
@@ -183,7 +183,7 @@ namespace WCClient.Code.JSObjects
                     // Same handle and disposal guard as the removal path.
                     if (this.Owner.settingsForm.IsHandleCreated && this.Owner.settingsForm.IsDisposed == false)
                     {
-                        this.Owner.settingsForm.BeginInvoke(new Action(callback.dop));
+                        this.Owner.settingsForm.BeginInvoke(new Action(callback.SendResult));
                     }
                 }
                 catch (Exception e)
