@@ -1,4 +1,4 @@
-// JsFastReplyObject's members the built copies (.cs, .2, .6-.10) call and no built copy declares: written from their callers;
+// JsFastReplyObject's members the built pieces (.cs, .PageHandlers, .FastReplyContext, .ReplyIdContext, .DataAndArrayContexts, .ReplyRequests, .ReplyIndexContext) call and no built copy declares: written from their callers;
 // ImportReply moved with its lines from JsFastReplyObject.3.cs (that file stays out, README).
 using System;
 using System.Collections.Generic;
@@ -107,7 +107,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        // .9 RunTypeReplyRequest hands its outcome here; ReplyTypeResultState (.10) tells the page.
+        // RunTypeReplyRequest (.ReplyRequests) hands its outcome here; ReplyTypeResultState (.ReplyIndexContext) tells the page.
         private void SendReply(bool success, JObject jData)
         {
             ReplyTypeResultState state = new ReplyTypeResultState();
@@ -118,7 +118,7 @@ namespace WCClient.Code.JSObjects
             state.SendReply();
         }
 
-        // OnReplyCheckExecute: a new reply, posted by .9 RunReplyRequest.
+        // OnReplyCheckExecute: a new reply, posted by RunReplyRequest (.ReplyRequests).
         private sealed class ReplyCheckContext
         {
             public JObject data;
@@ -130,7 +130,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        // OnReplyFilterExecute: a new reply type, posted by .9 RunTypeReplyRequest.
+        // OnReplyFilterExecute: a new reply type, posted by RunTypeReplyRequest (.ReplyRequests).
         private sealed class ReplyFilterContext
         {
             public JObject data;
@@ -179,7 +179,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        // .8 AckCallbackState's helpers, as the sibling states of .7/.8 do the same steps.
+        // AckCallbackState's helpers (.DataAndArrayContexts), as the sibling states of .ReplyIdContext/.DataAndArrayContexts do the same steps.
         private sealed partial class AckCallbackState
         {
             private static string GetResourceText(int id) { return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id); }

@@ -1,4 +1,4 @@
-// JsKnowledgeObject's members the built copies (.cs, .2-.8) call and no file declares: written from their callers.
+// JsKnowledgeObject's members the built pieces (.cs, .PageHandlers, .QuestionHandlers, .FetchState, .DeleteRequest, .ExcelExport, .ExcelImport, .RemoveAndLookupRequests) call and no file declares: written from their callers.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
@@ -72,8 +72,8 @@ namespace WCClient.Code.JSObjects
         private static string GetEditFormName() { return "#GetEditFormName"; }
         private static string GetNewEditFormName() { return "#GetNewEditFormName"; }
 
-        // What the page is told after a delete (.3 HandleConfirmBoxRequest) or an edited/new question class
-        // (.3 HandleEditFormRequest, HandleNewEditFormRequest) stands in no file.
+        // What the page is told after a delete (.QuestionHandlers HandleConfirmBoxRequest) or an edited/new question class
+        // (.QuestionHandlers HandleEditFormRequest, HandleNewEditFormRequest) stands in no file.
         private void OrgListAction()
         {
             LogHelper.Log("JsKnowledgeObject.OrgListAction: stands in no file");
@@ -84,7 +84,7 @@ namespace WCClient.Code.JSObjects
             LogHelper.Log("JsKnowledgeObject.NewQuestionClassAttr: stands in no file");
         }
 
-        // .2 ConfirmItemAction's request: no copy holds it.
+        // .PageHandlers ConfirmItemAction's request: no copy holds it.
         private sealed class ItemRequest
         {
             public int id;
@@ -96,7 +96,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        // .2 SaveFile's export: .5 holds its fields, .6 createExcel the export.
+        // .PageHandlers SaveFile's export: .DeleteRequest holds its fields, .ExcelExport createExcel the export.
         private sealed partial class SaveFileRequest
         {
             internal void Execute()
@@ -105,7 +105,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        // .6 createExcel tells the page through these.
+        // .ExcelExport createExcel tells the page through these.
         private static void ExecuteScript2(Chromium.WebBrowser.ChromiumWebBrowser chromium, string script)
         {
             chromium.ExecuteJavascript(script);
@@ -114,7 +114,7 @@ namespace WCClient.Code.JSObjects
         private static string GetDefaultHandler() { return "#GetDefaultHandler"; }
         private static string GetAlternateHandler() { return "#GetAlternateHandler"; }
 
-        // .8 LookupRequest's result: what it tells the page stands in no file.
+        // .RemoveAndLookupRequests LookupRequest's result: what it tells the page stands in no file.
         private sealed class CallbackState2
         {
             public bool success;
@@ -126,7 +126,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        // .3's page keys: their values stand in no file, so each answers a placeholder.
+        // .QuestionHandlers' page keys: their values stand in no file, so each answers a placeholder.
         private static class ProtocolKey
         {
             public const string JData = "#ProtocolKey.JData";
@@ -193,7 +193,7 @@ namespace WCClient.Code.JSObjects
                 internal static void Error(string message) { LogHelper.Log(message); }
             }
 
-            // The cloud question service .3 lists from: its client and its address stand in no file.
+            // The cloud question service .QuestionHandlers lists from: its client and its address stand in no file.
             internal static class WCApiCloud
             {
                 internal enum QuestionAnswerType { }
@@ -242,7 +242,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        // .2 ShowQuestionEditor clones the question into the editor's data (an empty object for a new question).
+        // .PageHandlers ShowQuestionEditor clones the question into the editor's data (an empty object for a new question).
         private static class Utils
         {
             internal static object Clone(object o) { return o == null ? new JObject() : JObject.FromObject(o); }

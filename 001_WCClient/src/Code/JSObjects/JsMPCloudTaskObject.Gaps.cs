@@ -1,4 +1,4 @@
-// Members of JsMPCloudTaskObject that its built copies (.cs, .2, .3, .4) call and no copy declares, written from their callers.
+// Members of JsMPCloudTaskObject that its built pieces (.cs, .RecordHandlers, .PageScripts, .UploadState) call and no copy declares, written from their callers.
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -8,7 +8,7 @@ using WCClient.Forms;
 namespace WCClient.Code.JSObjects
 {
     /// <summary>
-    /// The host window (the constructor sets frmmp; .2 calls it hostForm, .3 formium, .4 form), the per-call contexts the
+    /// The host window (the constructor sets frmmp; .RecordHandlers calls it hostForm, .PageScripts formium, .UploadState form), the per-call contexts the
     /// handlers fill and start. A context whose work no copy holds only logs that.
     /// </summary>
     public partial class JsMPCloudTaskObject
@@ -18,7 +18,7 @@ namespace WCClient.Code.JSObjects
         private frmCloudTask formium { get { return frmmp; } }
         private frmCloudTask form { get { return frmmp; } }
 
-        // .2 ShareMaterialWithForm: the material key goes where .3 sets it (SetShareMaterialAppId, as SetTemplateAppId for the template)
+        // .RecordHandlers ShareMaterialWithForm: the material key goes where .PageScripts sets it (SetShareMaterialAppId, as SetTemplateAppId for the template)
         internal static void SetMaterialKey(object form, object value) { SetShareMaterialAppId(form, value); }
 
         private static void NoBody(string what, JToken data)
@@ -48,7 +48,7 @@ namespace WCClient.Code.JSObjects
         private sealed class TemplateLoadContext : DataContext { public frmMPTemplate frmmp; }
         private sealed class ShareMaterialContext : DataContext { public frmMPShareMaterial frmmp; }
 
-        // .2 ImportMaterialFile: its work stands in .4 as UploadState.Upload (the same data, dialog and file under other names)
+        // .RecordHandlers ImportMaterialFile: its work stands in .UploadState as UploadState.Upload (the same data, dialog and file under other names)
         private sealed class ImportFileContext
         {
             public JsMPCloudTaskObject owner;
@@ -58,7 +58,7 @@ namespace WCClient.Code.JSObjects
             internal void Run() { new UploadState { Owner = owner, data = data, FileDialog = ofd, filename = filename }.Upload(); }
         }
 
-        // .3 RequestWeChatToken: the reply it hands back to the page
+        // .PageScripts RequestWeChatToken: the reply it hands back to the page
         private sealed class TaskContext
         {
             public JsMPCloudTaskObject owner;
