@@ -73,7 +73,7 @@ namespace WCClient.Code.JSObjects
 			}
 			JObject jObject = new JObject();
 			// The cached token goes in the request body under the key taken from the string table.
-			jObject.Add((string)GetText(10740), (JToken)(string)CheckData.Check_String(mPAccessToken.token));
+			jObject.Add((string)GetText(10740), (JToken)CheckData.Check_String(mPAccessToken.token));
 			string text = formium.WeChat_Token_HttpRequest((string)GetText(130676), jObject, "");
 			// A reply equal to this table string ends the check with nothing sent to the page.
 			// string.Compare returns 0 only for equal strings, or when both are null.

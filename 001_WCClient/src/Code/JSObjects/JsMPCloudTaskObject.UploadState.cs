@@ -19,13 +19,13 @@ namespace WCClient.Code.JSObjects
 
             internal void Upload()
             {
-                string url = (string)CheckData.Check_String(data["url"]);
-                string taskType = (string)CheckData.Check_String(data["taskType"]);
-                string fileType = (string)CheckData.Check_String(data["fileType"]);
-                string fileFieldName = (string)CheckData.Check_String(data["fileFieldName"]);
-                string taskCreator = (string)CheckData.Check_String(data["taskCreator"]);
-                string referId = (string)CheckData.Check_String(data["referId"]);
-                string taskName = (string)CheckData.Check_String(data["taskName"]);
+                string url = CheckData.Check_String(data["url"]);
+                string taskType = CheckData.Check_String(data["taskType"]);
+                string fileType = CheckData.Check_String(data["fileType"]);
+                string fileFieldName = CheckData.Check_String(data["fileFieldName"]);
+                string taskCreator = CheckData.Check_String(data["taskCreator"]);
+                string referId = CheckData.Check_String(data["referId"]);
+                string taskName = CheckData.Check_String(data["taskName"]);
                 string fileTitle = string.Empty;
                 // fileTitle is the name before the last dot, e.g. "report.v2.pdf" gives
                 // "report.v2". A name with no dot leaves it empty.
@@ -46,8 +46,7 @@ namespace WCClient.Code.JSObjects
                 param.Add("operatorId", Config.OperatorID);
                 // A null response ends the upload without calling back to the page.
                 string apiRes = Owner.form.WeChatHttpRequest("POST", param, filename);
-                bool flag2 = apiRes == null;
-                if (flag2)
+                if (apiRes == null)
                 {
                     return;
                 }
@@ -60,8 +59,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                bool flag3 = apiJson == null;
-                if (flag3)
+                if (apiJson == null)
                 {
                     Owner.form.BeginInvoke(new Action(Owner.SendPageTau));
                     return;
@@ -77,8 +75,8 @@ namespace WCClient.Code.JSObjects
                 {
                     FrameCallback callback = new FrameCallback();
                     callback.Context = this;
-                    callback.file = (string)CheckData.Check_String(apiJson["file"]);
-                    callback.name = (string)CheckData.Check_String(apiJson["name"]);
+                    callback.file = CheckData.Check_String(apiJson["file"]);
+                    callback.name = CheckData.Check_String(apiJson["name"]);
                     Owner.form.BeginInvoke(new Action(callback.ExecuteScript));
                 }
             }
