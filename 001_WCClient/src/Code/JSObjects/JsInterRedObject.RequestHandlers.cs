@@ -28,8 +28,7 @@ namespace WCClient.Code.JSObjects
                     var data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
                     // Parsing the text null gives a null object. Nothing is sent back to the page
                     // in that case.
-                    bool isMaster = data == null;
-                    if (isMaster)
+                    if (data == null)
                     {
                         return;
                     }
@@ -59,8 +58,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     var data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
-                    bool isMaster = data == null;
-                    if (isMaster)
+                    if (data == null)
                     {
                         return;
                     }
@@ -84,8 +82,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     var data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
-                    bool isMaster = data == null;
-                    if (isMaster)
+                    if (data == null)
                     {
                         return;
                     }
@@ -109,8 +106,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     var data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
-                    bool isMaster = data == null;
-                    if (isMaster)
+                    if (data == null)
                     {
                         return;
                     }
@@ -135,8 +131,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     var data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
-                    bool isMaster = data == null;
-                    if (isMaster)
+                    if (data == null)
                     {
                         return;
                     }
@@ -175,8 +170,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     var data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
-                    bool isMaster = data == null;
-                    if (isMaster)
+                    if (data == null)
                     {
                         return;
                     }
@@ -201,8 +195,7 @@ namespace WCClient.Code.JSObjects
                 if (e.Arguments != null && e.Arguments.Length > 0)
                 {
                     var data = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(e.Arguments[0].ToString());
-                    bool isMaster = data == null;
-                    if (isMaster)
+                    if (data == null)
                     {
                         return;
                     }
