@@ -80,8 +80,7 @@ namespace WCClient.Code.JSObjects
                         {
                             // Question rows with an empty 回复类型 are dropped, so an empty list can
                             // still be uploaded.
-                            bool key = string.IsNullOrEmpty(CheckData.Check_String(dr["回复类型"]));
-                            if (!key)
+                            if (!string.IsNullOrEmpty(CheckData.Check_String(dr["回复类型"])))
                             {
                                 JObject defJson = new JObject();
                                 // AddNumber columns go through Check_Int. AddText columns are

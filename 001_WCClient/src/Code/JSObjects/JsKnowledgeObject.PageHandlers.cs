@@ -33,7 +33,7 @@ namespace WCClient.Code.JSObjects
                     data.Add("typelist", knowledgeTypeItems == null ? null : WCUtils.GetJson(knowledgeTypeItems));
                     //获得选中的考试类型
                     data.Add("selecttype", 0);
-                    data.Add("studyitem", WCUtils.GetJson((object)item));
+                    data.Add("studyitem", WCUtils.GetJson(item));
                     data.Add("studyid", StudyID);
                     frm.JData = data;
 
