@@ -69,7 +69,7 @@ namespace WCClient.Code.JSObjects
                             }
                             else
                             {
-                                msg = (string)CheckData.Check_String(j["message"]);
+                                msg = CheckData.Check_String(j["message"]);
                             }
                         }
 

@@ -110,7 +110,7 @@ namespace WCClient.Code.JSObjects
                         return;
                     }
 
-                    state.filename = (string)state.FileDialog.FileName;
+                    state.filename = state.FileDialog.FileName;
                     FileInfo fi = new FileInfo(state.filename);
                     // The size limit applies only when appkey ends with ".html". Any other appkey
                     // uploads a file of any size.
@@ -153,7 +153,7 @@ namespace WCClient.Code.JSObjects
                         return;
                     }
 
-                    state.filename = (string)state.ofd.FileName;
+                    state.filename = state.ofd.FileName;
 
                     FileInfo fi = new FileInfo(state.filename);
                     // Unlike file upload, every picture is checked against the limit, and no appid
