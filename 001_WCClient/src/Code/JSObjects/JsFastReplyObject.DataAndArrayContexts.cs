@@ -185,7 +185,7 @@ namespace WCClient.Code.JSObjects
             {
                 if (success)
                 {
-                    ExecuteFrameScript(GetFrame46(GetBrowser(Request.Owner.settingForm.Chromium), GetResourceText(18260)), ConcatStrings(GetResourceText(433666), SerializeJson(Request.data, Newtonsoft.Json.Formatting.None), GetResourceText(500)));
+                    ExecuteFrameScript(GetFrame(GetBrowser(Request.Owner.settingForm.Chromium), GetResourceText(18260)), ConcatStrings(GetResourceText(433666), SerializeJson(Request.data, Newtonsoft.Json.Formatting.None), GetResourceText(500)));
                     ExecuteBrowserScript(Request.Owner.settingForm.Chromium, ConcatStrings(GetResourceText(135962), GetDataSnapshot(), GetResourceText(7358)));
                     RequestSyncReply();
                 }

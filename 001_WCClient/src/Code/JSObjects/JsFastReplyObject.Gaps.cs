@@ -184,7 +184,7 @@ namespace WCClient.Code.JSObjects
         {
             private static string GetResourceText(int id) { return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id); }
             private static ChromiumWebBrowser GetBrowser(object chromium) { return (ChromiumWebBrowser)chromium; }
-            private static CfxFrame GetFrame46(ChromiumWebBrowser browser, string name) { return browser.Browser.GetFrame(name); }
+            private static CfxFrame GetFrame(ChromiumWebBrowser browser, string name) { return browser.Browser.GetFrame(name); }
             private static void ExecuteFrameScript(CfxFrame frame, string script) { frame.ExecuteJavaScript(script); }
             private static void ExecuteBrowserScript(ChromiumWebBrowser browser, string script) { browser.ExecuteJavascript(script); }
             private static string ConcatStrings(string a, string b, string c) { return a + b + c; }

@@ -188,29 +188,29 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         private void ExecuteScriptOne()
         {
-            ExecuteJavascript2(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppVersion(), GetStringResource(7358)));
+            ExecuteJavascript(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppVersion(), GetStringResource(7358)));
         }
         private void ExecuteScriptTwo()
         {
-            ExecuteJavascript2(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppVersion(), GetStringResource(7358)));
+            ExecuteJavascript(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppVersion(), GetStringResource(7358)));
         }
         private void ExecuteScriptThree()
         {
             // Same wrapper strings as the other runners, but the value is GetAppHost.
-            ExecuteJavascript2(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppHost(), GetStringResource(7358)));
+            ExecuteJavascript(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppHost(), GetStringResource(7358)));
         }
         private void ExecuteScriptFour()
         {
-            ExecuteJavascript2(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppVersion(), GetStringResource(7358)));
+            ExecuteJavascript(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppVersion(), GetStringResource(7358)));
         }
         private void ExecuteScriptFive()
         {
-            ExecuteJavascript2(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppVersion(), GetStringResource(7358)));
+            ExecuteJavascript(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppVersion(), GetStringResource(7358)));
         }
         private void ExecuteScriptSix()
         {
             // Same wrapper strings as the other runners, but the value is GetAppLocale.
-            ExecuteJavascript2(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppLocale(), GetStringResource(7358)));
+            ExecuteJavascript(GetChromiumBrowser(settingForm), ConcatThreeStrings(GetStringResource(40680), GetAppLocale(), GetStringResource(7358)));
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace WCClient.Code.JSObjects
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool ExecuteJavascript2(object browser, object script)
+        internal static bool ExecuteJavascript(object browser, object script)
         {
             return ((BrowserCore)browser).ExecuteJavascript((string)script);
         }

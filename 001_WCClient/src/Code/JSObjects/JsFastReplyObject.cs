@@ -88,7 +88,7 @@ namespace WCClient.Code.JSObjects
             // dialog opens.
             if (currentReply == null)
             {
-                ExecuteJavascript2(GetChromiumBrowser(settingForm), (string)GetStringResource(40680) + GetAppContext() + GetStringResource(7358));
+                ExecuteJavascript(GetChromiumBrowser(settingForm), (string)GetStringResource(40680) + GetAppContext() + GetStringResource(7358));
                 return;
             }
             JObject xReq = JsonConvert.DeserializeObject<JObject>(e.Arguments[0].ToString());
