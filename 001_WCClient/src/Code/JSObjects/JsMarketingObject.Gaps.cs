@@ -57,7 +57,7 @@ namespace WCClient.Code.JSObjects
 
         internal static object GetPictureViewer() => frmPictureViewer.Instance;
 
-        internal static void ShowPicture3(object a, object b) => ((frmPictureViewer)a).ShowPicture((string)b);
+        internal static void ShowPicture(object a, object b) => ((frmPictureViewer)a).ShowPicture((string)b);
 
         // Texts the code hides (the alert between the two script parts).
         internal static object GetAccountInfo() => SessionServices.SessionProvider.GetClientInfo();

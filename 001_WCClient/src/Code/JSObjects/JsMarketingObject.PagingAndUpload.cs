@@ -162,7 +162,7 @@ namespace WCClient.Code.JSObjects
                 string baseName = string.Empty;
                 if (LastIndexOfChar(GetSafeFileName(FileDialog), '.') > -1)
                 {
-                    baseName = (string)Substring5(GetSafeFileName(FileDialog), 0, LastIndexOfChar(GetSafeFileName(FileDialog), '.'));
+                    baseName = (string)Substring(GetSafeFileName(FileDialog), 0, LastIndexOfChar(GetSafeFileName(FileDialog), '.'));
                 }
 
                 Newtonsoft.Json.Linq.JObject form = new Newtonsoft.Json.Linq.JObject();
@@ -220,7 +220,7 @@ namespace WCClient.Code.JSObjects
 
             internal static int LastIndexOfChar(object text, char value) => ((string)text).LastIndexOf(value);
 
-            internal static object Substring5(object text, int startIndex, int length) => ((string)text).Substring(startIndex, length);
+            internal static object Substring(object text, int startIndex, int length) => ((string)text).Substring(startIndex, length);
 
             internal static object ToJsonString(object value)
             {

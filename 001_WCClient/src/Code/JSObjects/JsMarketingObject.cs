@@ -127,7 +127,7 @@ namespace WCClient.Code.JSObjects
 				// The argument arrives URL-encoded and is decoded once before it reaches the
 				// picture viewer.
 				string pictureUrl = (string)UrlDecodeString(e.Arguments[0].ToString());
-				ShowPicture3(GetPictureViewer(), pictureUrl);
+				ShowPicture(GetPictureViewer(), pictureUrl);
 			}
 			catch (Exception ex)
 			{
