@@ -154,16 +154,16 @@ namespace WCClient.Code.JSObjects
                         // so no file was written.
                         if (data == null)
                         {
-                            ExecuteScript2(settingsForm.Chromium, LookupString(135962) + GetSessionTag() + LookupString(7358));
+                            ExecuteScript(settingsForm.Chromium, LookupString(135962) + GetSessionTag() + LookupString(7358));
                         }
                         else
                         {
-                            ExecuteScript2(settingsForm.Chromium, LookupString(135962) + GetDefaultHandler() + LookupString(7358));
+                            ExecuteScript(settingsForm.Chromium, LookupString(135962) + GetDefaultHandler() + LookupString(7358));
                         }
                     }
                     else
                     {
-                        ExecuteScript2(settingsForm.Chromium, LookupString(40680) + GetAlternateHandler() + LookupString(7358));
+                        ExecuteScript(settingsForm.Chromium, LookupString(40680) + GetAlternateHandler() + LookupString(7358));
                     }
                 }));
             }

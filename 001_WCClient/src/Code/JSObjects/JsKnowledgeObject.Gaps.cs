@@ -106,7 +106,7 @@ namespace WCClient.Code.JSObjects
         }
 
         // .ExcelExport createExcel tells the page through these.
-        private static void ExecuteScript2(Chromium.WebBrowser.ChromiumWebBrowser chromium, string script)
+        private static void ExecuteScript(Chromium.WebBrowser.ChromiumWebBrowser chromium, string script)
         {
             chromium.ExecuteJavascript(script);
         }
@@ -115,7 +115,7 @@ namespace WCClient.Code.JSObjects
         private static string GetAlternateHandler() { return "#GetAlternateHandler"; }
 
         // .RemoveAndLookupRequests LookupRequest's result: what it tells the page stands in no file.
-        private sealed class CallbackState2
+        private sealed class LookupCallbackState
         {
             public bool success;
             public LookupRequest Request;

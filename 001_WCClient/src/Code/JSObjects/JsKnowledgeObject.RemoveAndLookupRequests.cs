@@ -157,7 +157,7 @@ namespace WCClient.Code.JSObjects
             {
                 try
                 {
-                    CallbackState2 callback = new CallbackState2();
+                    LookupCallbackState callback = new LookupCallbackState();
                     callback.Request = this;
 
                     Dictionary<string, string> dic = new Dictionary<string, string>();
