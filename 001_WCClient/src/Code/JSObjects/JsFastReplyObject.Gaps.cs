@@ -1,4 +1,4 @@
-// JsFastReplyObject's members the built copies (.cs, .2, .6-.10) call and no built copy declares: written from their callers;
+// JsFastReplyObject's members the built pieces (.cs, .PageHandlers, .FastReplyContext, .ReplyIdContext, .DataAndArrayContexts, .ReplyRequests, .ReplyIndexContext) call and no built copy declares: written from their callers;
 // ImportReply moved with its lines from JsFastReplyObject.3.cs (that file stays out, README).
 using System;
 using System.Collections.Generic;
@@ -14,8 +14,8 @@ namespace WCClient.Code.JSObjects
 {
     public partial class JsFastReplyObject : JSObject
     {
-        // The settings window that creates the module (the copies name it settingForm, JG70GJSAbRA, HostForm, FComponents, hostForm).
-        private frmSetting JG70GJSAbRA;
+        // The settings window that creates the module (the copies name it settingForm, HostForm, FComponents, hostForm).
+        private frmSetting settingForm;
 
         /// <summary>
         /// 从IM服务器下载用户回复定义
@@ -69,28 +69,28 @@ namespace WCClient.Code.JSObjects
                             }
                             else
                             {
-                                msg = (string)CheckData.Check_String(j["message"]);
+                                msg = CheckData.Check_String(j["message"]);
                             }
                         }
 
                         // BeginInvoke throws without a window handle. If the form is gone, the
                         // result is dropped without notice.
-                        if (this.JG70GJSAbRA.IsHandleCreated && (!this.JG70GJSAbRA.IsDisposed))
+                        if (this.settingForm.IsHandleCreated && (!this.settingForm.IsDisposed))
                         {
                             // The script call and the data sync run on the UI thread, in the order
                             // shown.
-                            this.JG70GJSAbRA.BeginInvoke(new Action(() =>
+                            this.settingForm.BeginInvoke(new Action(() =>
                             {
                                 if (success)
                                 {
-                                    this.JG70GJSAbRA.Chromium.ExecuteJavascript("event4method('import_reply_cb', true);");
+                                    this.settingForm.Chromium.ExecuteJavascript("event4method('import_reply_cb', true);");
 
                                     //数据同步回复
                                     SynchCommonData.SynchReply();
                                 }
                                 else
                                 {
-                                    this.JG70GJSAbRA.Chromium.ExecuteJavascript("event4method('import_reply_cb', false);");
+                                    this.settingForm.Chromium.ExecuteJavascript("event4method('import_reply_cb', false);");
                                 }
                             }));
                         }
@@ -107,7 +107,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        // .9 RunTypeReplyRequest hands its outcome here; ReplyTypeResultState (.10) tells the page.
+        // RunTypeReplyRequest (.ReplyRequests) hands its outcome here; ReplyTypeResultState (.ReplyIndexContext) tells the page.
         private void SendReply(bool success, JObject jData)
         {
             ReplyTypeResultState state = new ReplyTypeResultState();
@@ -118,7 +118,7 @@ namespace WCClient.Code.JSObjects
             state.SendReply();
         }
 
-        // OnReplyCheckExecute: a new reply, posted by .9 RunReplyRequest.
+        // OnReplyCheckExecute: a new reply, posted by RunReplyRequest (.ReplyRequests).
         private sealed class ReplyCheckContext
         {
             public JObject data;
@@ -130,7 +130,7 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        // OnReplyFilterExecute: a new reply type, posted by .9 RunTypeReplyRequest.
+        // OnReplyFilterExecute: a new reply type, posted by RunTypeReplyRequest (.ReplyRequests).
         private sealed class ReplyFilterContext
         {
             public JObject data;
@@ -179,12 +179,12 @@ namespace WCClient.Code.JSObjects
             }
         }
 
-        // .8 AckCallbackState's helpers, as the sibling states of .7/.8 do the same steps.
+        // AckCallbackState's helpers (.DataAndArrayContexts), as the sibling states of .ReplyIdContext/.DataAndArrayContexts do the same steps.
         private sealed partial class AckCallbackState
         {
             private static string GetResourceText(int id) { return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id); }
             private static ChromiumWebBrowser GetBrowser(object chromium) { return (ChromiumWebBrowser)chromium; }
-            private static CfxFrame GetFrame46(ChromiumWebBrowser browser, string name) { return browser.Browser.GetFrame(name); }
+            private static CfxFrame GetFrame(ChromiumWebBrowser browser, string name) { return browser.Browser.GetFrame(name); }
             private static void ExecuteFrameScript(CfxFrame frame, string script) { frame.ExecuteJavaScript(script); }
             private static void ExecuteBrowserScript(ChromiumWebBrowser browser, string script) { browser.ExecuteJavascript(script); }
             private static string ConcatStrings(string a, string b, string c) { return a + b + c; }

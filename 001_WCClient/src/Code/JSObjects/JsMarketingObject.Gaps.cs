@@ -57,7 +57,7 @@ namespace WCClient.Code.JSObjects
 
         internal static object GetPictureViewer() => frmPictureViewer.Instance;
 
-        internal static void ShowPicture3(object a, object b) => ((frmPictureViewer)a).ShowPicture((string)b);
+        internal static void ShowPicture(object a, object b) => ((frmPictureViewer)a).ShowPicture((string)b);
 
         // Texts the code hides (the alert between the two script parts).
         internal static object GetAccountInfo() => SessionServices.SessionProvider.GetClientInfo();
@@ -84,9 +84,9 @@ namespace WCClient.Code.JSObjects
 
         private void NotifyBrowserStatus() => LogHelper.Log("JsMarketingObject: visitors done");
 
-        // The data source of the page loaders in JsMarketingObject.2.cs (nothing calls those loaders);
+        // The data source of the page loaders in JsMarketingObject.ShareHandlers.cs (nothing calls those loaders);
         // no file holds it, so each answers a JavaScript null.
-        private readonly MarketingPageData _IfJdJIUngn = new MarketingPageData();
+        private readonly MarketingPageData pageData = new MarketingPageData();
 
         private sealed class MarketingPageData
         {
@@ -137,10 +137,10 @@ namespace WCClient.Code.JSObjects
             public JObject data;
             public OpenFileDialog ofd;
             public string filename;
-            public JsMarketingObject cny;
+            public JsMarketingObject Owner;
 
             // No copy holds the body of the picture upload.
-            internal void cnz() => LogHelper.Log("JsMarketingObject.PictureUploadState: no body in the code");
+            internal void Upload() => LogHelper.Log("JsMarketingObject.PictureUploadState: no body in the code");
         }
 
         private sealed partial class JsHelpers
