@@ -345,7 +345,7 @@ namespace WCClient.Forms
         {
         }
 
-        // frmMain.6.3.cs
+        // frmMain.ShowWindows.cs
         private Button m_btn = new Button();
 
         private bool IsMaxSize()
@@ -383,7 +383,7 @@ namespace WCClient.Forms
         {
         }
 
-        // frmMain.6.6.cs
+        // frmMain.PushHandlers.cs
         private void ShowCustomInfo(CustomItem customerItem)
         {
         }

@@ -11,12 +11,12 @@ using WCClient.Resources;
 namespace WCClient.Forms
 {
 // Members moved here with their lines from copies that are not built, because a built file of
-// frmMain calls them: SessionSyncContext (from frmMain.10.cs, called by frmMain.8.cs);
-// IsAppWindowActive, HasActiveChildForm, ActivateMainWindow (from frmMain.3.cs, called by frmMain.8.cs);
-// UpdateTransferCount (from frmMain2.cs, called by frmMain.8.cs and frmTransferAlert);
+// frmMain calls them: SessionSyncContext (from frmMain.10.cs, called by frmMain.CacheSync.cs);
+// IsAppWindowActive, HasActiveChildForm, ActivateMainWindow (from frmMain.3.cs, called by frmMain.CacheSync.cs);
+// UpdateTransferCount (from frmMain2.cs, called by frmMain.CacheSync.cs and frmTransferAlert);
 // SetNotifyIconTag (from frmMain.11.5.cs, called by frmMain.cs);
 // UpdateUserStatusDate (from frmMain.2.6.cs, its DecryptString spelled LookupStringById as built frmMain does;
-// called by frmMain.2.cs's ClearSession, where 2.6's UpdateDisplay calls it, and by UpdateOperatorStatus).
+// called by frmMain.BrowserLoad.cs's ClearSession, where 2.6's UpdateDisplay calls it, and by UpdateOperatorStatus).
 public partial class frmMain : Formium
 {
 private sealed class SessionSyncContext
