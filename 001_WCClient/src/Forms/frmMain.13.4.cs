@@ -1,8 +1,0 @@
-using Net.HtmlUI;
-
-namespace WCClient.Forms
-{
-    public partial class frmMain : Formium
-    {
-    }
-}
