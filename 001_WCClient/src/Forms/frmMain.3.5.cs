@@ -34,7 +34,7 @@ namespace WCClient.Forms
     {
         //聊天内容、SYNC同步的时候広播
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void cYiqgcGBNV(WXMsg msg, string operatorid)
+        private void BroadcastChatMessage(WXMsg msg, string operatorid)
         {
             // Any failure here is logged and swallowed, so a bad message never reaches the caller.
             try
@@ -60,7 +60,7 @@ namespace WCClient.Forms
                 {
                     cyiqS58ZQq(new KeyValuePair<string, IEnumerable<WXMsg>>(msg.GetSenderUserNameOrReceiveUserName(), new List<WXMsg>() { msg }), operatorid, chatting);
 
-                    QIXqwjeJA4(AppGlobal.GenerateJsAlertString(user.NickName + "收到新消息"));
+                    ExecuteJs(AppGlobal.GenerateJsAlertString(user.NickName + "收到新消息"));
                 }));
             }
             catch (Exception ex)
@@ -70,7 +70,7 @@ namespace WCClient.Forms
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void QIXqwjeJA4(string js)
+        private void ExecuteJs(string js)
         {
             try
             {
@@ -83,7 +83,7 @@ namespace WCClient.Forms
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void Solqk06AVE(string operatorid)
+        private void PushFriendGroups(string operatorid)
         {
             try
             {
@@ -120,7 +120,7 @@ namespace WCClient.Forms
 
         //执行一次同步
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void RwfqXarn1S(string data)
+        private void RunSyncOnce(string data)
         {
             // A background sync runs only when WeChatSyncChatlist is exactly 1. BeginInvoke keeps
             // it off the calling thread.
@@ -140,7 +140,7 @@ namespace WCClient.Forms
 
         //发送消息广播
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void tWxqjPUYB6(string operatorid, WXUser user, int dosend = 0)
+        private void PushContactUpdate(string operatorid, WXUser user, int dosend = 0)
         {
             try
             {
@@ -168,7 +168,7 @@ namespace WCClient.Forms
 
         //打开群
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void UUhqd4eL7T()
+        private void OpenGroup()
         {
             try
             {
@@ -185,7 +185,7 @@ namespace WCClient.Forms
 
         //打开好友列表
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void v7WqcdJSm7(string data)
+        private void OpenFriendList(string data)
         {
             try
             {
@@ -210,7 +210,7 @@ namespace WCClient.Forms
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void NxXqfRHktM()
+        private void BeginRefreshChatList()
         {
 
 
@@ -226,11 +226,11 @@ namespace WCClient.Forms
 
         //刷新聊天记录列表
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void TZNqewDKG6()
+        private void RefreshChatRecords()
         {
             // The owner list is built on the calling thread, and only the script callback goes to
             // the thread pool. A null list is passed through as is.
-            var dics = aTpq9fRiAW();
+            var dics = GetChatListOwners();
 
             new Action(() =>
             {
@@ -244,7 +244,7 @@ namespace WCClient.Forms
         /// </summary>
         /// <returns></returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Dictionary<long, string> aTpq9fRiAW()
+        private Dictionary<long, string> GetChatListOwners()
         {
             Dictionary<long, string> result = null;
             // The choice of owners depends on the ChatListStyle setting. Style 0 lists only self
@@ -350,7 +350,7 @@ namespace WCClient.Forms
         {
             // The owner list is built on the calling thread, and only the script callback goes to
             // the thread pool. A null list is passed through as is.
-            var dics = aTpq9fRiAW();
+            var dics = GetChatListOwners();
 
             new Action(() =>
             {
