@@ -309,11 +309,11 @@ namespace WCClient.Forms
             ClearSession();
 
             //用户信息显示
-            this.Text = string.Format(Resource.TitleFormat, Config.AppName, (object)WCClient.Code.Config.AccountID
+            this.Text = string.Format(Resource.TitleFormat, Config.AppName, WCClient.Code.Config.AccountID
                 , WCClient.Code.Config.OperatorName);
 
             //任务栏
-            string trayText = string.Format(Resource.TrayTextFormat, Config.AppName, (object)WCClient.Code.Config.AccountID
+            string trayText = string.Format(Resource.TrayTextFormat, Config.AppName, WCClient.Code.Config.AccountID
                 , WCClient.Code.Config.OperatorName);
             // A tray icon takes at most 63 characters; a longer text throws.
             this.trayIcon.Text = trayText.Length > 63 ? trayText.Substring(0, 63) : trayText;

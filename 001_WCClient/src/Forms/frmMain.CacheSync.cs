@@ -190,7 +190,7 @@ namespace WCClient.Forms
                             {
                                 // A nameless visitor gets a generated name built from the session
                                 // ticks, which here are the login time.
-                                dsi.VisitorName = string.Concat(LookupStringById(26946), dsi.Ticks.ToString((string)LookupStringById(26952)));
+                                dsi.VisitorName = string.Concat(LookupStringById(26946), dsi.Ticks.ToString(LookupStringById(26952)));
                             }
                             dsi.OriginUrl = r.CurrentURL;
                             dsi.GroupID = r.GroupID;
@@ -205,7 +205,7 @@ namespace WCClient.Forms
                 }
                 SessionSyncContext sd = new SessionSyncContext();
                 sd.mainForm = this;
-                sd.allsessions= SessionCacheManager.GetCacheList<SessionItem>(null, (string)LookupStringById(26972));
+                sd.allsessions= SessionCacheManager.GetCacheList<SessionItem>(null, LookupStringById(26972));
                 // The sync can end after the form is closed. Invoke on a disposed form or one
                 // without a handle would throw, so the push is dropped instead.
                 if(!this.IsHandleCreated || this.IsDisposed)
@@ -238,7 +238,7 @@ namespace WCClient.Forms
                 state.mainForm = this;
                 // The current ticks are appended so each check has a distinct URL.
                 string url = Config.ServerURL + "/checkserverstate.ashx?accountid=" + Config.AccountID + "&lt=" + DateTime.Now.Ticks;
-                state.ret = RequestCommon.HttpGetData(url, (string)LookupStringById(27140));
+                state.ret = RequestCommon.HttpGetData(url, LookupStringById(27140));
 
                 // The HTTP request can finish after the form is closed, so the result is applied
                 // only while the form still has a live handle.

@@ -64,7 +64,7 @@ return Newtonsoft.Json.JsonConvert.SerializeObject(a, b);
 [MethodImpl(MethodImplOptions.NoInlining)]
 internal static object ConcatStrings(object a, object b, object c)
 {
-return (string)((string)a + (string)b + (string)c);
+return (string)a + (string)b + (string)c;
 }
 
 [MethodImpl(MethodImplOptions.NoInlining)]

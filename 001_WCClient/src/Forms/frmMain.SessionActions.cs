@@ -208,7 +208,7 @@ namespace WCClient.Forms
 					tagact = (string)data[VisitKeys.tagact.ToString()];
 					tagid = (long)data[VisitKeys.tagid.ToString()];
 				}
-				var value = (string)data[VisitKeys.value.ToString()].ToString();
+				var value = data[VisitKeys.value.ToString()].ToString();
 				var enumkind = (EnumSelectedKind)(int)data[VisitKeys.enumkind.ToString()];
 				var column = (string)data[VisitKeys.column.ToString()];
 				new Action(() =>
@@ -248,7 +248,7 @@ namespace WCClient.Forms
 					return;
 				}
 				var column = (string)data[VisitKeys.column.ToString()];
-				var value = (string)data[VisitKeys.value.ToString()].ToString();
+				var value = data[VisitKeys.value.ToString()].ToString();
 				var tagact = string.Empty;
 				long tagid = 0;
 				if (data[VisitKeys.tagact.ToString()] != null)
