@@ -84,8 +84,8 @@ namespace WCClient.Forms
 				}
 				// BeginInvoke throws if the handle is missing or the form is disposed, so the UI
 				// callback is posted only to a live form; otherwise the result is dropped.
-				bool flag = !IsFormReady(Runner.Owner) || IsFormDisposed(Runner.Owner);
-				if (!flag)
+				bool closed = !IsFormReady(Runner.Owner) || IsFormDisposed(Runner.Owner);
+				if (!closed)
 				{
 					// Posted asynchronously so this worker does not wait on the UI thread; the
 					// script runs later on the form's thread.
@@ -213,8 +213,7 @@ namespace WCClient.Forms
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal void RunPendingScript()
 			{
-				bool flag = !this.success;
-				if (flag)
+				if (!this.success)
 				{
 					// The script text is built from two table strings around a localized message.
 					RunScript(this.Parent.Runner.Owner, JoinThree(LookupString(20198), GetSessionToken(), LookupString(7358)));
@@ -325,8 +324,7 @@ namespace WCClient.Forms
 				if (CompareStrings(LookupString(25788), text) != 0)
 				{
 					jObject = ParseJson(text) as JObject;
-					bool flag = !CheckBool(GetJsonValue(jObject, LookupString(25814)));
-					if (flag)
+					if (!CheckBool(GetJsonValue(jObject, LookupString(25814))))
 					{
 						result.success = true;
 						// Unblocking resets the flag to 0 and the expiry to DateTime.MinValue, so

@@ -140,8 +140,7 @@ namespace WCClient.Forms
                 if (response != "")
                 {
                     jData = JsonConvert.DeserializeObject(response) as JObject;
-                    bool flag2 = !CheckData.Check_Bool(jData["success"]);
-                    if (flag2)
+                    if (!CheckData.Check_Bool(jData["success"]))
                     {
                         success = true;
                     }
@@ -157,11 +156,9 @@ namespace WCClient.Forms
                         }
                     }
                 });
-                bool isHandleCreated = base.IsHandleCreated;
-                if (isHandleCreated)
+                if (base.IsHandleCreated)
                 {
-                    bool isDisposed = base.IsDisposed;
-                    if (!isDisposed)
+                    if (!base.IsDisposed)
                     {
                         base.BeginInvoke(cs2);
                     }
