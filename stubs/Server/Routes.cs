@@ -59,7 +59,7 @@ namespace Server
             // quick phrases: Code/JSObjects/JsWorkOrderSettingObject.cs (acts as that file names them: CallSaveKJYList loads,
             // CallDeteKJYList adds, CallUpdateKJYList updates, CallAddKJyList deletes the dictid in "Content")
             ["/content.ashx"] = QuickPhrases,
-            // Forms/frmMain.13.cs: SessionFetcher2.FetchAndReport (undo a message: sessionid, clientmsgid) and
+            // Forms/frmMain.13.cs: UndoMessageWorker.FetchAndReport (undo a message: sessionid, clientmsgid) and
             // EvaluationSaver.SyncEvaluationData (sessionid, visitorid, evaluateid, evaluate, remark); {success:false} = done;
             // by tag the session actions of Code/MainWindow.Gaps.cs NetworkService (AcceptTransferChat, RejectTransferChat, SetVisitorBlack)
             ["/webservice.asmx/wcprocess"] = WCProcess,

@@ -223,9 +223,9 @@ namespace WCClient.Forms
         /// <param name="clientmsgid"></param>
         public void UndoMsg(long sessionid, string clientmsgid)
         {
-            // The undo work is run by SessionFetcher2.FetchAndReport, which receives the session
+            // The undo work is run by UndoMessageWorker.FetchAndReport, which receives the session
             // id and client message id set below.
-            var state = new SessionFetcher2();
+            var state = new UndoMessageWorker();
             state.OwnerForm = this;
             state.sessionid = sessionid;
             state.clientmsgid = clientmsgid;

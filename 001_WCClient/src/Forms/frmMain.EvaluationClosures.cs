@@ -14,7 +14,7 @@ namespace WCClient.Forms
 {
     public partial class frmMain : Formium
     {
-        private sealed partial class SessionFetcher2
+        private sealed partial class UndoMessageWorker
         {
             internal void FetchAndReport()
             {
@@ -51,7 +51,7 @@ namespace WCClient.Forms
         private sealed class ScriptDispatcher
         {
             public bool success;
-            public SessionFetcher2 SourceWorker;
+            public UndoMessageWorker SourceWorker;
 
             internal void RunPageScript()
             {

@@ -629,7 +629,7 @@ namespace WCClient.Forms
             }
         }
 
-        private sealed partial class SessionFetcher2
+        private sealed partial class UndoMessageWorker
         {
             public frmMain OwnerForm;
             public long sessionid;
