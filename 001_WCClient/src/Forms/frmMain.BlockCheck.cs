@@ -347,7 +347,7 @@ namespace WCClient.Forms
 				bool closed = !IsFormReady(this.Parent.Owner) || IsFormDisposed(this.Parent.Owner);
 				if (!closed)
 				{
-					InvokeAsync(this.Parent.Owner, new Action(result.bpz));
+					InvokeAsync(this.Parent.Owner, new Action(result.FinishOnUiThread));
 				}
 			}
 

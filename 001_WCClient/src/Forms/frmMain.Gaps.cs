@@ -639,7 +639,7 @@ namespace WCClient.Forms
         private sealed partial class SyncResult
         {
             // Blocked by hidden strings: RemoveVisitorBlack's sync (frmMain.14) takes its path from LookupString.
-            internal void bpz()
+            internal void FinishOnUiThread()
             {
             }
         }
