@@ -345,7 +345,7 @@ namespace WCClient.Forms
         {
         }
 
-        // frmMain.6.3.cs
+        // frmMain.ShowWindows.cs
         private Button m_btn = new Button();
 
         private bool IsMaxSize()
@@ -383,7 +383,7 @@ namespace WCClient.Forms
         {
         }
 
-        // frmMain.6.6.cs
+        // frmMain.PushHandlers.cs
         private void ShowCustomInfo(CustomItem customerItem)
         {
         }
@@ -629,7 +629,7 @@ namespace WCClient.Forms
             }
         }
 
-        private sealed partial class SessionFetcher2
+        private sealed partial class UndoMessageWorker
         {
             public frmMain OwnerForm;
             public long sessionid;
@@ -639,7 +639,7 @@ namespace WCClient.Forms
         private sealed partial class SyncResult
         {
             // Blocked by hidden strings: RemoveVisitorBlack's sync (frmMain.14) takes its path from LookupString.
-            internal void bpz()
+            internal void FinishOnUiThread()
             {
             }
         }
