@@ -10,11 +10,11 @@ using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
 {
-    // Members the built JsLeaveMessageObject files (.cs, JSLeaveMessageObject.2, .3, .4, .5, .7) call and no copy
+    // Members the built JsLeaveMessageObject files (.cs, .Handlers, .MessageSync, .MessageSaver, .SubmitMessage, .MessageLoader) call and no copy
     // declares (written from their callers).
     public partial class JsLeaveMessageObject
     {
-        // The host window; .cs names it frm, .2 _browser, .3 _plusbrowser, .4/.5/.7 plQ08hPVR5o (pointed at frm).
+        // The host window; .cs names it frm, .Handlers _browser, .MessageSync _plusbrowser, .MessageSaver/.SubmitMessage/.MessageLoader plQ08hPVR5o (pointed at frm).
         private frmLeaveMessage frm;
 
         internal static string LookupString(int id) => (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
@@ -50,7 +50,7 @@ namespace WCClient.Code.JSObjects
 
         internal static object WrFZ9iQYGftijYtTr6ip() => "#WrFZ9iQYGftijYtTr6ip";
 
-        // Called by HandleMessageUpdate (.2); no file holds a body for it.
+        // Called by HandleMessageUpdate (.Handlers); no file holds a body for it.
         private void LoadDetailsAndNotify(long id, LeaveMessageItem item) => LogHelper.Log("JsLeaveMessageObject.LoadDetailsAndNotify: no body in the code " + id);
 
         private sealed partial class LeaveMessageLoader
@@ -59,7 +59,7 @@ namespace WCClient.Code.JSObjects
             public JsLeaveMessageObject Owner;
         }
 
-        // .2's local leave-message table: no file defines the store or its schema (WCClient.sql has no LeaveMessage
+        // .Handlers' local leave-message table: no file defines the store or its schema (WCClient.sql has no LeaveMessage
         // table), so adding or deleting only logs.
         private sealed class LeaveMessageService
         {
@@ -80,7 +80,7 @@ namespace WCClient.Code.JSObjects
             internal static object DeserializeObject(string text) => JsonConvert.DeserializeObject(text);
         }
 
-        // .2's conversions; the same as CheckData's.
+        // .Handlers' conversions; the same as CheckData's.
         private static class Utils
         {
             internal static long ParseToLong(object a) => CheckData.Check_Long(a);
@@ -97,7 +97,7 @@ namespace WCClient.Code.JSObjects
 
     internal static class JsLeaveMessageScripts
     {
-        // Calls a page function with the given arguments (.2 sends one JSON text).
+        // Calls a page function with the given arguments (.Handlers sends one JSON text).
         internal static void CallJSMethod(this Net.HtmlUI.Formium form, string name, CfrV8Value[] args)
         {
             form.ExecuteJavascript(name + "(" + string.Join(",", args.Select(a => JsonConvert.ToString((string)a))) + ")");
@@ -107,7 +107,7 @@ namespace WCClient.Code.JSObjects
 
 namespace Session
 {
-    // A text the code hides (JsLeaveMessageObject.5's error tip); answers a placeholder like the other lookups.
+    // A text the code hides (JsLeaveMessageObject.SubmitMessage's error tip); answers a placeholder like the other lookups.
     public static class SessionProvider
     {
         public static string wPB789Q0h6() { return "#wPB789Q0h6"; }

@@ -7,7 +7,7 @@ using WCClient.Forms;
 namespace WCClient.Code.JSObjects
 {
     // No copy of JsMainDialogueObject has a constructor or declares the host field; these are the
-    // members the built copies (JsMainDialogueObject.cs, .5.cs, .6.cs) call and no file holds.
+    // members the built copies (JsMainDialogueObject.cs, .ScriptHelpers.cs, .MessageTranslate.cs) call and no file holds.
     public partial class JsMainDialogueObject
     {
         private frmMain mainForm;

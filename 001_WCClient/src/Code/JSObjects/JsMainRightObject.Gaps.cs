@@ -5,7 +5,7 @@ using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
 {
-    // Members JsMainRightObject.cs and JsMainRightObject.2.cs call and no copy holds; no file carries
+    // Members JsMainRightObject.cs and JsMainRightObject.WorkItems.cs call and no copy holds; no file carries
     // their bodies, so each only logs the call (the page gets no answer, as on the other failures).
     public partial class JsMainRightObject
     {

@@ -7,7 +7,7 @@ using WCClient.Forms;
 namespace WCClient.Code.JSObjects
 {
     // Written from its callers (frmSetting.LoadModule's WeChat module creates it with the settings window;
-    // JsWeChatMediaObject.9.cs uses the rest): no copy holds the constructor, the host field or these helpers.
+    // JsWeChatMediaObject.MediaHandlers.cs uses the rest): no copy holds the constructor, the host field or these helpers.
     // Functions are named after their methods, as JsWorkTimeObject does.
     public partial class JsWeChatMediaObject
     {

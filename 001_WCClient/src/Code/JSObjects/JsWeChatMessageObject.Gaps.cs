@@ -61,7 +61,7 @@ namespace WCClient.Code.JSObjects
         }
     }
 
-    /// <summary>Debug output of the page handlers (JsWeChatMessageObject.2.cs).</summary>
+    /// <summary>Debug output of the page handlers (JsWeChatMessageObject.MessageActions.cs).</summary>
     internal static class WCTool
     {
         internal static void ShowDebugView(string text)

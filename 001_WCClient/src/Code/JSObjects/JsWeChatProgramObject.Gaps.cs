@@ -8,8 +8,8 @@ using WCClient.Forms;
 namespace WCClient.Code.JSObjects
 {
     // Written from its callers (frmSetting.LoadModule's WeChat module creates it with the settings window;
-    // JsWeChatProgramObject.6.cs and the ParseWeAppMessage it calls use the rest): no copy holds the constructor,
-    // the host field or these helpers. Functions are named as .6's JSProperty attributes name them.
+    // JsWeChatProgramObject.AppletHandlers.cs and the ParseWeAppMessage it calls use the rest): no copy holds the constructor,
+    // the host field or these helpers. Functions are named as .AppletHandlers' JSProperty attributes name them.
     public partial class JsWeChatProgramObject
     {
         private frmSetting qcO0N16tUGp;

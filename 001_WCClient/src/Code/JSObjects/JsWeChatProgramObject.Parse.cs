@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 namespace WCClient.Code.JSObjects
 {
     // ParseWeAppMessage moved here with its lines from JsWeChatProgramObject.4.cs (a left-out copy): the built
-    // copy (.6) calls it and no other file holds it. Its host field is named as in .6.
+    // copy (.AppletHandlers) calls it and no other file holds it. Its host field is named as in .AppletHandlers.
     public partial class JsWeChatProgramObject
     {
         /// <summary>

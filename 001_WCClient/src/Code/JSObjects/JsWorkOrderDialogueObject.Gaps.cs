@@ -5,13 +5,13 @@ using WCClient.Forms;
 namespace WCClient.Code.JSObjects
 {
     // No copy of JsWorkOrderDialogueObject has a constructor or declares the host field; these are the
-    // members the built copies (JsWorkOrderDialogueObject.cs, .2, .4) call and no file holds.
+    // members the built copies (JsWorkOrderDialogueObject.cs, .SyncAndPush, .UpdateAndDetail) call and no file holds.
     public partial class JsWorkOrderDialogueObject
     {
-        // The host window; .cs names it workOrderForm, .2 and .4 YlT0NqptDM4 (pointed at workOrderForm).
+        // The host window; .cs names it workOrderForm, .SyncAndPush and .UpdateAndDetail YlT0NqptDM4 (pointed at workOrderForm).
         private frmWorkOrder workOrderForm;
 
-        // The local work-order store .2 writes an updated order to.
+        // The local work-order store .SyncAndPush writes an updated order to.
         private WorkOrderData ahj0NvD1K1Q = new WorkOrderData();
 
         internal JsWorkOrderDialogueObject(frmWorkOrder frm)

@@ -9,15 +9,15 @@ using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
 {
-    // Members the built JsWorkOrderLeftObject files (.cs, .3, .4) call and no copy declares (written from their callers).
+    // Members the built JsWorkOrderLeftObject files (.cs, .OrderHandlers, .WorkOrderExport) call and no copy declares (written from their callers).
     public partial class JsWorkOrderLeftObject
     {
-        // The host window; .cs names it parentForm, .3 WinFormium, .4 hostForm (pointed at parentForm).
+        // The host window; .cs names it parentForm, .OrderHandlers WinFormium, .WorkOrderExport hostForm (pointed at parentForm).
         private frmWorkOrder parentForm;
 
         private Net.HtmlUI.WinFormium WinFormium => parentForm;
 
-        // The filter the export builds (.4).
+        // The filter the export builds (.WorkOrderExport).
         private string m_WhereSQL = string.Empty;
 
         internal static string LookupString(int id) => (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
@@ -62,7 +62,7 @@ namespace WCClient.Code.JSObjects
 
     internal static class JsWorkOrderLeftScripts
     {
-        // The three-argument form .3 calls (frame, script url, code); the code goes to the main frame.
+        // The three-argument form .OrderHandlers calls (frame, script url, code); the code goes to the main frame.
         internal static bool ExecuteJavascript(this Chromium.WebBrowser.BrowserCore browser, object frame, object scriptUrl, string code) => browser.ExecuteJavascript(code);
     }
 }

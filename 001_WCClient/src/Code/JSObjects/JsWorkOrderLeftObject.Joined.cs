@@ -15,8 +15,8 @@ namespace WCClient.Code.JSObjects
 {
     // Members moved here with their lines from copies that are not built, because a built file of
     // JsWorkOrderLeftObject calls them: ExportWorkOrders (from JsWorkOrderLeftObject.2.cs, where it is named
-    // exportexcel and its stop flag xHN0NrDpeiP; called by .4's export as ExportWorkOrders, the flag is
-    // isCancelled of JsWorkOrderLeftObject.cs, which .4 clears and SetLoaded sets).
+    // exportexcel and its stop flag xHN0NrDpeiP; called by .WorkOrderExport's export as ExportWorkOrders, the flag is
+    // isCancelled of JsWorkOrderLeftObject.cs, which .WorkOrderExport clears and SetLoaded sets).
     public partial class JsWorkOrderLeftObject : Chromium.WebBrowser.JSObject
     {
         /// <summary>
