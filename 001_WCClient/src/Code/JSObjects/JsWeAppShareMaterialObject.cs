@@ -16,8 +16,8 @@ namespace WCClient.Code.JSObjects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal JsWeAppShareMaterialObject(frmWeAppShareMaterial frm)
 		{
-			ViCQnEdQt13JHLE4oWv5(this);
-			this.WI00Bul7QTr = frm;
+			RunStartupHook(this);
+			this.shareMaterialForm = frm;
 			this.AddFunction(LookupString(132376)).Execute += new CfrV8HandlerExecuteEventHandler(this.OnGetMaterialList);
 			this.AddFunction(LookupString(132396)).Execute += new CfrV8HandlerExecuteEventHandler(this.OnSendRequest);
 			this.AddFunction(LookupString(132418)).Execute += new CfrV8HandlerExecuteEventHandler(this.OnSelectMaterial);
@@ -39,7 +39,7 @@ namespace WCClient.Code.JSObjects
 				{
 					return;
 				}
-				if (this.WI00Bul7QTr.AppID == "")
+				if (this.shareMaterialForm.AppID == "")
 				{
 					return;
 				}
@@ -67,7 +67,7 @@ namespace WCClient.Code.JSObjects
 				{
 					return;
 				}
-				if (this.WI00Bul7QTr.AppID == "")
+				if (this.shareMaterialForm.AppID == "")
 				{
 					return;
 				}
@@ -98,24 +98,24 @@ namespace WCClient.Code.JSObjects
 					string sessionValue = (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
 					if (result[LookupString(25832)].ToString() == LookupString(47788))
 					{
-						this.WI00Bul7QTr.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.Bi2GjVPKF4() + LookupString(7358));
+						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.Bi2GjVPKF4() + LookupString(7358));
 					}
 					else if (result[LookupString(25832)].ToString() == LookupString(104166))
 					{
-						this.WI00Bul7QTr.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.HtS81wVE48() + LookupString(7358));
+						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.HtS81wVE48() + LookupString(7358));
 					}
 					else if (result[LookupString(25832)].ToString() == LookupString(112966))
 					{
-						this.WI00Bul7QTr.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.oxs8QnRQ6Z() + LookupString(7358));
+						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.oxs8QnRQ6Z() + LookupString(7358));
 					}
 					else if (result[LookupString(25832)].ToString() == LookupString(113066))
 					{
 						SettingCacheManager.ResetMPAccessToken();
-						this.WI00Bul7QTr.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.Ur7GXqiOax() + LookupString(7358));
+						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.Ur7GXqiOax() + LookupString(7358));
 					}
 					else
 					{
-						this.WI00Bul7QTr.Chromium.ExecuteJavascript(LookupString(134370) + sessionValue + LookupString(7358));
+						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + sessionValue + LookupString(7358));
 					}
 					LogHelper.Log(LookupString(134444) + errorMessage);
 				}
@@ -142,9 +142,9 @@ namespace WCClient.Code.JSObjects
 				{
 					return;
 				}
-				this.WI00Bul7QTr.MediaContent = CheckData.Check_String(material[LookupString(132520)]);
-				this.WI00Bul7QTr.DialogResult = DialogResult.OK;
-				this.WI00Bul7QTr.Close();
+				this.shareMaterialForm.MediaContent = CheckData.Check_String(material[LookupString(132520)]);
+				this.shareMaterialForm.DialogResult = DialogResult.OK;
+				this.shareMaterialForm.Close();
 			}
 			catch (Exception ex)
 			{
@@ -155,13 +155,13 @@ namespace WCClient.Code.JSObjects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ShowRequestFailed()
 		{
-			this.WI00Bul7QTr.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
+			this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ShowRequestError()
 		{
-			this.WI00Bul7QTr.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
+			this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -187,29 +187,29 @@ namespace WCClient.Code.JSObjects
 					return;
 				}
 				this.data.Add(LookupString(10740), mpAccessToken.token);
-				this.data.Add(LookupString(8346), this.Owner.WI00Bul7QTr.AppID);
-				string result = this.Owner.WI00Bul7QTr.WeChatProgramClientHttpRequest(LookupString(186368), this.data, "");
+				this.data.Add(LookupString(8346), this.Owner.shareMaterialForm.AppID);
+				string result = this.Owner.shareMaterialForm.WeChatProgramClientHttpRequest(LookupString(186368), this.data, "");
 				response.ResponseJson = null;
 				if (string.Compare(LookupString(25788), result) != 0)
 				{
 					response.ResponseJson = JsonConvert.DeserializeObject(result) as JObject;
 				}
-				if (!this.Owner.WI00Bul7QTr.IsHandleCreated || this.Owner.WI00Bul7QTr.IsDisposed)
+				if (!this.Owner.shareMaterialForm.IsHandleCreated || this.Owner.shareMaterialForm.IsDisposed)
 				{
 					return;
 				}
 				if (response.ResponseJson == null)
 				{
-					this.Owner.WI00Bul7QTr.BeginInvoke(new Action(this.Owner.ShowRequestFailed));
+					this.Owner.shareMaterialForm.BeginInvoke(new Action(this.Owner.ShowRequestFailed));
 					return;
 				}
 				if (Convert.ToBoolean(response.ResponseJson[LookupString(25814)]))
 				{
-					this.Owner.WI00Bul7QTr.BeginInvoke(new Action(this.Owner.ShowRequestError));
+					this.Owner.shareMaterialForm.BeginInvoke(new Action(this.Owner.ShowRequestError));
 				}
 				else
 				{
-					this.Owner.WI00Bul7QTr.BeginInvoke(new Action(response.SendShareResult));
+					this.Owner.shareMaterialForm.BeginInvoke(new Action(response.SendShareResult));
 				}
 			}
 		}
@@ -223,7 +223,7 @@ namespace WCClient.Code.JSObjects
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal void SendShareResult()
 			{
-				this.TokenState.Owner.WI00Bul7QTr.Chromium.ExecuteJavascript(LookupString(427520) + this.ResponseJson[LookupString(25868)].ToString() + LookupString(11664) + CheckData.Check_String(this.TokenState.data[LookupString(12740)]) + LookupString(7358));
+				this.TokenState.Owner.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(427520) + this.ResponseJson[LookupString(25868)].ToString() + LookupString(11664) + CheckData.Check_String(this.TokenState.data[LookupString(12740)]) + LookupString(7358));
 			}
 		}
 
@@ -243,7 +243,7 @@ namespace WCClient.Code.JSObjects
 				{
 					return;
 				}
-				string appId = this.Owner.WI00Bul7QTr.AppID;
+				string appId = this.Owner.shareMaterialForm.AppID;
 				page.media_type = CheckData.Check_String(this.data[LookupString(8360)]);
 				string queryValue = CheckData.Check_String(this.data[LookupString(41170)]);
 				page.pagecount = CheckData.Check_Int(this.data[LookupString(415738)]);
@@ -258,12 +258,12 @@ namespace WCClient.Code.JSObjects
 				request.Add(LookupString(8360), page.media_type);
 				request.Add(LookupString(41170), queryValue);
 				request.Add(LookupString(95352), extraValue);
-				page.RawResponse = this.Owner.WI00Bul7QTr.WeChatProgramClientHttpRequest(LookupString(426722), request, "");
-				if (!this.Owner.WI00Bul7QTr.IsHandleCreated || this.Owner.WI00Bul7QTr.IsDisposed)
+				page.RawResponse = this.Owner.shareMaterialForm.WeChatProgramClientHttpRequest(LookupString(426722), request, "");
+				if (!this.Owner.shareMaterialForm.IsHandleCreated || this.Owner.shareMaterialForm.IsDisposed)
 				{
 					return;
 				}
-				this.Owner.WI00Bul7QTr.BeginInvoke(new Action(page.SendMaterialPage));
+				this.Owner.shareMaterialForm.BeginInvoke(new Action(page.SendMaterialPage));
 			}
 		}
 
@@ -291,7 +291,7 @@ namespace WCClient.Code.JSObjects
 				JObject content = JsonConvert.DeserializeObject<JObject>(response[LookupString(25868)].ToString());
 				int total = CheckData.Check_Int(content[LookupString(415838)]);
 				int pageTotal = (int)Math.Ceiling((double)total / (double)this.pagecount);
-				this.RequestState.Owner.WI00Bul7QTr.Chromium.ExecuteJavascript(LookupString(427594) + response[LookupString(25868)].ToString() + LookupString(444) + this.pageindex + LookupString(444) + pageTotal + LookupString(444) + total + LookupString(444) + this.media_type + LookupString(11664) + this.pagecount + LookupString(7358));
+				this.RequestState.Owner.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(427594) + response[LookupString(25868)].ToString() + LookupString(444) + this.pageindex + LookupString(444) + pageTotal + LookupString(444) + total + LookupString(444) + this.media_type + LookupString(11664) + this.pagecount + LookupString(7358));
 			}
 		}
 	}
