@@ -42,17 +42,17 @@ namespace WCClient.Code.JSObjects
         }
 
         // UI-thread callbacks of the group sync: an unreadable answer, a token to reset, another failure.
-        private void u810qMlfOV6()
+        private void OnSyncAnswerUnreadable()
         {
             LogHelper.LogText("getServerInfo: unreadable answer");
         }
 
-        private void BWL0qPeUIoG()
+        private void OnSyncTokenReset()
         {
             LogHelper.LogText("getServerInfo: token reset");
         }
 
-        private void i7a0qa0Jr7p()
+        private void OnSyncFailed()
         {
             LogHelper.LogText("getServerInfo: request failed");
         }

@@ -81,7 +81,7 @@ namespace WCClient.Code.JSObjects
                     // not wait forever.
                     if (o == null)
                     {
-                        OwnerObject.mainForm.BeginInvoke(new Action(OwnerObject.u810qMlfOV6));
+                        OwnerObject.mainForm.BeginInvoke(new Action(OwnerObject.OnSyncAnswerUnreadable));
                         return;
                     }
 
@@ -94,11 +94,11 @@ namespace WCClient.Code.JSObjects
                         {
                             //重置为可用
                             SettingCacheManager.ResetMPAccessToken();
-                            OwnerObject.mainForm.BeginInvoke(new Action(OwnerObject.BWL0qPeUIoG));
+                            OwnerObject.mainForm.BeginInvoke(new Action(OwnerObject.OnSyncTokenReset));
                         }
                         else
                         {
-                            OwnerObject.mainForm.BeginInvoke(new Action(OwnerObject.i7a0qa0Jr7p));
+                            OwnerObject.mainForm.BeginInvoke(new Action(OwnerObject.OnSyncFailed));
                         }
                         return;
                     }
