@@ -20,10 +20,11 @@ namespace WCClient.Code.JSObjects
         // Hidden-string accessors: answer a placeholder like the other lookups.
         internal static object UJ9vL8dFCSheCtUx7sgR() { return "#UJ9vL8dFCSheCtUx7sgR"; }
         internal static object DZB4qXdF7NqiWlDGIQM3() { return "#DZB4qXdF7NqiWlDGIQM3"; }
-        internal static object SNLT21dF4HXRQGrG3Qww(string[] a) { return string.Concat(a); }
-        internal static object uCkS0rdFKjH5fXdH7Eij(object a, object b, object c) { return ((string)a).Replace((string)b, (string)c); }
-        internal static int YB0vKcdF1JmRCNtgOmUR(object a) { return ((JObject)a).Count; }
-        internal static void x69rqRdFT4EhM25qZoQp(object a, object b) { ((frmHistory)a).BeginSearch((JObject)b); }
+        // Short helpers written from their callers.
+        internal static object ConcatAll(string[] a) { return string.Concat(a); }
+        internal static object ReplaceText(object a, object b, object c) { return ((string)a).Replace((string)b, (string)c); }
+        internal static int CountProperties(object a) { return ((JObject)a).Count; }
+        internal static void StartHistorySearch(object a, object b) { ((frmHistory)a).BeginSearch((JObject)b); }
 
         private sealed partial class HistoryFetchState
         {

@@ -167,7 +167,7 @@ namespace WCClient.Code.JSObjects
                 saveFileDialog.Filter = (string)UJ9vL8dFCSheCtUx7sgR();
                 // Both dates use the same format string, so the suggested name reads as default
                 // folder, separator, begin, separator, end and suffix.
-                saveFileDialog.FileName = (string)SNLT21dF4HXRQGrG3Qww(new string[]
+                saveFileDialog.FileName = (string)ConcatAll(new string[]
                 {
                     (string)GetDefaultFolder(),
                     (string)GetResourceString(7546),
@@ -182,9 +182,9 @@ namespace WCClient.Code.JSObjects
                     return;
                 }
 
-                // The chosen path is passed through uCkS0rdFKjH5fXdH7Eij together with two
+                // The chosen path is passed through ReplaceText together with two
                 // resource strings, and the result is kept as publicfilename.
-                exporter.publicfilename = (string)uCkS0rdFKjH5fXdH7Eij(saveFileDialog.FileName, GetResourceString(144376), GetResourceString(144390));
+                exporter.publicfilename = (string)ReplaceText(saveFileDialog.FileName, GetResourceString(144376), GetResourceString(144390));
                 this.historyForm.Chromium.ExecuteJavascript((string)GetResourceString(14138) + (string)DZB4qXdF7NqiWlDGIQM3() + (string)GetResourceString(7358));
                 new Action(exporter.ExportHistory).BeginInvoke(null, null);
             }
@@ -242,12 +242,12 @@ namespace WCClient.Code.JSObjects
                 if (b.Arguments != null && b.Arguments.Length != 0)
                 {
                     JObject jobject = JsonConvert.DeserializeObject<JObject>(b.Arguments[0].ToString());
-                    // The call is skipped when parsing gives null or when YB0vKcdF1JmRCNtgOmUR
+                    // The call is skipped when parsing gives null or when CountProperties
                     // returns zero for the object.
-                    bool flag = jobject == null || YB0vKcdF1JmRCNtgOmUR(jobject) == 0;
+                    bool flag = jobject == null || CountProperties(jobject) == 0;
                     if (!flag)
                     {
-                        x69rqRdFT4EhM25qZoQp(this.historyForm, jobject);
+                        StartHistorySearch(this.historyForm, jobject);
                     }
                 }
             }
