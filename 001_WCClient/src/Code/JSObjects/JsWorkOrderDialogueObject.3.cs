@@ -79,10 +79,10 @@ namespace WCClient.Code.JSObjects
                         if (issuccess)
                         {
                             // 新工单，则插入数据到数据库
-                            ahj0NvD1K1Q.AddWorkOrderItem(updatemsg.update);
+                            workOrderData.AddWorkOrderItem(updatemsg.update);
                             // The count is read after the insert, so it already includes the order
                             // just stored.
-                            workordercount = ahj0NvD1K1Q.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
+                            workordercount = workOrderData.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
                             // 工单信息变更
                             YlT0NqptDM4.UpdateToList(updatemsg.update);
                             update = new JObject();
@@ -171,7 +171,7 @@ namespace WCClient.Code.JSObjects
                         if (issuccess)
                         {
                             // 新工单，则插入数据到数据库
-                            ahj0NvD1K1Q.AddWorkOrderItem(updatemsg.update);
+                            workOrderData.AddWorkOrderItem(updatemsg.update);
                             // 工单信息变更
                             YlT0NqptDM4.UpdateToList(updatemsg.update);
                         }

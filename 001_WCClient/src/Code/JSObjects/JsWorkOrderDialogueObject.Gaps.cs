@@ -12,7 +12,7 @@ namespace WCClient.Code.JSObjects
         private frmWorkOrder workOrderForm;
 
         // The local work-order store .SyncAndPush writes an updated order to.
-        private WorkOrderData ahj0NvD1K1Q = new WorkOrderData();
+        private WorkOrderData workOrderData = new WorkOrderData();
 
         internal JsWorkOrderDialogueObject(frmWorkOrder frm)
         {
@@ -25,7 +25,7 @@ namespace WCClient.Code.JSObjects
 
         private sealed partial class ActionContext
         {
-            public JsWorkOrderDialogueObject fjk;
+            public JsWorkOrderDialogueObject Owner;
         }
 
         // A text the code hides (the operator tip after an update).

@@ -83,9 +83,9 @@ namespace WCClient.Code.JSObjects
                             state.success = state.updatemsg != null;
                             if (state.success)
                             {
-                                Owner.ahj0NvD1K1Q.AddWorkOrderItem(state.updatemsg.update);
+                                Owner.workOrderData.AddWorkOrderItem(state.updatemsg.update);
                                 // The count is read after the item is added to the local store.
-                                count = Owner.ahj0NvD1K1Q.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
+                                count = Owner.workOrderData.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
                                 Owner.workOrderForm.UpdateToList(state.updatemsg.update);
                                 state.update = new JObject();
                                 // A missing count or update is sent as an explicit null, so the

@@ -45,7 +45,7 @@ namespace WCClient.Code.JSObjects
             /// </summary>
             internal void SendUpdate()
             {
-                var form = Helpers.fjk.workOrderForm;
+                var form = Helpers.Owner.workOrderForm;
 
                 if (success)
                 {
