@@ -42,7 +42,7 @@ namespace WCClient.Code.JSObjects
         LogMessage(ConcatStrings(LookupText(187778), ex.ToString()));
         // Parse or dispatch failures are reported back to the page by running a script built from
         // client info.
-        ExecuteScript(GetChromiumBrowser(qcO0N16tUGp), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
+        ExecuteScript(GetChromiumBrowser(settingForm), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
       }
     }
 
@@ -64,9 +64,9 @@ namespace WCClient.Code.JSObjects
       catch (Exception ex)
       {
         LogMessage(ConcatStrings(LookupText(187850), ex.ToString()));
-        // This failure notice is posted to qcO0N16tUGp's thread instead of running script directly
+        // This failure notice is posted to settingForm's thread instead of running script directly
         // from the callback.
-        BeginInvokeDelegate(qcO0N16tUGp, new Action(this.NotifyPageNotice));
+        BeginInvokeDelegate(settingForm, new Action(this.NotifyPageNotice));
       }
     }
 
@@ -88,7 +88,7 @@ namespace WCClient.Code.JSObjects
       catch (Exception ex)
       {
         LogMessage(ConcatStrings(LookupText(187930), ex.ToString()));
-        ExecuteScript(GetChromiumBrowser(qcO0N16tUGp), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
+        ExecuteScript(GetChromiumBrowser(settingForm), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
       }
     }
 
@@ -110,7 +110,7 @@ namespace WCClient.Code.JSObjects
       catch (Exception ex)
       {
         LogMessage(ConcatStrings(LookupText(187778), ex.ToString()));
-        ExecuteScript(GetChromiumBrowser(qcO0N16tUGp), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
+        ExecuteScript(GetChromiumBrowser(settingForm), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
       }
     }
 
@@ -132,7 +132,7 @@ namespace WCClient.Code.JSObjects
       catch (Exception ex)
       {
         LogMessage(ConcatStrings(LookupText(188002), ex.ToString()));
-        ExecuteScript(GetChromiumBrowser(qcO0N16tUGp), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
+        ExecuteScript(GetChromiumBrowser(settingForm), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
       }
     }
 
@@ -154,7 +154,7 @@ namespace WCClient.Code.JSObjects
       catch (Exception ex)
       {
         LogMessage(ConcatStrings(LookupText(188080), ex.ToString()));
-        ExecuteScript(GetChromiumBrowser(qcO0N16tUGp), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
+        ExecuteScript(GetChromiumBrowser(settingForm), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
       }
     }
 
@@ -176,7 +176,7 @@ namespace WCClient.Code.JSObjects
       catch (Exception ex)
       {
         LogMessage(ConcatStrings(LookupText(188148), ex.ToString()));
-        ExecuteScript(GetChromiumBrowser(qcO0N16tUGp), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
+        ExecuteScript(GetChromiumBrowser(settingForm), ConcatThreeStrings(LookupText(40680), GetClientInfo(), LookupText(7358)));
       }
     }
 
@@ -198,8 +198,8 @@ namespace WCClient.Code.JSObjects
       catch (Exception ex)
       {
         LogMessage(ConcatStrings(LookupText(188222), ex.ToString()));
-        // This failure notice is also posted to qcO0N16tUGp's thread rather than run inline.
-        BeginInvokeDelegate(qcO0N16tUGp, new Action(this.NotifyPageUpdate));
+        // This failure notice is also posted to settingForm's thread rather than run inline.
+        BeginInvokeDelegate(settingForm, new Action(this.NotifyPageUpdate));
       }
     }
 
@@ -248,7 +248,7 @@ namespace WCClient.Code.JSObjects
           JObject jobject = JsonConvert.DeserializeObject<JObject>(((object[]) b.Arguments)[0].ToString());
           if (jobject == null)
             return;
-          BeginInvokeDelegate(qcO0N16tUGp, new Action(() =>
+          BeginInvokeDelegate(settingForm, new Action(() =>
           {
             try
             {
@@ -283,11 +283,11 @@ namespace WCClient.Code.JSObjects
           // jumps to the catch block and both streams stay open.
           CloseStream(fileStream);
           CloseStream(stream);
-          // The message is posted to qcO0N16tUGp only while its handle exists and it is not
+          // The message is posted to settingForm only while its handle exists and it is not
           // disposed. BeginInvoke on a control without a live handle would throw.
-          if (!IsControlHandleCreated(qcO0N16tUGp) || IsControlDisposed(qcO0N16tUGp))
+          if (!IsControlHandleCreated(settingForm) || IsControlDisposed(settingForm))
             return;
-          BeginInvokeDelegate(qcO0N16tUGp, new Action(this.NotifyPageFailure));
+          BeginInvokeDelegate(settingForm, new Action(this.NotifyPageFailure));
             }
             catch (Exception ex)
             {

@@ -40,7 +40,7 @@ namespace WCClient.Code.JSObjects
 				// decoded field may refer to different keys.
 				if (string.IsNullOrEmpty(CheckData.Check_String(data[GetResourceString(188434)])))
 				{
-					result = Owner.qcO0N16tUGp.WeChatProgramClientHttpRequest(GetResourceString(157996), data, "");
+					result = Owner.settingForm.WeChatProgramClientHttpRequest(GetResourceString(157996), data, "");
 				}
 				else
 				{
@@ -48,7 +48,7 @@ namespace WCClient.Code.JSObjects
 					// Throws FormatException on malformed base64, which this method does not
 					// catch; the decoded bytes are read as UTF-8.
 					payload = Encoding.UTF8.GetString(Convert.FromBase64String(payload));
-					result = Owner.qcO0N16tUGp.WeChatProgramClientHttpRequest(GetResourceString(157996), data, payload);
+					result = Owner.settingForm.WeChatProgramClientHttpRequest(GetResourceString(157996), data, payload);
 				}
 
 				// A result equal to this resource string ends the workflow with no notification to
@@ -64,7 +64,7 @@ namespace WCClient.Code.JSObjects
 
 				// BeginInvoke throws when the handle is missing or disposed, so the workflow stops
 				// here instead.
-				if (!Owner.qcO0N16tUGp.IsHandleCreated || Owner.qcO0N16tUGp.IsDisposed)
+				if (!Owner.settingForm.IsHandleCreated || Owner.settingForm.IsDisposed)
 				{
 					return;
 				}
@@ -73,18 +73,18 @@ namespace WCClient.Code.JSObjects
 				// not an error.
 				if (context.JsonBody == null)
 				{
-					Owner.qcO0N16tUGp.BeginInvoke(new Action(Owner.NotifyPageStatus));
+					Owner.settingForm.BeginInvoke(new Action(Owner.NotifyPageStatus));
 					return;
 				}
 
 				// Convert.ToBoolean throws if the flag is absent or not convertible.
 				if (Convert.ToBoolean(context.JsonBody[GetResourceString(25814)]))
 				{
-					Owner.qcO0N16tUGp.BeginInvoke(new Action(context.RunPostLogin));
+					Owner.settingForm.BeginInvoke(new Action(context.RunPostLogin));
 				}
 				else
 				{
-					Owner.qcO0N16tUGp.BeginInvoke(new Action(Owner.NotifyPageError));
+					Owner.settingForm.BeginInvoke(new Action(Owner.NotifyPageError));
 				}
 			}
 
@@ -110,7 +110,7 @@ namespace WCClient.Code.JSObjects
 				{
 					script = GetResourceString(40680) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + GetResourceString(7358);
 				}
-				Parent.Owner.qcO0N16tUGp.Chromium.ExecuteJavascript(script);
+				Parent.Owner.settingForm.Chromium.ExecuteJavascript(script);
 			}
 
 			private static string GetResourceString(int id)

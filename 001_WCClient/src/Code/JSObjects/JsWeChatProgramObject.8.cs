@@ -54,8 +54,8 @@ namespace WCClient.Code.JSObjects
                 JObject response = Program.fea.ParseWeAppMessage(result);
                 if (!CheckData.Check_Bool(response[LookupString(7436)]))
                     return;
-                Program.fea.qcO0N16tUGp.Chromium.ExecuteJavascript(LookupString(135962) + global::AppContextProvider.RuntimeHelper.OEbGBLQAyb() + LookupString(7358));
-                Program.fea.qcO0N16tUGp.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(457414) + response[LookupString(25868)].ToString() + LookupString(500));
+                Program.fea.settingForm.Chromium.ExecuteJavascript(LookupString(135962) + global::AppContextProvider.RuntimeHelper.OEbGBLQAyb() + LookupString(7358));
+                Program.fea.settingForm.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(457414) + response[LookupString(25868)].ToString() + LookupString(500));
             }
 
             private static string LookupString(int id)
@@ -95,14 +95,14 @@ namespace WCClient.Code.JSObjects
                 requstData.Add(GetString(10740), token.token);
                 requstData.Add(GetString(61008), condition2);
                 requstData.Add(GetString(423376), condition3);
-                page.Ret = Program.qcO0N16tUGp.WeChatProgramClientHttpRequest(GetString(186650), requstData, "");
+                page.Ret = Program.settingForm.WeChatProgramClientHttpRequest(GetString(186650), requstData, "");
 
                 // Checked after the request returns, so it reflects the control's state when the
                 // result is ready; BeginInvoke cannot post to a control without a live handle.
-                if (!Program.qcO0N16tUGp.IsHandleCreated || Program.qcO0N16tUGp.IsDisposed)
+                if (!Program.settingForm.IsHandleCreated || Program.settingForm.IsDisposed)
                     return;
                 // The result is handled on the control's thread, which owns the browser.
-                Program.qcO0N16tUGp.BeginInvoke(new Action(page.RequestPage));
+                Program.settingForm.BeginInvoke(new Action(page.RequestPage));
             }
 
             private static string GetString(int id)
@@ -149,7 +149,7 @@ namespace WCClient.Code.JSObjects
                 // request.
                 pageData.Add(GetStringValue(415880), Owner.data);
 
-                Owner.Program.qcO0N16tUGp.Chromium.Browser.GetFrame(GetStringValue(18260)).ExecuteJavaScript(GetStringValue(457474) + pageData + GetStringValue(500));
+                Owner.Program.settingForm.Chromium.Browser.GetFrame(GetStringValue(18260)).ExecuteJavaScript(GetStringValue(457474) + pageData + GetStringValue(500));
             }
 
             private static string GetStringValue(int id)
@@ -176,10 +176,10 @@ namespace WCClient.Code.JSObjects
                     // JObject.Add throws if the token key is already present; the catch below logs
                     // that.
                     data.Add((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(10740), a.token);
-                    context.result = Program.qcO0N16tUGp.WeChatProgramClientHttpRequest((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(70204), data, "");
-                    if (!Program.qcO0N16tUGp.IsHandleCreated || Program.qcO0N16tUGp.IsDisposed)
+                    context.result = Program.settingForm.WeChatProgramClientHttpRequest((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(70204), data, "");
+                    if (!Program.settingForm.IsHandleCreated || Program.settingForm.IsDisposed)
                         return;
-                    Program.qcO0N16tUGp.BeginInvoke(new Action(context.fel));
+                    Program.settingForm.BeginInvoke(new Action(context.fel));
                 }
                 catch (Exception err)
                 {

@@ -54,12 +54,12 @@ namespace WCClient.Code.JSObjects
 
                 // The request is queued on the UI thread and this call returns at once; a disposed
                 // form gets no request.
-                if (!this.qcO0N16tUGp.IsDisposed)
+                if (!this.settingForm.IsDisposed)
                 {
-                    this.qcO0N16tUGp.BeginInvoke(new Action(delegate
+                    this.settingForm.BeginInvoke(new Action(delegate
                     {
 
-                        string ret = this.qcO0N16tUGp.WeChatProgramClientHttpRequest("wxapplet_userList", jobject, "");
+                        string ret = this.settingForm.WeChatProgramClientHttpRequest("wxapplet_userList", jobject, "");
                     }));
                 }
 
@@ -94,12 +94,12 @@ namespace WCClient.Code.JSObjects
 
                 // The request is queued on the UI thread and this call returns at once; a disposed
                 // form gets no request.
-                if (!this.qcO0N16tUGp.IsDisposed)
+                if (!this.settingForm.IsDisposed)
                 {
-                    this.qcO0N16tUGp.BeginInvoke(new Action(delegate
+                    this.settingForm.BeginInvoke(new Action(delegate
                     {
 
-                        string ret = this.qcO0N16tUGp.WeChatProgramClientHttpRequest("wxapplet_Statistics", jobject, "");
+                        string ret = this.settingForm.WeChatProgramClientHttpRequest("wxapplet_Statistics", jobject, "");
                     }));
                 }
 
@@ -138,7 +138,7 @@ namespace WCClient.Code.JSObjects
 
                 // Invoke rather than BeginInvoke, so the dialog runs on the UI thread and finishes
                 // before filename is checked below.
-                qcO0N16tUGp.Invoke(new Action(delegate
+                settingForm.Invoke(new Action(delegate
                 {
                     using (SaveFileDialog dialog = new SaveFileDialog())
                     {
@@ -184,13 +184,13 @@ namespace WCClient.Code.JSObjects
                         obj.Add((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(15278), (string)keyword);
                         obj.Add("time", (string)times);
 
-                        string result = qcO0N16tUGp.WeChatProgramClientHttpRequest("wxapplet_export", obj, "");
+                        string result = settingForm.WeChatProgramClientHttpRequest("wxapplet_export", obj, "");
 
                         // BeginInvoke needs a created handle, so if the form was closed while the
                         // request ran, the result is dropped.
-                        if (qcO0N16tUGp.IsHandleCreated && !qcO0N16tUGp.IsDisposed)
+                        if (settingForm.IsHandleCreated && !settingForm.IsDisposed)
                         {
-                            qcO0N16tUGp.BeginInvoke(new Action(delegate
+                            settingForm.BeginInvoke(new Action(delegate
                             {
                                 try
                                 {
@@ -259,7 +259,7 @@ namespace WCClient.Code.JSObjects
 
                                 string addstr = "我的小程序-客户管理-下载列表excel文件成功，请打开文件在查看";
                                 // The page-side clouddata_msgok function shows the success text.
-                                qcO0N16tUGp.Chromium.ExecuteJavascript( "clouddata_msgok('"+addstr+"')");
+                                settingForm.Chromium.ExecuteJavascript( "clouddata_msgok('"+addstr+"')");
                                 }
                                 catch (Exception uiEx)
                                 {

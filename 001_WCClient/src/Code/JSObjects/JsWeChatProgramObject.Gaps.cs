@@ -12,11 +12,11 @@ namespace WCClient.Code.JSObjects
     // the host field or these helpers. Functions are named as .AppletHandlers' JSProperty attributes name them.
     public partial class JsWeChatProgramObject
     {
-        private frmSetting qcO0N16tUGp;
+        private frmSetting settingForm;
 
         internal JsWeChatProgramObject(frmSetting frm)
         {
-            qcO0N16tUGp = frm;
+            settingForm = frm;
             AddFunction("wxapplet_userList").Execute += (s, e) => wxapplet_userList(ReadArg(e));
             AddFunction("wxapplet_Statistics").Execute += (s, e) => wxapplet_Statistics(ReadArg(e));
             AddFunction("wxapplet_export").Execute += (s, e) => wxapplet_export(ReadArg(e));

@@ -59,7 +59,7 @@ namespace WCClient.Code.JSObjects
                     else
                         body = clientInfo;
 
-                    ExecuteScript(GetChromiumBrowser(qcO0N16tUGp), ConcatThreeStrings(LookupText(40680), body, LookupText(7358)));
+                    ExecuteScript(GetChromiumBrowser(settingForm), ConcatThreeStrings(LookupText(40680), body, LookupText(7358)));
                     LogMessage(ConcatStrings(LookupText(134444), messageType));
                 }
             }

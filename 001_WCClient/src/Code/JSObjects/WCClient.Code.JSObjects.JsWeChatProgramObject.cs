@@ -58,7 +58,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                ExecuteScript(GetFrame76(GetBrowser(GetChromium(Helpers.Program.qcO0N16tUGp)), LookupConstant(18260)), ConcatStrings(LookupConstant(455728), GetJsonValue(message, LookupConstant(25868)), LookupConstant(500)));
+                ExecuteScript(GetFrame76(GetBrowser(GetChromium(Helpers.Program.settingForm)), LookupConstant(18260)), ConcatStrings(LookupConstant(455728), GetJsonValue(message, LookupConstant(25868)), LookupConstant(500)));
             }
 
             internal static object LookupConstant(int a)
@@ -116,10 +116,10 @@ namespace WCClient.Code.JSObjects
                 JObject request = new JObject();
                 AddJsonProperty(request, LookupConstant(8346), ToJsonToken(firstValue));
                 AddJsonProperty(request, LookupConstant(172670), ToJsonToken(secondValue));
-                callback.Result = Owner.qcO0N16tUGp.WeChatProgramClientHttpRequest((string)LookupConstant(455808), request, "");
-                if (IsControlHandleCreated(Owner.qcO0N16tUGp) && !IsControlDisposed(Owner.qcO0N16tUGp))
+                callback.Result = Owner.settingForm.WeChatProgramClientHttpRequest((string)LookupConstant(455808), request, "");
+                if (IsControlHandleCreated(Owner.settingForm) && !IsControlDisposed(Owner.settingForm))
                 {
-                    InvokeOnControl(Owner.qcO0N16tUGp, new Action(callback.ApplyResult));
+                    InvokeOnControl(Owner.settingForm, new Action(callback.ApplyResult));
                 }
             }
 
@@ -177,7 +177,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                ExecuteScript(GetFrame77(GetBrowser(GetChromium(Owner.Owner.qcO0N16tUGp)), LookupConstant(18260)), ConcatStrings(LookupConstant(455728), GetJsonValue(message, LookupConstant(25868)), LookupConstant(500)));
+                ExecuteScript(GetFrame77(GetBrowser(GetChromium(Owner.Owner.settingForm)), LookupConstant(18260)), ConcatStrings(LookupConstant(455728), GetJsonValue(message, LookupConstant(25868)), LookupConstant(500)));
             }
 
             internal static object LookupConstant(int a)
@@ -246,10 +246,10 @@ namespace WCClient.Code.JSObjects
                 AddJsonProperty(request, LookupConstant(443504), ToJsonToken(thirdValue));
                 AddJsonProperty(request, LookupConstant(15278), ToJsonToken(fourthValue));
                 AddJsonProperty(request, LookupConstant(172670), ToJsonToken(fifthValue));
-                callback.Result = Owner.qcO0N16tUGp.WeChatProgramClientHttpRequest((string)LookupConstant(187118), request, "");
-                if (IsControlHandleCreated(Owner.qcO0N16tUGp) && !IsControlDisposed(Owner.qcO0N16tUGp))
+                callback.Result = Owner.settingForm.WeChatProgramClientHttpRequest((string)LookupConstant(187118), request, "");
+                if (IsControlHandleCreated(Owner.settingForm) && !IsControlDisposed(Owner.settingForm))
                 {
-                    InvokeOnControl(Owner.qcO0N16tUGp, new Action(callback.fbb));
+                    InvokeOnControl(Owner.settingForm, new Action(callback.fbb));
                 }
             }
 
