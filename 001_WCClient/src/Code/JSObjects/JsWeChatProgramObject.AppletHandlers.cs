@@ -227,7 +227,7 @@ namespace WCClient.Code.JSObjects
                                     JToken x = (JToken)denum.Current;
                                     workrow = dt.NewRow();
 
-                                    workrow["用户id"] = QXd09ABECD8(CheckData.Check_String(x["appInstanceId"]));
+                                    workrow["用户id"] = FormatUserId(CheckData.Check_String(x["appInstanceId"]));
                                     workrow["性别"] = CheckData.Check_String(x["sex"]);
                                     workrow["注册时间"] = CheckData.Check_String(x["createTime"]);
                                     workrow["最近时间"] = CheckData.Check_String(x["lastActiveAt"]);

@@ -28,7 +28,7 @@ namespace WCClient.Code.JSObjects
         }
 
         /// <summary>The user id as the export writes it (no copy holds a conversion).</summary>
-        private static string QXd09ABECD8(string id) => id;
+        private static string FormatUserId(string id) => id;
 
         private static string LookupText(int id) => (string)global::StringTable.ResourceLookup.Get(id);
         private static int CompareStrings(object a, object b) => string.Compare((string)a, (string)b);
