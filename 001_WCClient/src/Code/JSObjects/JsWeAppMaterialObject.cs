@@ -13,13 +13,13 @@ namespace WCClient.Code.JSObjects
     /// </summary>
     public class JsWeAppMaterialObject : Chromium.WebBrowser.JSObject
     {
-        private frmWeAppMaterial Form2;
+        private frmWeAppMaterial materialForm;
         internal JsWeAppMaterialObject(frmWeAppMaterial frm)
         {
             this.AddFunction("getInitData").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(OnGetInitData);
             this.AddFunction("confirmIndex").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(OnConfirmIndex);
             this.AddFunction("selMaterial").Execute += new Chromium.Remote.Event.CfrV8HandlerExecuteEventHandler(OnSelectMaterial);
-            this.Form2 = frm;
+            this.materialForm = frm;
         }
 
         internal static string LookupString(int id)
@@ -41,7 +41,7 @@ namespace WCClient.Code.JSObjects
                     {
                         return;
                     }
-                    bool isAppIdEmpty = (Form2.AppID == "");
+                    bool isAppIdEmpty = (materialForm.AppID == "");
                     if (isAppIdEmpty)
                     {
                         return;
@@ -69,7 +69,7 @@ namespace WCClient.Code.JSObjects
                     {
                         return;
                     }
-                    bool isAppIdEmpty = (Form2.AppID == "");
+                    bool isAppIdEmpty = (materialForm.AppID == "");
                     if (isAppIdEmpty)
                     {
                         return;
@@ -104,24 +104,24 @@ namespace WCClient.Code.JSObjects
                     string errmsg = jobj["errmsg"].ToString();
                     if (errmsg == LookupString(47788))
                     {
-                        this.Form2.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.Bi2GjVPKF4() + LookupString(7358));
+                        this.materialForm.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.Bi2GjVPKF4() + LookupString(7358));
                     }
                     else if (errmsg == LookupString(104166))
                     {
-                        this.Form2.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.HtS81wVE48() + LookupString(7358));
+                        this.materialForm.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.HtS81wVE48() + LookupString(7358));
                     }
                     else if (errmsg == LookupString(112966))
                     {
-                        this.Form2.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.oxs8QnRQ6Z() + LookupString(7358));
+                        this.materialForm.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.oxs8QnRQ6Z() + LookupString(7358));
                     }
                     else if (errmsg == LookupString(113066))
                     {
                         SettingCacheManager.ResetMPAccessToken();
-                        this.Form2.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.Ur7GXqiOax() + LookupString(7358));
+                        this.materialForm.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.Ur7GXqiOax() + LookupString(7358));
                     }
                     else
                     {
-                        this.Form2.Chromium.ExecuteJavascript(LookupString(134512) + message + LookupString(7358));
+                        this.materialForm.Chromium.ExecuteJavascript(LookupString(134512) + message + LookupString(7358));
                     }
                     LogHelper.Log("(微信接口访问出错)返回值jsonStr=" + content);
                 }
@@ -143,11 +143,11 @@ namespace WCClient.Code.JSObjects
                     var json = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(args.Arguments[0].ToString());
                     if (json != null)
                     {
-                        Form2.AppData = CheckData.Check_String(json["path"]);//点击后打开的小程序path路径
-                        Form2.Content = CheckData.Check_String(json["title"]); //素材标题
-                        Form2.Contenttype = CheckData.Check_Int(json["media_type"]);//素材类型
-                        Form2.DialogResult = System.Windows.Forms.DialogResult.OK;
-                        Form2.Close();
+                        materialForm.AppData = CheckData.Check_String(json["path"]);//点击后打开的小程序path路径
+                        materialForm.Content = CheckData.Check_String(json["title"]); //素材标题
+                        materialForm.Contenttype = CheckData.Check_Int(json["media_type"]);//素材类型
+                        materialForm.DialogResult = System.Windows.Forms.DialogResult.OK;
+                        materialForm.Close();
                     }
                 }
             }
@@ -159,12 +159,12 @@ namespace WCClient.Code.JSObjects
 
         private void ShowEmptyResponseMessage()
         {
-            this.Form2.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
+            this.materialForm.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
         }
 
         private void ShowErrorResponseMessage()
         {
-            this.Form2.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
+            this.materialForm.Chromium.ExecuteJavascript(LookupString(134512) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
         }
 
         private sealed class MaterialRequestContext
@@ -183,31 +183,31 @@ namespace WCClient.Code.JSObjects
                     return;
                 }
                 data.Add(LookupString(10740), token.token);
-                data.Add(LookupString(8346), Owner.Form2.AppID);
-                string response = Owner.Form2.WeChatProgramClientHttpRequest(LookupString(186368), data, "");
+                data.Add(LookupString(8346), Owner.materialForm.AppID);
+                string response = Owner.materialForm.WeChatProgramClientHttpRequest(LookupString(186368), data, "");
                 pageContext.jobj = null;
                 bool hasResponse = string.Compare(LookupString(25788), response) != 0;
                 if (hasResponse)
                 {
                     pageContext.jobj = Newtonsoft.Json.JsonConvert.DeserializeObject(response) as Newtonsoft.Json.Linq.JObject;
                 }
-                bool isUnavailable = !Owner.Form2.IsHandleCreated || Owner.Form2.IsDisposed;
+                bool isUnavailable = !Owner.materialForm.IsHandleCreated || Owner.materialForm.IsDisposed;
                 if (isUnavailable)
                 {
                     return;
                 }
                 if (pageContext.jobj == null)
                 {
-                    Owner.Form2.BeginInvoke(new System.Action(Owner.ShowEmptyResponseMessage));
+                    Owner.materialForm.BeginInvoke(new System.Action(Owner.ShowEmptyResponseMessage));
                     return;
                 }
                 bool isError = System.Convert.ToBoolean((object)pageContext.jobj[LookupString(25814)]);
                 if (isError)
                 {
-                    Owner.Form2.BeginInvoke(new System.Action(Owner.ShowErrorResponseMessage));
+                    Owner.materialForm.BeginInvoke(new System.Action(Owner.ShowErrorResponseMessage));
                     return;
                 }
-                Owner.Form2.BeginInvoke(new System.Action(pageContext.SendResultToBrowser));
+                Owner.materialForm.BeginInvoke(new System.Action(pageContext.SendResultToBrowser));
             }
         }
 
@@ -218,7 +218,7 @@ namespace WCClient.Code.JSObjects
 
             internal void SendResultToBrowser()
             {
-                RequestContext.Owner.Form2.Chromium.ExecuteJavascript(string.Concat(new string[]
+                RequestContext.Owner.materialForm.Chromium.ExecuteJavascript(string.Concat(new string[]
                 {
                     LookupString(427668),
                     jobj[LookupString(25868)].ToString(),
@@ -244,7 +244,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                string appId = Owner.Form2.AppID;
+                string appId = Owner.materialForm.AppID;
                 responseContext.media_type = CheckData.Check_String(data[LookupString(8360)]);
                 string queryValue = CheckData.Check_String(data[LookupString(41170)]);
                 responseContext.pagecount = CheckData.Check_Int(data[LookupString(415738)]);
@@ -259,13 +259,13 @@ namespace WCClient.Code.JSObjects
                 request.Add(LookupString(8360), responseContext.media_type);
                 request.Add(LookupString(41170), queryValue);
                 request.Add(LookupString(95352), extraValue);
-                responseContext.ret = Owner.Form2.WeChatProgramClientHttpRequest(LookupString(426722), request, "");
-                bool isUnavailable = !Owner.Form2.IsHandleCreated || Owner.Form2.IsDisposed;
+                responseContext.ret = Owner.materialForm.WeChatProgramClientHttpRequest(LookupString(426722), request, "");
+                bool isUnavailable = !Owner.materialForm.IsHandleCreated || Owner.materialForm.IsDisposed;
                 if (isUnavailable)
                 {
                     return;
                 }
-                Owner.Form2.BeginInvoke(new System.Action(responseContext.ProcessPagedResponse));
+                Owner.materialForm.BeginInvoke(new System.Action(responseContext.ProcessPagedResponse));
             }
         }
 
@@ -288,7 +288,7 @@ namespace WCClient.Code.JSObjects
                 Newtonsoft.Json.Linq.JObject body = Newtonsoft.Json.JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(result[LookupString(25868)].ToString());
                 int totalCount = CheckData.Check_Int(body[LookupString(415838)]);
                 int pageTotal = (int)Math.Ceiling((double)totalCount / (double)pagecount);
-                RequestContext.Owner.Form2.Chromium.ExecuteJavascript(string.Concat(new object[]
+                RequestContext.Owner.materialForm.Chromium.ExecuteJavascript(string.Concat(new object[]
                 {
                     LookupString(427732),
                     result[LookupString(25868)].ToString(),
