@@ -53,7 +53,7 @@ namespace WCClient.Code.JSObjects
 
         private static string GetStringById(int id)
         {
-            return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+            return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
         }
 
         private void LoadOperatorSettings_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
@@ -144,7 +144,7 @@ namespace WCClient.Code.JSObjects
             else
             {
                 this.settingForm.Chromium.ExecuteJavascript(
-                    GetStringById(40680) + (string)AppContextProvider.RuntimeHelper.Ur7GXqiOax() + GetStringById(7358));
+                    GetStringById(40680) + AppContextProvider.RuntimeHelper.Ur7GXqiOax() + GetStringById(7358));
             }
         }
 
@@ -203,12 +203,12 @@ namespace WCClient.Code.JSObjects
             if (success)
             {
                 this.settingForm.Chromium.ExecuteJavascript(
-                    GetStringById(135962) + (string)AppContextProvider.RuntimeHelper.ASsGqCsYWT() + GetStringById(7358));
+                    GetStringById(135962) + AppContextProvider.RuntimeHelper.ASsGqCsYWT() + GetStringById(7358));
             }
             else
             {
                 this.settingForm.Chromium.ExecuteJavascript(
-                    GetStringById(40680) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + GetStringById(7358));
+                    GetStringById(40680) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + GetStringById(7358));
             }
         }
 
@@ -287,7 +287,7 @@ namespace WCClient.Code.JSObjects
             else
             {
                 this.settingForm.Chromium.ExecuteJavascript(
-                    GetStringById(40680) + (string)AppContextProvider.RuntimeHelper.Ur7GXqiOax() + GetStringById(7358));
+                    GetStringById(40680) + AppContextProvider.RuntimeHelper.Ur7GXqiOax() + GetStringById(7358));
             }
         }
     }

@@ -39,7 +39,7 @@ namespace WCClient.Code.JSObjects
 
 		private static string GetText(int id)
 		{
-			return (string)StringTable.ResourceLookup.GetString(id);
+			return StringTable.ResourceLookup.GetString(id);
 		}
 
 		private void OnShowPicture(object sender, CfrV8HandlerExecuteEventArgs args)
@@ -112,8 +112,8 @@ namespace WCClient.Code.JSObjects
 			{
 				return;
 			}
-			string text = (string)CheckData.Check_String(jobject[GetText(50440)]);
-			string filename = (string)CheckData.Check_String(jobject[GetText(158)]);
+			string text = CheckData.Check_String(jobject[GetText(50440)]);
+			string filename = CheckData.Check_String(jobject[GetText(158)]);
 			try
 			{
 				if (!text.StartsWith(GetText(24854), StringComparison.OrdinalIgnoreCase) && !text.StartsWith(GetText(9738), StringComparison.OrdinalIgnoreCase))
@@ -223,7 +223,7 @@ namespace WCClient.Code.JSObjects
 				jobject.Add(GetText(27444), (list == null) ? null : JToken.FromObject(list));
 				jobject.Add(GetText(10184), Config.CustomerFieldsName);
 				jobject.Add(GetText(12352), Config.CustomerVisibleFields);
-				frmEditForm frmEditForm = new frmEditForm((string)AppContextProvider.RuntimeHelper.GetEditFormUrl(), GetText(118288), 680, 620);
+				frmEditForm frmEditForm = new frmEditForm(AppContextProvider.RuntimeHelper.GetEditFormUrl(), GetText(118288), 680, 620);
 				frmEditForm.JSource = jobject;
 				if (frmEditForm.ShowDialog(this.crmForm) != DialogResult.OK)
 				{
@@ -257,7 +257,7 @@ namespace WCClient.Code.JSObjects
 					{
 						return;
 					}
-					DialogResult dialogResult = new frmConfirmBox((string)DialogProvider.AccountService.GetConfirmTitle(), (string)AppContextProvider.RuntimeHelper.GetConfirmMessage(), 180, 400).ShowDialog(this.crmForm);
+					DialogResult dialogResult = new frmConfirmBox((string)DialogProvider.AccountService.GetConfirmTitle(), AppContextProvider.RuntimeHelper.GetConfirmMessage(), 180, 400).ShowDialog(this.crmForm);
 					if (dialogResult != DialogResult.OK)
 					{
 						return;
@@ -303,7 +303,7 @@ namespace WCClient.Code.JSObjects
 					{
 						return;
 					}
-					context.customid = (string)CheckData.Check_String(context.data[GetText(24662)]);
+					context.customid = CheckData.Check_String(context.data[GetText(24662)]);
 					new Action(context.LoadCustomer).BeginInvoke(null, null);
 				}
 			}
@@ -321,7 +321,7 @@ namespace WCClient.Code.JSObjects
 				{
 					JsCrmObject.HistoryContext context = new JsCrmObject.HistoryContext();
 					context.Page = this;
-					context.customid = (string)CheckData.Check_String(args.Arguments[0]);
+					context.customid = CheckData.Check_String(args.Arguments[0]);
 					if (string.IsNullOrEmpty(context.customid))
 					{
 						return;
@@ -386,8 +386,8 @@ namespace WCClient.Code.JSObjects
 					result.success = false;
 					string name = string.Empty;
 					string encodedPath = string.Empty;
-					name = (string)CheckData.Check_String(this.data[GetText(95594)]);
-					string url = (string)CheckData.Check_String(this.data[GetText(24230)]);
+					name = CheckData.Check_String(this.data[GetText(95594)]);
+					string url = CheckData.Check_String(this.data[GetText(24230)]);
 					encodedPath = Path.Combine(Config.CacheVoiceDir, name + GetText(150786));
 					if (Path.GetExtension(url) == GetText(413574))
 					{
@@ -434,7 +434,7 @@ namespace WCClient.Code.JSObjects
 			{
 				if (!this.success)
 				{
-					this.AudioContext.Owner.crmForm.Chromium.ExecuteJavascript(GetText(418404) + (string)Localization.StringResources.LocalizedText26() + GetText(7358));
+					this.AudioContext.Owner.crmForm.Chromium.ExecuteJavascript(GetText(418404) + Localization.StringResources.LocalizedText26() + GetText(7358));
 					return;
 				}
 				this.AudioContext.Owner.crmForm.Chromium.ExecuteJavascript(GetText(418358) + JsonConvert.SerializeObject(this.AudioContext.data, Formatting.None) + GetText(413792));
@@ -487,7 +487,7 @@ namespace WCClient.Code.JSObjects
 						{
 							DataRow dataRow = (DataRow)obj;
 							dataRow[GetText(418470)] = this.Page.GetDictionaryName(groupTagList, CheckData.Check_Long(dataRow[GetText(41170)]));
-							dataRow[GetText(418452)] = this.Page.GetDictionaryNames(groupTagList, (string)CheckData.Check_String(dataRow[GetText(61118)]));
+							dataRow[GetText(418452)] = this.Page.GetDictionaryNames(groupTagList, CheckData.Check_String(dataRow[GetText(61118)]));
 							num = CheckData.Check_Int(dataRow[GetText(60918)]);
 							object value;
 							switch (num)
@@ -509,40 +509,40 @@ namespace WCClient.Code.JSObjects
 						}
 					}
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
-					string text = (string)Config.GetCustomerFieldName(GetText(158));
+					string text = Config.GetCustomerFieldName(GetText(158));
 					dictionary.Add(GetText(158), string.IsNullOrEmpty(text) ? GetText(418518) : text);
-					text = (string)Config.GetCustomerFieldName(GetText(60928));
+					text = Config.GetCustomerFieldName(GetText(60928));
 					dictionary.Add(GetText(60928), string.IsNullOrEmpty(text) ? GetText(418526) : text);
-					text = (string)Config.GetCustomerFieldName(GetText(60994));
+					text = Config.GetCustomerFieldName(GetText(60994));
 					dictionary.Add(GetText(60994), string.IsNullOrEmpty(text) ? GetText(418534) : text);
 					dictionary.Add(GetText(418470), GetText(112976));
 					dictionary.Add(GetText(418452), GetText(112994));
 					dictionary.Add(GetText(418490), GetText(193166));
 					dictionary.Add(GetText(60908), GetText(418542));
-					text = (string)Config.GetCustomerFieldName(GetText(60938));
+					text = Config.GetCustomerFieldName(GetText(60938));
 					dictionary.Add(GetText(60938), string.IsNullOrEmpty(text) ? GetText(418550) : text);
-					text = (string)Config.GetCustomerFieldName(GetText(60946));
+					text = Config.GetCustomerFieldName(GetText(60946));
 					dictionary.Add(GetText(60946), string.IsNullOrEmpty(text) ? GetText(418558) : text);
-					text = (string)Config.GetCustomerFieldName(GetText(60962));
+					text = Config.GetCustomerFieldName(GetText(60962));
 					dictionary.Add(GetText(60962), string.IsNullOrEmpty(text) ? GetText(418566) : text);
-					text = (string)Config.GetCustomerFieldName(GetText(60976));
+					text = Config.GetCustomerFieldName(GetText(60976));
 					dictionary.Add(GetText(60976), string.IsNullOrEmpty(text) ? GetText(418574) : text);
 					dictionary.Add(GetText(61008), GetText(418582));
-					text = (string)Config.GetCustomerFieldName(GetText(61130));
+					text = Config.GetCustomerFieldName(GetText(61130));
 					dictionary.Add(GetText(61130), string.IsNullOrEmpty(text) ? GetText(93570) : text);
 					dictionary.Add(GetText(61086), GetText(193182));
 					dictionary.Add(GetText(61106), GetText(193190));
-					text = (string)Config.GetCustomerFieldName(GetText(197688));
+					text = Config.GetCustomerFieldName(GetText(197688));
 					dictionary.Add(GetText(197688), string.IsNullOrEmpty(text) ? GetText(418590) : text);
-					text = (string)Config.GetCustomerFieldName(GetText(197704));
+					text = Config.GetCustomerFieldName(GetText(197704));
 					dictionary.Add(GetText(197704), string.IsNullOrEmpty(text) ? GetText(418602) : text);
-					text = (string)Config.GetCustomerFieldName(GetText(197720));
+					text = Config.GetCustomerFieldName(GetText(197720));
 					dictionary.Add(GetText(197720), string.IsNullOrEmpty(text) ? GetText(418614) : text);
-					text = (string)Config.GetCustomerFieldName(GetText(197736));
+					text = Config.GetCustomerFieldName(GetText(197736));
 					dictionary.Add(GetText(197736), string.IsNullOrEmpty(text) ? GetText(418626) : text);
-					text = (string)Config.GetCustomerFieldName(GetText(197752));
+					text = Config.GetCustomerFieldName(GetText(197752));
 					dictionary.Add(GetText(197752), string.IsNullOrEmpty(text) ? GetText(418638) : text);
-					text = (string)Config.GetCustomerFieldName(GetText(197768));
+					text = Config.GetCustomerFieldName(GetText(197768));
 					dictionary.Add(GetText(197768), string.IsNullOrEmpty(text) ? GetText(418650) : text);
 					dictionary.Add(GetText(197590), GetText(418662));
 					dictionary.Add(GetText(197614), GetText(418674));
@@ -574,15 +574,15 @@ namespace WCClient.Code.JSObjects
 			{
 				if (!this.success)
 				{
-					this.Owner.Page.crmForm.Chromium.ExecuteJavascript(GetText(118190) + (string)AppContextProvider.RuntimeHelper.GetExportFailedText() + GetText(7358));
+					this.Owner.Page.crmForm.Chromium.ExecuteJavascript(GetText(118190) + AppContextProvider.RuntimeHelper.GetExportFailedText() + GetText(7358));
 					return;
 				}
 				if (this.data == null || this.data.Rows.Count == 0)
 				{
-					this.Owner.Page.crmForm.Chromium.ExecuteJavascript(GetText(418404) + (string)AppContextProvider.RuntimeHelper.GetNoDataText() + GetText(7358));
+					this.Owner.Page.crmForm.Chromium.ExecuteJavascript(GetText(418404) + AppContextProvider.RuntimeHelper.GetNoDataText() + GetText(7358));
 					return;
 				}
-				this.Owner.Page.crmForm.Chromium.ExecuteJavascript(GetText(418404) + (string)AppContextProvider.RuntimeHelper.GetExportSuccessText() + GetText(7358));
+				this.Owner.Page.crmForm.Chromium.ExecuteJavascript(GetText(418404) + AppContextProvider.RuntimeHelper.GetExportSuccessText() + GetText(7358));
 			}
 
 			public bool success;
@@ -659,7 +659,7 @@ namespace WCClient.Code.JSObjects
 					this.Owner.Page.crmForm.Chromium.ExecuteJavascript(GetText(418404) + (string)ConfigStore.ConfigAccess.GetSaveSuccessText() + GetText(7358));
 					return;
 				}
-				string message = (string)AppContextProvider.RuntimeHelper.GetSaveFailedText();
+				string message = AppContextProvider.RuntimeHelper.GetSaveFailedText();
 				this.Owner.Page.crmForm.Chromium.ExecuteJavascript(GetText(118190) + message + GetText(7358));
 			}
 
@@ -731,7 +731,7 @@ namespace WCClient.Code.JSObjects
 			{
 				if (!this.success)
 				{
-					string message = (string)AppContextProvider.RuntimeHelper.GetSaveFailedText();
+					string message = AppContextProvider.RuntimeHelper.GetSaveFailedText();
 					this.Owner.Page.crmForm.Chromium.ExecuteJavascript(GetText(118190) + message + GetText(7358));
 					return;
 				}
@@ -752,13 +752,13 @@ namespace WCClient.Code.JSObjects
 				{
 					JsCrmObject.CustomerResultContext context = new JsCrmObject.CustomerResultContext();
 					context.Owner = this;
-					string value = (string)CheckData.Check_String(this.data[GetText(24682)]);
-					string text = HttpUtility.UrlDecode((string)CheckData.Check_String(this.data[GetText(24698)]));
+					string value = CheckData.Check_String(this.data[GetText(24682)]);
+					string text = HttpUtility.UrlDecode(CheckData.Check_String(this.data[GetText(24698)]));
 					string extra = string.Empty;
 					long extraId = 0L;
 					if (this.data[GetText(24712)] != null)
 					{
-						extra = (string)CheckData.Check_String(this.data[GetText(24712)]);
+						extra = CheckData.Check_String(this.data[GetText(24712)]);
 						extraId = CheckData.Check_Long(this.data[GetText(24728)]);
 					}
 					Dictionary<string, string> param = new Dictionary<string, string>();
@@ -794,7 +794,7 @@ namespace WCClient.Code.JSObjects
 								this.data = JsonConvert.DeserializeObject<JObject>(json);
 								if (this.data != null)
 								{
-									this.customid = (string)CheckData.Check_String(this.data[GetText(24662)]);
+									this.customid = CheckData.Check_String(this.data[GetText(24662)]);
 									context.visitor = JsonConvert.DeserializeObject<CustomItem>(this.data[GetText(23564)].ToString());
 									if (context.visitor != null)
 									{
@@ -837,7 +837,7 @@ namespace WCClient.Code.JSObjects
 				{
 					CustomDataAccess.PushCardData(this.visitor);
 				}
-				this.Owner.Owner.crmForm.Chromium.ExecuteJavascript(GetText(418404) + (string)SessionServices.SessionProvider.GetLoadSuccessText() + GetText(7358));
+				this.Owner.Owner.crmForm.Chromium.ExecuteJavascript(GetText(418404) + SessionServices.SessionProvider.GetLoadSuccessText() + GetText(7358));
 			}
 
 			public bool success;

@@ -205,7 +205,7 @@ namespace WCClient.Code.JSObjects
             /// </summary>
             private static string LookupText(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 

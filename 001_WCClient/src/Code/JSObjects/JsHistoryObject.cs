@@ -163,11 +163,11 @@ namespace WCClient.Code.JSObjects
             (string)GetResourceString(24928),
             s2,
             (string)GetResourceString(24940),
-            (object) Config.AccountID,
+            Config.AccountID,
             (string)GetResourceString(24966),
-            (object) Config.SID,
+            Config.SID,
             (string)GetResourceString(16674),
-            (object) Config.OperatorID
+            Config.OperatorID
           });
         }
         OpenInBrowser(s1);

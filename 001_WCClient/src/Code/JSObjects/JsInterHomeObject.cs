@@ -94,7 +94,7 @@ namespace WCClient.Code.JSObjects
                 {
                     return;
                 }
-                var data = (string)b.Arguments[0].StringValue;
+                var data = b.Arguments[0].StringValue;
                 this.interactiveForm.LoadModule(data);
             }
             catch (Exception ex)
@@ -160,7 +160,7 @@ namespace WCClient.Code.JSObjects
                 if (success)
                 {
                     var json = new JObject();
-                    json.Add("AppTitle", (string)AppSettingsHost.IconProvider.AppTitle);
+                    json.Add("AppTitle", AppSettingsHost.IconProvider.AppTitle);
                     json.Add("AccountID", Config.AccountID);
                     json.Add("OperatorID", Config.OperatorID);
                     json.Add("OperatorName", Config.OperatorName);
@@ -176,9 +176,9 @@ namespace WCClient.Code.JSObjects
                     var Role = OperatorCacheManager.GetCacheModel<RoleItem>("RoleItem_" + Config.RoleID, "");
                     // A role missing from the cache gives an empty string rather than leaving the
                     // key out.
-                    json.Add("Role", Role == null ? "" : (string)PermissionHelper.GetOperatorPermissionString(Role.permission));
-                    json.Add("AccountPermission", (string)PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
-                    json.Add("IPlatformModule", (string)PermissionHelper.GetAccountModuleString(Config.IPlatformModule));
+                    json.Add("Role", Role == null ? "" : PermissionHelper.GetOperatorPermissionString(Role.permission));
+                    json.Add("AccountPermission", PermissionHelper.GetAccountPermissionString(Config.AccountPermission));
+                    json.Add("IPlatformModule", PermissionHelper.GetAccountModuleString(Config.IPlatformModule));
                     json.Add("IPlatformHost", Config.IPlatformHost);
                     json.Add("IPlatformAccessToken", interactiveForm.IPAccount == null ? null : JObject.FromObject(interactiveForm.IPAccount));
                     // The JSON goes in as an object literal, not a quoted string, so the page

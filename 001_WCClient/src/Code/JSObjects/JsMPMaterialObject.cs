@@ -493,15 +493,15 @@ namespace WCClient.Code.JSObjects
                     LookupResourceText(426742),
                     CheckStringValue(GetJsonProperty(Response.obj_data, LookupResourceText(10728))),
                     LookupResourceText(444),
-                    (object)Response.Query.pageindex,
+                    Response.Query.pageindex,
                     LookupResourceText(444),
-                    (object)totalpage,
+                    totalpage,
                     LookupResourceText(444),
-                    (object)total,
+                    total,
                     LookupResourceText(11664),
                     Response.Query.media_type,
                     LookupResourceText(8610),
-                    (object)Response.Query.pagecount,
+                    Response.Query.pagecount,
                     LookupResourceText(7358)
                 }));
             }

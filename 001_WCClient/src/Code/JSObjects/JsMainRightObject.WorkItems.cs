@@ -20,7 +20,7 @@ namespace WCClient.Code.JSObjects
     {
         private static string GetResourceString(int id)
         {
-            return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+            return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
         }
 
         /// <summary>

@@ -183,7 +183,7 @@ namespace WCClient.Code.JSObjects
                         {
                             // On any load failure, whether a "{" result, the "nav" flag or a null
                             // list, the page receives the same message script.
-                            ExecuteBrowserScript((string)AppContextProvider.RuntimeHelper.Ur7GXqiOax());
+                            ExecuteBrowserScript(AppContextProvider.RuntimeHelper.Ur7GXqiOax());
                         }
                     }));
                 }
@@ -313,7 +313,7 @@ namespace WCClient.Code.JSObjects
             {
                 // Both edit entry points share ShowEditForm. They differ only in title, page,
                 // width, height and callback script; this one is 480 by 565.
-                ShowEditForm(e, (string)AppContextProvider.RuntimeHelper.IPIGYUmhdF(), GetResourceString(175798), 480, 565, GetResourceString(175948));
+                ShowEditForm(e, AppContextProvider.RuntimeHelper.IPIGYUmhdF(), GetResourceString(175798), 480, 565, GetResourceString(175948));
             }
             catch (Exception ex)
             {
@@ -330,7 +330,7 @@ namespace WCClient.Code.JSObjects
             try
             {
                 // This one is 400 by 585 and uses a different callback script.
-                ShowEditForm(e, (string)AppContextProvider.RuntimeHelper.dHgGNtV9aY(), GetResourceString(176066), 400, 585, GetResourceString(176196));
+                ShowEditForm(e, AppContextProvider.RuntimeHelper.dHgGNtV9aY(), GetResourceString(176066), 400, 585, GetResourceString(176196));
             }
             catch (Exception ex)
             {
@@ -370,11 +370,11 @@ namespace WCClient.Code.JSObjects
         {
             if (bsuccess)
             {
-                this._frm.Chromium.ExecuteJavascript(GetResourceString(135962) + (string)AppContextProvider.RuntimeHelper.ASsGqCsYWT() + GetResourceString(7358));
+                this._frm.Chromium.ExecuteJavascript(GetResourceString(135962) + AppContextProvider.RuntimeHelper.ASsGqCsYWT() + GetResourceString(7358));
             }
             else
             {
-                ExecuteBrowserScript((string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ());
+                ExecuteBrowserScript(AppContextProvider.RuntimeHelper.vXSGGJoHLZ());
             }
         }
         /// <summary>
@@ -382,14 +382,14 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         private void ShowRobotKeyInvalid()
         {
-            ExecuteBrowserScript((string)AppContextProvider.RuntimeHelper.UeMJt0D448());
+            ExecuteBrowserScript(AppContextProvider.RuntimeHelper.UeMJt0D448());
         }
         /// <summary>
         /// 机器人接口地址校验未通过的提示
         /// </summary>
         private void ShowRobotUrlInvalid()
         {
-            ExecuteBrowserScript((string)AppContextProvider.RuntimeHelper.LmqJcMq0l2());
+            ExecuteBrowserScript(AppContextProvider.RuntimeHelper.LmqJcMq0l2());
         }
         /// <summary>
         /// 在浏览器中执行提示脚本
@@ -417,7 +417,7 @@ namespace WCClient.Code.JSObjects
         {
             // Function names, JSON keys and script fragments all come from this table by id, so
             // changing an id changes what the page sees.
-            return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+            return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
         }
     }
 }

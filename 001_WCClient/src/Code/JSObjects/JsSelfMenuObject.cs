@@ -128,7 +128,7 @@ namespace WCClient.Code.JSObjects
                             }
                             else
                             {
-                                message = (string)CheckData.Check_String(resultData["message"]);
+                                message = CheckData.Check_String(resultData["message"]);
                             }
                         }
                         if (this.m_frm.IsHandleCreated && !this.m_frm.IsDisposed)
@@ -186,7 +186,7 @@ namespace WCClient.Code.JSObjects
                             }
                             else
                             {
-                                message = (string)CheckData.Check_String(resultData["message"]);
+                                message = CheckData.Check_String(resultData["message"]);
                             }
                         }
                         // Same guard as in a single save: the outcome is not shown once the form

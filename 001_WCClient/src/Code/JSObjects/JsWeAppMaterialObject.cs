@@ -24,7 +24,7 @@ namespace WCClient.Code.JSObjects
 
         internal static string LookupString(int id)
         {
-            return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+            return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
         }
 
         private void OnGetInitData(object sender, Chromium.Remote.Event.CfrV8HandlerExecuteEventArgs args)
@@ -100,7 +100,7 @@ namespace WCClient.Code.JSObjects
                 else
                 {
                     content = CheckData.Check_String(jobj["errmsg"]);
-                    string message = (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
+                    string message = AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
                     string errmsg = jobj["errmsg"].ToString();
                     if (errmsg == LookupString(47788))
                     {
@@ -201,7 +201,7 @@ namespace WCClient.Code.JSObjects
                     Owner.materialForm.BeginInvoke(new System.Action(Owner.ShowEmptyResponseMessage));
                     return;
                 }
-                bool isError = System.Convert.ToBoolean((object)pageContext.jobj[LookupString(25814)]);
+                bool isError = System.Convert.ToBoolean(pageContext.jobj[LookupString(25814)]);
                 if (isError)
                 {
                     Owner.materialForm.BeginInvoke(new System.Action(Owner.ShowErrorResponseMessage));

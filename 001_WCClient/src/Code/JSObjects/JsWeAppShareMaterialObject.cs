@@ -95,23 +95,23 @@ namespace WCClient.Code.JSObjects
 				else
 				{
 					errorMessage = CheckData.Check_String(result[LookupString(25832)]);
-					string sessionValue = (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
+					string sessionValue = AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
 					if (result[LookupString(25832)].ToString() == LookupString(47788))
 					{
-						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.Bi2GjVPKF4() + LookupString(7358));
+						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + AppContextProvider.RuntimeHelper.Bi2GjVPKF4() + LookupString(7358));
 					}
 					else if (result[LookupString(25832)].ToString() == LookupString(104166))
 					{
-						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.HtS81wVE48() + LookupString(7358));
+						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + AppContextProvider.RuntimeHelper.HtS81wVE48() + LookupString(7358));
 					}
 					else if (result[LookupString(25832)].ToString() == LookupString(112966))
 					{
-						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.oxs8QnRQ6Z() + LookupString(7358));
+						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + AppContextProvider.RuntimeHelper.oxs8QnRQ6Z() + LookupString(7358));
 					}
 					else if (result[LookupString(25832)].ToString() == LookupString(113066))
 					{
 						SettingCacheManager.ResetMPAccessToken();
-						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.Ur7GXqiOax() + LookupString(7358));
+						this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + AppContextProvider.RuntimeHelper.Ur7GXqiOax() + LookupString(7358));
 					}
 					else
 					{
@@ -155,19 +155,19 @@ namespace WCClient.Code.JSObjects
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ShowRequestFailed()
 		{
-			this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
+			this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ShowRequestError()
 		{
-			this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
+			this.shareMaterialForm.Chromium.ExecuteJavascript(LookupString(134370) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static string LookupString(int index)
 		{
-			return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(index);
+			return global::StringTable.ResourceLookup.GDW0hjWIw4Y(index);
 		}
 
 		private sealed class TokenRequestContext

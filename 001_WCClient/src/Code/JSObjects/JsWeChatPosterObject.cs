@@ -31,7 +31,7 @@ namespace WCClient.Code.JSObjects
 
         private static string LookupString(int id)
         {
-            return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+            return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
         }
 
         /// <summary>

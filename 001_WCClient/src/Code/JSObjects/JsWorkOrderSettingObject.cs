@@ -46,7 +46,7 @@ namespace WCClient.Code.JSObjects
         /// </summary>
         private static string LookupString(int id)
         {
-            return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+            return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
         }
 
         /// <summary>
@@ -142,11 +142,11 @@ namespace WCClient.Code.JSObjects
                         {
                             if (success)
                             {
-                                settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + (string)global::AppContextProvider.RuntimeHelper.ASsGqCsYWT() + LookupString(7358));
+                                settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + global::AppContextProvider.RuntimeHelper.ASsGqCsYWT() + LookupString(7358));
                                 return;
                             }
 
-                            settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + (string)global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
+                            settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
                         }));
                     }
                     catch (Exception ex)
@@ -213,16 +213,16 @@ namespace WCClient.Code.JSObjects
                                 // status message goes through settingsForm.Chromium.
                                 settingsForm.Chromium.Browser.GetFrame("frame_Reply")
                                     .ExecuteJavaScript($"{"KJYAdd("}{id}{")"}");
-                                settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + (string)global::AppContextProvider.RuntimeHelper.DfeJKmVs6p() + LookupString(7358));
+                                settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + global::AppContextProvider.RuntimeHelper.DfeJKmVs6p() + LookupString(7358));
                                 return;
                             }
 
-                            string message = (string)global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
+                            string message = global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
                             // One server error text gets its own message; any other failure uses
                             // the general one.
                             if (string.Compare(error, LookupString(432332)) == 0)
                             {
-                                message = (string)global::AppContextProvider.RuntimeHelper.eKwJ63YWXG();
+                                message = global::AppContextProvider.RuntimeHelper.eKwJ63YWXG();
                             }
                             settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + message + LookupString(7358));
                         }));
@@ -288,11 +288,11 @@ namespace WCClient.Code.JSObjects
                             {
                                 settingsForm.Chromium.Browser.GetFrame("frame_Reply")
                                     .ExecuteJavaScript($"{"KJYEdit("}{JsonConvert.SerializeObject(jObject, Formatting.None)}{")"}");
-                                settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + (string)global::AppContextProvider.RuntimeHelper.DfeJKmVs6p() + LookupString(7358));
+                                settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + global::AppContextProvider.RuntimeHelper.DfeJKmVs6p() + LookupString(7358));
                                 return;
                             }
 
-                            settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + (string)global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
+                            settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
                         }));
                     }
                     catch (Exception ex)
@@ -355,11 +355,11 @@ namespace WCClient.Code.JSObjects
                             {
                                 settingsForm.Chromium.Browser.GetFrame("frame_Reply")
                                     .ExecuteJavaScript($"{"KJYRemove("}{JsonConvert.SerializeObject(jResult["data"], Formatting.None)}{")"}");
-                                settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + (string)global::AppContextProvider.RuntimeHelper.OEbGBLQAyb() + LookupString(7358));
+                                settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + global::AppContextProvider.RuntimeHelper.OEbGBLQAyb() + LookupString(7358));
                                 return;
                             }
 
-                            settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + (string)global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
+                            settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + LookupString(7358));
                         }));
                     }
                     catch (Exception ex)
@@ -422,7 +422,7 @@ namespace WCClient.Code.JSObjects
                         return;
                     }
 
-                    settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + (string)global::AppContextProvider.RuntimeHelper.Ur7GXqiOax() + LookupString(7358));
+                    settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + global::AppContextProvider.RuntimeHelper.Ur7GXqiOax() + LookupString(7358));
                 }));
             }
             catch (Exception ex)

@@ -75,11 +75,11 @@ namespace WCClient.Code.JSObjects
                         SettingForm.BeginInvoke((Action)(() => {
                             if (success)
                             {
-                                SettingForm.Chromium.ExecuteJavascript(Language.Get(135962) + (string)AppContextProvider.RuntimeHelper.ASsGqCsYWT() + Language.Get(7358));
+                                SettingForm.Chromium.ExecuteJavascript(Language.Get(135962) + AppContextProvider.RuntimeHelper.ASsGqCsYWT() + Language.Get(7358));
                             }
                             else
                             {
-                                SettingForm.Chromium.ExecuteJavascript(Language.Get(40680) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + Language.Get(7358));
+                                SettingForm.Chromium.ExecuteJavascript(Language.Get(40680) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + Language.Get(7358));
                             }
                         }));
                     }
@@ -135,7 +135,7 @@ namespace WCClient.Code.JSObjects
                         }
                         else
                         {
-                            SettingForm.Chromium.ExecuteJavascript(Language.Get(40680) + (string)AppContextProvider.RuntimeHelper.Ur7GXqiOax() + Language.Get(7358));
+                            SettingForm.Chromium.ExecuteJavascript(Language.Get(40680) + AppContextProvider.RuntimeHelper.Ur7GXqiOax() + Language.Get(7358));
                         }
                     }));
                 }
@@ -178,11 +178,11 @@ namespace WCClient.Code.JSObjects
                         SettingForm.BeginInvoke((Action)(() => {
                             if (success)
                             {
-                                SettingForm.Chromium.ExecuteJavascript(Language.Get(135962) + (string)AppContextProvider.RuntimeHelper.ASsGqCsYWT() + Language.Get(7358));
+                                SettingForm.Chromium.ExecuteJavascript(Language.Get(135962) + AppContextProvider.RuntimeHelper.ASsGqCsYWT() + Language.Get(7358));
                             }
                             else
                             {
-                                SettingForm.Chromium.ExecuteJavascript(Language.Get(40680) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + Language.Get(7358));
+                                SettingForm.Chromium.ExecuteJavascript(Language.Get(40680) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + Language.Get(7358));
                             }
                         }));
                     }
