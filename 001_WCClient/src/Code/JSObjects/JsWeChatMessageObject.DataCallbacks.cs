@@ -311,8 +311,8 @@ namespace WCClient.Code.JSObjects
                     state.pageSize = ExportContext.CheckInt(GetJsonProperty(data, GetResourceString(12990)));
                     string result = (string)CheckString(GetJsonProperty(data, GetResourceString(172670)));
                     Dictionary<string, string> parameters = new Dictionary<string, string>();
-                    parameters[(string)GetResourceString(12970)] = (string)CheckString((object)state.currPage);
-                    parameters[(string)GetResourceString(12990)] = (string)CheckString((object)state.pageSize);
+                    parameters[(string)GetResourceString(12970)] = (string)CheckString(state.currPage);
+                    parameters[(string)GetResourceString(12990)] = (string)CheckString(state.pageSize);
                     parameters[(string)GetResourceString(172670)] = result;
                     string response = Owner.settingForm.ClientHttpRequest((string)GetResourceString(422210), (string)GetResourceString(126338), parameters);
                     state.success = false;

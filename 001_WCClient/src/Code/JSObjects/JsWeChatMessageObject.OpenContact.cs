@@ -69,8 +69,8 @@ namespace WCClient.Code.JSObjects
 
 					Dictionary<string, string> parameters = new Dictionary<string, string>();
 					// Only these two fields are sent, each passed through Check_String before use.
-					parameters[GetString(424178)] = (string)CheckData.Check_String(data[GetString(424178)]);
-					parameters[GetString(424610)] = (string)CheckData.Check_String(data[GetString(424610)]);
+					parameters[GetString(424178)] = CheckData.Check_String(data[GetString(424178)]);
+					parameters[GetString(424610)] = CheckData.Check_String(data[GetString(424610)]);
 
 					string response = Owner.settingForm.ClientSmsHttpRequest(GetString(117736), GetString(424624), parameters, "");
 					runner.success = false;
@@ -104,7 +104,7 @@ namespace WCClient.Code.JSObjects
 
 			internal static string GetString(int id)
 			{
-				return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+				return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
 			}
 		}
 
@@ -124,30 +124,30 @@ namespace WCClient.Code.JSObjects
 				// script.
 				if (success)
 				{
-					Worker.Owner.settingForm.Chromium.ExecuteJavascript(GetString(135962) + (string)AppSession.AppDataProvider.Ab4v9wj6Ci() + GetString(7358));
+					Worker.Owner.settingForm.Chromium.ExecuteJavascript(GetString(135962) + AppSession.AppDataProvider.Ab4v9wj6Ci() + GetString(7358));
 					Worker.Owner.settingForm.Chromium.Browser.GetFrame(GetString(18260)).ExecuteJavaScript(GetString(424656));
 					return;
 				}
 
 				// This default script is used when no reply was parsed or its code matches none of
 				// the three values below.
-				string script = (string)AppSession.AppDataProvider.MEfvWk1I7m();
+				string script = AppSession.AppDataProvider.MEfvWk1I7m();
 				if (jData != null)
 				{
-					string code = (string)CheckData.Check_String(jData[GetString(25832)]);
+					string code = CheckData.Check_String(jData[GetString(25832)]);
 					// The three checks are separate ifs, so if more than one matched, the last
 					// match would set the script.
 					if (string.Compare(code, GetString(423502)) == 0)
 					{
-						script = (string)AppSession.AppDataProvider.Q4yveHa1G6();
+						script = AppSession.AppDataProvider.Q4yveHa1G6();
 					}
 					if (string.Compare(code, GetString(137098)) == 0)
 					{
-						script = (string)AppSession.AppDataProvider.PimvErJbMx();
+						script = AppSession.AppDataProvider.PimvErJbMx();
 					}
 					if (string.Compare(code, GetString(22664)) == 0)
 					{
-						script = (string)AppSession.AppDataProvider.Oy2vowKvkk();
+						script = AppSession.AppDataProvider.Oy2vowKvkk();
 					}
 				}
 				Worker.Owner.settingForm.Chromium.ExecuteJavascript(GetString(40680) + script + GetString(7358));
@@ -155,7 +155,7 @@ namespace WCClient.Code.JSObjects
 
 			internal static string GetString(int id)
 			{
-				return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+				return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
 			}
 		}
 
@@ -205,7 +205,7 @@ namespace WCClient.Code.JSObjects
 
 			internal static string GetString(int id)
 			{
-				return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+				return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
 			}
 		}
 

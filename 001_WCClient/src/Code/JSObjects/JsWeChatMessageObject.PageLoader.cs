@@ -87,27 +87,27 @@ namespace WCClient.Code.JSObjects
                 if (success)
                 {
                     Helpers.Owner.settingForm.Chromium.ExecuteJavascript(
-                        LookupString(135962) + (string)AppSession.AppDataProvider.Ab4v9wj6Ci() + LookupString(7358));
+                        LookupString(135962) + AppSession.AppDataProvider.Ab4v9wj6Ci() + LookupString(7358));
                     Helpers.Owner.settingForm.Chromium.Browser.GetFrame("iframe_session")
                            .ExecuteJavaScript(LookupString(423556));
                     return;
                 }
 
                 string code = jData == null ? null : CheckData.Check_String(jData[LookupString(25832)]);
-                string message = (string)AppSession.AppDataProvider.MEfvWk1I7m();
+                string message = AppSession.AppDataProvider.MEfvWk1I7m();
                 // The checks are independent ifs, so if more than one matched, the last match
                 // would win.
                 if (string.Compare(code, LookupString(423502)) == 0)
                 {
-                    message = (string)AppSession.AppDataProvider.Q4yveHa1G6();
+                    message = AppSession.AppDataProvider.Q4yveHa1G6();
                 }
                 if (string.Compare(code, LookupString(137098)) == 0)
                 {
-                    message = (string)AppSession.AppDataProvider.PimvErJbMx();
+                    message = AppSession.AppDataProvider.PimvErJbMx();
                 }
                 if (string.Compare(code, LookupString(22664)) == 0)
                 {
-                    message = (string)AppSession.AppDataProvider.Oy2vowKvkk();
+                    message = AppSession.AppDataProvider.Oy2vowKvkk();
                 }
                 Helpers.Owner.settingForm.Chromium.ExecuteJavascript(
                     LookupString(40680) + message + LookupString(7358));
@@ -115,7 +115,7 @@ namespace WCClient.Code.JSObjects
 
             internal static string LookupString(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -187,7 +187,7 @@ namespace WCClient.Code.JSObjects
 
             internal static string LookupString(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -206,7 +206,7 @@ namespace WCClient.Code.JSObjects
                 if (success)
                 {
                     Parent.Parent.settingForm.Chromium.ExecuteJavascript(
-                        LookupString(135962) + (string)AppSession.AppDataProvider.boYvVvoWSy() + LookupString(7358));
+                        LookupString(135962) + AppSession.AppDataProvider.boYvVvoWSy() + LookupString(7358));
                     Parent.Parent.settingForm.Chromium.Browser.GetFrame("iframe_session")
                           .ExecuteJavaScript(LookupString(423656)
                                              + HttpUtility.JavaScriptStringEncode(Convert.ToString(Parent.data[LookupString(423712)]))
@@ -240,7 +240,7 @@ namespace WCClient.Code.JSObjects
 
             internal static string LookupString(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
     }

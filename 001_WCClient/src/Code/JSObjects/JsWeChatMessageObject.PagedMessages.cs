@@ -72,7 +72,7 @@ namespace WCClient.Code.JSObjects
 
             private static string GetResourceText(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -112,25 +112,25 @@ namespace WCClient.Code.JSObjects
                 string sCode = CheckData.Check_String(jData == null ? null : jData[GetResourceLabel(25832)]);
                 // This default message is kept unless the server code matches one of the three
                 // codes checked below.
-                string sMessage = (string)AppSession.AppDataProvider.MEfvWk1I7m();
+                string sMessage = AppSession.AppDataProvider.MEfvWk1I7m();
                 if (string.Compare(sCode, GetResourceLabel(423502)) == 0)
                 {
-                    sMessage = (string)AppSession.AppDataProvider.Q4yveHa1G6();
+                    sMessage = AppSession.AppDataProvider.Q4yveHa1G6();
                 }
                 if (string.Compare(sCode, GetResourceLabel(137098)) == 0)
                 {
-                    sMessage = (string)AppSession.AppDataProvider.PimvErJbMx();
+                    sMessage = AppSession.AppDataProvider.PimvErJbMx();
                 }
                 if (string.Compare(sCode, GetResourceLabel(22664)) == 0)
                 {
-                    sMessage = (string)AppSession.AppDataProvider.Oy2vowKvkk();
+                    sMessage = AppSession.AppDataProvider.Oy2vowKvkk();
                 }
                 OwnerRequest.Owner.settingForm.Chromium.ExecuteJavascript(GetResourceLabel(40680) + sMessage + GetResourceLabel(7358));
             }
 
             private static string GetResourceLabel(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -173,7 +173,7 @@ namespace WCClient.Code.JSObjects
 
             private static string GetResourceValue(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
     }

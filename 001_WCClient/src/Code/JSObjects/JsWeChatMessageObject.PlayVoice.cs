@@ -11,7 +11,7 @@ namespace WCClient.Code.JSObjects
     {
         private static string LookupString(int id)
         {
-            return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+            return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
         }
 
         private sealed partial class ChatCallbackState
@@ -25,19 +25,19 @@ namespace WCClient.Code.JSObjects
                     return;
                 }
 
-                string code = jData == null ? null : (string)CheckData.Check_String(jData[LookupString(25832)]);
-                string message = (string)AppSession.AppDataProvider.MEfvWk1I7m();
+                string code = jData == null ? null : CheckData.Check_String(jData[LookupString(25832)]);
+                string message = AppSession.AppDataProvider.MEfvWk1I7m();
                 if (string.Compare(code, LookupString(423502)) == 0)
                 {
-                    message = (string)AppSession.AppDataProvider.Q4yveHa1G6();
+                    message = AppSession.AppDataProvider.Q4yveHa1G6();
                 }
                 if (string.Compare(code, LookupString(137098)) == 0)
                 {
-                    message = (string)AppSession.AppDataProvider.PimvErJbMx();
+                    message = AppSession.AppDataProvider.PimvErJbMx();
                 }
                 if (string.Compare(code, LookupString(22664)) == 0)
                 {
-                    message = (string)AppSession.AppDataProvider.Oy2vowKvkk();
+                    message = AppSession.AppDataProvider.Oy2vowKvkk();
                 }
                 Context.Owner.settingForm.Chromium.ExecuteJavascript(LookupString(40680) + message + LookupString(7358));
             }
@@ -61,10 +61,10 @@ namespace WCClient.Code.JSObjects
                         state.smsopen = false;
                     }
 
-                    string param1 = (string)CheckData.Check_String(data[LookupString(95352)]);
-                    string param2 = (string)CheckData.Check_String(data[LookupString(107008)]);
-                    string param3 = (string)CheckData.Check_String(data[LookupString(10974)]);
-                    state.method = (string)CheckData.Check_String(data[LookupString(139544)]);
+                    string param1 = CheckData.Check_String(data[LookupString(95352)]);
+                    string param2 = CheckData.Check_String(data[LookupString(107008)]);
+                    string param3 = CheckData.Check_String(data[LookupString(10974)]);
+                    state.method = CheckData.Check_String(data[LookupString(139544)]);
 
                     Dictionary<string, string> postData = new Dictionary<string, string>();
                     postData[LookupString(107008)] = param2;
@@ -123,14 +123,14 @@ namespace WCClient.Code.JSObjects
                 }
 
                 string code = string.Empty;
-                string message = (string)AppSession.AppDataProvider.MEfvWk1I7m();
+                string message = AppSession.AppDataProvider.MEfvWk1I7m();
                 if (!smsopen)
                 {
                     message = (string)GetHostValue();
                 }
                 else if (jData != null)
                 {
-                    code = (string)CheckData.Check_String(jData[LookupString(25832)]);
+                    code = CheckData.Check_String(jData[LookupString(25832)]);
                     if (string.Compare(code, LookupString(423502)) == 0)
                     {
                         message = (string)GetSecondaryValue();

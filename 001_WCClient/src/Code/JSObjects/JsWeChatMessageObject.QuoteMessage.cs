@@ -117,7 +117,7 @@ namespace WCClient.Code.JSObjects
 
             private static string GetStringResource(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -138,7 +138,7 @@ namespace WCClient.Code.JSObjects
                 {
                     // The page text is built by plain concatenation, so the inserted value goes
                     // into the script unescaped.
-                    chromium.ExecuteJavascript(GetLocalString(135962) + (string)AppSession.AppDataProvider.boYvVvoWSy() + GetLocalString(7358));
+                    chromium.ExecuteJavascript(GetLocalString(135962) + AppSession.AppDataProvider.boYvVvoWSy() + GetLocalString(7358));
                     chromium.Browser.GetFrame(GetLocalString(18260)).ExecuteJavaScript(GetLocalString(423748));
                 }
                 else
@@ -146,20 +146,20 @@ namespace WCClient.Code.JSObjects
                     // The error code picks the message text; the first value is the default, and
                     // later matches overwrite earlier ones, so the last matching comparison wins.
                     string code = CheckData.Check_String(jData != null ? jData[GetLocalString(25832)] : null);
-                    string message = (string)AppSession.AppDataProvider.MEfvWk1I7m();
+                    string message = AppSession.AppDataProvider.MEfvWk1I7m();
                     if (string.Compare(code, GetLocalString(423502)) == 0)
-                        message = (string)AppSession.AppDataProvider.Q4yveHa1G6();
+                        message = AppSession.AppDataProvider.Q4yveHa1G6();
                     if (string.Compare(code, GetLocalString(137098)) == 0)
-                        message = (string)AppSession.AppDataProvider.PimvErJbMx();
+                        message = AppSession.AppDataProvider.PimvErJbMx();
                     if (string.Compare(code, GetLocalString(22664)) == 0)
-                        message = (string)AppSession.AppDataProvider.Oy2vowKvkk();
+                        message = AppSession.AppDataProvider.Oy2vowKvkk();
                     chromium.ExecuteJavascript(GetLocalString(40680) + message + GetLocalString(7358));
                 }
             }
 
             private static string GetLocalString(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
