@@ -44,9 +44,9 @@ namespace WCClient.Code.JSObjects
                 int sex = (int)data["sex"];
 
                 JObject jobject = new JObject();
-                jobject.Add("idx", (string)idx);
-                jobject.Add("time", (string)time);
-                jobject.Add("keyword", (string)keyword);
+                jobject.Add("idx", idx);
+                jobject.Add("time", time);
+                jobject.Add("keyword", keyword);
                 jobject.Add("online", (JToken)online);
                 jobject.Add("sex", (JToken)sex);
 
@@ -88,9 +88,9 @@ namespace WCClient.Code.JSObjects
                 string keyword = (string)data["keyword"];
 
                 JObject jobject = new JObject();
-                jobject.Add("idx", (string)idx);
-                jobject.Add("time",(string) time);
-                jobject.Add("keyword", (string)keyword);
+                jobject.Add("idx", idx);
+                jobject.Add("time",time);
+                jobject.Add("keyword", keyword);
 
                 // The request is queued on the UI thread and this call returns at once; a disposed
                 // form gets no request.
@@ -166,23 +166,23 @@ namespace WCClient.Code.JSObjects
 
                         string idx = CheckData.Check_String(data["idx"]);
                         string appInstanceId = CheckData.Check_String(data["appInstanceId"]);
-                        string filter = CheckData.Check_String(data[(string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(443504)]);
-                        int pageSize = CheckData.Check_Int(data[(string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(415738)]);
-                        string keyword = CheckData.Check_String(data[(string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(15278)]);
+                        string filter = CheckData.Check_String(data[global::StringTable.ResourceLookup.GDW0hjWIw4Y(443504)]);
+                        int pageSize = CheckData.Check_Int(data[global::StringTable.ResourceLookup.GDW0hjWIw4Y(415738)]);
+                        string keyword = CheckData.Check_String(data[global::StringTable.ResourceLookup.GDW0hjWIw4Y(15278)]);
                         // A page size of 0 falls back to 15.
                         if (pageSize == 0)
                         {
                             pageSize = 15;
                         }
-                        int pageIndex = CheckData.Check_Int(data[(string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(415760)]);
+                        int pageIndex = CheckData.Check_Int(data[global::StringTable.ResourceLookup.GDW0hjWIw4Y(415760)]);
 
-                        obj.Add((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(415760), (JToken)pageIndex);
-                        obj.Add((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(122944), (JToken)pageSize);
-                        obj.Add("idx", (string)idx);
-                        obj.Add("appInstanceId", (string)appInstanceId);
-                        obj.Add((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(443504), (string)filter);
-                        obj.Add((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(15278), (string)keyword);
-                        obj.Add("time", (string)times);
+                        obj.Add(global::StringTable.ResourceLookup.GDW0hjWIw4Y(415760), (JToken)pageIndex);
+                        obj.Add(global::StringTable.ResourceLookup.GDW0hjWIw4Y(122944), (JToken)pageSize);
+                        obj.Add("idx", idx);
+                        obj.Add("appInstanceId", appInstanceId);
+                        obj.Add(global::StringTable.ResourceLookup.GDW0hjWIw4Y(443504), filter);
+                        obj.Add(global::StringTable.ResourceLookup.GDW0hjWIw4Y(15278), keyword);
+                        obj.Add("time", times);
 
                         string result = settingForm.WeChatProgramClientHttpRequest("wxapplet_export", obj, "");
 
@@ -206,7 +206,7 @@ namespace WCClient.Code.JSObjects
                                 // msg arrives as a JSON string inside the response, so it is
                                 // parsed a second time to reach the list.
                                 JObject msg = JsonConvert.DeserializeObject<JObject>(CheckData.Check_String(res["msg"]));
-                                JArray list = JsonConvert.DeserializeObject<JArray>(CheckData.Check_String(msg[(string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(413994)]));
+                                JArray list = JsonConvert.DeserializeObject<JArray>(CheckData.Check_String(msg[global::StringTable.ResourceLookup.GDW0hjWIw4Y(413994)]));
                                 IEnumerator denum = list.GetEnumerator();
 
                                 int age = 0;
@@ -244,7 +244,7 @@ namespace WCClient.Code.JSObjects
                                 // The totals row is always appended last; with an empty list it is
                                 // the only row and every total is 0.
                                 workrow = dt.NewRow();
-                                workrow["用户id"] = (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(455678);
+                                workrow["用户id"] = global::StringTable.ResourceLookup.GDW0hjWIw4Y(455678);
                                 workrow["性别"] = age3;
                                 workrow["注册时间"] = age2;
                                 workrow["最近时间"] = age;

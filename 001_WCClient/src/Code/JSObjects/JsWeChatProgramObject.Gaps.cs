@@ -30,7 +30,7 @@ namespace WCClient.Code.JSObjects
         /// <summary>The user id as the export writes it (no copy holds a conversion).</summary>
         private static string FormatUserId(string id) => id;
 
-        private static string LookupText(int id) => (string)global::StringTable.ResourceLookup.Get(id);
+        private static string LookupText(int id) => global::StringTable.ResourceLookup.Get(id);
         private static int CompareStrings(object a, object b) => string.Compare((string)a, (string)b);
         private static bool AreStringsEqual(object a, object b) => (string)a == (string)b;
         private static object DeserializeJson(string json) => JsonConvert.DeserializeObject(json);
