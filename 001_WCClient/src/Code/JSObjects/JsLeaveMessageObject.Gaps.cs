@@ -17,7 +17,7 @@ namespace WCClient.Code.JSObjects
         // The host window; .cs names it frm, .Handlers _browser, .MessageSync _plusbrowser, .MessageSaver/.SubmitMessage/.MessageLoader plQ08hPVR5o (pointed at frm).
         private frmLeaveMessage frm;
 
-        internal static string LookupString(int id) => (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+        internal static string LookupString(int id) => global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
 
         internal static void LogMessage(object a) => LogHelper.Log((string)a);
 

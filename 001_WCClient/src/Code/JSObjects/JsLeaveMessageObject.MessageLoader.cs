@@ -57,7 +57,7 @@ namespace WCClient.Code.JSObjects
                         }
                         else
                         {
-                            state = (string)CheckData.Check_String(json["Error"]);
+                            state = CheckData.Check_String(json["Error"]);
                         }
                     }
 
@@ -78,7 +78,7 @@ namespace WCClient.Code.JSObjects
                         else
                         {
                             Owner.frm.Chromium.ExecuteJavascript((string)LookupText(437964));
-                            var message = (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
+                            var message = AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
                             Owner.frm.Chromium.ExecuteJavascript((string)LookupText(147968) + message + (string)LookupText(7358));
                         }
                     };
@@ -114,7 +114,7 @@ namespace WCClient.Code.JSObjects
                 Owner.frm.Chromium.ExecuteJavascript((string)GetStringById(438036) + (success ? 1 : 0) + ", 500);");
                 if (!success)
                 {
-                    Owner.frm.Chromium.ExecuteJavascript((string)GetStringById(147968) + (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + (string)GetStringById(7358));
+                    Owner.frm.Chromium.ExecuteJavascript((string)GetStringById(147968) + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + (string)GetStringById(7358));
                 }
             }
 

@@ -111,7 +111,7 @@ namespace WCClient.Code.JSObjects
 
             private static string GetStringResource(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -137,7 +137,7 @@ namespace WCClient.Code.JSObjects
 
             private static string GetStringResource(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 

@@ -79,8 +79,8 @@ namespace WCClient.Code.JSObjects
                     MessageResultContext _result = new MessageResultContext();
                     _result.Parent = this;
                     _result.success = false;
-                    _result.msgid = (string)CheckData.Check_String(data["msgid"]);
-                    string _voice = (string)CheckData.Check_String(data["voiceurl"]);
+                    _result.msgid = CheckData.Check_String(data["msgid"]);
+                    string _voice = CheckData.Check_String(data["voiceurl"]);
                     // The cache file is named by msgid, so a file already present is reused and
                     // not downloaded again.
                     string _localFile = Path.Combine(Config.CacheVideoDir, _result.msgid + ".mp3");

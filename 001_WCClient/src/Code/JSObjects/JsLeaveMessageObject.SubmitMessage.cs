@@ -105,7 +105,7 @@ namespace WCClient.Code.JSObjects
 
             private static string GetLocalizedText(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -136,14 +136,14 @@ namespace WCClient.Code.JSObjects
                             || !string.IsNullOrEmpty(Worker.tagact)
                             || string.Compare(Worker.column, GetLocalizedText(41170)) == 0)
                         {
-                            SynchCommonData.SynchVisitorRemarkName(accessway, (string)Worker.messageitem.appid, (string)Worker.messageitem.openid, (string)visitor.name, visitor.groupid.ToString(), (string)visitor.tags);
+                            SynchCommonData.SynchVisitorRemarkName(accessway, Worker.messageitem.appid, Worker.messageitem.openid, visitor.name, visitor.groupid.ToString(), visitor.tags);
                         }
                     }
                     else if (string.Compare(Worker.column, GetLocalizedText(158)) == 0)
                     {
                         // Without a visitor record, only this column syncs, using the typed value
                         // and no group or tags.
-                        SynchCommonData.SynchVisitorRemarkName(accessway, (string)Worker.messageitem.appid, (string)Worker.messageitem.openid, Worker.value, null, null);
+                        SynchCommonData.SynchVisitorRemarkName(accessway, Worker.messageitem.appid, Worker.messageitem.openid, Worker.value, null, null);
                     }
                 }
 
@@ -160,7 +160,7 @@ namespace WCClient.Code.JSObjects
 
             private static string GetLocalizedText(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
 
             private static object GetSessionValue()

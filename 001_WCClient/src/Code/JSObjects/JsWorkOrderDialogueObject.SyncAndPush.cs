@@ -40,7 +40,7 @@ namespace WCClient.Code.JSObjects
             /// </summary>
             internal static string LookupResourceString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -116,7 +116,7 @@ namespace WCClient.Code.JSObjects
 
             internal static string LookupSyncString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -153,7 +153,7 @@ namespace WCClient.Code.JSObjects
 
             internal static string LookupPushString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 

@@ -69,7 +69,7 @@ namespace WCClient.Code.JSObjects
 
             private static string ResolveString(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -154,7 +154,7 @@ namespace WCClient.Code.JSObjects
 
             private static string ResolveString(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -188,7 +188,7 @@ namespace WCClient.Code.JSObjects
 
             private static string ResolveString(int id)
             {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
     }

@@ -134,8 +134,8 @@ namespace WCClient.Code.JSObjects
 
                     string name = string.Empty;
                     string path = string.Empty;
-                    name = (string)CheckData.Check_String(data["name"]);
-                    string content = (string)CheckData.Check_String(data["content"]);
+                    name = CheckData.Check_String(data["name"]);
+                    string content = CheckData.Check_String(data["content"]);
                     path = Path.Combine(Config.CacheVoiceDir, name + ".mp3");
 
                     // Only .silk sources are converted; any other content goes back to the page

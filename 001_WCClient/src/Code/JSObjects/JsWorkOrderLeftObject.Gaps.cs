@@ -20,7 +20,7 @@ namespace WCClient.Code.JSObjects
         // The filter the export builds (.WorkOrderExport).
         private string m_WhereSQL = string.Empty;
 
-        internal static string LookupString(int id) => (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+        internal static string LookupString(int id) => global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
 
         internal static object AddJsFunction(object a, object b) => ((Chromium.WebBrowser.JSObject)a).AddFunction((string)b);
 

@@ -147,7 +147,7 @@ namespace WCClient.Code.JSObjects
 
             internal static string LookupString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -163,7 +163,7 @@ namespace WCClient.Code.JSObjects
                 // or 0.
                 Worker.data = new JObject();
                 Worker.data.Add("success", success ? 1 : 0);
-                Worker.data.Add(LookupText(31354), success ? (string)global::AppContextProvider.RuntimeHelper.dQwJjg0pmQ() : error);
+                Worker.data.Add(LookupText(31354), success ? global::AppContextProvider.RuntimeHelper.dQwJjg0pmQ() : error);
 
                 var form = (WinFormium)Worker.Owner.parentForm;
                 form.Chromium.Browser.GetFrame(LookupText(18300))
@@ -174,7 +174,7 @@ namespace WCClient.Code.JSObjects
 
             internal static string LookupText(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
