@@ -44,8 +44,7 @@ namespace WCClient.Code.JSObjects
                 if (b.Arguments != null && b.Arguments.Length != 0)
                 {
                     string text = b.Arguments[0].ToString();
-                    bool flag = !string.IsNullOrEmpty(text);
-                    if (flag)
+                    if (!string.IsNullOrEmpty(text))
                     {
                         CheckData.OpenBrowser(text);
                     }
@@ -124,8 +123,7 @@ namespace WCClient.Code.JSObjects
                 saveFileDialog.FileName = (string)GetDefaultFolder() + (string)GetResourceString(35810);
                 // ShowDialog blocks until the user closes the dialog. Cancelling returns here,
                 // before the page is notified and before any task starts, so no file is written.
-                bool flag2 = saveFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK;
-                if (flag2)
+                if (saveFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }
@@ -176,8 +174,7 @@ namespace WCClient.Code.JSObjects
                     exporter.end.ToString((string)GetResourceString(144352)),
                     (string)GetResourceString(144376)
                 });
-                bool flag2 = saveFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK;
-                if (flag2)
+                if (saveFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }
@@ -221,8 +218,7 @@ namespace WCClient.Code.JSObjects
                 if (b.Arguments != null && b.Arguments.Length != 0)
                 {
                     string text = b.Arguments[0].ToString();
-                    bool flag = !string.IsNullOrEmpty(text);
-                    if (flag)
+                    if (!string.IsNullOrEmpty(text))
                     {
                         this.historyForm.ShowPicture(text);
                     }

@@ -116,8 +116,7 @@ namespace WCClient.Code.JSObjects
                             var Sex = LookupString(422838);
                             // Each trimmed cell is tested against the pattern. Matching values are
                             // appended with a separator, and the others are gathered for the log.
-                            bool Istrue = Regex.IsMatch(Name, Sex);
-                            if (Istrue)
+                            if (Regex.IsMatch(Name, Sex))
                             {
                                 context.rgtphone = context.rgtphone + Name + LookupString(444);
                                 continue;
