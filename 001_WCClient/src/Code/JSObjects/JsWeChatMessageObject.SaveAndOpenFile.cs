@@ -112,16 +112,16 @@ namespace WCClient.Code.JSObjects
                         for (int i = 0; i < drt.Rows.Count; i++)
                         {
                             DataRow dr = drt.Rows[i];
-                            var Name = CheckData.Check_String(dr[LookupString(422818)]).Trim();
-                            var Sex = LookupString(422838);
+                            var phone = CheckData.Check_String(dr[LookupString(422818)]).Trim();
+                            var pattern = LookupString(422838);
                             // Each trimmed cell is tested against the pattern. Matching values are
                             // appended with a separator, and the others are gathered for the log.
-                            if (Regex.IsMatch(Name, Sex))
+                            if (Regex.IsMatch(phone, pattern))
                             {
-                                context.rgtphone = context.rgtphone + Name + LookupString(444);
+                                context.rgtphone = context.rgtphone + phone + LookupString(444);
                                 continue;
                             }
-                            namelist = namelist + Name + LookupString(444);
+                            namelist = namelist + phone + LookupString(444);
                         }
                         LogHelper.Log(LookupString(423130) + namelist);
                     }
