@@ -5,7 +5,7 @@ using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
 {
-    // Members JsMainRightObject.cs and JsMainRightObject.2.cs call and no copy holds; no file carries
+    // Members JsMainRightObject.cs and JsMainRightObject.WorkItems.cs call and no copy holds; no file carries
     // their bodies, so each only logs the call (the page gets no answer, as on the other failures).
     public partial class JsMainRightObject
     {
@@ -42,17 +42,17 @@ namespace WCClient.Code.JSObjects
         }
 
         // UI-thread callbacks of the group sync: an unreadable answer, a token to reset, another failure.
-        private void u810qMlfOV6()
+        private void OnSyncAnswerUnreadable()
         {
             LogHelper.LogText("getServerInfo: unreadable answer");
         }
 
-        private void BWL0qPeUIoG()
+        private void OnSyncTokenReset()
         {
             LogHelper.LogText("getServerInfo: token reset");
         }
 
-        private void i7a0qa0Jr7p()
+        private void OnSyncFailed()
         {
             LogHelper.LogText("getServerInfo: request failed");
         }

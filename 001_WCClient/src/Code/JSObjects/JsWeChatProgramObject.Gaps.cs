@@ -8,15 +8,15 @@ using WCClient.Forms;
 namespace WCClient.Code.JSObjects
 {
     // Written from its callers (frmSetting.LoadModule's WeChat module creates it with the settings window;
-    // JsWeChatProgramObject.6.cs and the ParseWeAppMessage it calls use the rest): no copy holds the constructor,
-    // the host field or these helpers. Functions are named as .6's JSProperty attributes name them.
+    // JsWeChatProgramObject.AppletHandlers.cs and the ParseWeAppMessage it calls use the rest): no copy holds the constructor,
+    // the host field or these helpers. Functions are named as .AppletHandlers' JSProperty attributes name them.
     public partial class JsWeChatProgramObject
     {
-        private frmSetting qcO0N16tUGp;
+        private frmSetting settingForm;
 
         internal JsWeChatProgramObject(frmSetting frm)
         {
-            qcO0N16tUGp = frm;
+            settingForm = frm;
             AddFunction("wxapplet_userList").Execute += (s, e) => wxapplet_userList(ReadArg(e));
             AddFunction("wxapplet_Statistics").Execute += (s, e) => wxapplet_Statistics(ReadArg(e));
             AddFunction("wxapplet_export").Execute += (s, e) => wxapplet_export(ReadArg(e));
@@ -28,9 +28,9 @@ namespace WCClient.Code.JSObjects
         }
 
         /// <summary>The user id as the export writes it (no copy holds a conversion).</summary>
-        private static string QXd09ABECD8(string id) => id;
+        private static string FormatUserId(string id) => id;
 
-        private static string LookupText(int id) => (string)global::StringTable.ResourceLookup.Get(id);
+        private static string LookupText(int id) => global::StringTable.ResourceLookup.Get(id);
         private static int CompareStrings(object a, object b) => string.Compare((string)a, (string)b);
         private static bool AreStringsEqual(object a, object b) => (string)a == (string)b;
         private static object DeserializeJson(string json) => JsonConvert.DeserializeObject(json);

@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 namespace WCClient.Code.JSObjects
 {
     // ParseWeAppMessage moved here with its lines from JsWeChatProgramObject.4.cs (a left-out copy): the built
-    // copy (.6) calls it and no other file holds it. Its host field is named as in .6.
+    // copy (.AppletHandlers) calls it and no other file holds it. Its host field is named as in .AppletHandlers.
     public partial class JsWeChatProgramObject
     {
         /// <summary>
@@ -59,7 +59,7 @@ namespace WCClient.Code.JSObjects
                     else
                         body = clientInfo;
 
-                    ExecuteScript(GetChromiumBrowser(qcO0N16tUGp), ConcatThreeStrings(LookupText(40680), body, LookupText(7358)));
+                    ExecuteScript(GetChromiumBrowser(settingForm), ConcatThreeStrings(LookupText(40680), body, LookupText(7358)));
                     LogMessage(ConcatStrings(LookupText(134444), messageType));
                 }
             }

@@ -40,7 +40,7 @@ namespace WCClient.Code.JSObjects
             /// </summary>
             internal static string LookupResourceString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -83,9 +83,9 @@ namespace WCClient.Code.JSObjects
                             state.success = state.updatemsg != null;
                             if (state.success)
                             {
-                                Owner.ahj0NvD1K1Q.AddWorkOrderItem(state.updatemsg.update);
+                                Owner.workOrderData.AddWorkOrderItem(state.updatemsg.update);
                                 // The count is read after the item is added to the local store.
-                                count = Owner.ahj0NvD1K1Q.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
+                                count = Owner.workOrderData.GetWorkOrderCount(Config.OperatorID, Config.GroupID, false);
                                 Owner.workOrderForm.UpdateToList(state.updatemsg.update);
                                 state.update = new JObject();
                                 // A missing count or update is sent as an explicit null, so the
@@ -116,7 +116,7 @@ namespace WCClient.Code.JSObjects
 
             internal static string LookupSyncString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -153,7 +153,7 @@ namespace WCClient.Code.JSObjects
 
             internal static string LookupPushString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
