@@ -22,11 +22,11 @@ namespace WCClient.Controls.CaptureImage
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            // ONdsqERSYM is the container that owns toolTip and contextMenu, so disposing it also
+            // components is the container that owns toolTip and contextMenu, so disposing it also
             // disposes them.
-            if (disposing && (ONdsqERSYM != null))
+            if (disposing && (components != null))
             {
-                ONdsqERSYM.Dispose();
+                components.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -39,18 +39,18 @@ namespace WCClient.Controls.CaptureImage
         /// </summary>
         private void InitializeComponent()
         {
-            this.ONdsqERSYM = new System.ComponentModel.Container();
+            this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CaptureImageTool));
-            this.toolTip = new System.Windows.Forms.ToolTip(this.ONdsqERSYM);
+            this.toolTip = new System.Windows.Forms.ToolTip(this.components);
             this.ToolMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.drawTools = new WCClient.Controls.CaptureImage.DrawToolsControl();
-            this.contextMenu = new System.Windows.Forms.ContextMenuStrip(this.ONdsqERSYM);
-            this.LAisd8y5E4 = new System.Windows.Forms.ToolStripMenuItem();
+            this.contextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.SaveMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.EditMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.FirstSeparator = new System.Windows.Forms.ToolStripSeparator();
             this.FontMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.SecondSeparator = new System.Windows.Forms.ToolStripSeparator();
-            this.a9msenevnD = new System.Windows.Forms.ToolStripMenuItem();
+            this.ExitMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveDialog = new System.Windows.Forms.SaveFileDialog();
             this.colorSelector = new WCClient.Controls.CaptureImage.ColorSelector();
             this.textEditor = new System.Windows.Forms.TextBox();
@@ -68,20 +68,20 @@ namespace WCClient.Controls.CaptureImage
             // 
             this.contextMenu.ImageScalingSize = new System.Drawing.Size(20, 20);
             this.contextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.LAisd8y5E4,
+            this.SaveMenuItem,
             this.EditMenuItem,
             this.FirstSeparator,
             this.ToolMenuItem,
             this.FontMenuItem,
             this.SecondSeparator,
-            this.a9msenevnD});
+            this.ExitMenuItem});
             this.contextMenu.Name = "wthsHUmwBV";
             resources.ApplyResources(this.contextMenu, "wthsHUmwBV");
             // 
-            // LAisd8y5E4
+            // SaveMenuItem
             // 
-            this.LAisd8y5E4.Name = "LAisd8y5E4";
-            resources.ApplyResources(this.LAisd8y5E4, "LAisd8y5E4");
+            this.SaveMenuItem.Name = "LAisd8y5E4";
+            resources.ApplyResources(this.SaveMenuItem, "LAisd8y5E4");
             // 
             // EditMenuItem
             // 
@@ -108,10 +108,10 @@ namespace WCClient.Controls.CaptureImage
             this.SecondSeparator.Name = "L6QsN3qXa1";
             resources.ApplyResources(this.SecondSeparator, "L6QsN3qXa1");
             // 
-            // a9msenevnD
+            // ExitMenuItem
             // 
-            this.a9msenevnD.Name = "a9msenevnD";
-            resources.ApplyResources(this.a9msenevnD, "a9msenevnD");
+            this.ExitMenuItem.Name = "a9msenevnD";
+            resources.ApplyResources(this.ExitMenuItem, "a9msenevnD");
             // 
             // saveDialog
             // 

@@ -15,17 +15,17 @@ namespace WCClient.Controls.CaptureImage
     /// </summary>
     public partial class CaptureImageTool
     {
-        private System.ComponentModel.IContainer ONdsqERSYM;
+        private System.ComponentModel.IContainer components;
         private ToolTip toolTip;
         private DrawToolsControl drawTools;
         private ContextMenuStrip contextMenu;
-        private ToolStripMenuItem LAisd8y5E4;
+        private ToolStripMenuItem SaveMenuItem;
         private ToolStripMenuItem EditMenuItem;
         private ToolStripSeparator FirstSeparator;
         private ToolStripMenuItem ToolMenuItem;
         private ToolStripMenuItem FontMenuItem;
         private ToolStripSeparator SecondSeparator;
-        private ToolStripMenuItem a9msenevnD;
+        private ToolStripMenuItem ExitMenuItem;
         private SaveFileDialog saveDialog;
         private ColorSelector colorSelector;
         private TextBox textEditor;
