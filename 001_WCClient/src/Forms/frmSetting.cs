@@ -24,8 +24,8 @@ namespace WCClient.Forms
 {
     public partial class frmSetting : WinFormium
     {
-        private System.ComponentModel.IContainer kuwxmjFe7j = null;
-        private byte[] pXPxF5g7Bk;
+        private System.ComponentModel.IContainer components = null;
+        private byte[] responseData;
 
         public frmSetting()
         {
@@ -394,7 +394,7 @@ namespace WCClient.Forms
 
         private void ResourceHandler_ReadResponse(object sender, CfxReadResponseEventArgs e)
         {
-            byte[] outdata = pXPxF5g7Bk;
+            byte[] outdata = responseData;
             int offset;
             lock (readOffsets) { readOffsets.TryGetValue(sender, out offset); }
             int count = Math.Min(e.BytesToRead, outdata.Length - offset);
@@ -413,7 +413,7 @@ namespace WCClient.Forms
 
         private void ResourceHandler_GetResponseHeaders(object sender, CfxGetResponseHeadersEventArgs e)
         {
-            e.ResponseLength = pXPxF5g7Bk.Length;
+            e.ResponseLength = responseData.Length;
             e.Response.MimeType = GetLocalizedText(40870);
             e.Response.Status = 200;
         }
@@ -1045,7 +1045,7 @@ namespace WCClient.Forms
         {
             if (disposing)
             {
-                if (kuwxmjFe7j != null) kuwxmjFe7j.Dispose();
+                if (components != null) components.Dispose();
             }
 
             base.Dispose(disposing);
