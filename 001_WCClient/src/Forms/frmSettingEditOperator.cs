@@ -27,7 +27,7 @@ namespace WCClient.Forms
             this.Chromium.GlobalObject.AddFunction("OnAlert_OK").Execute += f1_OnAlert_OK;
             this.Chromium.GlobalObject.AddFunction("OnValid_Password").Execute += f_onvalid_password;
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
-            this.LoadHandler.OnLoadEnd += gwfmpt3y2v;
+            this.LoadHandler.OnLoadEnd += LoadHandler_OnLoadEnd;
             this.Chromium.ContextMenuHandler.OnBeforeContextMenu += CustomMenuHandler.ContextMenuHandler_OnBeforeContextMenu;
             this.Chromium.ContextMenuHandler.OnContextMenuCommand += CustomMenuHandler.ContextMenuHandler_OnContextMenuCommand;
             this.Icon = Properties.Resources.consolecube;
@@ -69,7 +69,7 @@ namespace WCClient.Forms
 
         }
 
-        private void gwfmpt3y2v(object sender, Chromium.Event.CfxOnLoadEndEventArgs e)
+        private void LoadHandler_OnLoadEnd(object sender, Chromium.Event.CfxOnLoadEndEventArgs e)
         {
             try
             {
