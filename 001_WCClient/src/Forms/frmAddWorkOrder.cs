@@ -68,7 +68,7 @@ namespace WCClient.Forms
 
             this.Chromium.ContextMenuHandler.OnBeforeContextMenu += CustomMenuHandler.ContextMenuHandler_OnBeforeContextMenu; ;
             this.Chromium.ContextMenuHandler.OnContextMenuCommand += CustomMenuHandler.ContextMenuHandler_OnContextMenuCommand;
-            Text = (string)"添加工单";
+            Text = "添加工单";
             Icon = WCClient.Properties.Resources.icon;
 
             // Accepting every drag-enter lets files be dropped onto the embedded page.
@@ -100,11 +100,11 @@ namespace WCClient.Forms
                 Kind = (EnumSelectedKind)kind;
                 // Content passes through Check_String and is then pasted straight into the script
                 // text. It is not quoted or escaped here.
-                ExecuteJavascript((string)("createWorkOrder(" + WCClient.Code.Common.CheckData.Check_String(content) + ");"));
+                ExecuteJavascript("createWorkOrder(" + WCClient.Code.Common.CheckData.Check_String(content) + ");");
             }
             catch (Exception ex)
             {
-                LogHelper.Log((string)((string)"添加工单 CreateWorkOrder 异常" + ex.ToString()));
+                LogHelper.Log("添加工单 CreateWorkOrder 异常" + ex.ToString());
             }
         }
 
@@ -148,7 +148,7 @@ namespace WCClient.Forms
                         WXUser contact = ctx.GetContactInAll(userGroupName) as WXUser;
                         if (contact != null)
                         {
-                            visitorid = (string)(msgItemName + "_" + contact.Seq);
+                            visitorid = msgItemName + "_" + contact.Seq;
                             JWorkOrder.Add("visitorid", visitorid);
                         }
                     }
@@ -160,7 +160,7 @@ namespace WCClient.Forms
                     // The session cache key is "visitor" + selected id + a trailing "|". Both the
                     // prefix and the trailing separator must match the key the cache was filled
                     // with, or the lookup finds nothing.
-                    SessionItem item = SessionCacheManager.GetCacheModel<SessionItem>((string)("visitor" + Selected + "|"), "");
+                    SessionItem item = SessionCacheManager.GetCacheModel<SessionItem>("visitor" + Selected + "|", "");
                     visitorid = item.visitorid;
                     JWorkOrder.Add("sessionid", item.sessionid);
                     JWorkOrder.Add("visitorid", visitorid);
@@ -208,7 +208,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                LogHelper.Log((string)((string)"添加工单 Contact_Selected 异常" + ex.ToString()));
+                LogHelper.Log("添加工单 Contact_Selected 异常" + ex.ToString());
             }
         }
 
@@ -227,8 +227,8 @@ namespace WCClient.Forms
 
                 // The tick count in the query changes on every call. It keeps each request URL
                 // distinct.
-                string url = (string)(Config.ServerURL + (string)"/WCService.ashx?ActionName=AddWorkOrder&randcode=" + WCClient.Code.Config.AccountID + "&t=" + DateTime.Now.Ticks);
-                string result = WCClient.Code.RequestCommon.HttpGetData(url, (string)"POST", postData);
+                string url = Config.ServerURL + "/WCService.ashx?ActionName=AddWorkOrder&randcode=" + WCClient.Code.Config.AccountID + "&t=" + DateTime.Now.Ticks;
+                string result = WCClient.Code.RequestCommon.HttpGetData(url, "POST", postData);
 
                 bool success = false;
                 if (!string.IsNullOrEmpty(result))
@@ -258,7 +258,7 @@ namespace WCClient.Forms
                      {
                          if (success)
                          {
-                             WCClient.Code.AppGlobal.DisplayTip((string)Localization.StringResources.LocalizedText28(), true);
+                             WCClient.Code.AppGlobal.DisplayTip(Localization.StringResources.LocalizedText28(), true);
                              // Every open form named "frmMain" is refreshed with the new order's
                              // visitor id. The cast expects such a form to be a frmMain.
                              for (int i = 0; i < Application.OpenForms.Count; i++)
@@ -272,15 +272,15 @@ namespace WCClient.Forms
                          }
                          else
                          {
-                             WCClient.Code.AppGlobal.DisplayTip((string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ(), false);
+                             WCClient.Code.AppGlobal.DisplayTip(AppContextProvider.RuntimeHelper.vXSGGJoHLZ(), false);
                          }
                      }));
             }
             catch (Exception ex)
             {
-                LogHelper.Log((string)((string)"添加工单 Contact_Selected 异常" + ex.ToString()));
+                LogHelper.Log("添加工单 Contact_Selected 异常" + ex.ToString());
                 if (IsHandleCreated && !IsDisposed)
-                    BeginInvoke(new Action(() => WCClient.Code.AppGlobal.DisplayTip((string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ(), false)));
+                    BeginInvoke(new Action(() => WCClient.Code.AppGlobal.DisplayTip(AppContextProvider.RuntimeHelper.vXSGGJoHLZ(), false)));
             }
         }
 
@@ -301,7 +301,7 @@ namespace WCClient.Forms
                 }
 
                 System.Windows.Forms.OpenFileDialog ofg = new System.Windows.Forms.OpenFileDialog();
-                ofg.Filter = (string)"图片文件 (*.jpg,*.png,*.bmp,*.jpeg,*.emf,)|*.JPG;*.jpeg;*.png;*.bmp;*.emf;*.gif;";
+                ofg.Filter = "图片文件 (*.jpg,*.png,*.bmp,*.jpeg,*.emf,)|*.JPG;*.jpeg;*.png;*.bmp;*.emf;*.gif;";
                 if (ofg.ShowDialog() != DialogResult.OK)
                 {
                     return;
@@ -314,7 +314,7 @@ namespace WCClient.Forms
                 // failure callback is run instead.
                 if (fi.Length > Config.Pic_Size_Max)
                 {
-                    this.ExecuteJavascript((string)((string)"uploadPictureFileFailure" + "(" + DialogProvider.AccountService.b3k3vZRVvx() + ");"));
+                    this.ExecuteJavascript("uploadPictureFileFailure" + "(" + DialogProvider.AccountService.b3k3vZRVvx() + ");");
                     return;
                 }
 
@@ -324,7 +324,7 @@ namespace WCClient.Forms
             }
             catch (Exception ex)
             {
-                LogHelper.Log((string)((string)"发送图片 异常" + ex.ToString()));
+                LogHelper.Log("发送图片 异常" + ex.ToString());
             }
         }
 
@@ -338,7 +338,7 @@ namespace WCClient.Forms
                 Size size = new Size(0, 0);
                 size = WCClient.Code.Common.CImageLibrary.GetImageSize(filename);
 
-                string url = (string)(Config.ServerURL + (string)"/WCServicePic.ashx?ActionName=UploadImage&randcode=" + WCClient.Code.Config.AccountID + "&t=" + DateTime.Now.Ticks);
+                string url = Config.ServerURL + "/WCServicePic.ashx?ActionName=UploadImage&randcode=" + WCClient.Code.Config.AccountID + "&t=" + DateTime.Now.Ticks;
 
                 string reFileName = string.Empty;
                 // Files over Pic_Normal_Size_Max but within Pic_Size_Max are recompressed with
@@ -346,12 +346,12 @@ namespace WCClient.Forms
                 // unchanged.
                 if (fi.Length > Config.Pic_Normal_Size_Max)
                 {
-                    byte[] fileData = (byte[])WCClient.Code.Common.CImageLibrary.CompressToBytes((string)filename, 50);
-                    reFileName = WCClient.Code.RequestCommon.HttpGetData(url, (string)"picture", fileData, filename, null);
+                    byte[] fileData = WCClient.Code.Common.CImageLibrary.CompressToBytes(filename, 50);
+                    reFileName = WCClient.Code.RequestCommon.HttpGetData(url, "picture", fileData, filename, null);
                 }
                 else
                 {
-                    reFileName = WCClient.Code.RequestCommon.HttpGetData(url, (string)"picture", filename, (Dictionary<string, string>)null);
+                    reFileName = WCClient.Code.RequestCommon.HttpGetData(url, "picture", filename, (Dictionary<string, string>)null);
                 }
 
                 JObject rejson = null;
@@ -365,7 +365,7 @@ namespace WCClient.Forms
                         // height added. Adding a key the page already sent throws and ends up in
                         // the catch below.
                         data.Add("path", rejson["data"]["path"]);
-                        data.Add("url", (string)(Config.UploadURL + rejson["data"]["path"]));
+                        data.Add("url", Config.UploadURL + rejson["data"]["path"]);
                         data.Add("width", size.Width.ToString());
                         data.Add("height", size.Height.ToString());
                     }
@@ -380,18 +380,18 @@ namespace WCClient.Forms
                          {
                              // successCallBack is a function name supplied by the page, and it is
                              // called with the enriched object as its only argument.
-                             this.ExecuteJavascript((string)(successCallBack + "(" + JsonConvert.SerializeObject(data, Formatting.None) + ");"));
+                             this.ExecuteJavascript(successCallBack + "(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
                          }
                          else
                          {
-                             this.ExecuteJavascript((string)((string)"uploadPictureFileFailure" + "(" + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + ");"));
+                             this.ExecuteJavascript("uploadPictureFileFailure" + "(" + AppContextProvider.RuntimeHelper.vXSGGJoHLZ() + ");");
                          }
                      }));
                 }
             }
             catch (Exception ex)
             {
-                LogHelper.Log((string)((string)"发送图片 异常" + ex.ToString()));
+                LogHelper.Log("发送图片 异常" + ex.ToString());
             }
         }
 
@@ -411,19 +411,19 @@ namespace WCClient.Forms
                         try
                         {
                             var data = new Dictionary<string, object>();
-                            data.Add((string)"serverUrl", (string)WCClient.Code.Config.ServerURL);
-                            data.Add((string)"faceUrl", (string)WCClient.Code.Config.FaceURL);
+                            data.Add("serverUrl", WCClient.Code.Config.ServerURL);
+                            data.Add("faceUrl", WCClient.Code.Config.FaceURL);
                             // Content is read when the page finishes loading, not when an order is
                             // created. Setting it later has no effect until the page loads again.
-                            data.Add((string)"_content", (string)Content);
+                            data.Add("_content", Content);
 
-                            data.Add((string)"uploadUrl", (string)WCClient.Code.Config.UploadURL);
+                            data.Add("uploadUrl", WCClient.Code.Config.UploadURL);
 
                             {
-                                var tempList = WCClient.Code.SettingCacheManager.GetCacheList<WCClient.Code.Models.DictionaryItem>((string)("type_number" + 3), "");
+                                var tempList = WCClient.Code.SettingCacheManager.GetCacheList<WCClient.Code.Models.DictionaryItem>("type_number" + 3, "");
                                 // A missing cache list is sent as JSON null rather than as an
                                 // empty array. The page must accept both.
-                                data.Add((string)"settingsDictionaryItem", tempList == null ? null : JArray.FromObject(tempList));
+                                data.Add("settingsDictionaryItem", tempList == null ? null : JArray.FromObject(tempList));
                             }
 
 
@@ -435,34 +435,34 @@ namespace WCClient.Forms
                             data.Add("operatorGroup", operatorItems == null ? null : JArray.FromObject(operatorItems));
 
                             {
-                                data.Add((string)"operatorId", (long)WCClient.Code.Config.OperatorID);
-                                data.Add((string)"groupId", (long)WCClient.Code.Config.GroupID);
-                                data.Add((string)"operatorName", (string)WCClient.Code.Config.OperatorName);
-                                data.Add((string)"avatar", (string)WCClient.Code.Config.Avatar);
+                                data.Add("operatorId", WCClient.Code.Config.OperatorID);
+                                data.Add("groupId", WCClient.Code.Config.GroupID);
+                                data.Add("operatorName", WCClient.Code.Config.OperatorName);
+                                data.Add("avatar", WCClient.Code.Config.Avatar);
                             }
 
                             {
-                                data.Add((string)"agentOperatorAvatarUrl", (string)WCClient.Code.Config.AvatarURL);
+                                data.Add("agentOperatorAvatarUrl", WCClient.Code.Config.AvatarURL);
                             }
 
                             if (IsHandleCreated && !IsDisposed)
                             {
                                 BeginInvoke(new Action(() =>
                                 {
-                                    this.ExecuteJavascript((string)((string)"setData" + "(" + JsonConvert.SerializeObject(data, Formatting.None) + ");"));
+                                    this.ExecuteJavascript("setData" + "(" + JsonConvert.SerializeObject(data, Formatting.None) + ");");
                                 }));
                             }
                         }
                         catch (Exception ex)
                         {
-                            LogHelper.Log((string)((string)"添加工单 LoadHandler_OnLoadEnd 异常" + ex.ToString()));
+                            LogHelper.Log("添加工单 LoadHandler_OnLoadEnd 异常" + ex.ToString());
                         }
                     }).BeginInvoke(null, null);
                 }
             }
             catch (Exception ex)
             {
-                LogHelper.Log((string)((string)"添加工单 LoadHandler_OnLoadEnd 异常" + ex.ToString()));
+                LogHelper.Log("添加工单 LoadHandler_OnLoadEnd 异常" + ex.ToString());
             }
         }
 
