@@ -14,7 +14,7 @@ namespace WCClient.Controls.CaptureImage
             LoadResources();
             // This font is created once for the type, so every window shares the same instance.
             boldFont = new Font("宋体", 12f, FontStyle.Bold, GraphicsUnit.Point, 0);
-            lookupText = (string)GetString(57408);
+            lookupText = GetString(57408);
         }
 
         /// <summary> 
@@ -116,7 +116,7 @@ namespace WCClient.Controls.CaptureImage
             // saveDialog
             // 
             SetSaveDialogProperty(this.saveDialog, GetString(57230));
-            resources.ApplyResources(this.saveDialog, (string)GetString(57240));
+            resources.ApplyResources(this.saveDialog, GetString(57240));
             // 
             // colorSelector
             // 

@@ -186,7 +186,7 @@ namespace WCClient.Controls.CaptureImage
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void DrawSizeLabel(Graphics g, Rectangle selectAreaRectangle)
         {
-            string text = string.Format("{0} x {1}", (object)selectAreaRectangle.Width, (object)selectAreaRectangle.Height);
+            string text = string.Format("{0} x {1}", selectAreaRectangle.Width, selectAreaRectangle.Height);
             Size size = TextRenderer.MeasureText(text, CaptureImageTool.boldFont);
             Rectangle clientRectangle = base.ClientRectangle;
             int x, y;
