@@ -166,7 +166,7 @@ namespace WCClient.Forms
                     JWorkOrder.Add("visitorid", visitorid);
 
                     int source;
-                    int accessway = (int)item.accessway;
+                    int accessway = item.accessway;
                     // Maps the session's access way to the order's source code. Ways 0 and 1 both
                     // give 0, 3 gives 1, 4 gives 2, 5 gives 3 and 6 gives 5. Any other value, 2
                     // included, falls to 4. The chat branch above always sends 3, the same code as

@@ -93,7 +93,7 @@ namespace WCClient.Forms
                     return;
                 }
 
-                string filename = (string)ofd.FileName;
+                string filename = ofd.FileName;
 
                 FileInfo fi = new FileInfo(filename);
                 // Files over the hard maximum are rejected before any upload starts.

@@ -37,7 +37,7 @@ namespace WCClient.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            if (AppGlobal.DevToolsEnabled() && m.Msg == (int)SystemMsgDefine.WM_NCLBUTTONDBLCLK && (int)m.WParam == (int)SystemMsgDefine.HTCAPTION)
+            if (AppGlobal.DevToolsEnabled() && m.Msg == SystemMsgDefine.WM_NCLBUTTONDBLCLK && (int)m.WParam == SystemMsgDefine.HTCAPTION)
             {
                 Chromium.ShowDevTools();
             }

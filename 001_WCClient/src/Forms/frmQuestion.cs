@@ -79,7 +79,7 @@ namespace WCClient.Forms
 
                  // Without a callback name there is nowhere to deliver the result, so nothing is
                  // shown or uploaded.
-                 successCallBack = (string)WCClient.Code.Common.CheckData.Check_String(data["successCallBack"]);
+                 successCallBack = WCClient.Code.Common.CheckData.Check_String(data["successCallBack"]);
 
                  if(string.IsNullOrEmpty(successCallBack))
                  {
@@ -94,7 +94,7 @@ namespace WCClient.Forms
                     return;
                 }
 
-                string filename = (string)openFileDlg.FileName;
+                string filename = openFileDlg.FileName;
       
 
 
@@ -311,13 +311,13 @@ namespace WCClient.Forms
                                 return;
                             }
 
-                            string message = (string)AppContextProvider.RuntimeHelper.GetDefaultValue();
+                            string message = AppContextProvider.RuntimeHelper.GetDefaultValue();
 
                             // An "exists" error gets a formatted message using the "QU_NO" value
                             // from the reply.
                             if (string.Compare(error, "exists") == 0)
                             {
-                                message = string.Format((string)AppContextProvider.RuntimeHelper.GetSessionValue(), jData["QU_NO"].ToString());
+                                message = string.Format(AppContextProvider.RuntimeHelper.GetSessionValue(), jData["QU_NO"].ToString());
                             }
 
                             // The message is JSON-escaped with single quotes so quotes in it

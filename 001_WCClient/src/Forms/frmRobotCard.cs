@@ -111,7 +111,7 @@ namespace WCClient.Forms
                                     filename = jData["json"]["path"].ToString();
                                     // SerializeObject yields a quoted, escaped JS string, so
                                     // quotes or backslashes in the path cannot break the script.
-                                    this.Chromium.ExecuteJavascript(string.Format("document.getElementsByName('pic')[0].value={0};", JsonConvert.SerializeObject((string)filename)));
+                                    this.Chromium.ExecuteJavascript(string.Format("document.getElementsByName('pic')[0].value={0};", JsonConvert.SerializeObject(filename)));
                                 }
                                 else
                                 {

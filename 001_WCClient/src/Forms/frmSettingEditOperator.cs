@@ -41,7 +41,7 @@ namespace WCClient.Forms
 
         private static string GetResourceString(int id)
         {
-            return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+            return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
         }
 
         #region javascript event 
@@ -108,7 +108,7 @@ namespace WCClient.Forms
                     // is sent and the page only shows an alert.
                     if (string.Compare(password, _newpwd) != 0)
                     {
-                        this.Chromium.ExecuteJavascript($"showInterface('{Language.GetStr("Prompt")}','{(string)AppContextProvider.RuntimeHelper.uc4GkP6SPK()}','alert')");
+                        this.Chromium.ExecuteJavascript($"showInterface('{Language.GetStr("Prompt")}','{AppContextProvider.RuntimeHelper.uc4GkP6SPK()}','alert')");
                         return;
                     }
                     // Strength is checked only after the entries match, so a mismatch is reported
@@ -166,13 +166,13 @@ namespace WCClient.Forms
                                 }
                                 else
                                 {
-                                    string message = (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
+                                    string message = AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
                                     // Only this one server error text gets its own message; any
                                     // other error, including an empty one, uses the generic
                                     // message.
                                     if (string.Compare(_error, GetResourceString(413526)) == 0)
                                     {
-                                        message = (string)AppContextProvider.RuntimeHelper.u4eqHTwhCq();
+                                        message = AppContextProvider.RuntimeHelper.u4eqHTwhCq();
                                     }
                                     this.Chromium.ExecuteJavascript($"showInterface('{Language.GetStr("Prompt")}','{message}','alert')");
                                 }

@@ -88,7 +88,7 @@ namespace WCClient.Forms
                 // comma-separated id list.
                 if (e.Arguments != null && e.Arguments.Length != 0)
                 {
-                    ids = (string)WCClient.Code.Common.CheckData.Check_String(e.Arguments[0]);
+                    ids = WCClient.Code.Common.CheckData.Check_String(e.Arguments[0]);
                     // The main form is called before the cache is cleared; if that call throws,
                     // the ids stay cached and the page can retry them.
                     this.mainForm.RejectTransferChat(ids);
@@ -108,7 +108,7 @@ namespace WCClient.Forms
             {
                 if (e.Arguments != null && e.Arguments.Length != 0)
                 {
-                    ids = (string)WCClient.Code.Common.CheckData.Check_String(e.Arguments[0]);
+                    ids = WCClient.Code.Common.CheckData.Check_String(e.Arguments[0]);
                     this.mainForm.AcceptTransferChat(ids);
                     this.RemoveTransfers(ids);
                 }
@@ -126,7 +126,7 @@ namespace WCClient.Forms
             {
                 if (e.Arguments != null && e.Arguments.Length != 0)
                 {
-                    ids = (string)WCClient.Code.Common.CheckData.Check_String(e.Arguments[0]);
+                    ids = WCClient.Code.Common.CheckData.Check_String(e.Arguments[0]);
                     this.RemoveTransfers(ids);
                 }
             }

@@ -73,10 +73,10 @@ namespace WCClient.Forms
             try
             {
                 args.SetReturnValue(true);
-                if (!string.IsNullOrEmpty((string)args.TargetUrl))
+                if (!string.IsNullOrEmpty(args.TargetUrl))
                 {
                     //在默认浏览器中打开
-                    WCClient.Code.Common.CheckData.OpenBrowser((string)args.TargetUrl);
+                    WCClient.Code.Common.CheckData.OpenBrowser(args.TargetUrl);
                 }
             }
             catch (System.Exception ex)

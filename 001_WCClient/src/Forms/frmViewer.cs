@@ -66,7 +66,7 @@ namespace WCClient.Forms
                 if (args == null)
                     return;
                 int kind = CheckData.Check_Int(args["kind"]);
-                string src = (string)CheckData.Check_String(args["src"]);
+                string src = CheckData.Check_String(args["src"]);
                 SaveFileDialog o = new SaveFileDialog();
                 o.FileName = string.Empty;
                 if (kind == 0)
@@ -94,12 +94,12 @@ namespace WCClient.Forms
                             // first.
                             if (src.StartsWith(@"data:image/"))
                             {
-                                img = (Image)CImageLibrary.FromBase64(src);
+                                img = CImageLibrary.FromBase64(src);
                                 img.Save(savepath);
                             }
                             else
                             {
-                                byte[] byteArray = (byte[])WCClient.Code.Common.DownLoadFile.DownloadFile(src);
+                                byte[] byteArray = WCClient.Code.Common.DownLoadFile.DownloadFile(src);
                                 Image bmp = Image.FromStream(new System.IO.MemoryStream(byteArray));
                                 bmp.Save(savepath);
                             }
