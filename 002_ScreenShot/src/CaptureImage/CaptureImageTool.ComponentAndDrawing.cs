@@ -64,7 +64,7 @@ namespace ScreenShot.CaptureImage
 			SetControlForeColor(this.textInput, GetSelectedColor());
 			// The font size is taken from GetColorIndex, so the text box's point size follows that
 			// index and not a separate size setting.
-			SetControlFont(this.textInput, new Font((FontFamily)GetFontFamily(GetControlFont(this.textInput)), (float)GetColorIndex()));
+			SetControlFont(this.textInput, new Font(GetFontFamily(GetControlFont(this.textInput)), (float)GetColorIndex()));
 			SetControlVisible(this.textInput, true);
 			FocusControl(this.textInput);
 		}
@@ -163,8 +163,8 @@ namespace ScreenShot.CaptureImage
 		static CaptureImageTool()
 		{
 			InitializeEnvironment();
-			CaptureImageTool.labelFont = new Font((string)GetString(1184), 12f, FontStyle.Bold, GraphicsUnit.Point, 0);
-			CaptureImageTool.ResourceString = (string)GetString(1218);
+			CaptureImageTool.labelFont = new Font(GetString(1184), 12f, FontStyle.Bold, GraphicsUnit.Point, 0);
+			CaptureImageTool.ResourceString = GetString(1218);
 		}
 
 		internal static void InitializeEnvironment()
