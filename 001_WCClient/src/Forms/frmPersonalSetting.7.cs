@@ -36,7 +36,7 @@ namespace WCClient.Forms
 
             // The window reacts only to WM_KEYDOWN (0x0100) for virtual key 0x48, the H key. Base
             // handling runs first, so the message is still processed normally.
-            if ((m.WParam).ToInt32() != 0x48 || m.Msg != 0x0100)
+            if ((m.WParam).ToInt32() != 0x48 || m.Msg != (int)Win32.WM.WM_KEYDOWN)
             {
                 return;
             }
