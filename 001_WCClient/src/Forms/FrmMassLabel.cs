@@ -79,8 +79,7 @@ namespace WCClient.Forms
             // The tick count makes every request URL unique, so repeated identical commands never
             // share a URL.
             string url = "http://"+Config.MPHost+ "/API.aspx?accountid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-            var s = RequestCommon.HttpGetData(url, act, dic, file);
-            return s;
+            return RequestCommon.HttpGetData(url, act, dic, file);
         }
 
         protected override void Dispose(bool disposing)

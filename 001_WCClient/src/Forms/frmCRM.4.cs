@@ -171,8 +171,7 @@ namespace WCClient.Forms
 
             // The tick count makes the URL differ on every call.
             string url = Config.ServerURL + "/?AccountID=" + Config.AccountID + "&time=" + DateTime.Now.Ticks;
-            string res = RequestCommon.HttpGetData(url, act, dicHeader, file);
-            return res;
+            return RequestCommon.HttpGetData(url, act, dicHeader, file);
         }
 
         public string WeChat_Token_HttpRequest(string act, JObject obj, string file = "")

@@ -157,8 +157,7 @@ namespace WCClient.Forms
 
 			var url = Config.MPHost + "?mid=" + Config.AccountID + "&tt=" + DateTime.Now.Ticks + "&tp=" + token.token;
 
-			var returnvalue = RequestCommon.HttpGetData(url, act, dicdata, file);
-			return returnvalue;
+			return RequestCommon.HttpGetData(url, act, dicdata, file);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

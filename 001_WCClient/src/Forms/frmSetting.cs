@@ -620,8 +620,7 @@ namespace WCClient.Forms
             List<SettingParam> settings = JsonConvert.DeserializeObject<List<SettingParam>>(jBuzz[/*plist*/"plist"].ToString());
             if (settings != null)
             {
-                SettingParam re = settings.Find(delegate(SettingParam a) { return String.Compare(a.paramname, param.paramname) == 0; });
-                return re;
+                return settings.Find(delegate(SettingParam a) { return String.Compare(a.paramname, param.paramname) == 0; });
             }
             else
             {
@@ -665,8 +664,7 @@ namespace WCClient.Forms
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add(/*data*/"data", HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
             string url = Config.ServerURL + "wxbb/Account/wxbb-setting?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-            string rs = RequestCommon.HttpGetData(url, /*canlPost*/"canlPost", parameters);
-            return rs;
+            return RequestCommon.HttpGetData(url, /*canlPost*/"canlPost", parameters);
         }
 
         public string LoadMiYunBind()
@@ -680,8 +678,7 @@ namespace WCClient.Forms
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add(/*data*/"data", HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
             string url = Config.ServerURL + "wxbb/Account/wxbb-setting?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-            string rs = RequestCommon.HttpGetData(url, /*bindPostadd*/"bindPostadd", parameters);
-            return rs;
+            return RequestCommon.HttpGetData(url, /*bindPostadd*/"bindPostadd", parameters);
         }
 
         public string MiYunBindCancel(JObject obj)
@@ -689,8 +686,7 @@ namespace WCClient.Forms
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add(/*data*/"data", HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
             string url = Config.ServerURL + "wxbb/Account/wxbb-setting?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-            string rs = RequestCommon.HttpGetData(url, /*bindPostcancel*/"bindPostcancel", parameters);
-            return rs;
+            return RequestCommon.HttpGetData(url, /*bindPostcancel*/"bindPostcancel", parameters);
         }
 
         /// <summary>
@@ -708,8 +704,7 @@ namespace WCClient.Forms
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add(GetLocalizedText(41662), appkey);
             string url = Config.ServerURL + "wxbb/Account/wxbb-setting?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-            string rs = RequestCommon.HttpGetData(url, /*deleteApp*/"deleteApp", parameters);
-            return rs;
+            return RequestCommon.HttpGetData(url, /*deleteApp*/"deleteApp", parameters);
         }
 
         public string AddApp(string appname, string appurl)
@@ -718,8 +713,7 @@ namespace WCClient.Forms
             parameters.Add(/*appname*/"appname", appname);
             parameters.Add(/*appurl*/"appurl", appurl);
             string url = Config.ServerURL + "wxbb/Account/wxbb-setting?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-            string rs = RequestCommon.HttpGetData(url, /*addApp*/"addApp", parameters);
-            return rs;
+            return RequestCommon.HttpGetData(url, /*addApp*/"addApp", parameters);
         }
 
         public string EditApp(string appkey, string appname, string appurl)
@@ -729,8 +723,7 @@ namespace WCClient.Forms
             parameters.Add("appname", appname);
             parameters.Add("appurl", appurl);
             string url = Config.ServerURL + "wxbb/Account/wxbb-setting?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-            string rs = RequestCommon.HttpGetData(url, /*editApp*/"editApp", parameters);
-            return rs;
+            return RequestCommon.HttpGetData(url, /*editApp*/"editApp", parameters);
         }
 
         /// <summary>
@@ -817,9 +810,7 @@ namespace WCClient.Forms
             parameters.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
 
             String url = /*http://*/"http://" + Config.MPHost + /*wxbb*/"wxbb?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks + /*access_token*/"&access_token=" + tokenItem.token;
-            string http = RequestCommon.HttpGetData(url, act, parameters, file);
-
-            return http;
+            return RequestCommon.HttpGetData(url, act, parameters, file);
         }
 
         /// <summary>
@@ -834,9 +825,7 @@ namespace WCClient.Forms
             parameters.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
 
             String url = Config.ServerURL + GetLocalizedText(41878) + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-            string http = RequestCommon.HttpGetData(url, act, parameters, file);
-
-            return http;
+            return RequestCommon.HttpGetData(url, act, parameters, file);
         }
 
         /// <summary>
@@ -858,9 +847,7 @@ namespace WCClient.Forms
             parameters.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
 
             String url = /*http://*/"http://" + Config.MPHost + /*wxbb/xcx*/"wxbb/xcx?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks + /*access_token*/"&access_token=" + tokenItem.token;
-            string http = RequestCommon.HttpGetData(url, act, parameters, file);
-
-            return http;
+            return RequestCommon.HttpGetData(url, act, parameters, file);
         }
 
 
@@ -883,9 +870,7 @@ namespace WCClient.Forms
             parameters.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
 
             String url = /*http://*/"http://" + Config.WeChatHost + "/wxbb/weibo/skd/" + method + /*?uid=*/"?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks + /*&access_token=*/"&access_token=" + tokenItem.token;
-            string http = RequestCommon.HttpGet(url, act, parameters, file);
-
-            return http;
+            return RequestCommon.HttpGet(url, act, parameters, file);
         }
 
         /// <summary>
@@ -907,9 +892,7 @@ namespace WCClient.Forms
             parameters.Add(/*data*/"data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
 
             String url = Config.ServerURL + /*wbapi*/"wbapi?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks + /*&access_token=*/"&access_token=" + tokenItem.token;
-            string http = RequestCommon.HttpGetData(url, act, parameters, file);
-
-            return http;
+            return RequestCommon.HttpGetData(url, act, parameters, file);
         }
 
         /// <summary>
@@ -931,9 +914,7 @@ namespace WCClient.Forms
             parameters.Add("data", obj == null ? null : HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)));
 
             String url = "http://" + Config.WeiboHost + "/wxbb/weibo/skd/api/rest/index?uid=" + Config.AccountID + "&loginLog=" + Config.OperatorID + "&t=" + DateTime.Now.Ticks + /*&access_token=*/"&access_token=" + tokenItem.token;
-            string http = RequestCommon.HttpGet(url, act, parameters, file);
-
-            return http;
+            return RequestCommon.HttpGet(url, act, parameters, file);
         }
 
         /// <summary>
@@ -955,9 +936,7 @@ namespace WCClient.Forms
 
             String url = /*http://*/"http://" + Config.SMSHost + "/wxbb/weibo/skd/" + api + /*?uid=*/"?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks + /*&access_token=*/"&access_token=" + tokenitem.token;
 
-            string http = RequestCommon.HttpGet(url, act, dicdata, uploadfile);
-
-            return http;
+            return RequestCommon.HttpGet(url, act, dicdata, uploadfile);
         }
 
 
@@ -971,9 +950,7 @@ namespace WCClient.Forms
         public string ClientHttpRequest(string api, string act, Dictionary<string, string> dicdata)
         {
             String url = Config.ServerURL + "wxbb/" + api + "?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-            string http = RequestCommon.HttpGetData(url, act, dicdata);
-
-            return http;
+            return RequestCommon.HttpGetData(url, act, dicdata);
         }
 
         /// <summary>
@@ -1026,9 +1003,7 @@ namespace WCClient.Forms
         public string NetVerify(String host)
         {
             string uApi = /*http://*/"http://" + host + /*/wxbb/weibo/skd/api/rest/index?uid=*/"/wxbb/weibo/skd/api/rest/index?uid=" + Config.AccountID + "&t=" + DateTime.Now.Ticks;
-            string http = RequestCommon.HttpGetData(uApi, /*NetVerify*/"NetVerify", null);
-
-            return http;
+            return RequestCommon.HttpGetData(uApi, /*NetVerify*/"NetVerify", null);
         }
         #endregion
 

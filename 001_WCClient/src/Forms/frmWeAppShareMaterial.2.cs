@@ -153,8 +153,7 @@ namespace WCClient.Forms
             args.Add("data", obj != null ? HttpUtility.UrlEncode(JsonConvert.SerializeObject(obj, Formatting.None)) : null);
             // Ticks make each request URL differ, and the token travels in the query string.
             string url = $"{Config.MPHost}/cgi-bin/productapi?key={Config.AccountID}&t={DateTime.Now.Ticks}&token={token.token}";
-            string result = RequestCommon.HttpGetData(url, act, args, file);
-            return result;
+            return RequestCommon.HttpGetData(url, act, args, file);
         }
 
         /// <summary>
