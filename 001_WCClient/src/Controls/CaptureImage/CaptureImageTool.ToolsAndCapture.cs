@@ -348,24 +348,22 @@ namespace WCClient.Controls.CaptureImage
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Bitmap captureScreen(int x, int y, int width, int height)
         {
-            Bitmap Image;
+            Bitmap bitmap;
             Graphics g;
-            Bitmap Image2;
             // Width and height must be positive, or the Bitmap constructor throws.
-            Image = new Bitmap(width, height);
+            bitmap = new Bitmap(width, height);
 
-            g = Graphics.FromImage(Image);
+            g = Graphics.FromImage(bitmap);
             try
             {
-                g.CopyFromScreen(new Point(x, y), new Point(0, 0), Image.Size);
+                g.CopyFromScreen(new Point(x, y), new Point(0, 0), bitmap.Size);
             }
             finally
             {
                 // Only the Graphics is disposed here. The caller owns the returned bitmap.
                 if (g != null) g.Dispose();
             }
-            Image2 = Image;
-            return Image2;
+            return bitmap;
         }
         #endregion
     }
