@@ -140,10 +140,10 @@ namespace WCClient.Forms
                                 // callback receives the page's own fields plus the path, URL and
                                 // image size.
                                 data.Add(ReqParamsKey.Path, jretpicObj[ReqParamsKey.Data][ReqParamsKey.FilePath]);
-                                data.Add(ReqParamsKey.URL, (JToken)(Config.UploadURL + jretpicObj[ReqParamsKey.Data][ReqParamsKey.FilePath]));
+                                data.Add(ReqParamsKey.URL, Config.UploadURL + jretpicObj[ReqParamsKey.Data][ReqParamsKey.FilePath]);
                                 // Width and height are sent as strings, not numbers.
-                                data.Add(ReqParamsKey.Width, (JToken)pic.Width.ToString());
-                                data.Add(ReqParamsKey.Height, (JToken)pic.Height.ToString());
+                                data.Add(ReqParamsKey.Width, pic.Width.ToString());
+                                data.Add(ReqParamsKey.Height, pic.Height.ToString());
                             }
                         }
 

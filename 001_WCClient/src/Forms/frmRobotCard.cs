@@ -176,7 +176,7 @@ namespace WCClient.Forms
             {
                 // JData must be set before the page loads. A null JData throws here and is only
                 // logged, so the page gets no data.
-                JData.Add("AvatarURL", (JToken)Config.AvatarURL); 
+                JData.Add("AvatarURL", Config.AvatarURL); 
                 
                 // The JSON is serialized twice, so the page receives one quoted string literal
                 // that it parses itself, rather than an object literal.

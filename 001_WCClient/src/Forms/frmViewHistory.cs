@@ -185,11 +185,11 @@ namespace WCClient.Forms
                                         }
                                     }
 
-                                    data["playUrl"] = (JToken)(WCClient.Code.Config.ResourceAppPath + name + ".mp3");
+                                    data["playUrl"] = WCClient.Code.Config.ResourceAppPath + name + ".mp3";
                                 }
                                 else
                                 {
-                                    data["playUrl"] = (JToken)source;
+                                    data["playUrl"] = source;
                                 }
 
                                 success = true;
@@ -292,23 +292,23 @@ namespace WCClient.Forms
                 data.Add("uishow", JToken.FromObject(WCClient.Code.Config.UserSetting));
                 data.Add("stateInfo", WCClient.Code.Config.WebURL);
                 data.Add("serviceIP", WCClient.Code.Config.ServerDomain);
-                data.Add("style", (JToken)WCClient.Code.Config.StyleURL);
-                data.Add("opId", (JToken)WCClient.Code.Config.OperatorID);
-                data.Add("opName", (JToken)WCClient.Code.Config.OperatorName);
-                data.Add("accId", (JToken)WCClient.Code.Config.AccountID);
-                data.Add("accPermiss", (JToken)PermissionHelper.GetAccountPermissionString(WCClient.Code.Config.AccountPermission));
-                data.Add("target", (JToken)WCClient.Code.Config.ServerURL);
-                data.Add("imgServ", (JToken)WCClient.Code.Config.UploadURL);
-                data.Add("avatar", (JToken)WCClient.Code.Config.Avatar);
-                data.Add("faceFile", (JToken)WCClient.Code.Config.FaceURL);
-                data.Add("avatarPriv", (JToken)WCClient.Code.Config.AvatarURL);
-                data.Add("appTitle", (JToken)AppSettingsHost.IconProvider.AppTitle);
-                data.Add("groupId", (JToken)WCClient.Code.Config.GroupID);
-                data.Add("mpHost", (JToken)WCClient.Code.Config.MPHost);
-                data.Add("wechatHost", (JToken)WCClient.Code.Config.WeChatHost);
+                data.Add("style", WCClient.Code.Config.StyleURL);
+                data.Add("opId", WCClient.Code.Config.OperatorID);
+                data.Add("opName", WCClient.Code.Config.OperatorName);
+                data.Add("accId", WCClient.Code.Config.AccountID);
+                data.Add("accPermiss", PermissionHelper.GetAccountPermissionString(WCClient.Code.Config.AccountPermission));
+                data.Add("target", WCClient.Code.Config.ServerURL);
+                data.Add("imgServ", WCClient.Code.Config.UploadURL);
+                data.Add("avatar", WCClient.Code.Config.Avatar);
+                data.Add("faceFile", WCClient.Code.Config.FaceURL);
+                data.Add("avatarPriv", WCClient.Code.Config.AvatarURL);
+                data.Add("appTitle", AppSettingsHost.IconProvider.AppTitle);
+                data.Add("groupId", WCClient.Code.Config.GroupID);
+                data.Add("mpHost", WCClient.Code.Config.MPHost);
+                data.Add("wechatHost", WCClient.Code.Config.WeChatHost);
 
                 RoleItem role = OperatorCacheManager.GetCacheModel<RoleItem>("_" + WCClient.Code.Config.RoleID, "");
-                data.Add("rolePriv", (JToken)(role == null ? "" : PermissionHelper.GetOperatorPermissionString(role.permission)));
+                data.Add("rolePriv", role == null ? "" : PermissionHelper.GetOperatorPermissionString(role.permission));
 
                 this.ExecuteJavascript("BindRecord(" + JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None) + ")");
             }
@@ -439,7 +439,7 @@ namespace WCClient.Forms
                     }
                 }
 
-                payload.data.Add("record", (JToken)activeRecord);
+                payload.data.Add("record", activeRecord);
 
                 if (!this.IsHandleCreated || this.IsDisposed) return;
 
