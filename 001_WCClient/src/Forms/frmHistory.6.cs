@@ -93,19 +93,15 @@ namespace WCClient.Forms
         {
             try
             {
-                bool flag = e.Request.Url.StartsWith("http://whisper/media/");
-                if (flag)
+                if (e.Request.Url.StartsWith("http://whisper/media/"))
                 {
-                    bool flag2 = !base.Chromium.WebResources.ContainsKey(e.Request.Url);
-                    if (flag2)
+                    if (!base.Chromium.WebResources.ContainsKey(e.Request.Url))
                     {
                         string text = Path.Combine(Config.CacheVoiceDir, e.Request.Url.Replace("http://whisper/media/", ""));
-                        bool flag3 = File.Exists(text);
-                        if (flag3)
+                        if (File.Exists(text))
                         {
                             WebResource webResource = base.Chromium.GetLocalFile(Path.Combine(Config.CacheVoiceDir, text));
-                            bool flag4 = webResource != null;
-                            if (flag4)
+                            if (webResource != null)
                             {
                                 base.Chromium.WebResources.Add(e.Request.Url, webResource);
                             }
@@ -114,19 +110,15 @@ namespace WCClient.Forms
                 }
                 else
                 {
-                    bool flag5 = e.Request.Url.StartsWith("http://whisper/video/");
-                    if (flag5)
+                    if (e.Request.Url.StartsWith("http://whisper/video/"))
                     {
-                        bool flag6 = !base.Chromium.WebResources.ContainsKey(e.Request.Url);
-                        if (flag6)
+                        if (!base.Chromium.WebResources.ContainsKey(e.Request.Url))
                         {
                             string text2 = Path.Combine(Config.CacheVideoDir, e.Request.Url.Replace("http://whisper/video/", ""));
-                            bool flag7 = File.Exists(text2);
-                            if (flag7)
+                            if (File.Exists(text2))
                             {
                                 WebResource webResource2 = base.Chromium.GetLocalFile(Path.Combine(Config.CacheVideoDir, text2));
-                                bool flag8 = webResource2 != null;
-                                if (flag8)
+                                if (webResource2 != null)
                                 {
                                     base.Chromium.WebResources.Add(e.Request.Url, webResource2);
                                 }
@@ -145,8 +137,7 @@ namespace WCClient.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void frmHistory_Load(object sender, EventArgs e)
         {
-            bool flag = AppGlobal.DevToolsEnabled();
-            if (flag)
+            if (AppGlobal.DevToolsEnabled())
             {
                 ChromiumCode.CEF.EnableDevTools(this);
             }
@@ -156,8 +147,7 @@ namespace WCClient.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            bool flag = m.Msg == ChromiumCode.CEF.WM_NCRBUTTONDOWN && (int)m.WParam == ChromiumCode.CEF.HTCAPTION;
-            if (flag)
+            if (m.Msg == ChromiumCode.CEF.WM_NCRBUTTONDOWN && (int)m.WParam == ChromiumCode.CEF.HTCAPTION)
             {
                 base.Chromium.ShowDevTools();
             }
@@ -209,20 +199,16 @@ namespace WCClient.Forms
                 this.totalRecordCount = 0;
                 this.order = "session_id desc";
                 this.sql = string.Empty;
-                bool flag = data["session_id"] != null && !string.IsNullOrEmpty(data["session_id"].ToString());
-                if (flag)
+                if (data["session_id"] != null && !string.IsNullOrEmpty(data["session_id"].ToString()))
                 {
                     this.sql = this.sql + " AND (session_id LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["session_id"].ToString()) + "%' OR session_sub_id LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["session_id"].ToString()) + "%') ";
                 }
-                bool flag2 = !PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k4);
-                if (flag2)
+                if (!PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k4))
                 {
                     bool flag3 = !PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k56);
-                    bool flag4 = PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k55);
-                    if (flag4)
+                    if (PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k55))
                     {
-                        bool flag5 = data["customer"] != null && !string.IsNullOrEmpty(data["customer"].ToString());
-                        if (flag5)
+                        if (data["customer"] != null && !string.IsNullOrEmpty(data["customer"].ToString()))
                         {
                             this.sql = this.sql + " AND original_id LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["customer"].ToString()) + "%'";
                         }
@@ -250,38 +236,31 @@ namespace WCClient.Forms
                 }
                 else
                 {
-                    bool flag6 = data["customer"] != null && !string.IsNullOrEmpty(data["customer"].ToString());
-                    if (flag6)
+                    if (data["customer"] != null && !string.IsNullOrEmpty(data["customer"].ToString()))
                     {
                         this.sql = this.sql + " AND original_id LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["customer"].ToString()) + "%'";
                     }
-                    bool flag7 = !PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k56);
-                    if (flag7)
+                    if (!PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k56))
                     {
                         this.sql += " AND data_source =1 ";
                     }
                 }
-                bool flag28 = data["area"] != null && !string.IsNullOrEmpty(data["area"].ToString());
-                if (flag28)
+                if (data["area"] != null && !string.IsNullOrEmpty(data["area"].ToString()))
                 {
                     this.sql = this.sql + " AND city_name LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["area"].ToString()) + "%'";
                 }
-                bool flag8 = data["source"] != null;
-                if (flag8)
+                if (data["source"] != null)
                 {
-                    bool flag9 = WCClient.Code.Common.CheckData.Check_Int(data["source"]) > -1;
-                    if (flag9)
+                    if (WCClient.Code.Common.CheckData.Check_Int(data["source"]) > -1)
                     {
                         this.sql = this.sql + " AND (data_source =" + WCClient.Code.Common.CheckData.Check_Int(data["source"]) + ") ";
                     }
                 }
-                bool flag30 = data["csName"] != null && !string.IsNullOrEmpty(data["csName"].ToString());
-                if (flag30)
+                if (data["csName"] != null && !string.IsNullOrEmpty(data["csName"].ToString()))
                 {
                     this.sql = this.sql + " AND customer_service_name LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["csName"].ToString()) + "%'";
                 }
-                bool flag10 = data["eventType"] != null;
-                if (flag10)
+                if (data["eventType"] != null)
                 {
                     List<string> list = new List<string>();
                     foreach (JValue jvalue in data["eventType"])
@@ -289,14 +268,12 @@ namespace WCClient.Forms
                         int num2 = WCClient.Code.Common.CheckData.Check_Int(jvalue.ToString());
                         list.Add(" session_event_state = " + num2 + " ");
                     }
-                    bool flag11 = list.Count > 0;
-                    if (flag11)
+                    if (list.Count > 0)
                     {
                         this.sql = this.sql + " AND (" + string.Join(" OR ", list) + ") ";
                     }
                 }
-                bool flag12 = data["sourceIsCS"] != null;
-                if (flag12)
+                if (data["sourceIsCS"] != null)
                 {
                     List<string> list = new List<string>();
                     string text2 = string.Empty;
@@ -305,14 +282,12 @@ namespace WCClient.Forms
                         text2 = jvalue.ToString();
                         list.Add(" customer_service_name LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(text2) + "%' ");
                     }
-                    bool flag13 = list.Count > 0;
-                    if (flag13)
+                    if (list.Count > 0)
                     {
                         this.sql = this.sql + " AND (" + string.Join(" OR ", list) + ") ";
                     }
                 }
-                bool flag14 = data["isVisible"] != null;
-                if (flag14)
+                if (data["isVisible"] != null)
                 {
                     List<string> list = new List<string>();
                     SearchEngine searchEngine = SearchEngine.none;
@@ -324,21 +299,18 @@ namespace WCClient.Forms
                         searchEngine = (SearchEngine)value;
                         text2 = WCClient.Code.Common.CheckData.GetSearchEngineDomain(searchEngine);
                         flag15 = string.IsNullOrEmpty(text2);
-                        bool flag16 = flag15;
-                        if (flag16)
+                        if (flag15)
                         {
                             continue;
                         }
                         list.Add(" source_from LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(text2) + "%' ");
                     }
-                    bool flag17 = list.Count > 0;
-                    if (flag17)
+                    if (list.Count > 0)
                     {
                         this.sql = this.sql + " AND (" + string.Join(" OR ", list) + ") ";
                     }
                 }
-                bool flag18 = data["result"] != null;
-                if (flag18)
+                if (data["result"] != null)
                 {
                     List<string> list = new List<string>();
                     foreach (JValue jvalue in data["result"])
@@ -346,21 +318,18 @@ namespace WCClient.Forms
                         int num3 = WCClient.Code.Common.CheckData.Check_Int(jvalue.ToString());
                         list.Add(" session_rated = " + num3 + " ");
                     }
-                    bool flag19 = list.Count > 0;
-                    if (flag19)
+                    if (list.Count > 0)
                     {
                         this.sql = this.sql + " AND (" + string.Join(" OR ", list) + ") ";
                     }
                 }
                 int num4 = -1;
                 int num5 = -1;
-                bool flag20 = data["datatype1"] != null;
-                if (flag20)
+                if (data["datatype1"] != null)
                 {
                     num4 = WCClient.Code.Common.CheckData.Check_Int(data["datatype1"]["datatype"]);
                     num5 = WCClient.Code.Common.CheckData.Check_Int(data["datatype1"]["params"]);
-                    bool flag21 = num4 > -1;
-                    if (flag21)
+                    if (num4 > -1)
                     {
                         this.sql = string.Concat(new object[]
                         {
@@ -374,13 +343,11 @@ namespace WCClient.Forms
                 }
                 num4 = -1;
                 num5 = -1;
-                bool flag22 = data["datatype2"] != null;
-                if (flag22)
+                if (data["datatype2"] != null)
                 {
                     num4 = WCClient.Code.Common.CheckData.Check_Int(data["datatype2"]["datatype"]);
                     num5 = WCClient.Code.Common.CheckData.Check_Int(data["datatype2"]["params"]);
-                    bool flag23 = num4 > -1;
-                    if (flag23)
+                    if (num4 > -1)
                     {
                         this.sql = string.Concat(new object[]
                         {
@@ -392,31 +359,25 @@ namespace WCClient.Forms
                         });
                     }
                 }
-                bool flag24 = data["date1begintime"] != null && !string.IsNullOrEmpty(data["date1begintime"].ToString());
-                if (flag24)
+                if (data["date1begintime"] != null && !string.IsNullOrEmpty(data["date1begintime"].ToString()))
                 {
                     this.sql = this.sql + " AND session_time >='" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["date1begintime"].ToString()) + "' AND session_time <= '" + WCClient.Code.Common.StringHelper.StripSQLInjection((data["date1endtime"] ?? data["date1begintime"]).ToString()) + "'";
                 }
-                bool flag31 = data["visitSubject"] != null && !string.IsNullOrEmpty(data["visitSubject"].ToString());
-                if (flag31)
+                if (data["visitSubject"] != null && !string.IsNullOrEmpty(data["visitSubject"].ToString()))
                 {
                     this.sql = this.sql + " AND visit_subject LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["visitSubject"].ToString()) + "%'";
                 }
-                bool flag32 = data["tag"] != null && !string.IsNullOrEmpty(data["tag"].ToString());
-                if (flag32)
+                if (data["tag"] != null && !string.IsNullOrEmpty(data["tag"].ToString()))
                 {
                     this.sql = this.sql + " AND tag_names LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["tag"].ToString()) + "%'";
                 }
-                bool flag33 = data["product"] != null && !string.IsNullOrEmpty(data["product"].ToString());
-                if (flag33)
+                if (data["product"] != null && !string.IsNullOrEmpty(data["product"].ToString()))
                 {
                     this.sql = this.sql + " AND product_name LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["product"].ToString()) + "%'";
                 }
-                bool flag34 = data["activeType"] != null && !string.IsNullOrEmpty(data["activeType"].ToString());
-                if (flag34)
+                if (data["activeType"] != null && !string.IsNullOrEmpty(data["activeType"].ToString()))
                 {
-                    bool flag35 = data["values"] != null && WCClient.Code.Common.CheckData.Check_Int(data["values"]) == 1;
-                    if (flag35)
+                    if (data["values"] != null && WCClient.Code.Common.CheckData.Check_Int(data["values"]) == 1)
                     {
                         this.sql = this.sql + " AND (original_id LIKE '" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["activeType"].ToString()) + "%') ";
                     }
@@ -425,23 +386,19 @@ namespace WCClient.Forms
                         this.sql = this.sql + " AND original_id LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["activeType"].ToString()) + "%'";
                     }
                 }
-                bool flag36 = data["firstInInput"] != null && !string.IsNullOrEmpty(data["firstInInput"].ToString());
-                if (flag36)
+                if (data["firstInInput"] != null && !string.IsNullOrEmpty(data["firstInInput"].ToString()))
                 {
                     this.sql = this.sql + " AND first_content LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["firstInInput"].ToString()) + "%'";
                 }
-                bool flag37 = data["lastInInput"] != null && !string.IsNullOrEmpty(data["lastInInput"].ToString());
-                if (flag37)
+                if (data["lastInInput"] != null && !string.IsNullOrEmpty(data["lastInInput"].ToString()))
                 {
                     this.sql = this.sql + " AND last_content LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(data["lastInInput"].ToString()) + "%'";
                 }
-                bool flag38 = this.sql.EndsWith("OR ");
-                if (flag38)
+                if (this.sql.EndsWith("OR "))
                 {
                     this.sql = this.sql.Substring(0, this.sql.Length - 3);
                 }
-                bool flag39 = this.historyRangeSynced && this.HistoryStartTime == this.beginTime && this.HistoryEndTime == this.endTime;
-                if (flag39)
+                if (this.historyRangeSynced && this.HistoryStartTime == this.beginTime && this.HistoryEndTime == this.endTime)
                 {
                     this.BeginSearch();
                     return;
@@ -449,8 +406,7 @@ namespace WCClient.Forms
                 AppGlobal.HistorySyncCompleted -= this.AppGlobal_HistorySyncCompleted;
                 AppGlobal.HistorySyncFail -= this.AppGlobal_HistorySyncFail;
                 AppGlobal.HistorySyncProgress -= this.AppGlobal_HistorySyncProgress;
-                bool flag40 = SynchHistoryData.Start(this.beginTime, this.endTime, "frmHistory");
-                if (flag40)
+                if (SynchHistoryData.Start(this.beginTime, this.endTime, "frmHistory"))
                 {
                     AppGlobal.HistorySyncCompleted += this.AppGlobal_HistorySyncCompleted;
                     AppGlobal.HistorySyncFail += this.AppGlobal_HistorySyncFail;
@@ -490,13 +446,11 @@ namespace WCClient.Forms
             this.order = "session_id desc";
             this.sql = string.Empty;
             this.sql = this.sql + " AND (session_id LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(name) + "%' OR session_sub_id LIKE '%" + WCClient.Code.Common.StringHelper.StripSQLInjection(name) + "%') ";
-            bool flag2 = !PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k4);
-            if (flag2)
+            if (!PermissionHelper.CheckPermission(Config.Permission, WCClient.Code.EnumOperatorPermission.k4))
             {
                 this.sql = this.sql + " AND original_id LIKE '%" + Config.OperatorName + "%'";
             }
-            bool flag4 = this.sql.EndsWith("OR ");
-            if (flag4)
+            if (this.sql.EndsWith("OR "))
             {
                 this.sql = this.sql.Substring(0, this.sql.Length - 3);
             }
@@ -542,8 +496,7 @@ namespace WCClient.Forms
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void Dispose(bool disposing)
         {
-            bool flag = disposing && this.components != null;
-            if (flag)
+            if (disposing && this.components != null)
             {
                 this.components.Dispose();
             }
