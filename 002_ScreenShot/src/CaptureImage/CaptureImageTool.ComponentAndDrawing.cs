@@ -151,8 +151,7 @@ namespace ScreenShot.CaptureImage
 			Process[] processesByName = (Process[])GetProcessesByName(processName);
 			// The current process is counted in this list, so more than one match means another
 			// copy is already running.
-			bool flag = processesByName.Length > 1;
-			if (flag)
+			if (processesByName.Length > 1)
 			{
 				CloseInstance(GetCurrentInstance());
 			}
