@@ -111,7 +111,7 @@ namespace WCClient.Forms
                                     filename = jData["json"]["path"].ToString();
                                     // SerializeObject yields a quoted, escaped JS string, so
                                     // quotes or backslashes in the path cannot break the script.
-                                    this.Chromium.ExecuteJavascript(string.Format("document.getElementsByName('pic')[0].value={0};", JsonConvert.SerializeObject((string)filename)));
+                                    this.Chromium.ExecuteJavascript(string.Format("document.getElementsByName('pic')[0].value={0};", JsonConvert.SerializeObject(filename)));
                                 }
                                 else
                                 {
@@ -176,7 +176,7 @@ namespace WCClient.Forms
             {
                 // JData must be set before the page loads. A null JData throws here and is only
                 // logged, so the page gets no data.
-                JData.Add("AvatarURL", (JToken)Config.AvatarURL); 
+                JData.Add("AvatarURL", Config.AvatarURL); 
                 
                 // The JSON is serialized twice, so the page receives one quoted string literal
                 // that it parses itself, rather than an object literal.

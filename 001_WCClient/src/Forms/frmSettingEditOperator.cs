@@ -27,7 +27,7 @@ namespace WCClient.Forms
             this.Chromium.GlobalObject.AddFunction("OnAlert_OK").Execute += f1_OnAlert_OK;
             this.Chromium.GlobalObject.AddFunction("OnValid_Password").Execute += f_onvalid_password;
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
-            this.LoadHandler.OnLoadEnd += gwfmpt3y2v;
+            this.LoadHandler.OnLoadEnd += LoadHandler_OnLoadEnd;
             this.Chromium.ContextMenuHandler.OnBeforeContextMenu += CustomMenuHandler.ContextMenuHandler_OnBeforeContextMenu;
             this.Chromium.ContextMenuHandler.OnContextMenuCommand += CustomMenuHandler.ContextMenuHandler_OnContextMenuCommand;
             this.Icon = Properties.Resources.consolecube;
@@ -41,7 +41,7 @@ namespace WCClient.Forms
 
         private static string GetResourceString(int id)
         {
-            return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+            return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
         }
 
         #region javascript event 
@@ -69,7 +69,7 @@ namespace WCClient.Forms
 
         }
 
-        private void gwfmpt3y2v(object sender, Chromium.Event.CfxOnLoadEndEventArgs e)
+        private void LoadHandler_OnLoadEnd(object sender, Chromium.Event.CfxOnLoadEndEventArgs e)
         {
             try
             {
@@ -108,7 +108,7 @@ namespace WCClient.Forms
                     // is sent and the page only shows an alert.
                     if (string.Compare(password, _newpwd) != 0)
                     {
-                        this.Chromium.ExecuteJavascript($"showInterface('{Language.GetStr("Prompt")}','{(string)AppContextProvider.RuntimeHelper.uc4GkP6SPK()}','alert')");
+                        this.Chromium.ExecuteJavascript($"showInterface('{Language.GetStr("Prompt")}','{AppContextProvider.RuntimeHelper.uc4GkP6SPK()}','alert')");
                         return;
                     }
                     // Strength is checked only after the entries match, so a mismatch is reported
@@ -166,13 +166,13 @@ namespace WCClient.Forms
                                 }
                                 else
                                 {
-                                    string message = (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
+                                    string message = AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
                                     // Only this one server error text gets its own message; any
                                     // other error, including an empty one, uses the generic
                                     // message.
                                     if (string.Compare(_error, GetResourceString(413526)) == 0)
                                     {
-                                        message = (string)AppContextProvider.RuntimeHelper.u4eqHTwhCq();
+                                        message = AppContextProvider.RuntimeHelper.u4eqHTwhCq();
                                     }
                                     this.Chromium.ExecuteJavascript($"showInterface('{Language.GetStr("Prompt")}','{message}','alert')");
                                 }

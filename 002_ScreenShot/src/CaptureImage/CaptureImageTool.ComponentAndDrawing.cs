@@ -64,7 +64,7 @@ namespace ScreenShot.CaptureImage
 			SetControlForeColor(this.textInput, GetSelectedColor());
 			// The font size is taken from GetColorIndex, so the text box's point size follows that
 			// index and not a separate size setting.
-			SetControlFont(this.textInput, new Font((FontFamily)GetFontFamily(GetControlFont(this.textInput)), (float)GetColorIndex()));
+			SetControlFont(this.textInput, new Font(GetFontFamily(GetControlFont(this.textInput)), (float)GetColorIndex()));
 			SetControlVisible(this.textInput, true);
 			FocusControl(this.textInput);
 		}
@@ -151,8 +151,7 @@ namespace ScreenShot.CaptureImage
 			Process[] processesByName = (Process[])GetProcessesByName(processName);
 			// The current process is counted in this list, so more than one match means another
 			// copy is already running.
-			bool flag = processesByName.Length > 1;
-			if (flag)
+			if (processesByName.Length > 1)
 			{
 				CloseInstance(GetCurrentInstance());
 			}
@@ -163,8 +162,8 @@ namespace ScreenShot.CaptureImage
 		static CaptureImageTool()
 		{
 			InitializeEnvironment();
-			CaptureImageTool.labelFont = new Font((string)GetString(1184), 12f, FontStyle.Bold, GraphicsUnit.Point, 0);
-			CaptureImageTool.ResourceString = (string)GetString(1218);
+			CaptureImageTool.labelFont = new Font(GetString(1184), 12f, FontStyle.Bold, GraphicsUnit.Point, 0);
+			CaptureImageTool.ResourceString = GetString(1218);
 		}
 
 		internal static void InitializeEnvironment()
