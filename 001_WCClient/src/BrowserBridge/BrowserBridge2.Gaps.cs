@@ -75,7 +75,7 @@ namespace BrowserBridge
         private sealed partial class DataRequestState
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void EnsureInitialized() => Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+            internal static void EnsureInitialized() => Bootstrap.StartupInitializer.Initialize();
 
             internal void ProcessToken() { }
         }
@@ -99,7 +99,7 @@ namespace BrowserBridge
         private sealed partial class JsonLoadState
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            internal static void PrepareRuntime() => Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+            internal static void PrepareRuntime() => Bootstrap.StartupInitializer.Initialize();
 
             /// <summary>The base constructor call the decompiled constructor routes through a helper.</summary>
             internal static void nID83tQ3xuox42dob4nT(object a) { }

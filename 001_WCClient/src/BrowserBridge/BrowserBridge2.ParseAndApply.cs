@@ -98,7 +98,7 @@ namespace BrowserBridge
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InitializeStartup() => Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+			internal static void InitializeStartup() => Bootstrap.StartupInitializer.Initialize();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object GetStringResource(int a) => StringTable.ResourceLookup.GDW0hjWIw4Y(a);
@@ -167,7 +167,7 @@ namespace BrowserBridge
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InitializeStartup() => Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+			internal static void InitializeStartup() => Bootstrap.StartupInitializer.Initialize();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object GetStringResource(int a) => StringTable.ResourceLookup.GDW0hjWIw4Y(a);
@@ -260,7 +260,7 @@ namespace BrowserBridge
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InitializeStartup() => Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+			internal static void InitializeStartup() => Bootstrap.StartupInitializer.Initialize();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object GetStringResource(int a) => StringTable.ResourceLookup.GDW0hjWIw4Y(a);
@@ -330,7 +330,7 @@ namespace BrowserBridge
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InitializeStartup() => Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+			internal static void InitializeStartup() => Bootstrap.StartupInitializer.Initialize();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object GetStringResource(int a) => StringTable.ResourceLookup.GDW0hjWIw4Y(a);

@@ -204,7 +204,7 @@ namespace BrowserBridge
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void InitializeModule()
 		{
-			Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+			Bootstrap.StartupInitializer.Initialize();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -65,7 +65,7 @@ namespace App.SystemMenu
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void InvokeDeferredInit()
 		{
-			Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+			Bootstrap.StartupInitializer.Initialize();
 		}
 	}
 }

@@ -272,7 +272,7 @@ namespace WCClient.Controls.CaptureImage
 
         internal static void LoadResources()
         {
-            Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+            Bootstrap.StartupInitializer.Initialize();
         }
 
         #region 和鼠标指针形状相关的函数

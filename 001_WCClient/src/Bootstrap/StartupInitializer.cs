@@ -1,4 +1,4 @@
-namespace Bootstrap2
+namespace Bootstrap
 {
     /// <summary>
     /// Written from its callers (SystemMenuHelper, BrowserBridge2, CaptureImageTool): the module start-up call
@@ -6,7 +6,7 @@ namespace Bootstrap2
     /// </summary>
     internal static class StartupInitializer
     {
-        internal static void KGtgL2vzuA8h6()
+        internal static void Initialize()
         {
         }
     }
