@@ -297,7 +297,7 @@ namespace WCClient.Code.JSObjects
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RunStartupHook()
         {
-            InitHost.InitRunner.KGtgL2vzuA8h6();
+            InitHost.InitRunner.Initialize();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
