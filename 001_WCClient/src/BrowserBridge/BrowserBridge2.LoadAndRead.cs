@@ -18,7 +18,7 @@ namespace BrowserBridge
             {
                 try
                 {
-                    ExecuteScript(GetFrame34(GetBrowser(GetChromium(Bridge.browserHost)), GetLocalizedString(18260)), GetLocalizedString(431384));
+                    ExecuteScript(GetFrameByName(GetBrowser(GetChromium(Bridge.browserHost)), GetLocalizedString(18260)), GetLocalizedString(431384));
 
                     if (CheckBool(GetJsonValue(data, GetLocalizedString(431300))))
                     {
@@ -83,7 +83,7 @@ namespace BrowserBridge
                         Bridge.lastConfig = payload;
                     }
 
-                    ExecuteScript(GetFrame34(GetBrowser(GetChromium(Bridge.browserHost)), GetLocalizedString(18260)), ConcatObjects(new object[] { GetLocalizedString(431514), SerializeJson(payload, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }), GetLocalizedString(11664), GetJsonValue(data, GetLocalizedString(431288)), GetLocalizedString(7358) }));
+                    ExecuteScript(GetFrameByName(GetBrowser(GetChromium(Bridge.browserHost)), GetLocalizedString(18260)), ConcatObjects(new object[] { GetLocalizedString(431514), SerializeJson(payload, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }), GetLocalizedString(11664), GetJsonValue(data, GetLocalizedString(431288)), GetLocalizedString(7358) }));
                 }
                 catch (Exception ex)
                 {
@@ -93,7 +93,7 @@ namespace BrowserBridge
 
             internal void PushPageDataToScript()
             {
-                ExecuteScript(GetFrame34(GetBrowser(GetChromium(Bridge.browserHost)), GetLocalizedString(18260)), ConcatObjects(new object[] { GetLocalizedString(431514), SerializeJson(Bridge.lastConfig, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }), GetLocalizedString(11664), GetJsonValue(data, GetLocalizedString(431288)), GetLocalizedString(7358) }));
+                ExecuteScript(GetFrameByName(GetBrowser(GetChromium(Bridge.browserHost)), GetLocalizedString(18260)), ConcatObjects(new object[] { GetLocalizedString(431514), SerializeJson(Bridge.lastConfig, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }), GetLocalizedString(11664), GetJsonValue(data, GetLocalizedString(431288)), GetLocalizedString(7358) }));
             }
 
             internal static object GetChromium(object a)
@@ -111,7 +111,7 @@ namespace BrowserBridge
                 return StringTable.ResourceLookup.GDW0hjWIw4Y(a);
             }
 
-            internal static object GetFrame34(object a, object b)
+            internal static object GetFrameByName(object a, object b)
             {
                 return ((CfxBrowser)a).GetFrame((string)b);
             }
@@ -291,7 +291,7 @@ namespace BrowserBridge
                 }
 
                 ExecuteScript(GetChromium(Task.Bridge.browserHost), ConcatThree(GetLocalizedString(135962), GetUserInfo(), GetLocalizedString(7358)));
-                ExecuteFrameScript(GetFrame35(GetBrowser(GetChromium(Task.Bridge.browserHost)), GetLocalizedString(18260)), ConcatThree(GetLocalizedString(431566), GetJsonValue(Json, GetLocalizedString(25868)).ToString(), GetLocalizedString(500)));
+                ExecuteFrameScript(GetFrameByName(GetBrowser(GetChromium(Task.Bridge.browserHost)), GetLocalizedString(18260)), ConcatThree(GetLocalizedString(431566), GetJsonValue(Json, GetLocalizedString(25868)).ToString(), GetLocalizedString(500)));
             }
 
             internal static object GetLocalizedString(int a)

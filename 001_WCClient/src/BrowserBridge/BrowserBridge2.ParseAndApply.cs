@@ -31,7 +31,7 @@ namespace BrowserBridge
 			internal static object GetBrowser(object a) => ((BrowserCore)a).Browser;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object GetFrame35(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
+			internal static object GetFrameByName(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void ExecuteFrameScript(object a, object b) => ((CfxFrame)a).ExecuteJavaScript((string)b);
@@ -157,7 +157,7 @@ namespace BrowserBridge
 				// The value under this key must be present, because ToString on a missing key
 				// fails on the UI thread. The escaped text goes between the two resource strings,
 				// so it must land inside a double-quoted script literal.
-				ExecuteFrameScript(GetFrame36(GetBrowser(GetChromium(Owner.Owner.browserHost)), GetStringResource(18260)), ConcatThree(GetStringResource(431642), EscapeScriptText(GetJsonValue(Response, GetStringResource(25868)).ToString()), GetStringResource(500)));
+				ExecuteFrameScript(GetFrameByName(GetBrowser(GetChromium(Owner.Owner.browserHost)), GetStringResource(18260)), ConcatThree(GetStringResource(431642), EscapeScriptText(GetJsonValue(Response, GetStringResource(25868)).ToString()), GetStringResource(500)));
 			}
 
 			private static string EscapeScriptText(string value)
@@ -197,7 +197,7 @@ namespace BrowserBridge
 			internal static object GetBrowser(object a) => ((BrowserCore)a).Browser;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object GetFrame36(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
+			internal static object GetFrameByName(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void ExecuteFrameScript(object a, object b) => ((CfxFrame)a).ExecuteJavaScript((string)b);
@@ -316,7 +316,7 @@ namespace BrowserBridge
 				ExecuteScript(GetChromium(Owner.Owner.browserHost), ConcatThree(GetStringResource(135962), GetUserAgent(), GetStringResource(7358)));
 				// The key must exist in Response, because a missing value fails at ToString. The
 				// escaped text must sit inside a double-quoted literal of the surrounding script.
-				ExecuteFrameScript(GetFrame37(GetBrowser(GetChromium(Owner.Owner.browserHost)), GetStringResource(18260)), ConcatThree(GetStringResource(431710), EscapeScriptText(GetJsonValue(Response, GetStringResource(25868)).ToString()), GetStringResource(500)));
+				ExecuteFrameScript(GetFrameByName(GetBrowser(GetChromium(Owner.Owner.browserHost)), GetStringResource(18260)), ConcatThree(GetStringResource(431710), EscapeScriptText(GetJsonValue(Response, GetStringResource(25868)).ToString()), GetStringResource(500)));
 			}
 
 			/// <summary>
@@ -360,7 +360,7 @@ namespace BrowserBridge
 			internal static object GetBrowser(object a) => ((BrowserCore)a).Browser;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object GetFrame37(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
+			internal static object GetFrameByName(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void ExecuteFrameScript(object a, object b) => ((CfxFrame)a).ExecuteJavaScript((string)b);
