@@ -102,7 +102,7 @@ namespace BrowserBridge
             internal static void PrepareRuntime() => Bootstrap.StartupInitializer.Initialize();
 
             /// <summary>The base constructor call the decompiled constructor routes through a helper.</summary>
-            internal static void nID83tQ3xuox42dob4nT(object a) { }
+            internal static void CallBaseConstructor(object a) { }
         }
 
         private sealed partial class PayloadState

@@ -417,7 +417,7 @@ namespace BrowserBridge
 			public JsonLoadState()
 			{
 				PrepareRuntime();
-				nID83tQ3xuox42dob4nT(this);
+				CallBaseConstructor(this);
 			}
 
 			public Newtonsoft.Json.Linq.JObject data;
