@@ -40,7 +40,7 @@ namespace WCClient.Code
         }
 
         // The same icon under the other names the windows call it by (frmAbout, frmQuestion, frmRobotCard...).
-        public Icon qKBOcLKqwx()
+        public Icon GetWindowIcon()
         {
             return GetIcon();
         }

@@ -25,7 +25,7 @@ namespace WCClient.Forms
             : base(LookupString(6880))
         {
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
-            this.Icon = AppSettingsHost.IconProvider.qKBOcLKqwx();
+            this.Icon = AppSettingsHost.IconProvider.GetWindowIcon();
 
             this.InitializeComponent();
 

@@ -17,7 +17,7 @@ namespace WCClient.Forms
         public frmGuidePage()
             : base("http://guide.example/")
         {
-            this.Icon = AppSettingsHost.IconProvider.qKBOcLKqwx();
+            this.Icon = AppSettingsHost.IconProvider.GetWindowIcon();
 
             // Lets script in the guide page call doTestFunc, which runs TestFuncOnExecute to hide
             // the guide and close this window.

@@ -28,7 +28,7 @@ namespace WCClient.Forms
             // those registrations, so keep this order.
             LoadPage(this, GetStringResource(30796));
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
-            this.Icon = AppSettingsHost.IconProvider.qKBOcLKqwx();
+            this.Icon = AppSettingsHost.IconProvider.GetWindowIcon();
             InitializeComponent();
             this.Chromium.GlobalObject.AddFunction(GetStringResource(30920)).Execute += Commonsettings;
             this.Chromium.GlobalObject.AddFunction(GetStringResource(13656)).Execute += ShowDevTools;

@@ -623,7 +623,7 @@ namespace WCClient.Forms
 
         internal static object GetIconResource()
         {
-            return AppSettingsHost.IconProvider.qKBOcLKqwx();
+            return AppSettingsHost.IconProvider.GetWindowIcon();
         }
 
         internal static void SetFormIcon(object obj0, object obj1)

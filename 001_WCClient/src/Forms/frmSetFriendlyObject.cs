@@ -24,7 +24,7 @@ namespace WCClient.Forms
         {
             Text = "设置好友替代对象";
             FormBorderStyle = FormBorderStyle.FixedSingle;
-            Icon = (Icon)AppSettingsHost.IconProvider.qKBOcLKqwx();
+            Icon = (Icon)AppSettingsHost.IconProvider.GetWindowIcon();
             // OnLoadEnd can fire more than once if the page reloads, and each time the data is
             // reloaded and pushed again.
             this.LoadHandler.OnLoadEnd += Me_LoadEnd;

@@ -40,7 +40,7 @@ namespace WCClient.Forms
         {
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             //设置窗口的标题图标
-            this.Icon = (System.Drawing.Icon)AppSettingsHost.IconProvider.qKBOcLKqwx();
+            this.Icon = (System.Drawing.Icon)AppSettingsHost.IconProvider.GetWindowIcon();
 
             VisitorID = string.Empty;
             SessionID = 0;
