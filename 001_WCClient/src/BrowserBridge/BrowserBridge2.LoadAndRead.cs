@@ -36,7 +36,7 @@ namespace BrowserBridge
                         return;
                     }
 
-                    string result = ((frmSetting)Bridge.browserHost).WeChat_Token_WbHttpRequest((string)GetLocalizedString(140280), data, "");
+                    string result = Bridge.browserHost.WeChat_Token_WbHttpRequest((string)GetLocalizedString(140280), data, "");
                     if (CompareStrings(GetLocalizedString(25788), result) == 0)
                     {
                         return;
@@ -206,7 +206,7 @@ namespace BrowserBridge
             {
                 try
                 {
-                    string result = ((frmSetting)Bridge.browserHost).WeChat_Token_WbHttpRequest((string)GetLocalizedString(140246), data, "");
+                    string result = Bridge.browserHost.WeChat_Token_WbHttpRequest((string)GetLocalizedString(140246), data, "");
                     if (CompareStrings(GetLocalizedString(25788), result) == 0)
                     {
                         return;

@@ -19,7 +19,7 @@ namespace BrowserBridge
 			internal static object GetConfigValue() => AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ConcatThree(object a, object b, object c) => (object)string.Concat((string)a, (string)b, (string)c);
+			internal static object ConcatThree(object a, object b, object c) => string.Concat((string)a, (string)b, (string)c);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static bool ExecuteScript(object a, object b) => ((BrowserCore)a).ExecuteJavascript((string)b);
@@ -58,7 +58,7 @@ namespace BrowserBridge
 			{
 				try
 				{
-					string result = ((frmSetting)Owner.browserHost).WeChat_Token_WbHttpRequest((string)GetStringResource(140220), data, "");
+					string result = Owner.browserHost.WeChat_Token_WbHttpRequest((string)GetStringResource(140220), data, "");
 					// When the response equals this resource string, the method ends with no page
 					// update and no log entry. A null response is not equal, so it reaches
 					// ParseJson, throws, and is logged below.
@@ -119,7 +119,7 @@ namespace BrowserBridge
 			internal static object BeginInvokeOnControl(object a, object b) => ((Control)a).BeginInvoke((Delegate)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ConcatTwo(object a, object b) => (object)string.Concat((string)a, (string)b);
+			internal static object ConcatTwo(object a, object b) => string.Concat((string)a, (string)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void LogError(object a) => LogHelper.Log((string)a);
@@ -185,7 +185,7 @@ namespace BrowserBridge
 			internal static object GetDefaultConfig() => AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ConcatThree(object a, object b, object c) => (object)string.Concat((string)a, (string)b, (string)c);
+			internal static object ConcatThree(object a, object b, object c) => string.Concat((string)a, (string)b, (string)c);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static bool ExecuteScript(object a, object b) => ((BrowserCore)a).ExecuteJavascript((string)b);
@@ -224,7 +224,7 @@ namespace BrowserBridge
 			{
 				try
 				{
-					string result = ((frmSetting)Owner.browserHost).WeChat_Token_WbHttpRequest((string)GetStringResource(140194), data, "");
+					string result = Owner.browserHost.WeChat_Token_WbHttpRequest((string)GetStringResource(140194), data, "");
 					// As in RequestToken, a response equal to this resource string ends the call
 					// silently.
 					bool flag = CompareStrings(GetStringResource(25788), result) != 0;
@@ -281,7 +281,7 @@ namespace BrowserBridge
 			internal static object BeginInvokeOnControl(object a, object b) => ((Control)a).BeginInvoke((Delegate)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ConcatTwo(object a, object b) => (object)string.Concat((string)a, (string)b);
+			internal static object ConcatTwo(object a, object b) => string.Concat((string)a, (string)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void LogError(object a) => LogHelper.Log((string)a);
@@ -348,7 +348,7 @@ namespace BrowserBridge
 			internal static object GetDefaultConfig() => AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ConcatThree(object a, object b, object c) => (object)string.Concat((string)a, (string)b, (string)c);
+			internal static object ConcatThree(object a, object b, object c) => string.Concat((string)a, (string)b, (string)c);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static bool ExecuteScript(object a, object b) => ((BrowserCore)a).ExecuteJavascript((string)b);

@@ -155,9 +155,7 @@ namespace BrowserBridge
 				// false.
 				requestState.success = false;
 				Newtonsoft.Json.Linq.JObject content = new Newtonsoft.Json.Linq.JObject();
-				// The cast requires browserHost to be a frmSetting; any other host type throws,
-				// and the catch below only logs it.
-				string jsonData = ((WCClient.Forms.frmSetting)this.browserHost).WeChat_Token_WbHttpRequest((string)LookupString(140078), content, "");
+				string jsonData = this.browserHost.WeChat_Token_WbHttpRequest((string)LookupString(140078), content, "");
 				// DeserializeObject returns a JArray or JValue for non-object JSON, so "as" turns
 				// those into null, as well as a null reply.
 				requestState.jData = ParseJson(jsonData) as Newtonsoft.Json.Linq.JObject;

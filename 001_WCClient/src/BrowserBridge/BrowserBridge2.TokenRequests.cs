@@ -77,7 +77,7 @@ namespace BrowserBridge
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal void RequestWeChatToken() {
                 try {
-                    string response = ((frmSetting)Host.browserHost).WeChat_Token_WbHttpRequest((string)LookupText(140354), data, "");
+                    string response = Host.browserHost.WeChat_Token_WbHttpRequest((string)LookupText(140354), data, "");
                     // string.Compare is culture-sensitive and returns 0 when the reply equals the
                     // fixed text. In that case nothing is sent to the page, and the work stops
                     // silently.
@@ -156,7 +156,7 @@ namespace BrowserBridge
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal void RefreshWeChatToken() {
                 try {
-                    string response = ((frmSetting)Host.browserHost).WeChat_Token_WbHttpRequest((string)LookupText(140322), data, "");
+                    string response = Host.browserHost.WeChat_Token_WbHttpRequest((string)LookupText(140322), data, "");
                     if (CompareStrings(LookupText(25788), response) == 0)
                         return;
                     JObject result = DeserializeJson(response) as JObject;

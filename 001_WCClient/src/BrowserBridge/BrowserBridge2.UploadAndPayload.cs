@@ -98,7 +98,7 @@ namespace BrowserBridge {
             /// string literal early.
             /// </summary>
             internal void SendFrameScript() {
-                ((WinFormium)RequestInfo.Context.Owner.browserHost).Chromium.Browser.GetFrame(LookupText(18260)).ExecuteJavaScript(string.Concat(new string[] {
+                RequestInfo.Context.Owner.browserHost.Chromium.Browser.GetFrame(LookupText(18260)).ExecuteJavaScript(string.Concat(new string[] {
                     RequestInfo.method,
                     LookupText(421982),
                     EscapeScriptText(file),
@@ -125,7 +125,7 @@ namespace BrowserBridge {
 
             internal void ProcessWeChatToken() {
                 try {
-                    string response = ((frmSetting)Owner.browserHost).WeChat_Token_WbHttpRequest(LookupKey(140498), data, "");
+                    string response = Owner.browserHost.WeChat_Token_WbHttpRequest(LookupKey(140498), data, "");
                     // A response equal to this fixed text ends the call with no UI callback.
                     if (string.Compare(LookupKey(25788), response) == 0) {
                         return;
@@ -134,12 +134,12 @@ namespace BrowserBridge {
                     // Any response that does not parse to a JSON object is reported through
                     // ReportUploadStatus.
                     if (result == null) {
-                        ((Control)Owner.browserHost).BeginInvoke(new Action(Owner.ReportUploadStatus));
+                        Owner.browserHost.BeginInvoke(new Action(Owner.ReportUploadStatus));
                         return;
                     }
                     // A missing or false status flag counts as failure.
                     bool failed = !CheckData.Check_Bool(result[LookupKey(25814)]);
-                    Control host = (Control)Owner.browserHost;
+                    Control host = Owner.browserHost;
                     if (!host.IsHandleCreated || host.IsDisposed) {
                         return;
                     }
@@ -163,13 +163,9 @@ namespace BrowserBridge {
             public JObject data;
             public BrowserBridge2 Owner;
 
-            /// <summary>
-            /// The host is used both as a WinFormium browser and as a frmSetting, so it must be
-            /// both types or the casts throw.
-            /// </summary>
             internal void RunPipeline() {
                 try {
-                    ((WinFormium)Owner.browserHost).Chromium.Browser.GetFrame(ResolveText(18260)).ExecuteJavaScript(ResolveText(431118));
+                    Owner.browserHost.Chromium.Browser.GetFrame(ResolveText(18260)).ExecuteJavaScript(ResolveText(431118));
                     // When a previous payload is cached and both request fields are zero, the
                     // cached payload is re-sent to the page without contacting the server.
                     if (Owner.lastRequest != null && CheckData.Check_Int(data[ResolveText(431170)]) == 0 && AsLong(data[ResolveText(431206)]) == 0L) {
@@ -178,7 +174,7 @@ namespace BrowserBridge {
                         InvokeOnControl(Owner.browserHost, new Action(PostPayload));
                         return;
                     }
-                    string response = ((frmSetting)Owner.browserHost).WeChat_Token_WbHttpRequest(ResolveText(140464), data, "");
+                    string response = Owner.browserHost.WeChat_Token_WbHttpRequest(ResolveText(140464), data, "");
                     // A response equal to this fixed text ends the call with no callback and no
                     // log entry.
                     if (CompareStrings(ResolveText(25788), response) == 0) {
@@ -213,7 +209,7 @@ namespace BrowserBridge {
                     if (CheckData.Check_Int(data[ResolveText(431170)]) == 0 && AsLong(data[ResolveText(431206)]) == 0L) {
                         Owner.lastRequest = payload;
                     }
-                    ((WinFormium)Owner.browserHost).Chromium.Browser.GetFrame(ResolveText(18260)).ExecuteJavaScript((string)ConcatObjectArray(new object[] {
+                    Owner.browserHost.Chromium.Browser.GetFrame(ResolveText(18260)).ExecuteJavaScript((string)ConcatObjectArray(new object[] {
                         ResolveText(431222),
                         SerializeJson(payload, Formatting.None, new JsonConverter[] { WCClient.Code.Consts.DateTimeConverter }),
                         ResolveText(11664),
@@ -227,7 +223,7 @@ namespace BrowserBridge {
             }
 
             internal void PostPayload() {
-                ((WinFormium)Owner.browserHost).Chromium.Browser.GetFrame(ResolveText(18260)).ExecuteJavaScript((string)ConcatObjectArray(new object[] {
+                Owner.browserHost.Chromium.Browser.GetFrame(ResolveText(18260)).ExecuteJavaScript((string)ConcatObjectArray(new object[] {
                     ResolveText(431222),
                     SerializeJson(Owner.lastRequest, Formatting.None, new JsonConverter[] { WCClient.Code.Consts.DateTimeConverter }),
                     ResolveText(11664),
