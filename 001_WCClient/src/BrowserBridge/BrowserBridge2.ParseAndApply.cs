@@ -62,8 +62,7 @@ namespace BrowserBridge
 					// When the response equals this resource string, the method ends with no page
 					// update and no log entry. A null response is not equal, so it reaches
 					// ParseJson, throws, and is logged below.
-					bool flag = CompareStrings(GetStringResource(25788), result) != 0;
-					if (flag)
+					if (CompareStrings(GetStringResource(25788), result) != 0)
 					{
 						PageNotifyState state = new PageNotifyState();
 						state.Owner = this;
@@ -73,8 +72,7 @@ namespace BrowserBridge
 						// BeginInvoke needs a live window handle. If the form has no handle yet or
 						// is disposed, the result is dropped silently. If the form is disposed
 						// after this check, BeginInvoke throws and the catch logs it.
-						bool flag2 = IsControlReady(Owner.browserHost) && !IsControlDisposed(Owner.browserHost);
-						if (flag2)
+						if (IsControlReady(Owner.browserHost) && !IsControlDisposed(Owner.browserHost))
 						{
 							if (state.Response != null)
 							{
@@ -147,8 +145,7 @@ namespace BrowserBridge
 				// When this flag is true, only the first script runs and the frame is never
 				// touched. Otherwise a page script runs first and then a frame script carries the
 				// returned value.
-				bool flag = CheckBool(GetJsonValue(Response, GetStringResource(25814)));
-				if (flag)
+				if (CheckBool(GetJsonValue(Response, GetStringResource(25814))))
 				{
 					ExecuteScript(GetChromium(Owner.Owner.browserHost), ConcatThree(GetStringResource(40680), GetDefaultConfig(), GetStringResource(7358)));
 					return;
@@ -227,8 +224,7 @@ namespace BrowserBridge
 					string result = Owner.browserHost.WeChat_Token_WbHttpRequest((string)GetStringResource(140194), data, "");
 					// As in RequestToken, a response equal to this resource string ends the call
 					// silently.
-					bool flag = CompareStrings(GetStringResource(25788), result) != 0;
-					if (flag)
+					if (CompareStrings(GetStringResource(25788), result) != 0)
 					{
 						ReportNotifyState state = new ReportNotifyState();
 						state.Owner = this;
@@ -237,8 +233,7 @@ namespace BrowserBridge
 						state.Response = ParseJson(result) as JObject;
 						// If the form is closed or has no handle, the outcome is discarded without
 						// notice.
-						bool flag2 = IsControlReady(Owner.browserHost) && !IsControlDisposed(Owner.browserHost);
-						if (flag2)
+						if (IsControlReady(Owner.browserHost) && !IsControlDisposed(Owner.browserHost))
 						{
 							if (state.Response != null)
 							{
@@ -307,8 +302,7 @@ namespace BrowserBridge
 			internal void NotifyPageState()
 			{
 				// A true flag runs only the first script and returns before the frame is used.
-				bool flag = CheckBool(GetJsonValue(Response, GetStringResource(25814)));
-				if (flag)
+				if (CheckBool(GetJsonValue(Response, GetStringResource(25814))))
 				{
 					ExecuteScript(GetChromium(Owner.Owner.browserHost), ConcatThree(GetStringResource(40680), GetDefaultConfig(), GetStringResource(7358)));
 					return;

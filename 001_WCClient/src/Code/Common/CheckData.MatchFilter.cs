@@ -17,9 +17,8 @@ namespace WCClient.Code.Common
 				string text = match.ToString();
 				// The pattern ignores case, so case alone never makes a fragment fail.
 				Regex regex = new Regex((string)GetPattern(482464), RegexOptions.IgnoreCase | RegexOptions.Compiled);
-				bool flag = IsRegexMatch(regex, text);
 				string result;
-				if (flag)
+				if (IsRegexMatch(regex, text))
 				{
 					result = text;
 				}
