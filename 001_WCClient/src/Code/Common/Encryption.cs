@@ -24,8 +24,7 @@ namespace WCClient.Code.Common
         public static string Encrypt16Bit(string password)
         {
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-            string pwd = BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(password)), 4, 8).Replace("-", "");
-            return pwd;
+            return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(password)), 4, 8).Replace("-", "");
         }
 
         public static string Encrypt32Bit(string password)
@@ -43,8 +42,7 @@ namespace WCClient.Code.Common
         {
             MD5 md5 = MD5.Create();
             byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(password));
-            string result = Convert.ToBase64String(s);
-            return result;
+            return Convert.ToBase64String(s);
         }
         public static string DESEncrypt(string inputString)
         {

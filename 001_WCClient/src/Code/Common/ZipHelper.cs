@@ -893,8 +893,7 @@ namespace WCClient.Code.Common
         public static string Compress(string stringToCompress)
         {
             byte[] wbyte = CompressToBytes(stringToCompress);
-            string comPress = Convert.ToBase64String(wbyte);
-            return comPress;
+            return Convert.ToBase64String(wbyte);
         }
         #endregion
 
@@ -1019,8 +1018,7 @@ namespace WCClient.Code.Common
             }
             // Only the bytes actually written are returned, so the length equals the decompressed
             // size.
-            byte[] destArray = memoryStream.ToArray();
-            return destArray;
+            return memoryStream.ToArray();
         }
         #endregion
     }
