@@ -59,7 +59,7 @@ namespace WCClient.MassLabelScripts
                 }
 
                 frmMassLabel myfrm = (frmMassLabel)this.frm;
-                myfrm.TagList = (string)CheckData.Check_String(requestHeaders[(string)GetResourceString(124830)]);
+                myfrm.TagList = CheckData.Check_String(requestHeaders[(string)GetResourceString(124830)]);
                 // Setting DialogResult before Close lets the caller of ShowDialog see OK once the
                 // dialog returns.
                 myfrm.DialogResult = System.Windows.Forms.DialogResult.OK;
@@ -81,8 +81,7 @@ namespace WCClient.MassLabelScripts
             try
             {
                 frmMassLabel myfrm = (frmMassLabel)this.frm;
-                // AppID is cast to string; a non-string value throws here and is only logged.
-                if ((string)myfrm.AppID == "" || myfrm.AppID == null)
+                if (myfrm.AppID == "" || myfrm.AppID == null)
                 {
                     return;
                 }
@@ -104,7 +103,7 @@ namespace WCClient.MassLabelScripts
             state.Owner = this;
 
             frmMassLabel myfrm = (frmMassLabel)this.frm;
-            string appId = (string)myfrm.AppID;
+            string appId = myfrm.AppID;
             JObject requestHeaders = new JObject();
 
             // With no cached token the request is skipped and the page gets no reply.
@@ -114,7 +113,7 @@ namespace WCClient.MassLabelScripts
                 return;
             }
 
-            requestHeaders.Add((string)GetResourceString(10740), (JToken)(string)CheckData.Check_String(token.token));
+            requestHeaders.Add((string)GetResourceString(10740), (JToken)CheckData.Check_String(token.token));
             requestHeaders.Add((string)GetResourceString(8346), (JToken)appId);
 
             state.Response = myfrm.WeChat_Token_HttpRequest((string)GetResourceString(124982), requestHeaders, "");
