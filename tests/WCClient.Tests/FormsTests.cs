@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>The other windows (issue 6): each real form is created with the stand-in browser and
+    /// <summary>The other windows: each real form is created with the stand-in browser and
     /// driven through the functions it registers, one calls-file line at a time, as its page would.</summary>
     [Collection("Config")]
     public class FormsTests

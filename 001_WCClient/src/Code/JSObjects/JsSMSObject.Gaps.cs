@@ -9,7 +9,7 @@ using WCClient.Forms;
 
 namespace WCClient.Code.JSObjects
 {
-    // Members JsSMSObject.cs calls and no copy defines (issue 4: the SMS workers): written from their callers.
+    // Members JsSMSObject.cs calls and no copy defines (the SMS workers): written from their callers.
     // Each worker posts the page's object through the settings window's SMS-only request (act = the call's name)
     // and hands the answer to the page's "<call>CB" in the JsSetting frame.
     public partial class JsSMSObject
