@@ -19,7 +19,7 @@ namespace BrowserBridge
 			internal static object GetConfigValue() => AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ConcatThree(object a, object b, object c) => (object)string.Concat((string)a, (string)b, (string)c);
+			internal static object ConcatThree(object a, object b, object c) => string.Concat((string)a, (string)b, (string)c);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static bool ExecuteScript(object a, object b) => ((BrowserCore)a).ExecuteJavascript((string)b);
@@ -31,7 +31,7 @@ namespace BrowserBridge
 			internal static object GetBrowser(object a) => ((BrowserCore)a).Browser;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object GetFrame35(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
+			internal static object GetFrameByName(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void ExecuteFrameScript(object a, object b) => ((CfxFrame)a).ExecuteJavaScript((string)b);
@@ -58,12 +58,11 @@ namespace BrowserBridge
 			{
 				try
 				{
-					string result = ((frmSetting)Owner.browserHost).WeChat_Token_WbHttpRequest((string)GetStringResource(140220), data, "");
+					string result = Owner.browserHost.WeChat_Token_WbHttpRequest((string)GetStringResource(140220), data, "");
 					// When the response equals this resource string, the method ends with no page
 					// update and no log entry. A null response is not equal, so it reaches
 					// ParseJson, throws, and is logged below.
-					bool flag = CompareStrings(GetStringResource(25788), result) != 0;
-					if (flag)
+					if (CompareStrings(GetStringResource(25788), result) != 0)
 					{
 						PageNotifyState state = new PageNotifyState();
 						state.Owner = this;
@@ -73,8 +72,7 @@ namespace BrowserBridge
 						// BeginInvoke needs a live window handle. If the form has no handle yet or
 						// is disposed, the result is dropped silently. If the form is disposed
 						// after this check, BeginInvoke throws and the catch logs it.
-						bool flag2 = IsControlReady(Owner.browserHost) && !IsControlDisposed(Owner.browserHost);
-						if (flag2)
+						if (IsControlReady(Owner.browserHost) && !IsControlDisposed(Owner.browserHost))
 						{
 							if (state.Response != null)
 							{
@@ -98,7 +96,7 @@ namespace BrowserBridge
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InitializeStartup() => Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+			internal static void InitializeStartup() => Bootstrap.StartupInitializer.Initialize();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object GetStringResource(int a) => StringTable.ResourceLookup.GDW0hjWIw4Y(a);
@@ -119,7 +117,7 @@ namespace BrowserBridge
 			internal static object BeginInvokeOnControl(object a, object b) => ((Control)a).BeginInvoke((Delegate)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ConcatTwo(object a, object b) => (object)string.Concat((string)a, (string)b);
+			internal static object ConcatTwo(object a, object b) => string.Concat((string)a, (string)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void LogError(object a) => LogHelper.Log((string)a);
@@ -147,8 +145,7 @@ namespace BrowserBridge
 				// When this flag is true, only the first script runs and the frame is never
 				// touched. Otherwise a page script runs first and then a frame script carries the
 				// returned value.
-				bool flag = CheckBool(GetJsonValue(Response, GetStringResource(25814)));
-				if (flag)
+				if (CheckBool(GetJsonValue(Response, GetStringResource(25814))))
 				{
 					ExecuteScript(GetChromium(Owner.Owner.browserHost), ConcatThree(GetStringResource(40680), GetDefaultConfig(), GetStringResource(7358)));
 					return;
@@ -157,7 +154,7 @@ namespace BrowserBridge
 				// The value under this key must be present, because ToString on a missing key
 				// fails on the UI thread. The escaped text goes between the two resource strings,
 				// so it must land inside a double-quoted script literal.
-				ExecuteFrameScript(GetFrame36(GetBrowser(GetChromium(Owner.Owner.browserHost)), GetStringResource(18260)), ConcatThree(GetStringResource(431642), EscapeScriptText(GetJsonValue(Response, GetStringResource(25868)).ToString()), GetStringResource(500)));
+				ExecuteFrameScript(GetFrameByName(GetBrowser(GetChromium(Owner.Owner.browserHost)), GetStringResource(18260)), ConcatThree(GetStringResource(431642), EscapeScriptText(GetJsonValue(Response, GetStringResource(25868)).ToString()), GetStringResource(500)));
 			}
 
 			private static string EscapeScriptText(string value)
@@ -167,7 +164,7 @@ namespace BrowserBridge
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InitializeStartup() => Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+			internal static void InitializeStartup() => Bootstrap.StartupInitializer.Initialize();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object GetStringResource(int a) => StringTable.ResourceLookup.GDW0hjWIw4Y(a);
@@ -185,7 +182,7 @@ namespace BrowserBridge
 			internal static object GetDefaultConfig() => AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ConcatThree(object a, object b, object c) => (object)string.Concat((string)a, (string)b, (string)c);
+			internal static object ConcatThree(object a, object b, object c) => string.Concat((string)a, (string)b, (string)c);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static bool ExecuteScript(object a, object b) => ((BrowserCore)a).ExecuteJavascript((string)b);
@@ -197,7 +194,7 @@ namespace BrowserBridge
 			internal static object GetBrowser(object a) => ((BrowserCore)a).Browser;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object GetFrame36(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
+			internal static object GetFrameByName(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void ExecuteFrameScript(object a, object b) => ((CfxFrame)a).ExecuteJavaScript((string)b);
@@ -224,11 +221,10 @@ namespace BrowserBridge
 			{
 				try
 				{
-					string result = ((frmSetting)Owner.browserHost).WeChat_Token_WbHttpRequest((string)GetStringResource(140194), data, "");
+					string result = Owner.browserHost.WeChat_Token_WbHttpRequest((string)GetStringResource(140194), data, "");
 					// As in RequestToken, a response equal to this resource string ends the call
 					// silently.
-					bool flag = CompareStrings(GetStringResource(25788), result) != 0;
-					if (flag)
+					if (CompareStrings(GetStringResource(25788), result) != 0)
 					{
 						ReportNotifyState state = new ReportNotifyState();
 						state.Owner = this;
@@ -237,8 +233,7 @@ namespace BrowserBridge
 						state.Response = ParseJson(result) as JObject;
 						// If the form is closed or has no handle, the outcome is discarded without
 						// notice.
-						bool flag2 = IsControlReady(Owner.browserHost) && !IsControlDisposed(Owner.browserHost);
-						if (flag2)
+						if (IsControlReady(Owner.browserHost) && !IsControlDisposed(Owner.browserHost))
 						{
 							if (state.Response != null)
 							{
@@ -260,7 +255,7 @@ namespace BrowserBridge
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InitializeStartup() => Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+			internal static void InitializeStartup() => Bootstrap.StartupInitializer.Initialize();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object GetStringResource(int a) => StringTable.ResourceLookup.GDW0hjWIw4Y(a);
@@ -281,7 +276,7 @@ namespace BrowserBridge
 			internal static object BeginInvokeOnControl(object a, object b) => ((Control)a).BeginInvoke((Delegate)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ConcatTwo(object a, object b) => (object)string.Concat((string)a, (string)b);
+			internal static object ConcatTwo(object a, object b) => string.Concat((string)a, (string)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void LogError(object a) => LogHelper.Log((string)a);
@@ -307,8 +302,7 @@ namespace BrowserBridge
 			internal void NotifyPageState()
 			{
 				// A true flag runs only the first script and returns before the frame is used.
-				bool flag = CheckBool(GetJsonValue(Response, GetStringResource(25814)));
-				if (flag)
+				if (CheckBool(GetJsonValue(Response, GetStringResource(25814))))
 				{
 					ExecuteScript(GetChromium(Owner.Owner.browserHost), ConcatThree(GetStringResource(40680), GetDefaultConfig(), GetStringResource(7358)));
 					return;
@@ -316,7 +310,7 @@ namespace BrowserBridge
 				ExecuteScript(GetChromium(Owner.Owner.browserHost), ConcatThree(GetStringResource(135962), GetUserAgent(), GetStringResource(7358)));
 				// The key must exist in Response, because a missing value fails at ToString. The
 				// escaped text must sit inside a double-quoted literal of the surrounding script.
-				ExecuteFrameScript(GetFrame37(GetBrowser(GetChromium(Owner.Owner.browserHost)), GetStringResource(18260)), ConcatThree(GetStringResource(431710), EscapeScriptText(GetJsonValue(Response, GetStringResource(25868)).ToString()), GetStringResource(500)));
+				ExecuteFrameScript(GetFrameByName(GetBrowser(GetChromium(Owner.Owner.browserHost)), GetStringResource(18260)), ConcatThree(GetStringResource(431710), EscapeScriptText(GetJsonValue(Response, GetStringResource(25868)).ToString()), GetStringResource(500)));
 			}
 
 			/// <summary>
@@ -330,7 +324,7 @@ namespace BrowserBridge
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void InitializeStartup() => Bootstrap2.StartupInitializer.KGtgL2vzuA8h6();
+			internal static void InitializeStartup() => Bootstrap.StartupInitializer.Initialize();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object GetStringResource(int a) => StringTable.ResourceLookup.GDW0hjWIw4Y(a);
@@ -348,7 +342,7 @@ namespace BrowserBridge
 			internal static object GetDefaultConfig() => AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ConcatThree(object a, object b, object c) => (object)string.Concat((string)a, (string)b, (string)c);
+			internal static object ConcatThree(object a, object b, object c) => string.Concat((string)a, (string)b, (string)c);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static bool ExecuteScript(object a, object b) => ((BrowserCore)a).ExecuteJavascript((string)b);
@@ -360,7 +354,7 @@ namespace BrowserBridge
 			internal static object GetBrowser(object a) => ((BrowserCore)a).Browser;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object GetFrame37(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
+			internal static object GetFrameByName(object a, object b) => ((CfxBrowser)a).GetFrame((string)b);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void ExecuteFrameScript(object a, object b) => ((CfxFrame)a).ExecuteJavaScript((string)b);
