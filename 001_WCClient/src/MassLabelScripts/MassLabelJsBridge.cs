@@ -123,7 +123,7 @@ namespace WCClient.MassLabelScripts
             if (string.Compare((string)GetResourceString(25842), state.Response) == 0)
             {
                 SettingCacheManager.ResetMPAccessToken();
-                myfrm.Chromium.ExecuteJavascript((string)GetResourceString(125020) + (string)AppContextProvider.RuntimeHelper.Ur7GXqiOax() + (string)GetResourceString(7358));
+                myfrm.Chromium.ExecuteJavascript((string)GetResourceString(125020) + AppContextProvider.RuntimeHelper.Ur7GXqiOax() + (string)GetResourceString(7358));
                 return;
             }
 

@@ -16,7 +16,6 @@ namespace WCClient.Code.JSObjects
         internal static class InitRunner
         {
             internal static void Initialize() { }
-            internal static void KGtgL2vzuA8h6() { }
         }
     }
 
