@@ -9,7 +9,7 @@ namespace Server
     {
         static readonly Dictionary<string, Func<Req, object>> jsworkRoutes = new Dictionary<string, Func<Req, object>>
         {
-            // JsWorkOrderDialogueObject.4 ItemContext.LoadDetail: POST /api/sv3/order/{accountid} OrderID=..: the kept order
+            // JsWorkOrderDialogueObject.UpdateAndDetail ItemContext.LoadDetail: POST /api/sv3/order/{accountid} OrderID=..: the kept order
             // (posted by frmAddWorkOrder) as its source and the messages kept for it; Data null for an unknown order
             ["/api/sv3/order/#"] = WorkOrderDetail,
             // the visitor's side: POST /visitor/leavemessage visitorid=..&message=..[&visitorname=..][&tel=..]: a message left
@@ -17,10 +17,10 @@ namespace Server
             ["/visitor/leavemessage"] = q => string.IsNullOrEmpty(q.P("visitorid")) || string.IsNullOrEmpty(q.P("message"))
                 ? new JObject { ["result"] = false, ["message"] = "visitorid and message needed" }
                 : new JObject { ["result"] = true, ["data"] = Store.Put("leavemessages", Stamp(q, Fields(q))) },
-            // JSLeaveMessageObject.2 LoadLeaveMessages: POST /getleavemessage/?accountid=.. pagesize, pageindex, begintime, endtime
+            // JsLeaveMessageObject.Handlers LoadLeaveMessages: POST /getleavemessage/?accountid=.. pagesize, pageindex, begintime, endtime
             // (days), [operatorid]: the kept leave messages of those days, newest first, one page; {success:false} = done
             ["/getleavemessage"] = LeaveMessages,
-            // JsLeaveMessageObject.3 SyncLeaveMessage: POST /LeaveMessage/GetList.aspx?accountid=.. starttime, endtime: the same
+            // JsLeaveMessageObject.MessageSync SyncLeaveMessage: POST /LeaveMessage/GetList.aspx?accountid=.. starttime, endtime: the same
             // messages; {result:false} = done
             ["/leavemessage/getlist.aspx"] = q => new JObject { ["result"] = false, ["list"] = new JArray(LeaveMessagesIn(q, q.P("starttime"), q.P("endtime"), false)) },
         };

@@ -309,7 +309,7 @@ namespace Server
             return ActStore(q);
         }
 
-        /// <summary>/WebService.asmx/WCProcess: undo and evaluate (frmMain.13), and by tag the session actions of
+        /// <summary>/WebService.asmx/WCProcess: undo and evaluate (frmMain.EvaluationClosures), and by tag the session actions of
         /// Code/MainWindow.Gaps.cs NetworkService (AcceptTransferChat, RejectTransferChat: sessionids; SetVisitorBlack:
         /// visitorid, expirekind). Sessions use the client's EnumSessionStatus: 0 waiting, 1 chatting, 2 completed.</summary>
         static object WCProcess(Req q)

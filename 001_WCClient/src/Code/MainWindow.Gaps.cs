@@ -1,11 +1,11 @@
-// Gaps: names only the built frmMain copies (frmMain.5, frmMain.6.3) use and no file defines, written from those
+// Gaps: names only the built frmMain copies (frmMain.SessionActions, frmMain.ShowWindows) use and no file defines, written from those
 // callers. The server actions go the program's own way (Config.ServerURL + /WebService.asmx/WCProcess, as the undo
-// and evaluate requests in frmMain.13 do), with the action name and values the caller passes.
+// and evaluate requests in frmMain.EvaluationClosures do), with the action name and values the caller passes.
 using System.Collections.Generic;
 
 namespace WCClient.Code
 {
-    /// <summary>Session states as frmMain.5 names them, on the values of EnumSessionStatus.</summary>
+    /// <summary>Session states as frmMain.SessionActions names them, on the values of EnumSessionStatus.</summary>
     public enum SessionStatus
     {
         排队中 = (int)EnumSessionStatus.waiting,

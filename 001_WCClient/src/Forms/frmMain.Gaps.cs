@@ -36,7 +36,7 @@ namespace WCClient.Forms
             }
         }
 
-        // frmMain.6.6 logs through Logger.Instance.LogToFile(tag, text), frmMain.5 through Log4NetHelper.Debug(text).
+        // frmMain.PushHandlers logs through Logger.Instance.LogToFile(tag, text), frmMain.SessionActions through Log4NetHelper.Debug(text).
         private sealed class Logger
         {
             internal static readonly Logger Instance = new Logger();
@@ -55,7 +55,7 @@ namespace WCClient.Forms
             }
         }
 
-        // frmMain.5 reads the page's fields by these names (VisitKeys.visitorid.ToString() ...).
+        // frmMain.SessionActions reads the page's fields by these names (VisitKeys.visitorid.ToString() ...).
         private enum VisitKeys
         {
             visitorid,
@@ -296,7 +296,7 @@ namespace WCClient.Forms
         }
 
         /// <summary>
-        /// Called by the screenshot tool (CaptureImageTool.2) to hide the main window while it captures.
+        /// Called by the screenshot tool (CaptureImageTool.ToolsAndCapture) to hide the main window while it captures.
         /// </summary>
         public void SetOpacity(int opacity)
         {
@@ -410,7 +410,7 @@ namespace WCClient.Forms
             public MessageItem msg;
             public SessionItem session;
 
-            // Blocked by hidden strings: SendMsg/StoreMessage (frmMain.4) find the session and the ticks by
+            // Blocked by hidden strings: SendMsg/StoreMessage (frmMain.StatusAndSend) find the session and the ticks by
             // LookupStringById keys, and no file holds the push's server path.
             internal void Run()
             {
@@ -475,7 +475,7 @@ namespace WCClient.Forms
             public frmMain mainForm;
             public string ret;
 
-            // Unreached: FetchRemoteData (frmMain.8), the only caller, is called by no file.
+            // Unreached: FetchRemoteData (frmMain.CacheSync), the only caller, is called by no file.
             internal void ApplyServerState()
             {
             }
@@ -495,7 +495,7 @@ namespace WCClient.Forms
             public string extension;
 
             // Asks the download handler for the media file by its name, in the query frmViewHistory uses for a
-            // voice file, and keeps it in MediaPath under the name the resource handler (frmMain.2) looks for.
+            // voice file, and keeps it in MediaPath under the name the resource handler (frmMain.BrowserLoad) looks for.
             internal void Download()
             {
                 string mediaName = msgid + LookupStringById(18736) + extension;
@@ -516,7 +516,7 @@ namespace WCClient.Forms
             public string uin;
             public string username;
 
-            // Blocked by hidden strings: the avatar pseudo-URL prefix (frmMain.2); the download path is in no file.
+            // Blocked by hidden strings: the avatar pseudo-URL prefix (frmMain.BrowserLoad); the download path is in no file.
             internal void Download()
             {
             }
@@ -534,7 +534,7 @@ namespace WCClient.Forms
             public string uin;
             public string username;
 
-            // Blocked by hidden strings: the pseudo-URL prefix (frmMain.2); the download path is in no file.
+            // Blocked by hidden strings: the pseudo-URL prefix (frmMain.BrowserLoad); the download path is in no file.
             internal void Download()
             {
             }
@@ -548,7 +548,7 @@ namespace WCClient.Forms
             public string filename;
             public FileInfo fi;
 
-            // SendImage (frmMain.6) runs its checks and hands over here; the send path is in no file
+            // SendImage (frmMain.ChatActions) runs its checks and hands over here; the send path is in no file
             // (frmMain.19.7's ImageSendState is another shape, uploading a batch to a hidden path).
             internal void Send()
             {
@@ -564,7 +564,7 @@ namespace WCClient.Forms
             public bool isimage;
             public FileInfo fi;
 
-            // SendFile (frmMain.6) hands over here after its size limits; as ImageSendState, the send path is in no file.
+            // SendFile (frmMain.ChatActions) hands over here after its size limits; as ImageSendState, the send path is in no file.
             internal void Send()
             {
             }
@@ -638,7 +638,7 @@ namespace WCClient.Forms
 
         private sealed partial class SyncResult
         {
-            // Blocked by hidden strings: RemoveVisitorBlack's sync (frmMain.14) takes its path from LookupString.
+            // Blocked by hidden strings: RemoveVisitorBlack's sync (frmMain.BlockCheck) takes its path from LookupString.
             internal void FinishOnUiThread()
             {
             }

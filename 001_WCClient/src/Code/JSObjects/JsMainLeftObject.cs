@@ -7,7 +7,7 @@ namespace WCClient.Code.JSObjects
 {
     /// <summary>
     /// The main window's left frame object ("backLeftObj"). No file names its page functions: these are the frmMain
-    /// methods that answer the left frame (frmMain.4 runs their replies in the frame backLeftObj is registered on),
+    /// methods that answer the left frame (frmMain.StatusAndSend runs their replies in the frame backLeftObj is registered on),
     /// offered under their own names, first letter lower-case.
     /// </summary>
     public class JsMainLeftObject : JSObject

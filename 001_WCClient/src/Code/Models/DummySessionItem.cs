@@ -2,7 +2,7 @@ using System;
 
 namespace WCClient.Code.Models
 {
-    /// <summary>A session as the sync and the cache rebuild (frmMain.8) fill it; Ticks is ticks.</summary>
+    /// <summary>A session as the sync and the cache rebuild (frmMain.CacheSync) fill it; Ticks is ticks.</summary>
     public class DummySessionItem : SessionItem
     {
         public long Ticks { get { return ticks; } set { ticks = value; } }

@@ -2,7 +2,7 @@ using System;
 
 namespace WCClient.Code.Models
 {
-    // Members the main window's cache rebuild reads (frmMain.8); NickName, Province, City and GroupID
+    // Members the main window's cache rebuild reads (frmMain.CacheSync); NickName, Province, City and GroupID
     // are the nickname, province, city and groupid this copy holds.
     public partial class RecentItem
     {

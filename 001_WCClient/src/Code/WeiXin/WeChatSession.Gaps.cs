@@ -1,5 +1,5 @@
 // Gaps: the few members of the WeChat-web object model (WXUser, ChatContext, GlobalContext) that the built
-// frmMain copies call (frmMain.5 SaveWeChatCustomInfo, frmMain.7 RefreshOnlineSessions), written from those
+// frmMain copies call (frmMain.SessionActions SaveWeChatCustomInfo, frmMain.ComponentsAndSync RefreshOnlineSessions), written from those
 // callers only. The repo's own WXUser/ChatContext/ChatService files cannot be built (their helpers are defined
 // nowhere). The contexts are the accounts signed in to WeChat web, an outside service nothing here reaches, so
 // the list of online contexts is empty.
@@ -65,7 +65,7 @@ namespace WCClient.Code.WeiXin.Services
 
 namespace WCClient.Code.WeiXin.Services
 {
-    // Members that JsMainDialogueObject.5's helpers name, written from those callers: no WeChat-web account
+    // Members that JsMainDialogueObject.ScriptHelpers's helpers name, written from those callers: no WeChat-web account
     // is ever online here, so no context or service exists. ChatStatus is Services/WXService.cs's.
 
     public partial class ChatContext
