@@ -75,11 +75,11 @@ namespace Server
             ["/wxbb/weibo/skd/*/*"] = ActStore,     // JsWeChatMessageObject SMSHost /wxbb/weibo/skd/sys_net_web/SendMess.aspx
             ["/api.aspx"] = ActStore,               // FrmMassLabel WeChat_Token_HttpRequest (MPHost)
             ["/tapihandler"] = ActStore,            // frmMPPoster (MPHost)
-            ["/account/*/request"] = ActStore,      // frmMPShareMaterial.2 (MPHost)
+            ["/account/*/request"] = ActStore,      // frmMPShareMaterial.Window (MPHost)
             ["/account/*/weixinforward"] = ActStore,// frmMarketing (MPHost)
             ["/api/v3/open/client"] = ActStore,     // frmCRM.4 WeChat_Token_HttpRequest (MPHost)
-            ["/cgi-bin/token/*/*/*"] = ActStore,    // frmSCRM.2 WeChat_Token_HttpRequest (MPHost)
-            ["/#/#"] = ActStore,                    // frmSCRM.2 WeChatHttpRequest ServerURL/{accountid}/{ticks}
+            ["/cgi-bin/token/*/*/*"] = ActStore,    // frmSCRM.Window WeChat_Token_HttpRequest (MPHost)
+            ["/#/#"] = ActStore,                    // frmSCRM.Window WeChatHttpRequest ServerURL/{accountid}/{ticks}
             ["/mp/answer.ashx"] = ActStore,         // frmInteractive WeChat_Token_HttpRequest (MPHost + Config.MPPath)
             ["/iplatform/*"] = ActStore,            // frmInteractive Inter_Token_HttpRequest (IPlatformHost + Config.Path + api)
             // JsInterHomeObject LoadInterToken reads IsError, Code ("TokenExpired") and the account under Data
@@ -88,7 +88,7 @@ namespace Server
                 : new JObject { ["IsError"] = false, ["Code"] = "", ["Data"] = new JObject { ["accountid"] = q.L("id"), ["createtime"] = DateTime.Now, ["lasttime"] = DateTime.Now } },
             ["/cgi-bin/webwx"] = ActStore,          // frmMPTemplate (MPHost)
             ["/uri"] = ActStore,                    // frmWeAppMaterial.2 (MPHost)
-            ["/cgi-bin/productapi"] = ActStore,     // frmWeAppShareMaterial.2 (MPHost)
+            ["/cgi-bin/productapi"] = ActStore,     // frmWeAppShareMaterial.Window (MPHost)
             ["/cm/zhandler.ashx"] = ActStore,       // frmQYShareMaterial (QYHost)
             ["/cgi-bin/forcetalk/*"] = ActStore,    // frmQYShareMaterial HttpItem (QYHost)
             ["/api/*"] = ActStore,                  // frmContacts.5 WeChatHost/api/{method}
