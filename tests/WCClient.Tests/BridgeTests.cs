@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>Job 9: the settings page's BrowserBridge2 object, registered by frmSetting's module and called as the page would.
+    /// <summary>The settings page's BrowserBridge2 object, registered by frmSetting's module and called as the page would.
     /// Names and request keys are hidden strings, so they show as placeholders ("#38666").</summary>
     [Collection("Config")]
     public class BridgeTests

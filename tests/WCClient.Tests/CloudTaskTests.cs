@@ -1,4 +1,4 @@
-// Tests of the cloud-task window (job 7): frmCloudTask with JsMPCloudTaskObject through the page stand-in.
+// Tests of the cloud-task window: frmCloudTask with JsMPCloudTaskObject through the page stand-in.
 using System.Linq;
 using System.Windows.Forms;
 using Net.HtmlUI;
@@ -7,11 +7,11 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>Cloud task (job 7; the top bar's showCloudTask opens frmCloudTask): the window registers JsMPCloudTaskObject,
+    /// <summary>Cloud task (the top bar's showCloudTask opens frmCloudTask): the window registers JsMPCloudTaskObject,
     /// driven through the page stand-in. Its page names are hidden-string placeholders ("#25746") but for LoadTemplate.</summary>
     public class CloudTaskTests
     {
-        // 7. LoadTemplate opens the template editor over the cloud-task window with the page's content
+        // LoadTemplate opens the template editor over the cloud-task window with the page's content
         [Fact]
         public void CloudTask_LoadTemplate_OpensTheEditorWithThePageContent()
         {

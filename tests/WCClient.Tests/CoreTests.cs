@@ -13,7 +13,8 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// The helper jobs 23-28 through the client's own classes, then the rules they rest on.
+    /// The helpers (encryption, zip, Excel, images, encoding, ids, local data) through the client's own classes,
+    /// then the rules they rest on.
     /// Each data test works under its own account id, so its database is a fresh file made
     /// from the shipped schema (cache/&lt;account&gt;/WCClient.db beside the assembly).
     /// </summary>
@@ -33,7 +34,7 @@ namespace WCClient.Tests
             if (Directory.Exists(Config.AccountCacheDir)) Directory.Delete(Config.AccountCacheDir, true);
         }
 
-        // 23. Encryption and CheckData conversions
+        // Encryption and CheckData conversions
         [Fact]
         public void Encryption_DesRoundTrip()
         {
@@ -73,7 +74,7 @@ namespace WCClient.Tests
             Assert.Equal("qyk", CheckData.GetSearchKey("https://www.baidu.com/link?url=DoaZIp7&wd=qyk&eqid=b97"));
         }
 
-        // 24. ZipHelper (its file methods join paths with a backslash, so they run only with MONO_IOMAP)
+        // ZipHelper (its file methods join paths with a backslash, so they run only with MONO_IOMAP)
         [Fact]
         public void ZipHelper_StringCompressRoundTrip()
         {
@@ -98,7 +99,7 @@ namespace WCClient.Tests
             Assert.Equal("hello", File.ReadAllText(Path.Combine(to, "sub", "a.txt")));
         }
 
-        // 25. Excel export (NPOIHelper)
+        // Excel export (NPOIHelper)
         [Fact]
         public void NPOIHelper_ExportAndReadBack()
         {
@@ -115,7 +116,7 @@ namespace WCClient.Tests
             Assert.Equal("b", back.Rows[1][0].ToString());
         }
 
-        // 26. Images
+        // Images
         [Fact]
         public void CImageLibrary_ThumbnailHasTargetSize()
         {
@@ -145,7 +146,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 27. VAEncoder (ffmpeg), WinCmdHelper
+        // VAEncoder (ffmpeg), WinCmdHelper
         [Fact]
         public void VAEncoder_EncodesAudioToMp3()
         {
@@ -178,7 +179,7 @@ namespace WCClient.Tests
             Assert.False(WinCmdHelper.CheckProcessExists("wcsleeptest", ""));
         }
 
-        // 27. Snowflake ids, Pinyin
+        // Snowflake ids, Pinyin
         [Fact]
         public void Snowflake_IdsIncrease()
         {
@@ -197,7 +198,7 @@ namespace WCClient.Tests
             Assert.Equal("", PinYinToChina.GetCity(null));
         }
 
-        // 28. Local data: the databases are created from the shipped schema
+        // Local data: the databases are created from the shipped schema
         [Fact]
         public void CRMData_SaveAndReadCustomer()
         {
@@ -286,7 +287,7 @@ namespace WCClient.Tests
             Assert.Equal(p, PermissionHelper.GetOperatorPermission(PermissionHelper.GetOperatorPermissionString(p)));
         }
     
-        // 28. Caches: a message is kept once per msgid, a second add overwrites it
+        // Caches: a message is kept once per msgid, a second add overwrites it
         [Fact]
         public void MessageCache_UpsertByMsgid()
         {
@@ -300,7 +301,7 @@ namespace WCClient.Tests
             Assert.Equal(9L, MessageCacheManager.GetMaxTicks<MessageItem>());
         }
 
-        // 28. Pinned chats: written to SQLite first, then to the cache; a cancel removes both
+        // Pinned chats: written to SQLite first, then to the cache; a cancel removes both
         [Fact]
         public void ChatTop_PinAndCancelThroughDatabase()
         {
@@ -314,7 +315,7 @@ namespace WCClient.Tests
             Assert.Null(ChatTopCacheManager.GetCacheModel("visitorid='v42'"));
         }
 
-        // 28. Operators: rows of several operator models share one table keyed by operatorid
+        // Operators: rows of several operator models share one table keyed by operatorid
         [Fact]
         public void OperatorCache_KeyedByOperatorId()
         {

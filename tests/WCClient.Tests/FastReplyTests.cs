@@ -13,7 +13,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Job 9, the settings centre's fast-reply module: frmSetting registers JsFastReplyObject in the JsSetting frame when the
+    // The settings centre's fast-reply module: frmSetting registers JsFastReplyObject in the JsSetting frame when the
     // page loads the "fastreply" module; its functions are driven through the page stand-in against the server stand-in.
     // Most function names come from the hidden string table, so they are the placeholders ("#142850").
     [Collection("Config")]
@@ -54,7 +54,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 9. The page fetches the replies from the server into the local database, then deletes one: the server and the
+        // The page fetches the replies from the server into the local database, then deletes one: the server and the
         //    local copy mark it deleted and the page's list is updated
         [Fact]
         public void FastReply_FetchedThenDeleted_IsMarkedDeletedLocally()

@@ -34,7 +34,7 @@ namespace WCClient.Tests
         static string Range(string begin, string end) =>
             new JObject { ["datetype"] = 0, ["dtbegin"] = begin, ["dtend"] = end, ["cbf"] = "done()" }.ToString(Newtonsoft.Json.Formatting.None);
 
-        // 9. Settings centre, knowledge questions: the page saves a new question, the server keeps it, the dialog hands it back
+        // Settings centre, knowledge questions: the page saves a new question, the server keeps it, the dialog hands it back
         [Fact]
         public void Question_SavedOnTheServer_IsHandedBack()
         {
@@ -51,7 +51,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 4. Sessions, transfer: the chosen colleague and the note go back to the caller
+        // Sessions, transfer: the chosen colleague and the note go back to the caller
         [Fact]
         public void TransferChat_SendTransferData_HandsTheChoiceBack()
         {
@@ -64,7 +64,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 17. Material pickers: the material the page chooses goes back to the caller with OK
+        // Material pickers: the material the page chooses goes back to the caller with OK
         [Fact]
         public void ShareMaterial_Chosen_IsHandedBack()
         {
@@ -77,7 +77,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 20. Picture viewer: a picture already in the image cache opens at once
+        // Picture viewer: a picture already in the image cache opens at once
         [Fact]
         public void PictureViewer_OpensACachedPicture()
         {
@@ -99,7 +99,7 @@ namespace WCClient.Tests
             return null;
         }
 
-        // 12. Reports: a custom range over 90 days is refused on the page
+        // Reports: a custom range over 90 days is refused on the page
         [Fact]
         public void Report_RangeOverNinetyDays_IsRefused()
         {
@@ -122,7 +122,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 10. Personal settings: a setting the page saves lands in the settings
+        // Personal settings: a setting the page saves lands in the settings
         [Fact]
         public void PersonalSetting_SaveSetting_IsStored()
         {
@@ -155,7 +155,7 @@ namespace WCClient.Tests
             Assert.Contains("\"ChatListTimeout\":720", sw.ToString());
         }
 
-        // 10. Personal settings over two starts of the program with its own config (signed in from a boneanim:// link):
+        // Personal settings over two starts of the program with its own config (signed in from a boneanim:// link):
         // the ChatListTimeout the first start saves is what the second start reads, and the Language it left alone
         [Fact]
         public void PersonalSetting_ChatListTimeout_IsKeptForTheNextStart()
@@ -182,7 +182,7 @@ namespace WCClient.Tests
             Assert.Contains("\"Language\":\"CHN\"", second);   // a setting the save did not change is kept too
         }
 
-        // 4. Transfer alert: the page's names reach the handlers they mean
+        // Transfer alert: the page's names reach the handlers they mean
         [Fact]
         public void TransferAlert_StartForward_HidesTheAlert()
         {
@@ -194,7 +194,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 14. Work orders: the order the page fills in is posted, kept by the server, stored locally, then listed
+        // Work orders: the order the page fills in is posted, kept by the server, stored locally, then listed
         [Fact]
         public void WorkOrder_Created_IsStoredAndListed()
         {
@@ -222,7 +222,7 @@ namespace WCClient.Tests
             finally { Console.SetOut(old); }
         }
 
-        // 14. Work orders: a user close only hides the shown window, an application exit lets it close
+        // Work orders: a user close only hides the shown window, an application exit lets it close
         [Fact]
         public void WorkOrder_ShownWindow_DoesNotBlockApplicationExit()
         {
@@ -240,7 +240,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 9. Settings centre: settings the window updates on the server are read back by the same window
+        // Settings centre: settings the window updates on the server are read back by the same window
         [Fact]
         public void Setting_Updated_IsReadBack()
         {
@@ -254,7 +254,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 9. Settings centre, invite module: what its page saves comes back to its page
+        // Settings centre, invite module: what its page saves comes back to its page
         [Fact]
         public void Setting_InviteModule_ReadsBackWhatItSaved()
         {

@@ -12,7 +12,7 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// Job 11 (history) through the client's own history data classes, on a fresh account
+    /// History through the client's own history data classes, on a fresh account
     /// database made from the shipped schema.
     /// </summary>
     [Collection("Config")]
@@ -24,7 +24,7 @@ namespace WCClient.Tests
             if (Directory.Exists(Config.AccountCacheDir)) Directory.Delete(Config.AccountCacheDir, true);
         }
 
-        // 11. sessions and messages in the local history database, filtered search with paging
+        // Sessions and messages in the local history database, filtered search with paging
         [Fact]
         public void History_FilteredSearchWithPaging()
         {
@@ -67,7 +67,7 @@ namespace WCClient.Tests
             Assert.Equal(new[] { "在的", "你好" }, msgs.ConvertAll(m => m.content).ToArray());
         }
 
-        // 11. a visitor's record (frmViewHistory) lists each session once, though the history and the day's data both read it
+        // A visitor's record (frmViewHistory) lists each session once, though the history and the day's data both read it
         [Fact]
         public void History_RecordListsEachSessionOnce()
         {
@@ -84,7 +84,7 @@ namespace WCClient.Tests
             finally { Config.Permission = permission; }
         }
 
-        // 11. operator state records: the total for paging counts only the records of the asked range
+        // Operator state records: the total for paging counts only the records of the asked range
         [Fact]
         public void OperatorStates_RecordCountCoversOnlyTheRange()
         {
@@ -103,7 +103,7 @@ namespace WCClient.Tests
             Assert.Equal(2, count);
         }
 
-        // 12. a session's evaluation that cannot be written is reported as not saved
+        // A session's evaluation that cannot be written is reported as not saved
         [Fact]
         public void History_UpdateOfAnUnknownColumnIsReportedAsFailed()
         {

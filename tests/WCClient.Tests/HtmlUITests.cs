@@ -5,7 +5,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>Job 7 (guide): the guide window's page turns the guide off and closes it.</summary>
+    /// <summary>The guide: the guide window's page turns the guide off and closes it.</summary>
     public class HtmlUITests
     {
         [Fact]

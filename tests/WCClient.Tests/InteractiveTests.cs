@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Interactive centre (job 16): frmInteractive's red-packet module ("XRSMode") registers JsInterRedObject as
+    // Interactive centre: frmInteractive's red-packet module ("XRSMode") registers JsInterRedObject as
     // "JsInterHome"; the page's calls are driven through the page stand-in on the real window.
     [Collection("Config")]
     public class InteractiveTests
@@ -28,7 +28,7 @@ namespace WCClient.Tests
             return sw.ToString();
         }
 
-        // 16. The window opens with its Load (the system-menu entry); the home page loads the red-packet module,
+        // The window opens with its Load (the system-menu entry); the home page loads the red-packet module,
         // which opens its single form, members form and statistics with the campaign it posts, and gets the
         // operator's settings
         [Fact]

@@ -12,8 +12,8 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>Job 18 (channels: the WeChat address book and the SMS object of the settings window) and job 19 (contacts
-    /// and news windows), against the server stand-in.</summary>
+    /// <summary>Channels (the WeChat address book and the SMS object of the settings window) and the contacts
+    /// and news windows, against the server stand-in.</summary>
     [Collection("Config")]
     public class JsChan2Tests
     {
@@ -95,7 +95,7 @@ namespace WCClient.Tests
             Assert.Contains("GetSMSListCB({\"code\":0,\"success\":true,\"count\":1,\"data\":[{\"phone\":\"13900000000\",\"content\":\"meeting at 9\"", output);
         }
 
-        // Job 19: the top bar's contacts and news (frmMain.ShowContacts / ShowNews open them with FormHelper.OpenForm)
+        // The top bar's contacts and news (frmMain.ShowContacts / ShowNews open them with FormHelper.OpenForm)
         // hand the signed-in operator to their pages once loaded.
         [Fact]
         public void ContactsAndNews_OpenAndHandThePageTheOperator()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>Job 18 (channels): the SMS message object of the settings window (frmSetting module
+    /// <summary>Channels: the SMS message object of the settings window (frmSetting module
     /// "messagesetting", page object WCMessageSettingObject = JsWeChatMessageObject), against the server stand-in.</summary>
     [Collection("Config")]
     public class JsChannelsTests

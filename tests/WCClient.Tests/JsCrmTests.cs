@@ -9,12 +9,12 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>Settings-centre modules (job 9) as frmSetting.LoadModule registers them, driven through
+    /// <summary>Settings-centre modules as frmSetting.LoadModule registers them, driven through
     /// the stand-in's page part as the settings page would.</summary>
     [Collection("Config")]
     public class JsCrmTests
     {
-        // 9. Settings: the keyword module's rule list, when no Weibo token can be had, ends in the page's error call
+        // Settings: the keyword module's rule list, when no Weibo token can be had, ends in the page's error call
         [Fact]
         public void Setting_KeywordModule_NoToken_ReportsError()
         {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // History (job 11) as frmHistory registers JsHistoryObject, driven through the page stand-in.
+    // History as frmHistory registers JsHistoryObject, driven through the page stand-in.
     // The page's function names come from the hidden string table, so they are the placeholders ("#117802").
     [Collection("Config")]
     public class JsHistoryTests

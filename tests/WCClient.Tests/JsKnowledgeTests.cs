@@ -10,7 +10,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>Job 9 (settings centre): the settings page asks the window for a module through the
+    /// <summary>Settings centre: the settings page asks the window for a module through the
     /// LoadModule function the window registers on the page; the knowledge module (JsKnowledgeObject, registered
     /// under the hidden name "#39666") opens the question editor frmQuestion.</summary>
     [Collection("Config")]
@@ -18,7 +18,7 @@ namespace WCClient.Tests
     {
         static readonly string ServerUrl = TestServer.Url + "/";
 
-        // 9. The page's LoadModule call registers the module's object in the JsSetting frame and loads its script;
+        // The page's LoadModule call registers the module's object in the JsSetting frame and loads its script;
         //    the next module replaces it.
         [Fact]
         public void Setting_PageLoadsModule_ThenAnotherReplacesIt()
@@ -77,7 +77,7 @@ namespace WCClient.Tests
             return sw.ToString();
         }
 
-        // 9. The knowledge page's function opens the question editor; the saved question is kept by the server and handed
+        // The knowledge page's function opens the question editor; the saved question is kept by the server and handed
         //    to the page's list, whose summary counts it
         [Fact]
         public void Knowledge_EditorSavesAQuestion_TheServerKeepsIt_ThePageListsIt()

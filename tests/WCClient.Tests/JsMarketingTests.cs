@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Job 16 (marketing): the marketing window and the JsMarketingObject it registers, driven through the page stand-in.
+    // Marketing: the marketing window and the JsMarketingObject it registers, driven through the page stand-in.
     // The object's function names come from the hidden string table, so the page reaches them by their placeholders.
     [Collection("Config")]
     public class JsMarketingTests
@@ -32,7 +32,7 @@ namespace WCClient.Tests
             }
         }
 
-        // Job 10 (personal settings): proxy, screenshot hotkey and a batch of options saved by the page read back on the next open.
+        // Personal settings: proxy, screenshot hotkey and a batch of options saved by the page read back on the next open.
         [Fact]
         public void PersonalSetting_ProxyHotkeyAndBatchOptions_ReadBackOnNextOpen()
         {
@@ -53,7 +53,7 @@ namespace WCClient.Tests
             Assert.Equal(1, new WCClient.Code.Data.SettingData().GetSettingItem().AutoLogin);  // kept in the account database
         }
 
-        // Job 20 (picture viewer): a cached picture opened, zoomed with the wheel and rotated from its menu; frmViewer shows viewer data.
+        // Picture viewer: a cached picture opened, zoomed with the wheel and rotated from its menu; frmViewer shows viewer data.
         [Fact]
         public void PictureViewer_ZoomsWithTheWheelAndRotatesFromTheMenu()
         {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>Jobs 17 and 18: a material picker, and the mini-program object of the settings window's WeChat module
+    /// <summary>A material picker, and the mini-program object of the settings window's WeChat module
     /// (frmSetting module "#38284", page object "#38378" = JsWeChatProgramObject), against the server stand-in.</summary>
     [Collection("Config")]
     public class JsMediaTests
@@ -62,7 +62,7 @@ namespace WCClient.Tests
             Assert.Single(Regex.Matches(log, @"POST /wxbb/xcx\?").Cast<Match>());   // only the statistics call
         }
 
-        // Job 17: the mini-program material picker hands the chosen material (path, title, type) back with OK.
+        // The mini-program material picker hands the chosen material (path, title, type) back with OK.
         [Fact]
         public void WeAppMaterialPicker_HandsTheChosenMaterialBack()
         {

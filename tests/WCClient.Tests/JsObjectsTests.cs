@@ -11,7 +11,7 @@ namespace WCClient.Tests
         [Fact]
         public void PosterPickerHandsThePosterBackToItsCaller()
         {
-            // Job 16: the poster page hands the chosen poster back and closes.
+            // The poster page hands the chosen poster back and closes.
             using (var frm = new frmMPPoster())
             {
                 PagePart.Call(frm, "frmMPPoster JsWeChatPosterObject.GetWXPosterData [{\"content\":\"<p>poster</p>\"}]");

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Reports (job 12) as frmReport registers JsReportObject, driven through the page stand-in.
+    // Reports as frmReport registers JsReportObject, driven through the page stand-in.
     // The page's function names come from the hidden string table, so they are the placeholders ("#172078").
     [Collection("Config")]
     public class JsReportTests

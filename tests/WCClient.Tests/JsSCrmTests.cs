@@ -14,7 +14,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>CRM (job 13): frmCRM with JsCrmObject (its page names are the hidden-string placeholders, "#117776"),
+    /// <summary>CRM: frmCRM with JsCrmObject (its page names are the hidden-string placeholders, "#117776"),
     /// and frmSCRM with JsSCrmObject, driven through the page stand-in as their pages would.</summary>
     [Collection("Config")]
     public class JsSCrmTests
@@ -42,7 +42,7 @@ namespace WCClient.Tests
             return sw.ToString();
         }
 
-        // 13. Search: dictionary and customers are downloaded into SQLite; the page gets the group counts from there
+        // Search: dictionary and customers are downloaded into SQLite; the page gets the group counts from there
         [Fact]
         public void Crm_Search_DownloadsIntoSqlite_AndCountsTheGroup()
         {
@@ -68,7 +68,7 @@ namespace WCClient.Tests
             Assert.Equal(2, (int)vip["num"]);
         }
 
-        // 13. Export: an operator without the export permission gets the refusal on the page and no file dialog
+        // Export: an operator without the export permission gets the refusal on the page and no file dialog
         [Fact]
         public void Crm_Export_WithoutPermission_IsRefused()
         {
@@ -85,7 +85,7 @@ namespace WCClient.Tests
             Assert.DoesNotContain(Application.OpenForms.OfType<Form>(), f => f.Modal);
         }
 
-        // 13. SCRM window (top bar's showCRM opens it): frmSCRM registers JsSCrmObject; filters and chat view go to its page
+        // SCRM window (top bar's showCRM opens it): frmSCRM registers JsSCrmObject; filters and chat view go to its page
         [Fact]
         public void Scrm_Filters_AndChatView_ReachTheWindowPage()
         {

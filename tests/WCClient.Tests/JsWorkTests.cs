@@ -13,7 +13,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Work orders (job 14) as frmWorkOrder registers JsWorkOrderDialogueObject, leave messages (job 15) as frmLeaveMessage
+    // Work orders as frmWorkOrder registers JsWorkOrderDialogueObject, leave messages as frmLeaveMessage
     // registers JsLeaveMessageObject, driven through the page stand-in against the server stand-in.
     // Leave-message function names come from the hidden string table, so they are the placeholders ("#125076").
     [Collection("Config")]
@@ -51,7 +51,7 @@ namespace WCClient.Tests
             return item;
         }
 
-        // 14. An order listed in the window opens in its dialogue: the detail comes from the server, the page gets it
+        // An order listed in the window opens in its dialogue: the detail comes from the server, the page gets it
         [Fact]
         public void WorkOrder_OpenedInTheDialogue_GetsItsDetailFromTheServer()
         {
@@ -85,7 +85,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 15. A message a visitor left is listed for the days searched
+        // A message a visitor left is listed for the days searched
         [Fact]
         public void LeaveMessage_LeftByAVisitor_IsListed()
         {

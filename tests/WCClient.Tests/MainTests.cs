@@ -14,7 +14,7 @@ using Xunit;
 namespace WCClient.Tests
 {
     /// <summary>
-    /// Jobs 1-8 from the start: the login dialog, then the main window with the server stand-in (started here on its
+    /// The program from its start: the login dialog, then the main window with the server stand-in (started here on its
     /// own port and data folder), driven through its tray items, its methods and the objects it registers for the page.
     /// </summary>
     [Collection("Config")]
@@ -76,7 +76,7 @@ namespace WCClient.Tests
             for (var end = DateTime.Now.AddMilliseconds(ms); !until() && DateTime.Now < end;) { Application.DoEvents(); Thread.Sleep(20); }
         }
 
-        // 1. Start: the login dialog signs in through the server and keeps the account in Config.
+        // Start: the login dialog signs in through the server and keeps the account in Config.
         [Fact]
         public void Start_LoginDialogSignsIn()
         {
@@ -124,7 +124,7 @@ namespace WCClient.Tests
             Assert.Equal(10001, Config.AccountID);
         }
 
-        // 1. The main window comes up after sign-in; a cancelled sign-in leaves it marked for shutdown.
+        // The main window comes up after sign-in; a cancelled sign-in leaves it marked for shutdown.
         [Fact]
         public void Start_MainWindowOpensOnlyAfterSignIn()
         {
@@ -139,7 +139,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 2. Tray: the window shows the status icon once it loads; a status item changes the operator's status, the
+        // Tray: the window shows the status icon once it loads; a status item changes the operator's status, the
         // tray icon (to that item's colour) and tells the page.
         [Fact]
         public void Tray_StatusItemsChangeTheOperatorStatus()
@@ -162,7 +162,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 3. Receiving: a visitor's message already on the server comes into the session cache when the window starts.
+        // Receiving: a visitor's message already on the server comes into the session cache when the window starts.
         [Fact]
         public void Receiving_VisitorMessageReachesTheSessionCache()
         {
@@ -176,7 +176,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 1. A long operator name: the tray text keeps to the 63 characters a tray icon takes, and the window starts.
+        // A long operator name: the tray text keeps to the 63 characters a tray icon takes, and the window starts.
         [Fact]
         public void Start_LongOperatorNameStillStartsTheWindow()
         {
@@ -195,7 +195,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 3. Receiving: a visitor writes in while the window runs; SynchData's poll brings the message and its session
+        // Receiving: a visitor writes in while the window runs; SynchData's poll brings the message and its session
         // into the caches and the window pushes the session list to the page again.
         [Fact]
         public void Receiving_LiveVisitorMessageIsPolledIntoTheCachesAndPushed()
@@ -237,7 +237,7 @@ namespace WCClient.Tests
             Assert.Contains(SessionCacheManager.GetCacheList<Code.Models.SessionItem>("sessionid = 987101", ""), s => s.visitorid == "mt1");
         }
 
-        // 4. Sessions from the page (backObj): a direct chat hands the visitor to this operator and brings the window
+        // Sessions from the page (backObj): a direct chat hands the visitor to this operator and brings the window
         // forward; messages keep coming in afterwards.
         [Fact]
         public void Sessions_DirectChatFromThePageGoesToThisOperatorAndTheWindowKeepsPolling()
@@ -259,7 +259,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 4. Sessions: accepting a transfer in the transfer alert hands the session to this operator on the server.
+        // Sessions: accepting a transfer in the transfer alert hands the session to this operator on the server.
         [Fact]
         public void Sessions_AcceptedTransferGoesToThisOperator()
         {
@@ -314,7 +314,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 5. Messages: undo marks the visitor's message undone on the server.
+        // Messages: undo marks the visitor's message undone on the server.
         [Fact]
         public void Messages_UndoMarksTheMessageOnTheServer()
         {
@@ -329,7 +329,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 6. Visitor panel: the page's rating goes to the server with the session.
+        // Visitor panel: the page's rating goes to the server with the session.
         [Fact]
         public void VisitorPanel_EvaluationIsSavedOnTheServer()
         {
@@ -345,7 +345,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 7. Top bar: each opener opens its window once.
+        // Top bar: each opener opens its window once.
         [Fact]
         public void TopBar_OpensItsWindows()
         {
@@ -359,7 +359,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 7. The page's window openers on backObj: personal settings, recent chats, marketing tasks.
+        // The page's window openers on backObj: personal settings, recent chats, marketing tasks.
         [Fact]
         public void PageObject_OpensPersonalSettingsRecentChatsAndMarketing()
         {
@@ -373,7 +373,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 8. Shell: the rules the pseudo-URL and popup handlers rest on.
+        // Shell: the rules the pseudo-URL and popup handlers rest on.
         static object Call(string name, params object[] args)
         {
             return typeof(frmMain).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
@@ -401,7 +401,7 @@ namespace WCClient.Tests
             Assert.Equal(external, (bool)Call("IsExternalLink", url));
         }
 
-        // 8. Shell, raised by the page: a popup is cancelled in the browser; a local-file request ("#18568" is the hidden
+        // Shell, raised by the page: a popup is cancelled in the browser; a local-file request ("#18568" is the hidden
         // prefix) is answered from the file folder, one that leaves the folder or is missing with the default file; a
         // missing media file ("#18658" uin/msgid/extension) gets the default image while the server's copy downloads.
         [Fact]
@@ -428,7 +428,7 @@ namespace WCClient.Tests
             }
         }
 
-        // 8. A media file fetched again (part or all of it already on disk) from a server that sends the whole file
+        // A media file fetched again (part or all of it already on disk) from a server that sends the whole file
         [Fact]
         public void Shell_MediaFetchedAgain_HoldsTheServersCopyOnce()
         {

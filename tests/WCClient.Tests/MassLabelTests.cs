@@ -5,7 +5,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // Job 16, mass send by labels: frmMassLabel as its constructor registers MassLabelJsBridge, driven through the page stand-in.
+    // Mass send by labels: frmMassLabel as its constructor registers MassLabelJsBridge, driven through the page stand-in.
     // The bridge's function and key names come from the hidden string table, so they are the placeholders ("#124802").
     public class MassLabelTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    /// <summary>Job 22: the screenshot tool's region selection and capture, driven through its own mouse handlers (needs a display: Xvfb).</summary>
+    /// <summary>The screenshot tool's region selection and capture, driven through its own mouse handlers (needs a display: Xvfb).</summary>
     public class ScreenShotTests
     {
         private static void Mouse(CaptureImageTool tool, string handler, MouseButtons button, int clicks, int x, int y)

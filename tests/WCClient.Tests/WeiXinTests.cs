@@ -8,7 +8,7 @@ using Xunit;
 
 namespace WCClient.Tests
 {
-    // The WeChat layer's message cache (job 21): CacheMsgManage over a real SQLite file made from Config/MsgCacheList.db.
+    // The WeChat layer's message cache: CacheMsgManage over a real SQLite file made from Config/MsgCacheList.db.
     [Collection("Config")]
     public class WeiXinTests : IDisposable
     {
