@@ -151,7 +151,7 @@ namespace WCClient.Code
                         row = _dsCache.ChatMessage.FindBymsgid(_temp.msgid);
                         if (row != null)
                         {
-                            CheckData.ModifyModel(row, (T)item);
+                            CheckData.ModifyModel(row, item);
                         }
                         else
                         {

@@ -239,7 +239,7 @@ namespace WCClient.Code
                 // Single quotes are doubled so the visitor id stays inside the quoted literal of
                 // the filter. A null id becomes an empty string. The method returns true even when
                 // no rows match.
-                var trackRows = (DataRow[])_TrackCacheDS.ChatTrack.Select("ConnectID=" + sessionid + " And VisitorID='" + (visitorid ?? string.Empty).Replace("'", "''") + "'");
+                var trackRows = _TrackCacheDS.ChatTrack.Select("ConnectID=" + sessionid + " And VisitorID='" + (visitorid ?? string.Empty).Replace("'", "''") + "'");
                 for (int i = 0; i < trackRows.Length; i++)
                 {
                     trackRows[i].Delete();

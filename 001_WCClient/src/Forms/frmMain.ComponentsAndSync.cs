@@ -176,7 +176,7 @@ namespace WCClient.Forms
                         // On a failed sync the activity list comes from the local cache written by
                         // a previous successful sync. The cast assumes GetCacheList returns a
                         // List<ActivityItem>.
-                        this.Data.Add("activities", JArray.FromObject((List<ActivityItem>)SettingCacheManager.GetCacheList<ActivityItem>(Code.Common.EntityType.Activity.ToString(), "")));
+                        this.Data.Add("activities", JArray.FromObject(SettingCacheManager.GetCacheList<ActivityItem>(Code.Common.EntityType.Activity.ToString(), "")));
                         Info("提示 - 示例智能管家", "同步数据失败，请重试。");
                     }
                 };

@@ -134,7 +134,7 @@ namespace WCClient.Code.Common
         {
             try
             {
-                var fileReq = (HttpWebRequest)(HttpWebRequest)WebRequest.Create(url);
+                var fileReq = (HttpWebRequest)WebRequest.Create(url);
                 fileReq.UserAgent = _UserAgent;
                 fileReq.Accept = "image/gif, image/x-xbitmap, image/jpeg, image/pjpeg, application/x-shockwave-flash, application/x-silverlight, application/x-shockwave-flash, application/vnd.ms-excel, application/vnd.ms-powerpoint, application/msword, application/x-silverlight-2-b2, application/x-silverlight-2, */*";
                 // This setting lives on the ServicePoint shared by all requests to the host, so it

@@ -131,7 +131,7 @@ namespace WCClient.Code.Common {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return (double) this._brightness;
+                return this._brightness;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -158,7 +158,7 @@ namespace WCClient.Code.Common {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return (double) this._contrast;
+                return this._contrast;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -185,7 +185,7 @@ namespace WCClient.Code.Common {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return (double) this._gamma;
+                return this._gamma;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set

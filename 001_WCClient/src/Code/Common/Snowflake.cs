@@ -210,7 +210,7 @@ namespace WCClient.Code.Common
             // result prints as 16 hex digits.
             long i = 1;
             foreach (byte b in Guid.NewGuid().ToByteArray())
-                i *= ((int)b + 1);
+                i *= (b + 1);
             return string.Format("{0:x}", i - DateTime.Now.Ticks);
         }
 

@@ -908,7 +908,7 @@ namespace WCClient.Code.Common
                     // The parts map to hours, minutes, seconds and a fraction that is passed as
                     // milliseconds as written, so "01:02:03.45" gives 1 h 2 min 3 s 45 ms. Any
                     // split other than four parts leaves a zero duration.
-                    timeSpan = new TimeSpan(0, (int)Convert.ToInt16(array[0]), (int)Convert.ToInt16(array[1]), (int)Convert.ToInt16(array[2]), (int)Convert.ToInt16(array[3]));
+                    timeSpan = new TimeSpan(0, Convert.ToInt16(array[0]), Convert.ToInt16(array[1]), Convert.ToInt16(array[2]), Convert.ToInt16(array[3]));
                 }
             }
 

@@ -778,7 +778,7 @@ namespace WCClient.Code.Common
             {
                 // FileMode.Create truncates an existing file at outFile.
                 outStream = new FileStream(outFile, FileMode.Create, FileAccess.Write);
-                using (ICSharpCode.SharpZipLib.BZip2.BZip2OutputStream zipStream = new ICSharpCode.SharpZipLib.BZip2.BZip2OutputStream((Stream)outStream, level))
+                using (ICSharpCode.SharpZipLib.BZip2.BZip2OutputStream zipStream = new ICSharpCode.SharpZipLib.BZip2.BZip2OutputStream(outStream, level))
                 {
                     zipStream.IsStreamOwner = false;
                     Copy(inStream, zipStream, true);//写文件

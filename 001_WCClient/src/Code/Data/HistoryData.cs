@@ -120,7 +120,7 @@ namespace WCClient.Code.Data
                 {
                     connection.Open();
                     // One transaction covers both the update and any insert.
-                    using (SQLiteTransaction tran = (SQLiteTransaction)connection.BeginTransaction())
+                    using (SQLiteTransaction tran = connection.BeginTransaction())
                     {
                         using (SQLiteCommand command = new SQLiteCommand(connection))
                         {

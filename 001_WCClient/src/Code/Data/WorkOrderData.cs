@@ -432,7 +432,7 @@ int[] value=null;
 
                             string strSQLLimit = strSQL + " limit " + pageSize + " offset " + (CheckData.Check_Int(currPage) - 1) * CheckData.Check_Int(pageSize);
                             DataTable dt = sh.Select(strSQLLimit);
-                            list = (List<WorkOrderItem>)ConvertHelper<WorkOrderItem>.DataTableToList(dt);
+                            list = ConvertHelper<WorkOrderItem>.DataTableToList(dt);
                             command.Parameters.Clear();
                             strSQLLimit = strSQLCount;
                             recordCount = CheckData.Check_Int(sh.ExecuteScalar(strSQLLimit));
@@ -544,7 +544,7 @@ int[] value=null;
                                 strSQL = strSQL + order;
                             }
                             DataTable dt = sh.Select(strSQL);
-                            list = (List<WorkOrderItem>)ConvertHelper<WorkOrderItem>.DataTableToList(dt);
+                            list = ConvertHelper<WorkOrderItem>.DataTableToList(dt);
 
 							command.Parameters.Clear();
                         }
@@ -593,7 +593,7 @@ int[] value=null;
                             sql = sql + " limit " + max;
 
                             DataTable dt = sh.Select(sql, dicParamters);
-                            list = (List<WorkOrderItem>)ConvertHelper<WorkOrderItem>.DataTableToList(dt);
+                            list = ConvertHelper<WorkOrderItem>.DataTableToList(dt);
 
                         }
                         catch (Exception ex)

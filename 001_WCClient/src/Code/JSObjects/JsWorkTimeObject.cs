@@ -64,7 +64,7 @@ namespace WCClient.Code.JSObjects
                             }
                             else
                             {
-                                error = CheckData.Check_String(obj[Language.Get(25832)]) as string;
+                                error = CheckData.Check_String(obj[Language.Get(25832)]);
                             }
                         }
                         // BeginInvoke needs a live window handle; after the form closes, the
@@ -171,7 +171,7 @@ namespace WCClient.Code.JSObjects
                             }
                             else
                             {
-                                error = CheckData.Check_String(obj[Language.Get(25832)]) as string;
+                                error = CheckData.Check_String(obj[Language.Get(25832)]);
                             }
                         }
                         if (!SettingForm.IsHandleCreated || SettingForm.IsDisposed) { return; }
