@@ -111,7 +111,7 @@ namespace BrowserBridge {
             }
 
             private static string LookupText(int id) {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -155,7 +155,7 @@ namespace BrowserBridge {
             }
 
             private static string LookupKey(int id) {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -233,7 +233,7 @@ namespace BrowserBridge {
             }
 
             private static string ResolveText(int id) {
-                return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 

@@ -68,7 +68,7 @@ namespace WCClient.Forms
 
         private static string LookupStringById(int id)
         {
-            return (string)StringTable.ResourceLookup.GetString(id);
+            return StringTable.ResourceLookup.GetString(id);
         }
 
         private static object GetChromiumBrowser(object a)

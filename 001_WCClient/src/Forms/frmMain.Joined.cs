@@ -46,7 +46,7 @@ return ((Chromium.WebBrowser.BrowserCore)a).Browser;
 [MethodImpl(MethodImplOptions.NoInlining)]
 internal static object GetString(int a)
 {
-return (string)StringTable.ResourceLookup.GDW0hjWIw4Y(a);
+return StringTable.ResourceLookup.GDW0hjWIw4Y(a);
 }
 
 [MethodImpl(MethodImplOptions.NoInlining)]

@@ -78,7 +78,7 @@ namespace WCClient.Code.JSObjects
 
             private static string LookupString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -108,7 +108,7 @@ namespace WCClient.Code.JSObjects
 
             private static string LookupString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -171,7 +171,7 @@ namespace WCClient.Code.JSObjects
 
             private static string LookupString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 

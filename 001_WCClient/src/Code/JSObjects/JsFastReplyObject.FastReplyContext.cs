@@ -44,17 +44,17 @@ namespace WCClient.Code.JSObjects
 
             internal static string GetLiteralText(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
 
             internal static string GetClientInfo()
             {
-                return (string)global::AppContextProvider.RuntimeHelper.WlCGU88Lgn();
+                return global::AppContextProvider.RuntimeHelper.WlCGU88Lgn();
             }
 
             internal static string GetServiceValue()
             {
-                return (string)global::AppContextProvider.RuntimeHelper.Ur7GXqiOax();
+                return global::AppContextProvider.RuntimeHelper.Ur7GXqiOax();
             }
         }
 
@@ -120,7 +120,7 @@ namespace WCClient.Code.JSObjects
 
             internal static string GetLiteralText(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
     }

@@ -182,7 +182,7 @@ namespace WCClient.Code.JSObjects
         // AckCallbackState's helpers (.DataAndArrayContexts), as the sibling states of .ReplyIdContext/.DataAndArrayContexts do the same steps.
         private sealed partial class AckCallbackState
         {
-            private static string GetResourceText(int id) { return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id); }
+            private static string GetResourceText(int id) { return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id); }
             private static ChromiumWebBrowser GetBrowser(object chromium) { return (ChromiumWebBrowser)chromium; }
             private static CfxFrame GetFrame(ChromiumWebBrowser browser, string name) { return browser.Browser.GetFrame(name); }
             private static void ExecuteFrameScript(CfxFrame frame, string script) { frame.ExecuteJavaScript(script); }

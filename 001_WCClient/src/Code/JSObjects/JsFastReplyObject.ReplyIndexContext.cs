@@ -23,18 +23,18 @@ namespace WCClient.Code.JSObjects
 				if (this.success)
 				{
 					owner.settingForm.Chromium.Browser.GetFrame("fastReplyPanel").ExecuteJavaScript(string.Concat(new object[] { GetResourceText(433810), JsonConvert.SerializeObject(this.jData[GetResourceText(25868)], Formatting.None), ");" }));
-					owner.settingForm.Chromium.ExecuteJavascript(string.Concat(GetResourceText(135962), (string)global::AppContextProvider.RuntimeHelper.OEbGBLQAyb(), GetResourceText(7358)));
+					owner.settingForm.Chromium.ExecuteJavascript(string.Concat(GetResourceText(135962), global::AppContextProvider.RuntimeHelper.OEbGBLQAyb(), GetResourceText(7358)));
 				}
 				else
 				{
-					string config = (string)global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
+					string config = global::AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
 					owner.settingForm.Chromium.ExecuteJavascript(string.Concat(GetResourceText(40680), config, GetResourceText(7358)));
 				}
 			}
 
 			private static string GetResourceText(int id)
 			{
-				return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+				return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
 			}
 		}
 
@@ -94,7 +94,7 @@ namespace WCClient.Code.JSObjects
 
 			private static string GetResourceText(int id)
 			{
-				return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+				return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
 			}
 		}
 
@@ -115,13 +115,13 @@ namespace WCClient.Code.JSObjects
 				}
 				else
 				{
-					owner.settingForm.Chromium.ExecuteJavascript(string.Concat(GetResourceText(40680), (string)global::AppContextProvider.RuntimeHelper.Ur7GXqiOax(), GetResourceText(7358)));
+					owner.settingForm.Chromium.ExecuteJavascript(string.Concat(GetResourceText(40680), global::AppContextProvider.RuntimeHelper.Ur7GXqiOax(), GetResourceText(7358)));
 				}
 			}
 
 			private static string GetResourceText(int id)
 			{
-				return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+				return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
 			}
 		}
 	}

@@ -97,12 +97,12 @@ namespace WCClient.Code.JSObjects
                     if (success)
                     {
                         settingForm.Chromium.Browser.GetFrame("fast_reply_body").ExecuteJavaScript("dxSynchData(" + JsonConvert.SerializeObject(jData[ResourceLookup.GetString(25868)], Formatting.None) + ",false)");
-                        settingForm.Chromium.ExecuteJavascript(ResourceLookup.GetString(135962) + (string)AppContextProvider.RuntimeHelper.GetSessionData() + ResourceLookup.GetString(7358));
+                        settingForm.Chromium.ExecuteJavascript(ResourceLookup.GetString(135962) + AppContextProvider.RuntimeHelper.GetSessionData() + ResourceLookup.GetString(7358));
                         SynchCommonData.SynchReply();
                     }
                     else
                     {
-                        string message = (string)AppContextProvider.RuntimeHelper.GetCommonDataRecord();
+                        string message = AppContextProvider.RuntimeHelper.GetCommonDataRecord();
                         settingForm.Chromium.ExecuteJavascript(ResourceLookup.GetString(40680) + message + ResourceLookup.GetString(7358));
                     }
                 }));

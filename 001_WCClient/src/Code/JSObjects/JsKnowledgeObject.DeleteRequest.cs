@@ -21,7 +21,7 @@ namespace WCClient.Code.JSObjects
                 var chromium = this.Data.Owner.settingsForm.Chromium;
                 if (success)
                 {
-                    chromium.Browser.GetFrame((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(18260)).ExecuteJavaScript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(435716) + HttpUtility.JavaScriptStringEncode(this.Data.KnowledgeIds) + "')");
+                    chromium.Browser.GetFrame(global::StringTable.ResourceLookup.GDW0hjWIw4Y(18260)).ExecuteJavaScript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(435716) + HttpUtility.JavaScriptStringEncode(this.Data.KnowledgeIds) + "')");
                     chromium.ExecuteJavascript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(135962) + AppContextProvider.RuntimeHelper.B5XGtfXTMQ() + "')");
                     // Shared knowledge data is refreshed only after a successful download.
                     SynchCommonData.SynchKnowledge();
@@ -118,7 +118,7 @@ namespace WCClient.Code.JSObjects
                 var chromium = this.Owner.Owner.settingsForm.Chromium;
                 if (success)
                 {
-                    chromium.Browser.GetFrame((string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(18260)).ExecuteJavaScript("downloadEnd('OK','" + HttpUtility.JavaScriptStringEncode(this.Owner.ids) + "')");
+                    chromium.Browser.GetFrame(global::StringTable.ResourceLookup.GDW0hjWIw4Y(18260)).ExecuteJavaScript("downloadEnd('OK','" + HttpUtility.JavaScriptStringEncode(this.Owner.ids) + "')");
                     chromium.ExecuteJavascript(global::StringTable.ResourceLookup.GDW0hjWIw4Y(135962) + AppContextProvider.RuntimeHelper.DfeJKmVs6p() + "')");
                 }
                 else
@@ -126,7 +126,7 @@ namespace WCClient.Code.JSObjects
                     string message = AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
                     // One specific server error code gets its own message instead of the general
                     // one.
-                    if (string.Compare(error, (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(432332)) == 0)
+                    if (string.Compare(error, global::StringTable.ResourceLookup.GDW0hjWIw4Y(432332)) == 0)
                     {
                         message = AppContextProvider.RuntimeHelper.eKwJ63YWXG();
                     }

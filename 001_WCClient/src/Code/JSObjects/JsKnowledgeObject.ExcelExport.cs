@@ -175,12 +175,12 @@ namespace WCClient.Code.JSObjects
 
         private static string LookupString(int id)
         {
-            return (string)global::StringTable.ResourceLookup.GetString(id);
+            return global::StringTable.ResourceLookup.GetString(id);
         }
 
         private static string GetSessionTag()
         {
-            return (string)AppContextProvider.RuntimeHelper.GetSessionTag();
+            return AppContextProvider.RuntimeHelper.GetSessionTag();
         }
     }
 }

@@ -161,7 +161,7 @@ namespace WCClient.Code.JSObjects
 
             private static string GetResourceString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 

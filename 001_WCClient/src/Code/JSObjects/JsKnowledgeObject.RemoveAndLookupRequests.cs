@@ -19,18 +19,18 @@ namespace WCClient.Code.JSObjects
                 if (this.success)
                 {
                     this.State.Owner.settingsForm.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(436054));
-                    this.State.Owner.settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + (string)AppContextProvider.RuntimeHelper.WlCGU88Lgn() + LookupString(7358));
+                    this.State.Owner.settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + AppContextProvider.RuntimeHelper.WlCGU88Lgn() + LookupString(7358));
                     SynchCommonData.SynchKnowledge();
                 }
                 else
                 {
-                    this.State.Owner.settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + (string)AppContextProvider.RuntimeHelper.Ur7GXqiOax() + LookupString(7358));
+                    this.State.Owner.settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + AppContextProvider.RuntimeHelper.Ur7GXqiOax() + LookupString(7358));
                 }
             }
 
             private static string LookupString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -110,7 +110,7 @@ namespace WCClient.Code.JSObjects
 
             private static string LookupString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -125,18 +125,18 @@ namespace WCClient.Code.JSObjects
                 if (this.success)
                 {
                     this.Parent.Owner.settingsForm.Chromium.Browser.GetFrame(LookupString(18260)).ExecuteJavaScript(LookupString(436166) + this.Parent.ids + LookupString(7358));
-                    this.Parent.Owner.settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + (string)AppContextProvider.RuntimeHelper.DfeJKmVs6p() + LookupString(7358));
+                    this.Parent.Owner.settingsForm.Chromium.ExecuteJavascript(LookupString(135962) + AppContextProvider.RuntimeHelper.DfeJKmVs6p() + LookupString(7358));
                     // The local knowledge data is resynced only after a successful removal.
                     SynchCommonData.SynchKnowledge();
                 }
                 else
                 {
-                    string message = (string)AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
+                    string message = AppContextProvider.RuntimeHelper.vXSGGJoHLZ();
                     // One specific server error gets its own message. Any other error, including
                     // an empty one, uses the default.
                     if (string.Compare(this.error, LookupString(432332)) == 0)
                     {
-                        message = (string)AppContextProvider.RuntimeHelper.eKwJ63YWXG();
+                        message = AppContextProvider.RuntimeHelper.eKwJ63YWXG();
                     }
                     this.Parent.Owner.settingsForm.Chromium.ExecuteJavascript(LookupString(40680) + message + LookupString(7358));
                 }
@@ -144,7 +144,7 @@ namespace WCClient.Code.JSObjects
 
             private static string LookupString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
 
@@ -194,7 +194,7 @@ namespace WCClient.Code.JSObjects
 
             private static string LookupString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
+                return global::StringTable.ResourceLookup.GDW0hjWIw4Y(id);
             }
         }
     }

@@ -166,7 +166,7 @@ namespace WCClient.Code.JSObjects
 
             private static string LookupString(int id)
             {
-                return (string)global::StringTable.ResourceLookup.GetString(id);
+                return global::StringTable.ResourceLookup.GetString(id);
             }
         }
 

@@ -114,7 +114,7 @@ namespace WCClient.Code.WeiXin.Models
 		/// </summary>
 		private static string GetResourceText(int key)
 		{
-			return (string)global::StringTable.ResourceLookup.GDW0hjWIw4Y(key);
+			return global::StringTable.ResourceLookup.GDW0hjWIw4Y(key);
 		}
 	}
 }
