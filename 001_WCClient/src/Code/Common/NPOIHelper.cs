@@ -68,6 +68,8 @@ namespace WCClient.Code.Common
                     for (int i = 1; i <= sh.LastRowNum; i++)
                     {
                         headerrow = sh.GetRow(i);
+                        // An empty sheet row has no row object; it holds no data, so it is skipped.
+                        if (headerrow == null) continue;
                         var nr = dt.NewRow();
                         for (int j = 0; j < sheethardnames.Count; j++)
                         {
@@ -157,6 +159,7 @@ namespace WCClient.Code.Common
                     for (int i = 1; i <= sheet.LastRowNum; i++)
                     {
                         headerrow = sheet.GetRow(i);
+                        if (headerrow == null) continue;
                         var nr = dt.NewRow();
                         for (int j = 0; j < sheethardnames.Count; j++)
                         {
