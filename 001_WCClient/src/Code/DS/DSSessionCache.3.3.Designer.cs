@@ -91,12 +91,12 @@ namespace WCClient.Code.DS {
                 base.Columns.Add(this.columnChunkCount);
                 this.columnisPublishSubject = new global::System.Data.DataColumn("isPublishSubject", typeof(bool), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnisPublishSubject);
+                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
+                                this.columnTaskId}, true));
                 this.columnTaskId.AllowDBNull = false;
                 this.columnTaskId.Unique = true;
                 this.columnChunkSize.AllowDBNull = false;
                 this.columnisPublishSubject.AllowDBNull = false;
-                this.Constraints.Add(new global::System.Data.UniqueConstraint("Constraint1", new global::System.Data.DataColumn[] {
-                                this.columnTaskId}, true));
             }
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
