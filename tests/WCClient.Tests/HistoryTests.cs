@@ -84,6 +84,23 @@ namespace WCClient.Tests
             finally { Config.Permission = permission; }
         }
 
+        // A visitor's stored history (the history window's session detail) is read by the visitor id alone
+        [Fact]
+        public void History_DataOfAVisitorIsReadByItsIdAlone()
+        {
+            UseFreshAccount();
+            HistoryData history = new HistoryData();
+            using (SQLiteConnection conn = new SQLiteConnection(history._ConnectionString))
+            {
+                conn.Open();
+                new SQLiteCommand("insert into tb_history_session(sessionid,visitorid,begintime) values (31,'v31','2024-03-01 10:00:00'),(32,'other','2024-03-01 11:00:00');" +
+                    "insert into tb_history_message(msgid,sessionid,content,postdatetime) values ('m31',31,'hi','2024-03-01 10:00:01')", conn).ExecuteNonQuery();
+            }
+            List<TmpSessionData> data = history.GetHistoryData("v31");
+            Assert.Equal(new long[] { 31 }, data.Select(d => d.session.sessionid).ToArray());
+            Assert.Equal(new[] { "hi" }, data[0].msgs.Select(m => m.content).ToArray());
+        }
+
         // Operator state records: the total for paging counts only the records of the asked range
         [Fact]
         public void OperatorStates_RecordCountCoversOnlyTheRange()
