@@ -127,7 +127,7 @@ namespace WCClient.Code.JSObjects
                     // is only logged.
                     list.Add("ZSTX_ID", Sync.data["ZSTX_ID"].ToString());
 
-                    string url = Config.ServerURL + "/cfg_data/App?Action=Del&Entity=T_Knowledge&AccountID=" + Config.AccountID + "&Ticks=" + DateTime.Now.Ticks;
+                    string url = Config.ServerURL + "/cfg_data/App?Action=Edit&Entity=T_Knowledge&AccountID=" + Config.AccountID + "&Ticks=" + DateTime.Now.Ticks;
                     string dataUrl = RequestCommon.HttpGetData(url, HttpKeys.B64Values.CfgDataKey, list);
                     state.success = false;
                     if (string.Compare(JsonKeys.ResultKey, dataUrl) != 0)
