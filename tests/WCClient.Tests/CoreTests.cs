@@ -116,6 +116,21 @@ namespace WCClient.Tests
             Assert.Equal("b", back.Rows[1][0].ToString());
         }
 
+        // The knowledge import's read: an empty sheet row between two questions is skipped, and the question after it is still read
+        [Fact]
+        public void NPOIHelper_ReadSkipsAnEmptyRow()
+        {
+            string file = Path.Combine(TempDir(), "q.xls");
+            var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+            var sh = wb.CreateSheet("提问");
+            sh.CreateRow(0).CreateCell(0).SetCellValue("问题");
+            sh.CreateRow(1).CreateCell(0).SetCellValue("first");
+            sh.CreateRow(3).CreateCell(0).SetCellValue("second");
+            using (var fs = File.Create(file)) wb.Write(fs);
+            DataTable rows = NPOIHelper.ReadToDataTable(file, "提问");
+            Assert.Equal(new[] { "first", "second" }, new[] { rows.Rows[0]["问题"], rows.Rows[1]["问题"] });
+        }
+
         // Images
         [Fact]
         public void CImageLibrary_ThumbnailHasTargetSize()

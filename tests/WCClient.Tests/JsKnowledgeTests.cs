@@ -148,23 +148,6 @@ namespace WCClient.Tests
             Assert.DoesNotContain("js> #435944", js);
         }
 
-        // The import reads its questions sheet with NPOIHelper: an empty sheet row between two questions is skipped,
-        //    and the question after it is still read
-        [Fact]
-        public void Knowledge_ImportSheetWithAnEmptyRow_ReadsTheQuestionsOnBothSides()
-        {
-            string file = Path.GetTempFileName() + ".xls";
-            var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
-            var sh = wb.CreateSheet("提问");
-            sh.CreateRow(0).CreateCell(0).SetCellValue("问题");
-            sh.CreateRow(1).CreateCell(0).SetCellValue("first");
-            sh.CreateRow(3).CreateCell(0).SetCellValue("second");
-            using (var fs = File.Create(file)) wb.Write(fs);
-            var rows = WCClient.Code.Common.NPOIHelper.ReadToDataTable(file, "提问");
-            File.Delete(file);
-            Assert.Equal(new[] { "first", "second" }, rows.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["问题"]));
-        }
-
         // The editor closed without saving: nothing reaches the page's list
         [Fact]
         public void Knowledge_EditorClosedWithoutSaving_ListsNothing()
