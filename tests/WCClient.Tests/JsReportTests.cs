@@ -56,6 +56,28 @@ namespace WCClient.Tests
         }
 
         [Fact]
+        public void KeywordStatisticsAreHandedToThePagesCompletionCallback()
+        {
+            var old = Console.Out;
+            var sw = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(sw));
+            try
+            {
+                using (var frm = new frmReport())
+                {
+                    var h = frm.Handle;
+                    var global = frm.Chromium.GlobalObject;
+                    var report = (WCClient.Code.JSObjects.JsReportObject)global.GetType().GetMethod("Get", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(global, new object[] { "JsReportObject" });
+                    report.GetStatistics("");
+                    var end = DateTime.Now.AddSeconds(10);
+                    while (DateTime.Now < end && !sw.ToString().Contains("OnGetStatisticsComplete")) { Application.DoEvents(); Thread.Sleep(20); }
+                }
+            }
+            finally { Console.SetOut(old); }
+            Assert.Contains("if(window.OnGetStatisticsComplete){window.OnGetStatisticsComplete({\"list\":", sw.ToString());
+        }
+
+        [Fact]
         public void SourceStatisticsOfTheSeededRowsInRangeReachThePage()
         {
             Config.AccountID = 600000 + new Random().Next(99999);

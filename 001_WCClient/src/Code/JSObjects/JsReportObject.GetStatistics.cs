@@ -50,7 +50,7 @@ namespace WCClient.Code.JSObjects
                 if (this.reportForm.IsHandleCreated && !this.reportForm.IsDisposed)
                 {
                     this.reportForm.BeginInvoke(new Action(()=>{
-                        this.reportForm.Chromium.Browser.GetFrame("tool").ExecuteJavaScript("if(window.OnGetStatisticsComplete){" + JsonConvert.SerializeObject(report, Formatting.None) + "}");
+                        this.reportForm.Chromium.Browser.GetFrame("tool").ExecuteJavaScript("if(window.OnGetStatisticsComplete){window.OnGetStatisticsComplete(" + JsonConvert.SerializeObject(report, Formatting.None) + ");}");
                     }));
                 }
             }
