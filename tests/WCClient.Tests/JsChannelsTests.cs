@@ -44,5 +44,38 @@ namespace WCClient.Tests
             Assert.True(m.Success);
             Assert.NotNull(Server.Store.Find("tokens", "token", m.Groups[1].Value));   // a token the server handed out
         }
+
+        // After the server accepted the export (#126116, once the user chose a file in the save dialog), the rows
+        // are written to the chosen file. Here that file lies in a folder that does not exist, so the save fails:
+        // the page must not get the finishing call with the export's key (#135962 + key).
+        [Fact]
+        public void Sms_ExportThatCannotBeSaved_IsNotReportedAsFinished()
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            long perm = Config.Permission;
+            var o = Console.Out; var sw = new StringWriter(); Console.SetOut(TextWriter.Synchronized(sw));
+            try
+            {
+                Config.Permission = (long)EnumOperatorPermission.Bit38;
+                using (var setting = new frmSetting())
+                {
+                    setting.LoadModule("messagesetting");
+                    var frame = setting.Chromium.GlobalObjectForFrame("JsSetting");
+                    var owner = frame.GetType().GetMethod("Get", flags).Invoke(frame, new object[] { "WCMessageSettingObject" });
+                    var helpers = Activator.CreateInstance(owner.GetType().GetNestedType("InteropHelpers2", flags), true);
+                    helpers.GetType().GetField("Owner").SetValue(helpers, owner);
+                    helpers.GetType().GetField("SaveDialog").SetValue(helpers, new SaveFileDialog { FileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "sms.xls") });
+                    var export = Activator.CreateInstance(owner.GetType().GetNestedType("ExportContext", flags), true);
+                    export.GetType().GetField("Helpers").SetValue(export, helpers);
+                    export.GetType().GetField("success").SetValue(export, true);
+                    export.GetType().GetField("jData").SetValue(export, new Newtonsoft.Json.Linq.JObject { ["#25868"] =
+                        "[{\"#422818\":\"13800000000\",\"#424118\":\"a\",\"#424138\":\"b\",\"#902\":\"hello\",\"#197590\":\"2024-03-05 10:00:00\",\"#424154\":0,\"#193266\":0,\"#424178\":0}]" });
+                    export.GetType().GetMethod("Execute", flags).Invoke(export, null);
+                }
+            }
+            finally { Console.SetOut(o); Config.Permission = perm; }
+            Assert.Contains("js> #423878", sw.ToString());          // the export ended
+            Assert.DoesNotContain("#GetRandomKey", sw.ToString());  // but not as finished
+        }
     }
 }

@@ -191,11 +191,12 @@ namespace WCClient.Code.JSObjects
                     }
                 }
 
-                // The save result overwrites success. However, the page is notified with the same
-                // two scripts whether or not the save worked.
+                // The save result overwrites success. The first script runs either way; the page is
+                // told the export finished, with the random key, only when the file was written.
                 success = NPOIHelper.PageSaveToXls(fileName, dataTable, dictionary);
                 ExecuteScript(GetChromium(Helpers.Owner.settingForm), GetStringById(423878));
-                ExecuteScript(GetChromium(Helpers.Owner.settingForm), ConcatThreeStrings(GetStringById(135962), GetRandomKey(), GetStringById(7358)));
+                if (success)
+                    ExecuteScript(GetChromium(Helpers.Owner.settingForm), ConcatThreeStrings(GetStringById(135962), GetRandomKey(), GetStringById(7358)));
             }
 
             /// <summary>
