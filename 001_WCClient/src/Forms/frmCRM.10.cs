@@ -375,6 +375,10 @@ namespace WCClient.Forms
         }
         #endregion
 
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
+
         #region private void QueryCustomerList()
         private void QueryCustomerList()
         {
@@ -383,21 +387,23 @@ namespace WCClient.Forms
                 JObject data = new JObject();
 
                 var crmData = new WCClient.Code.Data.CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = currentPage, total = 0;
+                string filter = sql;
                 List<CustomItem> list = null;
-                // totalCount is passed by ref and is refreshed by the query, so the paging figures
+                // total is passed by ref and is filled by this query, so the paging figures
                 // below reflect this call.
-                list = crmData.GetCustomList(this.currentPage, this.pageSize, ref this.totalCount, this.sql, this.order);
+                list = crmData.GetCustomList(page, this.pageSize, ref total, filter, this.order);
 
                 // An empty page is sent as null rather than an empty array.
                 data.Add("crmDataList", list != null && list.Count != 0 ? JToken.FromObject(list) : null);
-                data.Add("total", this.totalCount);
-                data.Add("pageIndex", this.currentPage);
+                data.Add("total", total);
+                data.Add("pageIndex", page);
                 data.Add("pageSize", this.pageSize);
-                data.Add("currentPage", this.currentPage);
+                data.Add("currentPage", page);
                 // Ceiling rounds a partial last page up. For example, 45 records at 20 per page
                 // give 3 pages, and 0 records give 0.
-                data.Add("pageCount", (int)Math.Ceiling((double)this.totalCount / (double)this.pageSize));
-                data.Add("totalCount", this.totalCount);
+                data.Add("pageCount", (int)Math.Ceiling((double)total / (double)this.pageSize));
+                data.Add("totalCount", total);
 
                 if (this.IsHandleCreated == false || this.IsDisposed == true)
                 {
@@ -406,7 +412,7 @@ namespace WCClient.Forms
 
                 this.BeginInvoke(new System.Action(() =>
                 {
-                    this.Chromium.ExecuteJavascript($"loadResContents({ JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter) });");
+                    if (seq == this.listLoads) this.Chromium.ExecuteJavascript($"loadResContents({ JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter) });");
                 }));
             }
             catch (Exception ex)
@@ -424,26 +430,28 @@ namespace WCClient.Forms
                 JObject data = new JObject();
 
                 var crmData = new WCClient.Code.Data.CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = currentPage, total = 0;
+                string filter = sql;
 
                 var b = new WCClient.Code.Data.DictionaryData().GetGroupTagList();
                 if (b != null && b.Count > 0)
                 {
                     // Tag counts use the same filter as the customer list. They are only computed
                     // and sorted, highest num first, when the dictionary has group tags.
-                    b = crmData.GetGroupTagCount(b, this.sql);
+                    b = crmData.GetGroupTagCount(b, filter);
                     b = b.OrderByDescending(p => p.num).ToList();
                 }
                 data.Add("groupTagsData", JToken.FromObject(b));
 
-                List<CustomItem> list = crmData.GetCustomList(this.currentPage, this.pageSize, ref this.totalCount, this.sql, this.order);
+                List<CustomItem> list = crmData.GetCustomList(page, this.pageSize, ref total, filter, this.order);
 
                 data.Add("crmDataList", list != null && list.Count != 0 ? JToken.FromObject(list) : null);
-                data.Add("total", this.totalCount);
-                data.Add("pageIndex", this.currentPage);
+                data.Add("total", total);
+                data.Add("pageIndex", page);
                 data.Add("pageSize", this.pageSize);
-                data.Add("currentPage", this.currentPage);
-                data.Add("pageCount", (int)Math.Ceiling((double)this.totalCount / (double)this.pageSize));
-                data.Add("totalCount", this.totalCount);
+                data.Add("currentPage", page);
+                data.Add("pageCount", (int)Math.Ceiling((double)total / (double)this.pageSize));
+                data.Add("totalCount", total);
 
                 if (this.IsHandleCreated == false || this.IsDisposed == true)
                 {
@@ -452,7 +460,7 @@ namespace WCClient.Forms
 
                 this.BeginInvoke(new System.Action(() =>
                 {
-                    this.Chromium.ExecuteJavascript($"loadResCounts({ JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter) });");
+                    if (seq == this.tagLoads) this.Chromium.ExecuteJavascript($"loadResCounts({ JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter) });");
                 }));
             }
             catch (Exception ex)

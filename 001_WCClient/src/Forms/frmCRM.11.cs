@@ -261,6 +261,10 @@ namespace WCClient.Forms
             new Action(QueryCustomList).BeginInvoke(null, null);
         }
 
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
+
         private void QueryCustomList()
         {
             try
@@ -268,18 +272,20 @@ namespace WCClient.Forms
                 JObject data = new JObject();
 
                 CRMData tarData = new CRMData();
-                List<CustomItem> myDataList = tarData.GetCustomList(currentPage, pageSize, ref recordCount, sql, order);
+                int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = currentPage, total = 0;
+                string filter = sql;
+                List<CustomItem> myDataList = tarData.GetCustomList(page, pageSize, ref total, filter, order);
 
                 // An empty page is sent to the browser as null rather than as an empty array.
                 data.Add("tagList", (myDataList != null && myDataList.Count != 0) ? JToken.FromObject(myDataList) : null);
-                data.Add("recordCount", recordCount);
-                data.Add(LookupText(10994), currentPage);
+                data.Add("recordCount", total);
+                data.Add(LookupText(10994), page);
                 data.Add(LookupText(11014), pageSize);
-                data.Add(LookupText(11034), currentPage);
+                data.Add(LookupText(11034), page);
                 // The page count is rounded up, e.g. 45 records with a page size of 20 give 3
                 // pages; 0 records give 0.
-                data.Add(LookupText(11050), (int)Math.Ceiling((double)recordCount / pageSize));
-                data.Add(LookupText(11072), recordCount);
+                data.Add(LookupText(11050), (int)Math.Ceiling((double)total / pageSize));
+                data.Add(LookupText(11072), total);
 
                 if (!this.IsHandleCreated || this.IsDisposed)
                 {
@@ -288,7 +294,7 @@ namespace WCClient.Forms
 
                 this.BeginInvoke(new Action(() =>
                 {
-                    this.Chromium.ExecuteJavascript(string.Format("{0}({1},'{2}')", "refreshTable",
+                    if (seq == this.listLoads) this.Chromium.ExecuteJavascript(string.Format("{0}({1},'{2}')", "refreshTable",
                         JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter), "api"));
                 }));
             }
@@ -308,13 +314,15 @@ namespace WCClient.Forms
                 #region > 统计数字数据
 
                 CRMData tarData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = currentPage, total = 0;
+                string filter = sql;
                 List<DictionaryItem> tags = new DictionaryData().GetGroupTagList();
 
                 if ((tags != null) && tags.Count > 0)
                 {
                     // Tag counts use the same filter as the table, so they match what the operator
                     // is allowed to see.
-                    tags = tarData.GetGroupTagCount(tags, sql);
+                    tags = tarData.GetGroupTagCount(tags, filter);
                     // The tags with the most customers come first.
                     tags = tags.OrderByDescending(e => e.num).ToList();
                 }
@@ -322,15 +330,15 @@ namespace WCClient.Forms
 
                 data.Add("gList", JToken.FromObject(tags));
 
-                List<CustomItem> myDataList = tarData.GetCustomList(currentPage, pageSize, ref recordCount, sql, order);
+                List<CustomItem> myDataList = tarData.GetCustomList(page, pageSize, ref total, filter, order);
 
                 data.Add("tagList", (myDataList != null && myDataList.Count != 0) ? JToken.FromObject(myDataList) : null);
-                data.Add("recordCount", recordCount);
-                data.Add(LookupText(10994), currentPage);
+                data.Add("recordCount", total);
+                data.Add(LookupText(10994), page);
                 data.Add(LookupText(11014), pageSize);
-                data.Add(LookupText(11034), currentPage);
-                data.Add(LookupText(11050), (int)Math.Ceiling((double)recordCount / pageSize));
-                data.Add(LookupText(11072), recordCount);
+                data.Add(LookupText(11034), page);
+                data.Add(LookupText(11050), (int)Math.Ceiling((double)total / pageSize));
+                data.Add(LookupText(11072), total);
 
                 if (!this.IsHandleCreated || this.IsDisposed)
                 {
@@ -339,7 +347,7 @@ namespace WCClient.Forms
 
                 this.BeginInvoke(new Action(() =>
                 {
-                    this.Chromium.ExecuteJavascript(string.Format("{0}({1},'{2}')", "refreshTable",
+                    if (seq == this.tagLoads) this.Chromium.ExecuteJavascript(string.Format("{0}({1},'{2}')", "refreshTable",
                         JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter), "api"));
                 }));
             }

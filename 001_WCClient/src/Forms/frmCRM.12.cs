@@ -243,6 +243,10 @@ namespace WCClient.Forms
             }
         }
 
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
+
         /// <summary>
         /// 获取客户列表
         /// </summary>
@@ -252,16 +256,18 @@ namespace WCClient.Forms
             {
                 JObject data = new JObject();
                 CRMData crmData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = pageIndex, total = 0;
+                string filter = sql;
 
-                List<CustomItem> list = crmData.GetCustomList(pageIndex, pageSize, ref totalCount, sql, order);
+                List<CustomItem> list = crmData.GetCustomList(page, pageSize, ref total, filter, order);
 
-                AddPageInfo(data, list);
+                AddPageInfo(data, list, page, total);
 
                 if (this.IsHandleCreated && !this.IsDisposed)
                 {
                     this.BeginInvoke(new Action(() =>
                     {
-                        this.Chromium.ExecuteJavascript(LookupString(303410) + JsonConvert.SerializeObject(data, Formatting.None, WCClient.Code.Consts.DateTimeConverter) + LookupString(500));
+                        if (seq == this.listLoads) this.Chromium.ExecuteJavascript(LookupString(303410) + JsonConvert.SerializeObject(data, Formatting.None, WCClient.Code.Consts.DateTimeConverter) + LookupString(500));
                     }));
                 }
             }
@@ -280,12 +286,14 @@ namespace WCClient.Forms
             {
                 JObject data = new JObject();
                 CRMData crmData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = pageIndex, total = 0;
+                string filter = sql;
 
                 List<DictionaryItem> tagList = new DictionaryData().GetGroupTagList();
 
                 if (tagList != null && tagList.Count > 0)
                 {
-                    tagList = crmData.GetGroupTagCount(tagList, sql);
+                    tagList = crmData.GetGroupTagCount(tagList, filter);
                     tagList = System.Linq.Enumerable.ToList(
                     System.Linq.Enumerable.OrderByDescending(tagList, e => e.num)
                     );
@@ -293,15 +301,15 @@ namespace WCClient.Forms
 
                 data.Add(LookupString(9968), JToken.FromObject(tagList));
 
-                List<CustomItem> list = crmData.GetCustomList(pageIndex, pageSize, ref totalCount, sql, order);
+                List<CustomItem> list = crmData.GetCustomList(page, pageSize, ref total, filter, order);
 
-                AddPageInfo(data, list);
+                AddPageInfo(data, list, page, total);
 
                 if (this.IsHandleCreated && !this.IsDisposed)
                 {
                     this.BeginInvoke(new Action(() =>
                     {
-                        this.Chromium.ExecuteJavascript(LookupString(303454) + JsonConvert.SerializeObject(data, Formatting.None, WCClient.Code.Consts.DateTimeConverter) + LookupString(500));
+                        if (seq == this.tagLoads) this.Chromium.ExecuteJavascript(LookupString(303454) + JsonConvert.SerializeObject(data, Formatting.None, WCClient.Code.Consts.DateTimeConverter) + LookupString(500));
                     }));
                 }
             }
@@ -314,15 +322,15 @@ namespace WCClient.Forms
         /// <summary>
         /// 写入列表与分页信息
         /// </summary>
-        void AddPageInfo(JObject data, List<CustomItem> list)
+        void AddPageInfo(JObject data, List<CustomItem> list, int page, int total)
         {
             data.Add(LookupString(9782), (list != null && list.Count > 0) ? JToken.FromObject(list) : null);
-            data.Add(LookupString(9800), totalCount);
-            data.Add(LookupString(9826), pageIndex);
+            data.Add(LookupString(9800), total);
+            data.Add(LookupString(9826), page);
             data.Add(LookupString(9846), pageSize);
-            data.Add(LookupString(9866), pageIndex);
-            data.Add(LookupString(9882), (int)Math.Ceiling((double)totalCount / (double)pageSize));
-            data.Add(LookupString(9904), totalCount);
+            data.Add(LookupString(9866), page);
+            data.Add(LookupString(9882), (int)Math.Ceiling((double)total / (double)pageSize));
+            data.Add(LookupString(9904), total);
         }
 
         static string LookupString(int id)

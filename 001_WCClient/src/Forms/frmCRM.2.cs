@@ -327,32 +327,34 @@ namespace WCClient.Forms
             {
                 var data = new JObject();
                 CRMData c_crm = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = curPage, total = 0;
+                string filter = sql;
                 List<DictionaryItem> dincItems = new DictionaryData().GetGroupTagList();
                 if (dincItems != null && dincItems.Count > 0)
                 {
                     // Counts are taken under the current filter, and groups and tags are sorted by
                     // count, highest first.
-                    dincItems = c_crm.GetGroupTagCount(dincItems, sql);
+                    dincItems = c_crm.GetGroupTagCount(dincItems, filter);
                     dincItems = dincItems.OrderByDescending(e => e.num).ToList();
                 }
                 data.Add("tags", JToken.FromObject(dincItems));
-                var list = c_crm.GetCustomList(curPage, pageSize, ref totalCount, sql, order);
+                var list = c_crm.GetCustomList(page, pageSize, ref total, filter, order);
                 // "count" carries the rows. It is null when the page is empty.
                 data.Add("count", list == null || list.Count == 0 ? null : JToken.FromObject(list));
-                data.Add("total", totalCount);
-                data.Add("curpage", curPage);
+                data.Add("total", total);
+                data.Add("curpage", page);
                 data.Add("pageSize", pageSize);
-                data.Add("pageIndex", curPage);
+                data.Add("pageIndex", page);
                 // Rounds up, so 45 records at 20 per page give 3 pages and 0 records give 0 pages.
-                data.Add("totalPage", (int)Math.Ceiling((double)((double)totalCount / (double)pageSize)));
-                data.Add("totalCount", totalCount);
+                data.Add("totalPage", (int)Math.Ceiling((double)((double)total / (double)pageSize)));
+                data.Add("totalCount", total);
                 // The query ran on a pool thread, and the page update must go back to the UI
                 // thread.
                 if (!this.IsHandleCreated || this.IsDisposed)
                     return;
                 this.BeginInvoke(new Action(() =>
                 {
-                    this.Chromium.ExecuteJavascript("appEvents.emit('pagination:render'," + JsonConvert.SerializeObject(data, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }) + ")");
+                    if (seq == this.tagLoads) this.Chromium.ExecuteJavascript("appEvents.emit('pagination:render'," + JsonConvert.SerializeObject(data, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }) + ")");
                 }));
             }
             catch (Exception ex)
@@ -360,6 +362,10 @@ namespace WCClient.Forms
                 LogHelper.Log("【RefreshData】error:" + ex.ToString());
             }
         }
+
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
 
         /// <summary>
         /// 获取分页数据
@@ -370,19 +376,21 @@ namespace WCClient.Forms
             {
                 var data = new JObject();
                 CRMData c_crm = new CRMData();
-                var list = c_crm.GetCustomList(curPage, pageSize, ref totalCount, sql, order);
+                int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = curPage, total = 0;
+                string filter = sql;
+                var list = c_crm.GetCustomList(page, pageSize, ref total, filter, order);
                 data.Add("count", list == null || list.Count == 0 ? null : JToken.FromObject(list));
-                data.Add("total", totalCount);
-                data.Add("curpage", curPage);
+                data.Add("total", total);
+                data.Add("curpage", page);
                 data.Add("pageSize", pageSize);
-                data.Add("pageIndex", curPage);
-                data.Add("totalPage", (int)Math.Ceiling((double)((double)totalCount / (double)pageSize)));
-                data.Add("totalCount", totalCount);
+                data.Add("pageIndex", page);
+                data.Add("totalPage", (int)Math.Ceiling((double)((double)total / (double)pageSize)));
+                data.Add("totalCount", total);
                 if (!this.IsHandleCreated || this.IsDisposed)
                     return;
                 this.BeginInvoke(new Action(() =>
                 {
-                    this.Chromium.ExecuteJavascript("appEvents.emit('pagination:render'," + JsonConvert.SerializeObject(data, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }) + ")");
+                    if (seq == this.listLoads) this.Chromium.ExecuteJavascript("appEvents.emit('pagination:render'," + JsonConvert.SerializeObject(data, Formatting.None, new JsonConverter[] { Consts.DateTimeConverter }) + ")");
                 }));
             }
             catch (Exception ex)

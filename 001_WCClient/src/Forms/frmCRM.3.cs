@@ -320,20 +320,26 @@ namespace WCClient.Forms
             LoadTagsAndList();
         }
 
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
+
         private void QueryList()
         {
             try
             {
                 JObject data = new JObject();
                 CRMData crmData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = PageIndex, total = 0;
+                string filter = sql;
                 List<CustomItem> list = null;
-                list = crmData.GetCustomList(PageIndex, PageSize, ref TotalRecord, sql, order);
+                list = crmData.GetCustomList(page, PageSize, ref total, filter, order);
 
-                AddPageData(data, list);
+                AddPageData(data, list, page, total);
 
                 if (!this.IsHandleCreated || this.IsDisposed)
                     return;
-                this.BeginInvoke(new Action(() => this.Chromium.ExecuteJavascript("load('" + HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter)) + "');")));
+                this.BeginInvoke(new Action(() => { if (seq == this.listLoads) this.Chromium.ExecuteJavascript("load('" + HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter)) + "');"); }));
             }
             catch (Exception ex)
             {
@@ -347,21 +353,23 @@ namespace WCClient.Forms
             {
                 JObject data = new JObject();
                 CRMData crmData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = PageIndex, total = 0;
+                string filter = sql;
                 List<DictionaryItem> tags = new DictionaryData().GetGroupTagList();
                 if (tags != null && tags.Count > 0)
                 {
-                    tags = crmData.GetGroupTagCount(tags, sql);
+                    tags = crmData.GetGroupTagCount(tags, filter);
                     tags = tags.OrderByDescending(item => item.num).ToList();
                 }
                 data.Add("tags", JToken.FromObject(tags));
 
-                List<CustomItem> list = crmData.GetCustomList(PageIndex, PageSize, ref TotalRecord, sql, order);
+                List<CustomItem> list = crmData.GetCustomList(page, PageSize, ref total, filter, order);
 
-                AddPageData(data, list);
+                AddPageData(data, list, page, total);
 
                 if (!this.IsHandleCreated || this.IsDisposed)
                     return;
-                this.BeginInvoke(new Action(() => this.Chromium.ExecuteJavascript("showtags('" + HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter)) + "');")));
+                this.BeginInvoke(new Action(() => { if (seq == this.tagLoads) this.Chromium.ExecuteJavascript("showtags('" + HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter)) + "');"); }));
             }
             catch (Exception ex)
             {
@@ -369,15 +377,15 @@ namespace WCClient.Forms
             }
         }
 
-        private void AddPageData(JObject data, List<CustomItem> list)
+        private void AddPageData(JObject data, List<CustomItem> list, int page, int total)
         {
             data.Add("list", list != null && list.Count != 0 ? JToken.FromObject(list) : null);
-            data.Add("total", TotalRecord);
-            data.Add("page", PageIndex);
+            data.Add("total", total);
+            data.Add("page", page);
             data.Add(Consts.pagesize, PageSize);
-            data.Add(Consts.pageindex, PageIndex);
-            data.Add(Consts.totalpages, (int)Math.Ceiling((double)TotalRecord / (double)PageSize));
-            data.Add(Consts.totalrecord, TotalRecord);
+            data.Add(Consts.pageindex, page);
+            data.Add(Consts.totalpages, (int)Math.Ceiling((double)total / (double)PageSize));
+            data.Add(Consts.totalrecord, total);
         }
     }
 }

@@ -397,6 +397,7 @@ namespace WCClient.Forms
         int PageCount = 300;
 
         internal string sql = string.Empty;
+        int pageSeq = 0, tagSeq = 0;
 
         private void GetPageData()
         {
@@ -405,18 +406,21 @@ namespace WCClient.Forms
                 JObject data = new JObject();
                 CRMData crmData = new CRMData();
                 List<CustomItem> items = null;
+                // Loads run on pool threads and may overlap: each keeps its own page, filter and
+                // total, and only the latest load of this kind is shown.
+                int seq = System.Threading.Interlocked.Increment(ref this.pageSeq), pageIndex = this.PageIndex, totalSize = 0;
+                string filter = sql;
 
-                // TotalSize is passed by ref and receives the total row count for the current
-                // filter.
-                items = crmData.GetCustomList(this.PageIndex, PageCount, ref this.TotalSize, sql, order);
+                // totalSize is passed by ref and receives the total row count for this filter.
+                items = crmData.GetCustomList(pageIndex, PageCount, ref totalSize, filter, order);
                 data.Add("CustomList", items == null || items.Count == 0 ? null : JToken.FromObject(items));
-                data.Add("TotalSize", JToken.FromObject(TotalSize));
-                data.Add("PageIndex", JToken.FromObject(PageIndex));
+                data.Add("TotalSize", JToken.FromObject(totalSize));
+                data.Add("PageIndex", JToken.FromObject(pageIndex));
                 data.Add("CustomCount", JToken.FromObject(PageCount));
-                data.Add("CurrentPage", JToken.FromObject(PageIndex));
+                data.Add("CurrentPage", JToken.FromObject(pageIndex));
                 // Pages are rounded up: 601 rows at 300 per page gives 3 pages; 0 rows gives 0.
-                data.Add("PageCount", JToken.FromObject((int)Math.Ceiling((double)TotalSize / PageCount)));
-                data.Add("RecordCount", JToken.FromObject(TotalSize));
+                data.Add("PageCount", JToken.FromObject((int)Math.Ceiling((double)totalSize / PageCount)));
+                data.Add("RecordCount", JToken.FromObject(totalSize));
 
                 // This runs off the UI thread; the script is posted back only while the window
                 // still exists.
@@ -424,7 +428,7 @@ namespace WCClient.Forms
                 {
                     this.BeginInvoke(new Action(() =>
                     {
-                        Chromium.ExecuteJavascript("onEventWindow('OnBeforeNavigation'," + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ",'');");
+                        if (seq == this.pageSeq) Chromium.ExecuteJavascript("onEventWindow('OnBeforeNavigation'," + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ",'');");
                     }));
                 }
             }
@@ -440,30 +444,32 @@ namespace WCClient.Forms
             {
                 JObject data = new JObject();
                 CRMData crmData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagSeq), pageIndex = this.PageIndex, totalSize = 0;
+                string filter = sql;
 
                 List<DictionaryItem> tagsList = new DictionaryData().GetGroupTagList();
                 if (tagsList != null && tagsList.Count > 0)
                 {
                     // Tag counts use the same filter as the list and are shown largest first.
-                    tagsList = crmData.GetGroupTagCount(tagsList, sql);
+                    tagsList = crmData.GetGroupTagCount(tagsList, filter);
                     tagsList = tagsList.OrderByDescending(e => e.num).ToList();
                 }
                 data.Add("GroupTag", tagsList == null ? null : JToken.FromObject(tagsList));
 
-                List<CustomItem> items = crmData.GetCustomList(this.PageIndex, PageCount, ref this.TotalSize, sql, order);
+                List<CustomItem> items = crmData.GetCustomList(pageIndex, PageCount, ref totalSize, filter, order);
                 data.Add("CustomList", items == null || items.Count == 0 ? null : JToken.FromObject(items));
-                data.Add("TotalSize", JToken.FromObject(TotalSize));
-                data.Add("PageIndex", JToken.FromObject(PageIndex));
+                data.Add("TotalSize", JToken.FromObject(totalSize));
+                data.Add("PageIndex", JToken.FromObject(pageIndex));
                 data.Add("CustomCount", JToken.FromObject(PageCount));
-                data.Add("CurrentPage", JToken.FromObject(PageIndex));
-                data.Add("PageCount", JToken.FromObject((int)Math.Ceiling((double)TotalSize / PageCount)));
-                data.Add("RecordCount", JToken.FromObject(TotalSize));
+                data.Add("CurrentPage", JToken.FromObject(pageIndex));
+                data.Add("PageCount", JToken.FromObject((int)Math.Ceiling((double)totalSize / PageCount)));
+                data.Add("RecordCount", JToken.FromObject(totalSize));
 
                 if (this.IsHandleCreated && !this.IsDisposed)
                 {
                     this.BeginInvoke(new Action(() =>
                     {
-                        Chromium.ExecuteJavascript("onEventWindow('OnLoadTagData'," + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ",'');");
+                        if (seq == this.tagSeq) Chromium.ExecuteJavascript("onEventWindow('OnLoadTagData'," + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ",'');");
                     }));
                 }
             }

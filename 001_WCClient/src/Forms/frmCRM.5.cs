@@ -324,6 +324,10 @@ namespace WCClient.Forms
             LoadAll();
         }
 
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
+
         /// <summary>
         /// 获取数据加载
         /// </summary>
@@ -334,20 +338,22 @@ namespace WCClient.Forms
             {
                 JObject data = new JObject();
                 CRMData cRMData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = currentPage, total = 0;
+                string filter = sql;
 
-                List<CustomItem> list = cRMData.GetCustomList(currentPage, pageSize, ref totalCount, sql, order);
+                List<CustomItem> list = cRMData.GetCustomList(page, pageSize, ref total, filter, order);
 
                 data.Add("data", (list != null && list.Count != 0) ? JToken.FromObject(list) : null);
-                data.Add("total", totalCount);
-                data.Add("page", currentPage);
+                data.Add("total", total);
+                data.Add("page", page);
                 data.Add("pageSize", pageSize);
-                data.Add("pageIndex", currentPage);
-                data.Add("pageNum", (int)Math.Ceiling((double)totalCount / (double)pageSize));
-                data.Add("pageCount", totalCount);
+                data.Add("pageIndex", page);
+                data.Add("pageNum", (int)Math.Ceiling((double)total / (double)pageSize));
+                data.Add("pageCount", total);
 
                 if (IsHandleCreated && !IsDisposed)
                 {
-                    BeginInvoke(new Action(() => Chromium.ExecuteJavascript("layerClass.CloseLayer('#LoadData');BindUserData(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ");")));
+                    BeginInvoke(new Action(() => { if (seq == this.listLoads) Chromium.ExecuteJavascript("layerClass.CloseLayer('#LoadData');BindUserData(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ");"); }));
                 }
             }
             catch (Exception ex)
@@ -366,32 +372,34 @@ namespace WCClient.Forms
             {
                 JObject data = new JObject();
                 CRMData cRMData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = currentPage, total = 0;
+                string filter = sql;
 
                 #region 客户分组标签
 
                 List<DictionaryItem> dictionaryItems = new DictionaryData().GetGroupTagList();
                 if (dictionaryItems != null && dictionaryItems.Count > 0)
                 {
-                    dictionaryItems = cRMData.GetGroupTagCount(dictionaryItems, sql);
+                    dictionaryItems = cRMData.GetGroupTagCount(dictionaryItems, filter);
                     dictionaryItems = dictionaryItems.OrderByDescending(e => e.num).ToList();
                 }
                 data.Add("classify", JToken.FromObject(dictionaryItems));
 
                 #endregion
 
-                List<CustomItem> list = cRMData.GetCustomList(currentPage, pageSize, ref totalCount, sql, order);
+                List<CustomItem> list = cRMData.GetCustomList(page, pageSize, ref total, filter, order);
 
                 data.Add("data", (list != null && list.Count != 0) ? JToken.FromObject(list) : null);
-                data.Add("total", totalCount);
-                data.Add("page", currentPage);
+                data.Add("total", total);
+                data.Add("page", page);
                 data.Add("pageSize", pageSize);
-                data.Add("pageIndex", currentPage);
-                data.Add("pageNum", (int)Math.Ceiling((double)totalCount / (double)pageSize));
-                data.Add("pageCount", totalCount);
+                data.Add("pageIndex", page);
+                data.Add("pageNum", (int)Math.Ceiling((double)total / (double)pageSize));
+                data.Add("pageCount", total);
 
                 if (IsHandleCreated && !IsDisposed)
                 {
-                    BeginInvoke(new Action(() => Chromium.ExecuteJavascript("layerClass.CloseLayer('#LoadData');BindUserData(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ");")));
+                    BeginInvoke(new Action(() => { if (seq == this.tagLoads) Chromium.ExecuteJavascript("layerClass.CloseLayer('#LoadData');BindUserData(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ");"); }));
                 }
             }
             catch (Exception ex)

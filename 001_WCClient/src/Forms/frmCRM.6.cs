@@ -333,6 +333,10 @@ namespace WCClient.Forms
             UpData();
         }
 
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
+
         private void UpData()
         {
             this.Chromium.ExecuteJavascript("$(\".tab-nav-item[data-action-value=" + TabHelper.GetListTab() + "]\").addClass(\"selected\");");
@@ -341,21 +345,23 @@ namespace WCClient.Forms
                 try
                 {
                     WCClient.Code.Data.CRMData B = new WCClient.Code.Data.CRMData();
-                    // totalCount is filled through ref with the row count for the whole filter,
+                    int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = pageIndex, total = 0;
+                    string filter = sql;
+                    // total is filled through ref with the row count for the whole filter,
                     // not just this page.
-                    List<CustomItem> c = B.GetCustomList(pageIndex, pageSize, ref totalCount, sql, order);
+                    List<CustomItem> c = B.GetCustomList(page, pageSize, ref total, filter, order);
 
                     JObject data = new JObject();
                     // An empty page sends null rather than an empty array.
                     data.Add("List", c == null || c.Count == 0 ? null : JToken.FromObject(c));
-                    data.Add("total", totalCount);
-                    data.Add("pageIndex", pageIndex);
+                    data.Add("total", total);
+                    data.Add("pageIndex", page);
                     data.Add("pageSize", pageSize);
-                    data.Add("currentPage", pageIndex);
+                    data.Add("currentPage", page);
                     // For example, 45 rows with a page size of 20 give Ceiling(2.25) = 3 pages.
                     // Zero rows give 0.
-                    data.Add("pagecount", (int)Math.Ceiling((double)totalCount / (double)pageSize));
-                    data.Add("recordCount", totalCount);
+                    data.Add("pagecount", (int)Math.Ceiling((double)total / (double)pageSize));
+                    data.Add("recordCount", total);
 
                     // The query may finish after the form has closed.
                     if (!this.IsHandleCreated || this.IsDisposed)
@@ -365,7 +371,7 @@ namespace WCClient.Forms
 
                     Action action = new Action(() =>
                     {
-                        this.Chromium.ExecuteJavascript("InitListTabData" + "(" + Newtonsoft.Json.JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter) + ")");    //会自己在JS中执行
+                        if (seq == this.listLoads) this.Chromium.ExecuteJavascript("InitListTabData" + "(" + Newtonsoft.Json.JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter) + ")");    //会自己在JS中执行
                     });
                     this.BeginInvoke(action);
                 }
@@ -385,24 +391,26 @@ namespace WCClient.Forms
                 {
                     JObject data = new JObject();
                     WCClient.Code.Data.CRMData B = new WCClient.Code.Data.CRMData();
+                    int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = pageIndex, total = 0;
+                    string filter = sql;
                     List<DictionaryItem> D = new WCClient.Code.Data.DictionaryData().GetGroupTagList();
                     if (D != null && D.Count > 0)
                     {
                         // Each group tag is counted under the current filter, so the counts match
                         // the list sent with them. The largest count comes first.
-                        D = B.GetGroupTagCount(D, sql);
+                        D = B.GetGroupTagCount(D, filter);
                         D = D.OrderByDescending(item => item.num).ToList();
                     }
                     data.Add("GroupTag", JToken.FromObject(D));
 
-                    List<CustomItem> c = B.GetCustomList(pageIndex, pageSize, ref totalCount, sql, order);
+                    List<CustomItem> c = B.GetCustomList(page, pageSize, ref total, filter, order);
                     data.Add("List", c == null || c.Count == 0 ? null : JToken.FromObject(c));
-                    data.Add("total", totalCount);
-                    data.Add("pageIndex", pageIndex);
+                    data.Add("total", total);
+                    data.Add("pageIndex", page);
                     data.Add("pageSize", pageSize);
-                    data.Add("currentPage", pageIndex);
-                    data.Add("pagecount", (int)Math.Ceiling((double)totalCount / (double)pageSize));
-                    data.Add("recordCount", totalCount);
+                    data.Add("currentPage", page);
+                    data.Add("pagecount", (int)Math.Ceiling((double)total / (double)pageSize));
+                    data.Add("recordCount", total);
 
                     if (!this.IsHandleCreated || this.IsDisposed)
                     {
@@ -411,7 +419,7 @@ namespace WCClient.Forms
 
                     Action action = new Action(() =>
                     {
-                        this.Chromium.ExecuteJavascript("InitListTabBindData" + "(" + Newtonsoft.Json.JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter) + ")");    //会自己在JS中执行
+                        if (seq == this.tagLoads) this.Chromium.ExecuteJavascript("InitListTabBindData" + "(" + Newtonsoft.Json.JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, WCClient.Code.Consts.DateTimeConverter) + ")");    //会自己在JS中执行
                     });
                     this.BeginInvoke(action);
                 }

@@ -337,27 +337,33 @@ namespace WCClient.Forms
             }
         }
 
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
+
         private void LoadCustomListData()
         {
             try
             {
                 JObject data = new JObject();
                 CRMData crmData = new CRMData();
-                List<CustomItem> customItems = crmData.GetCustomList(pageIndex, pageSize, ref recordCount, sql, order);
+                int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = pageIndex, total = 0;
+                string filter = sql;
+                List<CustomItem> customItems = crmData.GetCustomList(page, pageSize, ref total, filter, order);
                 data.Add("items", (customItems != null && customItems.Count != 0) ? JToken.FromObject(customItems) : null);
-                data.Add("count", JToken.FromObject(recordCount));
-                data.Add("begin", JToken.FromObject(pageIndex));
+                data.Add("count", JToken.FromObject(total));
+                data.Add("begin", JToken.FromObject(page));
                 data.Add("pagesize", JToken.FromObject(pageSize));
-                data.Add("pageindex", JToken.FromObject(pageIndex));
-                data.Add("pagecount", JToken.FromObject((int)Math.Ceiling((double)recordCount / (double)pageSize)));
-                data.Add("total", JToken.FromObject(recordCount));
+                data.Add("pageindex", JToken.FromObject(page));
+                data.Add("pagecount", JToken.FromObject((int)Math.Ceiling((double)total / (double)pageSize)));
+                data.Add("total", JToken.FromObject(total));
                 if (!this.IsHandleCreated || this.IsDisposed)
                 {
                     return;
                 }
                 this.BeginInvoke(new Action(() =>
                 {
-                    ((BrowserCore)this.Chromium).ExecuteJavascript("MDK.Custom.LoadList(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ")");
+                    if (seq == this.listLoads) ((BrowserCore)this.Chromium).ExecuteJavascript("MDK.Custom.LoadList(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ")");
                 }));
             }
             catch (Exception ex)
@@ -374,28 +380,30 @@ namespace WCClient.Forms
             {
                 JObject data = new JObject();
                 CRMData crmData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = pageIndex, total = 0;
+                string filter = sql;
                 List<DictionaryItem> dictionaryItems = new DictionaryData().GetGroupTagList();
                 if (dictionaryItems != null && dictionaryItems.Count > 0)
                 {
-                    dictionaryItems = crmData.GetGroupTagCount(dictionaryItems, sql);
+                    dictionaryItems = crmData.GetGroupTagCount(dictionaryItems, filter);
                     dictionaryItems = dictionaryItems.OrderByDescending(item => item.num).ToList();
                 }
                 data.Add("tagitems", JToken.FromObject(dictionaryItems));
-                List<CustomItem> customItems = crmData.GetCustomList(pageIndex, pageSize, ref recordCount, sql, order);
+                List<CustomItem> customItems = crmData.GetCustomList(page, pageSize, ref total, filter, order);
                 data.Add("items", (customItems != null && customItems.Count != 0) ? JToken.FromObject(customItems) : null);
-                data.Add("count", JToken.FromObject(recordCount));
-                data.Add("begin", JToken.FromObject(pageIndex));
+                data.Add("count", JToken.FromObject(total));
+                data.Add("begin", JToken.FromObject(page));
                 data.Add("pagesize", JToken.FromObject(pageSize));
-                data.Add("pageindex", JToken.FromObject(pageIndex));
-                data.Add("pagecount", JToken.FromObject((int)Math.Ceiling((double)recordCount / (double)pageSize)));
-                data.Add("total", JToken.FromObject(recordCount));
+                data.Add("pageindex", JToken.FromObject(page));
+                data.Add("pagecount", JToken.FromObject((int)Math.Ceiling((double)total / (double)pageSize)));
+                data.Add("total", JToken.FromObject(total));
                 if (!this.IsHandleCreated || this.IsDisposed)
                 {
                     return;
                 }
                 this.BeginInvoke(new Action(() =>
                 {
-                    ((BrowserCore)this.Chromium).ExecuteJavascript("MDK.Custom.RefreshList(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ")");
+                    if (seq == this.tagLoads) ((BrowserCore)this.Chromium).ExecuteJavascript("MDK.Custom.RefreshList(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ")");
                 }));
             }
             catch (Exception ex)

@@ -343,9 +343,13 @@ namespace WCClient.Forms
             UpdateCounting();
         }
 
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
+
         /// <summary>
-        /// This runs on a thread-pool thread. It reads pageIndex, sql and order as the UI thread
-        /// last set them.
+        /// This runs on a thread-pool thread. It reads pageIndex and sql once, as the UI thread
+        /// last set them, and keeps them for its reply.
         /// </summary>
         private void LoadListData()
         {
@@ -353,18 +357,20 @@ namespace WCClient.Forms
             {
                 var data = new JObject();
                 CRMData crmdata = new CRMData();
-                List<CustomItem> list = crmdata.GetCustomList(pageIndex, pageSize, ref totalCount, sql, order);
+                int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = pageIndex, total = 0;
+                string filter = sql;
+                List<CustomItem> list = crmdata.GetCustomList(page, pageSize, ref total, filter, order);
 
                 // An empty page is sent as null rather than as an empty array.
                 data.Add("result", !(list != null && list.Count != 0) ? null : JToken.FromObject(list));
-                data.Add("totalcount", totalCount);
-                data.Add("pageindex", pageIndex);
+                data.Add("totalcount", total);
+                data.Add("pageindex", page);
                 data.Add("perpage", pageSize);
-                data.Add("currentpage", pageIndex);
+                data.Add("currentpage", page);
                 // The page count rounds up, so a total of 45 with a page size of 20 gives 3 pages,
                 // and a total of 0 gives 0.
-                data.Add("pages", (int)Math.Ceiling((double)totalCount / (double)pageSize));
-                data.Add("page", totalCount);
+                data.Add("pages", (int)Math.Ceiling((double)total / (double)pageSize));
+                data.Add("page", total);
 
                 if (this.IsHandleCreated && !this.IsDisposed)
                 {
@@ -372,7 +378,7 @@ namespace WCClient.Forms
                     {
                         // The typeof guard makes this a no-op if the page script has not defined
                         // the callback yet.
-                        this.Chromium.ExecuteJavascript("if (typeof CRMCallBack != 'undefined'){ CRMCallBack(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ");}");
+                        if (seq == this.listLoads) this.Chromium.ExecuteJavascript("if (typeof CRMCallBack != 'undefined'){ CRMCallBack(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ");}");
                     }));
                 }
             }
@@ -392,29 +398,31 @@ namespace WCClient.Forms
             {
                 var data = new JObject();
                 CRMData crmdata = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = pageIndex, total = 0;
+                string filter = sql;
                 List<DictionaryItem> ai = new DictionaryData().GetGroupTagList();
                 if (ai != null && ai.Count > 0)
                 {
-                    ai = crmdata.GetGroupTagCount(ai, sql);
+                    ai = crmdata.GetGroupTagCount(ai, filter);
                     // Groups are sent largest first.
                     ai = ai.OrderByDescending(e => e.num).ToList();
                 }
 
                 data.Add("groupcount", JToken.FromObject(ai));
-                List<CustomItem> list = crmdata.GetCustomList(pageIndex, pageSize, ref totalCount, sql, order);
+                List<CustomItem> list = crmdata.GetCustomList(page, pageSize, ref total, filter, order);
                 data.Add("result", !(list != null && list.Count != 0) ? null : JToken.FromObject(list));
-                data.Add("totalcount", totalCount);
-                data.Add("pageindex", pageIndex);
+                data.Add("totalcount", total);
+                data.Add("pageindex", page);
                 data.Add("perpage", pageSize);
-                data.Add("currentpage", pageIndex);
-                data.Add("pages", (int)Math.Ceiling((double)totalCount / (double)pageSize));
-                data.Add("page", totalCount);
+                data.Add("currentpage", page);
+                data.Add("pages", (int)Math.Ceiling((double)total / (double)pageSize));
+                data.Add("page", total);
 
                 if (this.IsHandleCreated && !this.IsDisposed)
                 {
                     BeginInvoke(new Action(delegate
                     {
-                        this.Chromium.ExecuteJavascript("(function () { if(typeof BindGroupCount == 'function')BindGroupCount(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ");})()");
+                        if (seq == this.tagLoads) this.Chromium.ExecuteJavascript("(function () { if(typeof BindGroupCount == 'function')BindGroupCount(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ");})()");
                     }));
                 }
             }

@@ -135,6 +135,10 @@ namespace WCClient.Forms
             this.Chromium.ExecuteJavascript("frmPageEvent.SetPageLoadingHtml(" + GB_Image.LoadLoadingHtml() + ")");
             new Action(this.LoadLocalDataWithGroupTags).BeginInvoke(null, null);
         }
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
+
         /// <summary>
         /// 加载本地客户数据
         /// </summary>
@@ -144,19 +148,21 @@ namespace WCClient.Forms
             {
                 Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject();
                 WCClient.Code.Data.CRMData _cdata = new WCClient.Code.Data.CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = currentPage, total = 0;
+                string filter = sql;
 
-                // The total match count is written back into recordCount through the ref argument.
-                System.Collections.Generic.List<Code.Models.CustomItem> cltable = _cdata.GetCustomList(this.currentPage, pageSize, ref recordCount, sql, order);
+                // The total match count is written into this load's total through the ref argument.
+                System.Collections.Generic.List<Code.Models.CustomItem> cltable = _cdata.GetCustomList(page, pageSize, ref total, filter, order);
                 // An empty page is sent as null rather than as an empty array.
                 data.Add("ds", cltable != null && cltable.Count > 0 ? Newtonsoft.Json.Linq.JToken.FromObject(cltable) : null);
-                data.Add("recordCount", recordCount);
-                data.Add("pageIndex", currentPage);
+                data.Add("recordCount", total);
+                data.Add("pageIndex", page);
                 data.Add("pageSize", pageSize);
-                data.Add("currentPage", currentPage);
+                data.Add("currentPage", page);
                 // Rounds up so a partial last page counts. For example, 45 records at 20 per page
                 // give 3 pages, and 0 records give 0.
-                data.Add("pageCount", (int)Math.Ceiling((double)recordCount / (double)pageSize));
-                data.Add("recordCount1", recordCount);
+                data.Add("pageCount", (int)Math.Ceiling((double)total / (double)pageSize));
+                data.Add("recordCount1", total);
 
                 // The query runs on a worker thread. The result is posted back to the UI thread
                 // for the browser call, and dropped if the form has no handle or is disposed.
@@ -166,7 +172,7 @@ namespace WCClient.Forms
                     {
                         string js = "frmPageEvent.PageLoad(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ")";
 
-                        this.Chromium.ExecuteJavascript(js);
+                        if (seq == this.listLoads) this.Chromium.ExecuteJavascript(js);
                     }));
                 }
 
@@ -186,31 +192,33 @@ namespace WCClient.Forms
             {
                 Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject();
                 WCClient.Code.Data.CRMData _cdata = new WCClient.Code.Data.CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = currentPage, total = 0;
+                string filter = sql;
 
                 System.Collections.Generic.List<Code.Models.DictionaryItem> grouptag = new DictionaryData().GetGroupTagList();
                 if (grouptag != null && grouptag.Count > 0)
                 {
                     // Counts are taken under the current filter, then sorted largest first.
-                    grouptag = _cdata.GetGroupTagCount(grouptag, sql);
+                    grouptag = _cdata.GetGroupTagCount(grouptag, filter);
                     grouptag = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderByDescending(grouptag, e => e.num));
                 }
                 data.Add("grouptag", Newtonsoft.Json.Linq.JToken.FromObject(grouptag));
 
-                System.Collections.Generic.List<Code.Models.CustomItem> cltable = _cdata.GetCustomList(this.currentPage, pageSize, ref recordCount, sql, order);
+                System.Collections.Generic.List<Code.Models.CustomItem> cltable = _cdata.GetCustomList(page, pageSize, ref total, filter, order);
                 data.Add("ds", cltable != null && cltable.Count > 0 ? Newtonsoft.Json.Linq.JToken.FromObject(cltable) : null);
-                data.Add("recordCount", recordCount);
-                data.Add("pageIndex", currentPage);
+                data.Add("recordCount", total);
+                data.Add("pageIndex", page);
                 data.Add("pageSize", pageSize);
-                data.Add("currentPage", currentPage);
-                data.Add("pageCount", (int)Math.Ceiling((double)recordCount / (double)pageSize));
-                data.Add("recordCount1", recordCount);
+                data.Add("currentPage", page);
+                data.Add("pageCount", (int)Math.Ceiling((double)total / (double)pageSize));
+                data.Add("recordCount1", total);
                 if (this.IsHandleCreated && !this.IsDisposed)
                 {
                     this.BeginInvoke(new Action(() =>
                     {
                         string js = "frmPageEvent.PageLoad(" + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ")";
 
-                        this.Chromium.ExecuteJavascript(js);
+                        if (seq == this.tagLoads) this.Chromium.ExecuteJavascript(js);
                     }));
                 }
             }

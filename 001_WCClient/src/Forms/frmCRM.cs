@@ -233,29 +233,35 @@ namespace WCClient.Forms
             catch (Exception ex) { LogHelper.Log(GetResourceString(12882) + ex.ToString()); }
         }
 
+        // Loads run on pool threads and may overlap: each keeps its own page, filter and total,
+        // and only the latest load of each kind reaches the page.
+        int listLoads = 0, tagLoads = 0;
+
         private void LoadCustomList()
         {
             try
             {
                 JObject data = new JObject();
                 CRMData crmData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.listLoads), page = currentPage, total = 0;
+                string filter = sql;
                 List<CustomItem> customList = null;
-                customList = crmData.GetCustomList(currentPage, pageSize, ref recordCount, sql, order);
+                customList = crmData.GetCustomList(page, pageSize, ref total, filter, order);
                 // An empty page is sent as null, not as an empty array.
                 data.Add(GetResourceString(12926), customList != null && customList.Count != 0 ? JToken.FromObject(customList) : null);
-                data.Add(GetResourceString(12944), recordCount);
-                data.Add(GetResourceString(12970), currentPage);
+                data.Add(GetResourceString(12944), total);
+                data.Add(GetResourceString(12970), page);
                 data.Add(GetResourceString(12990), pageSize);
-                data.Add(GetResourceString(13010), currentPage);
+                data.Add(GetResourceString(13010), page);
                 // Rounds up, so 45 records at 20 per page give 3 pages, and 0 records give 0
                 // pages.
-                data.Add(GetResourceString(13026), (int)Math.Ceiling((double)recordCount / (double)pageSize));
-                data.Add(GetResourceString(13048), recordCount);
+                data.Add(GetResourceString(13026), (int)Math.Ceiling((double)total / (double)pageSize));
+                data.Add(GetResourceString(13048), total);
 
                 if (!this.IsHandleCreated || this.IsDisposed) return;
                 this.BeginInvoke(new Action(delegate()
                 {
-                    Chromium.ExecuteJavascript(GetResourceString(406764) + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ")");
+                    if (seq == this.listLoads) Chromium.ExecuteJavascript(GetResourceString(406764) + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ")");
                 }));
             }
             catch (Exception ex) { LogHelper.Log(GetResourceString(13070) + ex.ToString()); }
@@ -267,30 +273,32 @@ namespace WCClient.Forms
             {
                 JObject data = new JObject();
                 CRMData crmData = new CRMData();
+                int seq = System.Threading.Interlocked.Increment(ref this.tagLoads), page = currentPage, total = 0;
+                string filter = sql;
                 List<DictionaryItem> groupTags = new DictionaryData().GetGroupTagList();
                 if (groupTags != null && groupTags.Count > 0)
                 {
                     // Tag counts use the same sql filter as the customer list, so they match what
                     // the operator may see.
-                    groupTags = crmData.GetGroupTagCount(groupTags, sql);
+                    groupTags = crmData.GetGroupTagCount(groupTags, filter);
                     // The tags with the most customers are listed first.
                     groupTags = groupTags.OrderByDescending(item => item.num).ToList();
                 }
                 data.Add(GetResourceString(13112), JToken.FromObject(groupTags));
 
-                List<CustomItem> customList = crmData.GetCustomList(currentPage, pageSize, ref recordCount, sql, order);
+                List<CustomItem> customList = crmData.GetCustomList(page, pageSize, ref total, filter, order);
                 data.Add(GetResourceString(12926), customList != null && customList.Count != 0 ? JToken.FromObject(customList) : null);
-                data.Add(GetResourceString(12944), recordCount);
-                data.Add(GetResourceString(12970), currentPage);
+                data.Add(GetResourceString(12944), total);
+                data.Add(GetResourceString(12970), page);
                 data.Add(GetResourceString(12990), pageSize);
-                data.Add(GetResourceString(13010), currentPage);
-                data.Add(GetResourceString(13026), (int)Math.Ceiling((double)recordCount / (double)pageSize));
-                data.Add(GetResourceString(13048), recordCount);
+                data.Add(GetResourceString(13010), page);
+                data.Add(GetResourceString(13026), (int)Math.Ceiling((double)total / (double)pageSize));
+                data.Add(GetResourceString(13048), total);
 
                 if (!this.IsHandleCreated || this.IsDisposed) return;
                 this.BeginInvoke(new Action(delegate()
                 {
-                    Chromium.ExecuteJavascript(GetResourceString(406808) + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ")");
+                    if (seq == this.tagLoads) Chromium.ExecuteJavascript(GetResourceString(406808) + JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) + ")");
                 }));
             }
             catch (Exception ex) { LogHelper.Log(GetResourceString(12882) + ex.ToString()); }
