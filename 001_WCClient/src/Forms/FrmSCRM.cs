@@ -31,8 +31,9 @@ namespace WCClient.Forms
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
-            // 处理系统命令 WM_SYSCOMMAND 消息
-            if (m.Msg == WinAPI.WM_SYSCOMMAND && ((int)m.WParam) == WinAPI.SC_CLOSE)
+            // Only the F12 hotkey frmSCRM registers on load opens the developer tools, as in
+            // frmSCRM.Window.cs; close and other system commands pass through untouched.
+            if (m.Msg == HotKeyHelper.WM_HOTKEY && ((int)m.WParam) == HotKeyHelper.DevToolsHotKeyId)
             {
                 ((BrowserCore)Chromium).ShowDevTools(null);
             }
