@@ -182,12 +182,11 @@ namespace WCClient.Forms
                             // registered and no alert is shown.
                             if (Code.Config.Permission.Exists(WCClient.Code.EnumOperatorPermission.k31) && Code.Config.Permission.Exists(WCClient.Code.EnumOperatorPermission.k32))
                             {
-                                // Both objects are registered under the same name. What the page
-                                // ends up seeing is whatever RegisterJSObject keeps when a name is
-                                // registered twice, so changing the order of these two lines can
-                                // change which object the page gets.
+                                // The operator-group object is the module's WebSiteObject, as
+                                // under site_conmgr; the company object goes beside it under its
+                                // own name, so neither registration replaces the other.
                                 RegisterJSObject("external", "WebSiteObject", new WCClient.Code.JSObjects.JsOperatorGroupObject(this));
-                                RegisterJSObject("external", "WebSiteObject", new WCClient.Code.JSObjects.JsCompanyObject(this));                            
+                                RegisterJSObject("external", "JsCompanyObject", new WCClient.Code.JSObjects.JsCompanyObject(this));                            
                             }
                             break;
                         case "wx_piccom":
