@@ -120,6 +120,27 @@ namespace WCClient.Tests
             Assert.Equal(2, count);
         }
 
+        // Operator state records read page by page: page 1 starts at the first record, page 2 after the first page
+        [Fact]
+        public void OperatorStates_ListPagesStartAtTheirFirstRecord()
+        {
+            UseFreshAccount();
+            HOperatorLogData log = new HOperatorLogData();
+            DateTime day = new DateTime(2024, 3, 5, 9, 0, 0);
+            Assert.True(log.SaveOperatorLogData(new List<HOperatorStatusItem>
+            {
+                new HOperatorStatusItem { operatorname = "op1", ip = "10.0.0.1", acttime = day, status = 0 },
+                new HOperatorStatusItem { operatorname = "op1", ip = "10.0.0.1", acttime = day.AddHours(1), status = 1 },
+                new HOperatorStatusItem { operatorname = "op1", ip = "10.0.0.1", acttime = day.AddHours(2), status = 0 },
+            }));
+            int count = 0;
+            var page1 = log.GetStateStatisticsList(day.Date, day.Date.AddDays(1), 1, 2, ref count);
+            var page2 = log.GetStateStatisticsList(day.Date, day.Date.AddDays(1), 2, 2, ref count);
+            Assert.Equal(3, count);
+            Assert.Equal(new[] { day, day.AddHours(1) }, page1.Select(s => s.acttime).ToArray());
+            Assert.Equal(new[] { day.AddHours(2) }, page2.Select(s => s.acttime).ToArray());
+        }
+
         // A session's evaluation that cannot be written is reported as not saved
         [Fact]
         public void History_UpdateOfAnUnknownColumnIsReportedAsFailed()

@@ -285,7 +285,7 @@ namespace WCClient.Code.Data.History
                         Dictionary<string, object> parameterList = new Dictionary<string, object>();
                         parameterList.Add("@ActTime1", begin);
                         parameterList.Add("@ActTime2", end);
-                        parameterList.Add("@PageBegin", page);
+                        parameterList.Add("@PageBegin", (page - 1) * num);
                         parameterList.Add("@PageNum", num);
 
                         string sql = string.Empty;
