@@ -77,7 +77,7 @@ namespace WCClient.Code.Data.History
                                 {
                                     item.avgpagecount = Math.Ceiling((double)item.pagecount / item.visitorcount);
                                 }
-                                sql = "select Count(*) from HSession where Session_Source = " + source + "";
+                                sql = "select Count(*) from HSession where Session_Source = " + source + " and Session_VisitedPages = 1";
                                 sql += string.IsNullOrEmpty(where) ? "" : " and " + where + " ";
                                 item.jumpcount = helper.ExecuteScalar<int>(sql, dic);
                                 if (item.jumpcount > 0 && item.visitcount > 0)
