@@ -395,26 +395,27 @@ namespace WCClient.Code.Data
                                 }
 
                                 // The last status has no closing row, so it is measured up to the
-                                // current clock. This only happens if that status has no time yet.
-                                // Otherwise the open interval is dropped. The result therefore
-                                // depends on when the report is run, not on the end of the filter.
+                                // end of the range, or up to the current clock while the range is
+                                // still running, and added to that status's time.
                                 if (lastcode != -1 && lastmatrixdatetime!=DateTime.MinValue)
                                 {
-                                    matrixdt = DateTime.Now;
+                                    matrixdt = end;
+                                    if (matrixdt > DateTime.Now)
+                                        matrixdt = DateTime.Now;
 
-                                    if (lastcode == 1 && item.onlinespan == 0)
+                                    if (lastcode == 1)
                                     {
                                         item.onlinespan += (matrixdt - lastmatrixdatetime).TotalSeconds;
                                     }
-                                    else if (lastcode == 2 && item.leavespan == 0)
+                                    else if (lastcode == 2)
                                     {
                                         item.leavespan += (matrixdt - lastmatrixdatetime).TotalSeconds;
                                     }
-                                    else if (lastcode == 3 && item.busyspan == 0)
+                                    else if (lastcode == 3)
                                     {
                                         item.busyspan += (matrixdt - lastmatrixdatetime).TotalSeconds;
                                     }
-                                    else if (lastcode == 4 && item.hidespan == 0)
+                                    else if (lastcode == 4)
                                     {
                                         item.hidespan += (matrixdt - lastmatrixdatetime).TotalSeconds;
                                     }
