@@ -141,6 +141,29 @@ namespace WCClient.Tests
             Assert.Equal(new[] { day.AddHours(2) }, page2.Select(s => s.acttime).ToArray());
         }
 
+        // State detail of a past day: the agent's last status, with no row closing it, lasts up to the end of the range
+        [Fact]
+        public void StateDetail_LastStatusOfAPastRangeEndsAtTheRangeEnd()
+        {
+            UseFreshAccount();
+            HistoryData history = new HistoryData();
+            DateTime day = new DateTime(2024, 3, 5);
+            using (SQLiteConnection conn = new SQLiteConnection(history._ConnectionString))
+            {
+                conn.Open();
+                new SQLiteCommand("create table if not exists T_UserStates (operatorname TEXT, state INTEGER, acttime DATETIME, ip TEXT, iplocation TEXT)", conn).ExecuteNonQuery();
+                foreach (var row in new[] { Tuple.Create(1, 9), Tuple.Create(2, 10), Tuple.Create(1, 20) })
+                {
+                    SQLiteCommand cmd = new SQLiteCommand("insert into T_UserStates (operatorname,state,acttime,ip,iplocation) values ('op1',@s,@t,'10.0.0.1','')", conn);
+                    cmd.Parameters.AddWithValue("@s", row.Item1);
+                    cmd.Parameters.AddWithValue("@t", day.AddHours(row.Item2));
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            var items = history.GetStateDetailStatisticsList(day, day.AddDays(1), "op1");
+            Assert.Equal(new double[] { 3600, 36000, 14400 }, items.Select(i => i.span).ToArray());
+        }
+
         // A session's evaluation that cannot be written is reported as not saved
         [Fact]
         public void History_UpdateOfAnUnknownColumnIsReportedAsFailed()

@@ -91,7 +91,9 @@ namespace WCClient.Code.Data
                                 }
                                 if (prestate != -1 && prebegintime != DateTime.MinValue)
                                 {
-                                    curbegintime = DateTime.Now;
+                                    curbegintime = end;
+                                    if (curbegintime > DateTime.Now)
+                                        curbegintime = DateTime.Now;
                                     StatisticsStateDetailItem item = new StatisticsStateDetailItem();
                                     item.operatorname = operatorname;
                                     item.acttime = prebegintime;
