@@ -181,5 +181,34 @@ namespace WCClient.Tests
                 wait(() => !SynchHistoryData.Instance.IsBusy);
             }
         }
+
+        // The report statistics read from the account's history database, on tables no file creates: the test makes them.
+
+        [Fact]
+        public void SourceFriendLinkRatingsCountEachSatisfactionValueUnderOneGrade()
+        {
+            Config.AccountID = 700000 + new Random().Next(99999);
+            if (Directory.Exists(Config.AccountCacheDir)) Directory.Delete(Config.AccountCacheDir, true);
+            var data = new HistoryData();
+            using (var conn = new SQLiteConnection(data._ConnectionString))
+            {
+                conn.Open();
+                new SQLiteCommand("create table mybalance(msgid,customerid,campaigncode,CreateTime);" +
+                    "create table mycustomerinfo(customerid,hiscustomerid,campaigncode,totalpagecount,messagecount,CreateTime);" +
+                    "create table mywaitcustomer(campaigncode,messagecount,CreateTime);" +
+                    "create table myscore(scoreid,satisfaction,campaigncode,CreateTime);" +
+                    "insert into mybalance values (1,'c1','spring','2024-03-01 10:00:00'),(2,'c2','spring','2024-03-01 11:00:00'),(3,'c3','spring','2024-03-01 12:00:00');" +
+                    "insert into mycustomerinfo values ('c1',1,'spring',2,3,'2024-03-01 10:00:00'),('c2',2,'spring',2,3,'2024-03-01 11:00:00'),('c3',3,'spring',2,3,'2024-03-01 12:00:00');" +
+                    // one rating of value 1, two of value 2, one of value 3
+                    "insert into myscore values (1,1,'spring','2024-03-01 10:30:00'),(2,2,'spring','2024-03-01 11:30:00'),(3,2,'spring','2024-03-01 12:30:00'),(4,3,'spring','2024-03-01 12:40:00')", conn).ExecuteNonQuery();
+            }
+            var item = data.GetSourceFriendLinkStatisticsList(new DateTime(2024, 3, 1), new DateTime(2024, 3, 2)).Single();
+            Assert.Equal(1, item.scoregood);
+            Assert.Equal(2, item.scoregeneral);
+            Assert.Equal(1, item.scorebad);
+            // the second breakdown names the same grades: the best is the good score, the good one the general score
+            Assert.Equal(item.scoregood, item.bestcount);
+            Assert.Equal(item.scoregeneral, item.goodcount);
+        }
     }
 }

@@ -193,14 +193,14 @@ namespace WCClient.Code.Data
 
                                 sql = @"SELECT count(scoreid) 
                                        FROM myscore 
-                                       WHERE satisfaction =1 
+                                       WHERE satisfaction =2 
                                        AND campaigncode=@campaigncode";
                                 sql += string.IsNullOrEmpty(where) ? "" : @" AND (" + where + ")";
                                 item.goodcount = sqliteHelper.ExecuteScalar<int>(sql, dit);
 
                                 sql = @"SELECT count(scoreid) 
                                        FROM myscore 
-                                       WHERE satisfaction =2 
+                                       WHERE satisfaction =1 
                                        AND campaigncode=@campaigncode";
                                 sql += string.IsNullOrEmpty(where) ? "" : @" AND (" + where + ")";
                                 item.bestcount = sqliteHelper.ExecuteScalar<int>(sql, dit);
