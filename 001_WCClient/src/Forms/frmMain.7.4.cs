@@ -65,7 +65,7 @@ namespace WCClient.Forms
                 new Action(() => 
                 {
                     JObject json = data;
-                    this.StartWeChat(json);
+                    this.StartWeChat_WORK(json);
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex) 
@@ -80,7 +80,7 @@ namespace WCClient.Forms
             {
                 new Action(() => 
                 {
-                    this.ResendMsg(session, clientmsgid);
+                    this.ResendMsg(session.sessionid, clientmsgid);
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex) { 
@@ -94,7 +94,7 @@ namespace WCClient.Forms
             {
                 new Action(() => 
                 {
-                    this.UndoMsg(session, clientmsgid);
+                    this.UndoMsg(session.sessionid, clientmsgid);
                 }).BeginInvoke(null, null);
             }
             catch (Exception ex) { WriteLog("消息转发失败" + ex.ToString()); }
