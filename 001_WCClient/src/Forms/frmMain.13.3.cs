@@ -34,7 +34,7 @@ namespace WCClient.Forms
 					try
 					{
 						webRequest = JsonConvert.DeserializeObject(result) as JObject;
-						if (webRequest != null && !CheckData.Check_Bool(webRequest["success"]))
+						if (webRequest != null && CheckData.Check_Bool(webRequest["success"]))
 						{
 							success = true;
 						}
@@ -74,7 +74,7 @@ namespace WCClient.Forms
 			if (string.Compare("", webRequest) != 0)
 			{
 				webobj = JsonConvert.DeserializeObject(webRequest) as JObject;
-				if (!CheckData.Check_Bool(webobj["success"]))
+				if (CheckData.Check_Bool(webobj["success"]))
 				{
 					success = true;
 					if (webobj[""] != null)
