@@ -304,12 +304,11 @@ namespace WCClient.Forms
             {
                 var block = JsonConvert.DeserializeObject<BlockStatusMsg>(msg.mcontent);
                 if (block == null) return;
-                // The filter is by aid rather than sessid, so every cached session sharing this
-                // aid gets the same block flags.
+                // Only the cached session of this visitor (by sessid) gets the block flags.
                 SessionCacheManager.UpdateCacheModel<SessionItem>(new Dictionary<string, object> {
                     { "goblack", block.gomess },
                     { "blackcome", block.govivisitor }
-                }, $"aid='{EscapeSqlValue(session.aid)}'");
+                }, $"sessid='{EscapeSqlValue(session.sessid)}'");
                 // Invoke throws when the handle is missing or the form is disposed. Returning here
                 // still leaves the cache update in place.
                 if (!IsHandleCreated || IsDisposed) return;

@@ -413,7 +413,7 @@ namespace WCClient.Forms
                         { "blocked",  block.Blocked },
                         { "black_list_expire",  block.BlackListExpire }
                     },
-                    "operator_id = '" + SqlEscape(session.OperatorID) + "'");
+                    "visitor_uid = '" + SqlEscape(session.VisitorId) + "'");
             }
             catch (Exception ex)
             {
