@@ -78,7 +78,11 @@ namespace WCClient.Forms
                         frmSCustSave frmSCust = new frmSCustSave()
                         {
                             VisitorID = visitorid,
-                            HtmlUI = this
+                            Column = column,
+                            Value = value,
+                            HtmlUI = this,
+                            TagID = tagid,
+                            TagID_ACT = tagact,
                         };
                         DialogResult result = frmSCust.ShowDialog();
                         if (result == DialogResult.OK)
