@@ -221,6 +221,7 @@ namespace WCClient.Forms
 							workOrderList = new WorkOrderData().GetWorkOrderListByVisitorID(currentsession.VisitorId, 0, 50);
 						}
 						data.Add("workOrderList", workOrderList == null ? null : JToken.FromObject(workOrderList));
+						InvokeAsyncScript("window.frmMain.from", new object[] { data });
 					}));
 				}
 			}
