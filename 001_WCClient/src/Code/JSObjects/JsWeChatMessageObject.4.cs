@@ -24,9 +24,10 @@ namespace WCClient.Code.JSObjects
             var _url = "http://127.0.0.1:8080/deal_recent_msg_list";    //请求数据的接口
 
             var params0 = new Dictionary<string, string>();
+            params0["page"] = CheckData.Check_String(currPage);
+            params0["page_size"] = CheckData.Check_String(pageSize);
 
-            // Sign is only sent when the request carries one; otherwise the query has no
-            // parameters.
+            // Sign is only sent when the request carries one.
             if (Check.Check_Str(data["Sign"]))
             {
                 params0["Sign"] = Check.Check_String(data["Sign"]);
