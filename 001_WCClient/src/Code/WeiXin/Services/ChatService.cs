@@ -21,18 +21,18 @@ namespace WCClient.Code.WeiXin.Services
         public bool WxAddUser(string username, string verifycontent, ref string error)
         {
             string param = string.Empty; 
-            Cookie mm_lang = gaHmz6A1q3.GetCookie("mm_lang");
-            Cookie wm_cookie = gaHmz6A1q3.GetCookie("webwx_data_ticket");
+            Cookie sidCookie = gaHmz6A1q3.GetCookie((string)LookupString(101138));
+            Cookie uinCookie = gaHmz6A1q3.GetCookie((string)LookupString(101152));
             // Both cookies are required. Without either one nothing is posted and the call reports
             // failure.
-            if (wm_cookie == null || mm_lang == null) return false;
+            if (uinCookie == null || sidCookie == null) return false;
             string url = GetVerifyUserUrl() + LookupString(101910) + HttpUtility.UrlEncode(XMKh0EgiLS) + LookupString(101938) + GetTimestamp();
             // Literal JSON braces are doubled for string.Format. {2} is used twice, so Skey and
             // skey always carry the same value.
             param = string.Format("{{\"BaseRequest\":{{\"Uin\":{0},\"Sid\":\"{1}\",\"Skey\":\"{2}\",\"DeviceID\":\"{3}\"}},\"Opcode\":2,\"VerifyUserListSize\":1,\"VerifyUserList\":[{{\"Value\":\"{4}\",\"VerifyUserTicket\":\"\"}}],\"VerifyContent\":\"{5}\",\"SceneListCount\":1,\"SceneList\":[33],\"skey\":\"{2}\"}}",
 new object[]{
-wm_cookie.Value,
-mm_lang.Value,
+uinCookie.Value,
+sidCookie.Value,
 cELhOyO0ek,
 GetDeviceId(),
 EscapeJsonText(username),
@@ -96,14 +96,14 @@ EscapeJsonText(verifycontent)});
         {
             string param = string.Empty;
            
-            Cookie mm_lang = gaHmz6A1q3.GetCookie("mm_lang");
-            Cookie wm_cookie = gaHmz6A1q3.GetCookie("webwx_data_ticket");
-            if (wm_cookie == null || mm_lang == null) return false;
+            Cookie sidCookie = gaHmz6A1q3.GetCookie((string)LookupString(101138));
+            Cookie uinCookie = gaHmz6A1q3.GetCookie((string)LookupString(101152));
+            if (uinCookie == null || sidCookie == null) return false;
             string url = GetUpdateChatRoomUrl() + LookupString(101910) + HttpUtility.UrlEncode(XMKh0EgiLS) + LookupString(103708) + GetTimestamp();
             // Uin is written without quotes, so the cookie value must already be valid JSON number
             // text. The caller-supplied names are escaped so quotes or backslashes in them cannot
             // break the body.
-            param = "{\"BaseRequest\":{\"Uin\":" + wm_cookie.Value + ",\"Sid\":\"" + mm_lang.Value + "\",\"Skey\":\"" + cELhOyO0ek + "\",\"DeviceID\":\"" +
+            param = "{\"BaseRequest\":{\"Uin\":" + uinCookie.Value + ",\"Sid\":\"" + sidCookie.Value + "\",\"Skey\":\"" + cELhOyO0ek + "\",\"DeviceID\":\"" +
                 GetDeviceId() + "\"},\"DelMemberList\":\"" + EscapeJsonText(username) + "\",\"ChatRoomName\":\"" + EscapeJsonText(room) + "\"}";
             string post = gaHmz6A1q3.SendPostRequest(url, param);
 
@@ -136,12 +136,12 @@ EscapeJsonText(verifycontent)});
         public JObject AddRoomMember(string memberlist, string room)
         {
             string param = string.Empty;
-            Cookie mm_lang = gaHmz6A1q3.GetCookie("mm_lang");
-            Cookie wm_cookie = gaHmz6A1q3.GetCookie("webwx_data_ticket");
+            Cookie sidCookie = gaHmz6A1q3.GetCookie((string)LookupString(101138));
+            Cookie uinCookie = gaHmz6A1q3.GetCookie((string)LookupString(101152));
             // Returns null when a cookie is missing. In this case nothing is sent.
-            if (wm_cookie == null || mm_lang == null) return null;
+            if (uinCookie == null || sidCookie == null) return null;
             string url = GetUpdateChatRoomUrl() + LookupString(101910) + HttpUtility.UrlEncode(XMKh0EgiLS) + LookupString(103790) + GetTimestamp();
-            param = "{\"BaseRequest\":{\"Uin\":" + wm_cookie.Value + ",\"Sid\":\"" + mm_lang.Value + "\",\"Skey\":\"" + cELhOyO0ek + "\",\"DeviceID\":\"" +
+            param = "{\"BaseRequest\":{\"Uin\":" + uinCookie.Value + ",\"Sid\":\"" + sidCookie.Value + "\",\"Skey\":\"" + cELhOyO0ek + "\",\"DeviceID\":\"" +
                 GetDeviceId() + "\"},\"AddMemberList\":\"" + EscapeJsonText(memberlist) + "\",\"ChatRoomName\":\"" + EscapeJsonText(room) + "\"}";
             string post = gaHmz6A1q3.SendPostRequest(url, param);
             try
@@ -169,11 +169,11 @@ EscapeJsonText(verifycontent)});
             string param = string.Empty;
            
 
-            Cookie mm_lang = gaHmz6A1q3.GetCookie("mm_lang");
-            Cookie wm_cookie = gaHmz6A1q3.GetCookie("webwx_data_ticket");
-            if (wm_cookie == null || mm_lang == null) return false;
+            Cookie sidCookie = gaHmz6A1q3.GetCookie((string)LookupString(101138));
+            Cookie uinCookie = gaHmz6A1q3.GetCookie((string)LookupString(101152));
+            if (uinCookie == null || sidCookie == null) return false;
             string url = GetUpdateChatRoomUrl() + LookupString(101910) + HttpUtility.UrlEncode(XMKh0EgiLS) + LookupString(103878) + GetTimestamp();
-            param = "{\"BaseRequest\":{\"Uin\":" + wm_cookie.Value + ",\"Sid\":\"" + mm_lang.Value + "\",\"Skey\":\"" + cELhOyO0ek + "\",\"DeviceID\":\"" +
+            param = "{\"BaseRequest\":{\"Uin\":" + uinCookie.Value + ",\"Sid\":\"" + sidCookie.Value + "\",\"Skey\":\"" + cELhOyO0ek + "\",\"DeviceID\":\"" +
                 GetDeviceId() + "\"},\"InviteMemberList\":\"" + EscapeJsonText(memberlist) + "\",\"ChatRoomName\":\"" + EscapeJsonText(room) + "\"}";
             string post = gaHmz6A1q3.SendPostRequest(url, param);
 
@@ -209,11 +209,11 @@ EscapeJsonText(verifycontent)});
         public bool ModifyRoomName(string newname, string room)
         {
             string param = string.Empty;
-            Cookie mm_lang = gaHmz6A1q3.GetCookie("mm_lang");
-            Cookie wm_cookie = gaHmz6A1q3.GetCookie("webwx_data_ticket");
-            if (wm_cookie == null || mm_lang == null) return false;
+            Cookie sidCookie = gaHmz6A1q3.GetCookie((string)LookupString(101138));
+            Cookie uinCookie = gaHmz6A1q3.GetCookie((string)LookupString(101152));
+            if (uinCookie == null || sidCookie == null) return false;
             string url = GetUpdateChatRoomUrl() + LookupString(101910) + HttpUtility.UrlEncode(XMKh0EgiLS) + LookupString(103956) + GetTimestamp();
-            param = "{\"BaseRequest\":{\"Uin\":" + wm_cookie.Value + ",\"Sid\":\"" + mm_lang.Value + "\",\"Skey\":\"" + cELhOyO0ek + "\",\"DeviceID\":\"" +
+            param = "{\"BaseRequest\":{\"Uin\":" + uinCookie.Value + ",\"Sid\":\"" + sidCookie.Value + "\",\"Skey\":\"" + cELhOyO0ek + "\",\"DeviceID\":\"" +
                 GetDeviceId() + "\"},\"NewTopic\":\"" + EscapeJsonText(newname) + "\",\"ChatRoomName\":\"" + EscapeJsonText(room) + "\"}";
             string post =gaHmz6A1q3.SendPostRequest(url, param);
 
@@ -246,9 +246,9 @@ EscapeJsonText(verifycontent)});
         public JObject CreateRoom(string rname, List<string> users)
         {
             string param = string.Empty;
-            Cookie mm_lang = gaHmz6A1q3.GetCookie("mm_lang");
-            Cookie wm_cookie = gaHmz6A1q3.GetCookie("webwx_data_ticket");
-            if (wm_cookie == null || mm_lang == null) return null;
+            Cookie sidCookie = gaHmz6A1q3.GetCookie((string)LookupString(101138));
+            Cookie uinCookie = gaHmz6A1q3.GetCookie((string)LookupString(101152));
+            if (uinCookie == null || sidCookie == null) return null;
             // Each entry is escaped on its own and then joined.
             string userlist = ""; ;
             foreach (string user in users)
@@ -258,7 +258,7 @@ EscapeJsonText(verifycontent)});
             // This removes the trailing ", " after the last entry, so two users give
             // {"UserName":"x"}, {"UserName":"y"}. An empty list gives [] with MemberCount 0.
             userlist = userlist.TrimEnd(',', ' ');
-            param = "{\"BaseRequest\":{\"Uin\":" + wm_cookie.Value + ",\"Sid\":\"" + mm_lang.Value + "\",\"Skey\":\"" + cELhOyO0ek + "\",\"DeviceID\":\"" +
+            param = "{\"BaseRequest\":{\"Uin\":" + uinCookie.Value + ",\"Sid\":\"" + sidCookie.Value + "\",\"Skey\":\"" + cELhOyO0ek + "\",\"DeviceID\":\"" +
                 GetDeviceId() + "\"},\"MemberCount\":" + users.Count + ",\"MemberList\":[" + userlist + "],\"Topic\":\"" + EscapeJsonText(rname) + "\"}";
             string url = GetCreateChatRoomUrl() + LookupString(101910) + HttpUtility.UrlEncode(XMKh0EgiLS) + LookupString(101938) + GetTimestamp();
             string post = gaHmz6A1q3.SendPostRequest1(url, param);
