@@ -106,7 +106,13 @@ namespace WCClient.Forms
         //自定义(需要返回资源)
         private void Chromium_GetResourceHandler(object sender, CfxGetResourceHandlerEventArgs e)
         {
-            // Every request gets this handler, so each response is the cached HTML below.
+            // Only URLs ending in "htm" get the cached HTML below; returning null lets the
+            // browser load scripts, styles, images and every other resource itself.
+            if (!e.Request.Url.EndsWith("htm"))
+            {
+                e.SetReturnValue(null);
+                return;
+            }
             var handler = new CfxResourceHandler();
             handler.ProcessRequest += Handler_ProcessRequest;
             handler.GetResponseHeaders += Handler_GetResponseHeaders;
