@@ -49,7 +49,7 @@ namespace WCClient.Forms
                     DummySessionItem currsession = null;
                     foreach (DummySessionItem session in data.sessions)
                     {
-                        currsession = SessionCacheManager.MergeSessionCacheModel<DummySessionItem>(session, "");
+                        currsession = SessionCacheManager.MergeSessionCacheModel<DummySessionItem>(session, "isowner");
                         if (!modifysessions.Contains(session.GetSessionID()))
                         {
                             modifysessions.Add(session.GetSessionID());
@@ -309,7 +309,7 @@ namespace WCClient.Forms
                                 VisitorStatusMsg statusmsg = JsonConvert.DeserializeObject<VisitorStatusMsg>(msg.GetMessage());
                                 if (CommonData.CurrentSetting.AcceptRemind == 1 && statusmsg.status == 3)
                                 {
-                                    updatesession[""] = (statusmsg.operatorid == Config.OperatorID) ? 1 : 0;
+                                    updatesession["isowner"] = (statusmsg.operatorid == Config.OperatorID) ? 1 : 0;
                                 }
                                 if (!modifysessions.Contains(sessionx.SessionID))
                                 {
