@@ -307,7 +307,7 @@ namespace WCClient.Forms
         /// <param name="clientMsgId"></param>
         /// <param name="session"></param>
         /// <param name="ret_code"></param>
-        /// <param name="msgFlag">0：客服客户都能看到的消息；1：客服看到的消息；2：客户看到的消息(agent login msg)</param>
+        /// <param name="msgFlag">the callback's sequenceID, kept as the message's sequence id</param>
         private void ProcessMessage(string tacticsID, string clientMsgId, SessionItem session, int ret_code, int msgFlag = 0)
         {
             try
@@ -317,8 +317,8 @@ namespace WCClient.Forms
 
                 message.UpdateMsgId(tacticsID);
                 message.UpdateSessionId(session.GetKeySessionID());
-                message.UpdateSequenceId(ret_code);
-                message.UpdateMsgType(msgFlag);
+                message.UpdateSequenceId(msgFlag);
+                message.UpdateMsgType(ret_code);
                 message.UpdateOperatorId(Config.OperatorID.ToString());
                 message.UpdateDisplayName(Config.OperatorName);
                 message.UpdateStatus(1);
