@@ -39,6 +39,8 @@ namespace WCClient.Forms
                         dic.Add("visitorid", visitorid);
                         dic.Add("clientmsgid", clientmsgid);
                         dic.Add("accessway", session.accessway + "");
+                        foreach (JProperty item in data.Properties())
+                            dic[item.Name] = item.Value.Check_String();
                         // The ticks value makes every request URL different, so no cached response
                         // can be reused.
                         url = Config.ServerURL + "/push/sendmessage?accountid=" + Config.AccountID + "&&_=" + DateTime.Now.Ticks;
