@@ -230,12 +230,12 @@ namespace WCClient.Code.Data.History
                                     if (sitem.scorecount > 0 && sitem.chatcount > 0)
                                     {
                                         comSql = @"select count(*) from historysessions
-                                                      where lastrespondutc >= @begintime and lastrespondutc <= @endtime and scorestatus = 2 and finishreason <> 2 ";
+                                                      where lastrespondutc >= @begintime and lastrespondutc <= @endtime and scorestatus = 1 and finishreason <> 2 ";
                                         comSql += string.IsNullOrEmpty(probability) ? "" : " and " + probability + " ";
                                         sitem.scoregood = sh.ExecuteScalar<int>(comSql, paras);
 
                                         comSql = @"select count(*) from historysessions
-                                                      where lastrespondutc >= @begintime and lastrespondutc <= @endtime and scorestatus = 1 and finishreason <> 2 ";
+                                                      where lastrespondutc >= @begintime and lastrespondutc <= @endtime and scorestatus = 2 and finishreason <> 2 ";
                                         comSql += string.IsNullOrEmpty(probability) ? "" : " and " + probability + " ";
                                         sitem.scoregeneral = sh.ExecuteScalar<int>(comSql, paras);
 
