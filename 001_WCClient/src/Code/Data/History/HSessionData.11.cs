@@ -93,8 +93,9 @@ namespace WCClient.Code.Data.History
                                 foreach (string id in ids)
                                 {
                                     // Skips the empty element from the split, and any id that
-                                    // Check_Int maps to zero or less.
-                                    if (id == string.Empty || CheckData.Check_Int(id) <= 0)
+                                    // Check_Int maps to zero or less, except for status 2, whose
+                                    // not-received sessions carry operator id 0.
+                                    if (id == string.Empty || (CheckData.Check_Int(id) <= 0 && receptionstatus != 2))
                                     {
                                         continue;
                                     }
@@ -114,12 +115,12 @@ namespace WCClient.Code.Data.History
                                         wheresql = @" operatorid="+model.operatorid+" ";
                                     }else if(receptionstatus==2)
                                     {
-                                        wheresql = @" operatorid="+model.operatorid+" ";
+                                        wheresql = @" (operatorid=0 or operatorid='') ";
                                     }else if(receptionstatus==3)
                                     {
                                         // Status 3 counts by the operator the session was
-                                        // transferred from (oldoperatorid). Statuses 1 and 2 count
-                                        // by operatorid.
+                                        // transferred from (oldoperatorid). Status 1 counts by
+                                        // operatorid, status 2 the sessions with no operator.
                                         wheresql = @" oldoperatorid=" + model.operatorid + " ";
                                     }
                                     while (tmpbegin <= end)
