@@ -114,15 +114,15 @@ namespace WCClient.Code.Data.History {
                                     si.bestcount = sh.ExecuteScalar<int>(sql , pars);
                                 }
                                 if (statustype == "" || statustype == "all" || statustype.IndexOf("msg") > -1) {
-                                    //访客聊天字数
-                                    sql = "select a.*,b.source from sessiondetail as a inner join ( select * from sessionsource where source=@source) as b on a.guestid=b.guestid where a.time>=@begin and a.time<=@end and a.type=0";
+                                    //访客消息数
+                                    sql = "select Count(1) from sessiondetail as a inner join ( select * from sessionsource where source=@source) as b on a.guestid=b.guestid where a.time>=@begin and a.time<=@end and a.type=0";
                                     sql += string.IsNullOrEmpty(where) ? "" : " and (" + where + ")";
                                     si.vcount = CheckData.Check_Int(sh.ExecuteScalar(sql , pars));
-                                    //坐席聊天字数
-                                    sql = "select a.*,b.source from sessiondetail as a inner join ( select * from sessionsource where source=@source) as b on a.guestid=b.guestid where a.time>=@begin and a.time<=@end and a.type=1";
+                                    //坐席消息数
+                                    sql = "select Count(1) from sessiondetail as a inner join ( select * from sessionsource where source=@source) as b on a.guestid=b.guestid where a.time>=@begin and a.time<=@end and a.type=1";
                                     sql += string.IsNullOrEmpty(where) ? "" : " and (" + where + ")";
                                     si.ocount = CheckData.Check_Int(sh.ExecuteScalar(sql , pars));
-                                    //聊天总字数
+                                    //消息总数
                                     si.msgcount = si.vcount + si.ocount;
                                 }
                                 if (statustype == "" || statustype == "all" || statustype.IndexOf("score") > -1) {
