@@ -182,7 +182,7 @@ namespace WCClient.Forms
                                     {
                                         var a = user.FirstOrDefault(item => item.operatorid == CheckData.Check_Long(s));
                                         if (a != null)
-                                            list.Add(" (pt.srcoperatorid = " + a.operatorname + ")");
+                                            list.Add(" (pt.srcoperatorid = " + a.operatorid + ")");
                                     }
                                 }
 
@@ -195,7 +195,7 @@ namespace WCClient.Forms
                                     {
                                         var a = operators.FindAll(item => item.groupid == CheckData.Check_Long(s));
                                         foreach (var i in a)
-                                            list.Add(" (pt.srcoperatorid = " + i.operatorname + ")");
+                                            list.Add(" (pt.srcoperatorid = " + i.operatorid + ")");
                                     }
                                 }
 
