@@ -532,10 +532,10 @@ namespace WCClient.Code
 								}
 								else
 								{
-									// A failed save moves to the final step. The loop then ends
-									// and the run still reports success, so the chain carries on
-									// to the next month.
-									step = GetResourceString(71548);
+									// A failed save ends the run as a failure, as the other failure
+									// paths do, so the chain stops instead of moving to the next month.
+									e.Result = new object[] { GetResourceString(67210), step };
+									return;
 								}
 							}
 							else if (string.Compare(step, GetResourceString(71326)) == 0)
