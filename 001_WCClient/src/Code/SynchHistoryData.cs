@@ -545,7 +545,12 @@ namespace WCClient.Code
 								markItem.editlogticks = ticks;
 								saved = historyData.SaveEditLogData(data, markItem);
 								data.Close();
-								step = saved ? GetResourceString(71344) : GetResourceString(71548);
+								if (!saved)
+								{
+									e.Result = new object[] { GetResourceString(67210), step };
+									return;
+								}
+								step = GetResourceString(71344);
 							}
 							else if (string.Compare(step, GetResourceString(71344)) == 0)
 							{
@@ -554,17 +559,25 @@ namespace WCClient.Code
 								markItem.operatorlogticks = ticks;
 								saved = historyData.SaveOperatorLogData(data, markItem);
 								data.Close();
-								step = saved ? GetResourceString(71370) : GetResourceString(71548);
+								if (!saved)
+								{
+									e.Result = new object[] { GetResourceString(67210), step };
+									return;
+								}
+								step = GetResourceString(71370);
 							}
 							else if (string.Compare(step, GetResourceString(71370)) == 0)
 							{
 								CurrentFileNumber++;
 								backgroundWorker.ReportProgress(0, string.Format(SessionServices.SessionProvider.dyxi9gJwS6(), DataMonthStr, (ServerMaxFileNumber + 3).ToString(), CurrentFileNumber.ToString()));
 								markItem.replylogticks = ticks;
-								// The reply log is the last step, so its save result is not
-								// checked.
-								historyData.SaveReplyLogData(data, markItem);
+								saved = historyData.SaveReplyLogData(data, markItem);
 								data.Close();
+								if (!saved)
+								{
+									e.Result = new object[] { GetResourceString(67210), step };
+									return;
+								}
 								step = GetResourceString(71548);
 							}
 						}
