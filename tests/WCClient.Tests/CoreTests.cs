@@ -131,6 +131,22 @@ namespace WCClient.Tests
             Assert.Equal(new[] { "first", "second" }, new[] { rows.Rows[0]["问题"], rows.Rows[1]["问题"] });
         }
 
+        // A sheet whose header repeats a name: the column after the repeat still gets its own cell's value
+        [Fact]
+        public void NPOIHelper_ReadRepeatedHeaderKeepsValuesUnderTheirHeaders()
+        {
+            string file = Path.Combine(TempDir(), "d.xls");
+            var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+            var sh = wb.CreateSheet("s");
+            var head = sh.CreateRow(0);
+            var data = sh.CreateRow(1);
+            string[] names = { "name", "name", "phone" }, values = { "ann", "bob", "123" };
+            for (int c = 0; c < 3; c++) { head.CreateCell(c).SetCellValue(names[c]); data.CreateCell(c).SetCellValue(values[c]); }
+            using (var fs = File.Create(file)) wb.Write(fs);
+            DataTable rows = NPOIHelper.ReadToDataTable(file, "s");
+            Assert.Equal(new object[] { "ann", "123" }, new[] { rows.Rows[0]["name"], rows.Rows[0]["phone"] });
+        }
+
         // Images
         [Fact]
         public void CImageLibrary_ThumbnailHasTargetSize()

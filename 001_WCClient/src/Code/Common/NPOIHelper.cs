@@ -73,7 +73,7 @@ namespace WCClient.Code.Common
                         var nr = dt.NewRow();
                         for (int j = 0; j < sheethardnames.Count; j++)
                         {
-                            ciix = headerrow.GetCell(j);
+                            ciix = headerrow.GetCell(sheethardnames.Values.ElementAt(j));
                             if (ciix == null)
                             {
                                 value = DBNull.Value;
@@ -163,7 +163,7 @@ namespace WCClient.Code.Common
                         var nr = dt.NewRow();
                         for (int j = 0; j < sheethardnames.Count; j++)
                         {
-                            ciix = headerrow.GetCell(j);
+                            ciix = headerrow.GetCell(sheethardnames.Values.ElementAt(j));
                             if (ciix == null)
                             {
                                 value = DBNull.Value;
