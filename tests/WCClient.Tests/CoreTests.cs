@@ -147,6 +147,21 @@ namespace WCClient.Tests
             Assert.Equal(new object[] { "ann", "123" }, new[] { rows.Rows[0]["name"], rows.Rows[0]["phone"] });
         }
 
+        // A sheet with a sum formula: the import reads the formula's number like any other number
+        [Fact]
+        public void NPOIHelper_ReadFormulaCellGivesItsNumber()
+        {
+            string file = Path.Combine(TempDir(), "f.xls");
+            var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+            var sh = wb.CreateSheet("s");
+            sh.CreateRow(0).CreateCell(0).SetCellValue("total");
+            sh.CreateRow(1).CreateCell(0).SetCellFormula("1+2");
+            NPOI.HSSF.UserModel.HSSFFormulaEvaluator.EvaluateAllFormulaCells(wb);
+            using (var fs = File.Create(file)) wb.Write(fs);
+            DataTable rows = NPOIHelper.ReadToDataTable(file, "s");
+            Assert.Equal("3", rows.Rows[0]["total"]);
+        }
+
         // Images
         [Fact]
         public void CImageLibrary_ThumbnailHasTargetSize()

@@ -80,7 +80,7 @@ namespace WCClient.Code.Common
                             }
                             else
                             {
-                                switch (ciix.CellType)
+                                switch (ciix.CellType == CellType.Formula ? ciix.CachedFormulaResultType : ciix.CellType)
                                 {
                                     case  CellType.Blank:
                                         value = DBNull.Value;
@@ -170,7 +170,7 @@ namespace WCClient.Code.Common
                             }
                             else
                             {
-                                switch (ciix.CellType)
+                                switch (ciix.CellType == NPOI.SS.UserModel.CellType.Formula ? ciix.CachedFormulaResultType : ciix.CellType)
                                 {
                                     case NPOI.SS.UserModel.CellType.Blank:
                                         value = DBNull.Value;
