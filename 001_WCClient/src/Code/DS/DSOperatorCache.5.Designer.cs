@@ -31,7 +31,7 @@ namespace WCClient.Code.DS {
                 base.Columns.Add(this._login_account);
                 this._login_password = new global::System.Data.DataColumn("login_password", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this._login_password);
-                this._description = new global::System.Data.DataColumn("description", typeof(long), null, global::System.Data.MappingType.Element);
+                this._description = new global::System.Data.DataColumn("description", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this._description);
                 this._pc_power_account = new global::System.Data.DataColumn("pc_power_account", typeof(string), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this._pc_power_account);
