@@ -157,9 +157,9 @@ namespace WCClient.Forms
                         Size size = CImageLibrary.GetImageSize(filename);
                         string ServerURL = Config.ServerURL + "/plugins/wcapi/workroom.wc?action=upgrade_client_pack&accountid=" + Config.AccountID + "&rnd=" + DateTime.Now.Ticks;
                         string result = string.Empty;
-                        // Files above Pic_Normal_Size_Max are recompressed with quality 50 before
-                        // sending. Smaller files are sent unchanged.
-                        if (fi.Length > Code.Config.Pic_Normal_Size_Max)
+                        // Images above Pic_Normal_Size_Max are recompressed with quality 50 before
+                        // sending. Archives (no image size) and smaller files are sent unchanged.
+                        if (fi.Length > Code.Config.Pic_Normal_Size_Max && !size.IsEmpty)
                         {
                             byte[] bytes = CImageLibrary.CompressToBytes(filename, 50L);
                             result = RequestCommon.HttpGetData(ServerURL, "application/octet-stream", bytes, filename, null);
