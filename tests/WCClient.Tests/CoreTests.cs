@@ -178,6 +178,26 @@ namespace WCClient.Tests
             Assert.Equal(new Size(50, 50), CImageLibrary.GetImageSize(dst));
         }
 
+        // The SaveGraph thumbnail holds the picture, not an empty image of the target size
+        [Fact]
+        public void CImageLibrary_SaveGraphThumbnailShowsTheImage()
+        {
+            string dir = TempDir();
+            string src = Path.Combine(dir, "src.jpg");
+            using (Bitmap bmp = new Bitmap(200, 100))
+            {
+                using (Graphics g = Graphics.FromImage(bmp)) g.Clear(Color.Red);
+                bmp.Save(src, System.Drawing.Imaging.ImageFormat.Jpeg);
+            }
+            string dst = Path.Combine(dir, "dst.jpg");
+            Assert.True(CImageLibrary.Make_ThumbnailImage_SaveGraph(src, dst, 40, 20));
+            using (Bitmap thumb = new Bitmap(dst))
+            {
+                Color c = thumb.GetPixel(20, 10);
+                Assert.True(c.R > 200 && c.G < 60 && c.B < 60, c.ToString());
+            }
+        }
+
         [Fact]
         public void ImageRotate_QuarterTurnSwapsSides()
         {

@@ -440,8 +440,8 @@ namespace WCClient.Code.Common
 
                         try
                         {
-                            // The 50x50 thumbnail only supplies a Graphics, which is cleared to
-                            // white before SaveGraph.
+                            // The 50x50 thumbnail only supplies a Graphics for SaveGraph, which
+                            // draws the source image itself over white.
                             Image m_Image = image.GetThumbnailImage(50, 50, null, IntPtr.Zero);
                             Graphics g = Graphics.FromImage(m_Image);
 
@@ -450,7 +450,7 @@ namespace WCClient.Code.Common
                                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                                 g.Clear(Color.White);
 
-                                SaveGraph(targetPath, g, imageformat, toWidth, toHeight);
+                                SaveGraph(targetPath, image, g, imageformat, toWidth, toHeight);
                             }
                             catch (Exception ex)
                             {
@@ -480,15 +480,21 @@ namespace WCClient.Code.Common
         }
 
         /// <summary>
-        /// Bitmap(width, height, Graphics) takes only the resolution from g, not its pixels.
+        /// Bitmap(width, height, Graphics) takes only the resolution from g, not its pixels, so
+        /// the source image is drawn into it over white, scaled to toWidth x toHeight.
         /// Nothing is written when either size is zero or negative.
         /// </summary>
-        static private void SaveGraph(string savePath, Graphics g, ImageFormat imageformat, int toWidth, int toHeight)
+        static private void SaveGraph(string savePath, Image image, Graphics g, ImageFormat imageformat, int toWidth, int toHeight)
         {
             if ((toWidth > 0) && (toHeight > 0))
             {
                 using (Bitmap save_Bitmap = new Bitmap(toWidth, toHeight, g))
                 {
+                    using (Graphics save_g = Graphics.FromImage(save_Bitmap))
+                    {
+                        save_g.Clear(Color.White);
+                        save_g.DrawImage(image, 0, 0, toWidth, toHeight);
+                    }
                     save_Bitmap.Save(savePath, imageformat);
                     save_Bitmap.Dispose();
                 }
