@@ -131,6 +131,37 @@ namespace WCClient.Tests
             Assert.Equal(new[] { "first", "second" }, new[] { rows.Rows[0]["问题"], rows.Rows[1]["问题"] });
         }
 
+        // A sheet whose header repeats a name: the column after the repeat still gets its own cell's value
+        [Fact]
+        public void NPOIHelper_ReadRepeatedHeaderKeepsValuesUnderTheirHeaders()
+        {
+            string file = Path.Combine(TempDir(), "d.xls");
+            var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+            var sh = wb.CreateSheet("s");
+            var head = sh.CreateRow(0);
+            var data = sh.CreateRow(1);
+            string[] names = { "name", "name", "phone" }, values = { "ann", "bob", "123" };
+            for (int c = 0; c < 3; c++) { head.CreateCell(c).SetCellValue(names[c]); data.CreateCell(c).SetCellValue(values[c]); }
+            using (var fs = File.Create(file)) wb.Write(fs);
+            DataTable rows = NPOIHelper.ReadToDataTable(file, "s");
+            Assert.Equal(new object[] { "ann", "123" }, new[] { rows.Rows[0]["name"], rows.Rows[0]["phone"] });
+        }
+
+        // A sheet with a sum formula: the import reads the formula's number like any other number
+        [Fact]
+        public void NPOIHelper_ReadFormulaCellGivesItsNumber()
+        {
+            string file = Path.Combine(TempDir(), "f.xls");
+            var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+            var sh = wb.CreateSheet("s");
+            sh.CreateRow(0).CreateCell(0).SetCellValue("total");
+            sh.CreateRow(1).CreateCell(0).SetCellFormula("1+2");
+            NPOI.HSSF.UserModel.HSSFFormulaEvaluator.EvaluateAllFormulaCells(wb);
+            using (var fs = File.Create(file)) wb.Write(fs);
+            DataTable rows = NPOIHelper.ReadToDataTable(file, "s");
+            Assert.Equal("3", rows.Rows[0]["total"]);
+        }
+
         // Images
         [Fact]
         public void CImageLibrary_ThumbnailHasTargetSize()
@@ -145,6 +176,26 @@ namespace WCClient.Tests
             string dst = Path.Combine(dir, "dst.jpg");
             Assert.True(CImageLibrary.Make_ThumbnailImage_FixedWidthHeight_Cut(src, dst, 50, 50));
             Assert.Equal(new Size(50, 50), CImageLibrary.GetImageSize(dst));
+        }
+
+        // The SaveGraph thumbnail holds the picture, not an empty image of the target size
+        [Fact]
+        public void CImageLibrary_SaveGraphThumbnailShowsTheImage()
+        {
+            string dir = TempDir();
+            string src = Path.Combine(dir, "src.jpg");
+            using (Bitmap bmp = new Bitmap(200, 100))
+            {
+                using (Graphics g = Graphics.FromImage(bmp)) g.Clear(Color.Red);
+                bmp.Save(src, System.Drawing.Imaging.ImageFormat.Jpeg);
+            }
+            string dst = Path.Combine(dir, "dst.jpg");
+            Assert.True(CImageLibrary.Make_ThumbnailImage_SaveGraph(src, dst, 40, 20));
+            using (Bitmap thumb = new Bitmap(dst))
+            {
+                Color c = thumb.GetPixel(20, 10);
+                Assert.True(c.R > 200 && c.G < 60 && c.B < 60, c.ToString());
+            }
         }
 
         [Fact]

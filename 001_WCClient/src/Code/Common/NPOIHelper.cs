@@ -73,14 +73,14 @@ namespace WCClient.Code.Common
                         var nr = dt.NewRow();
                         for (int j = 0; j < sheethardnames.Count; j++)
                         {
-                            ciix = headerrow.GetCell(j);
+                            ciix = headerrow.GetCell(sheethardnames.Values.ElementAt(j));
                             if (ciix == null)
                             {
                                 value = DBNull.Value;
                             }
                             else
                             {
-                                switch (ciix.CellType)
+                                switch (ciix.CellType == CellType.Formula ? ciix.CachedFormulaResultType : ciix.CellType)
                                 {
                                     case  CellType.Blank:
                                         value = DBNull.Value;
@@ -163,14 +163,14 @@ namespace WCClient.Code.Common
                         var nr = dt.NewRow();
                         for (int j = 0; j < sheethardnames.Count; j++)
                         {
-                            ciix = headerrow.GetCell(j);
+                            ciix = headerrow.GetCell(sheethardnames.Values.ElementAt(j));
                             if (ciix == null)
                             {
                                 value = DBNull.Value;
                             }
                             else
                             {
-                                switch (ciix.CellType)
+                                switch (ciix.CellType == NPOI.SS.UserModel.CellType.Formula ? ciix.CachedFormulaResultType : ciix.CellType)
                                 {
                                     case NPOI.SS.UserModel.CellType.Blank:
                                         value = DBNull.Value;
