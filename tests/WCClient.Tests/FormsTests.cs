@@ -64,6 +64,19 @@ namespace WCClient.Tests
             }
         }
 
+        // Friendly objects: the mapping the page picks is saved as FriendlyObjects
+        [Fact]
+        public void SetFriendlyObject_ShowMsg_SavesFriendlyObjects()
+        {
+            string objects = "12|" + new Random().Next(1000, 99999);
+            using (var frm = new frmSetFriendlyObject())
+            {
+                Run(frm, "showMsg [\"" + objects + "\"]", out _);
+                Assert.Equal(DialogResult.OK, frm.DialogResult);
+                Assert.Equal(objects, WCClient.Code.Config.UserSetting.FriendlyObjects);
+            }
+        }
+
         // Material pickers: the material the page chooses goes back to the caller with OK
         [Fact]
         public void ShareMaterial_Chosen_IsHandedBack()

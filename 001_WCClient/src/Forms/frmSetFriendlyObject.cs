@@ -47,9 +47,7 @@ namespace WCClient.Forms
                         // and cancels; only a different value is saved and closes with OK.
                         if (string.Compare(WCClient.Code.Config.UserSetting.FriendlyObjects, message) != 0)
                         {
-                            // The new value is stored under the key "SetFriendlyObjectMsg", not
-                            // under the FriendlyObjects name it is compared with.
-                            WCClient.Code.Config.UpdateSetting("SetFriendlyObjectMsg", message);
+                            WCClient.Code.Config.UpdateSetting("FriendlyObjects", message);
                             DialogResult = DialogResult.OK;
                         }
                         else
