@@ -209,7 +209,7 @@ namespace WCClient.Forms
 
             try
             {
-                bool flag = e.Request.Url.Contains("test");
+                bool flag = e.Request.Url.Contains("test") && e.Request.Url.Contains("$$$");
                 if (flag == false)
                 {
                     e.ResourceHandler = null;
