@@ -164,6 +164,31 @@ namespace WCClient.Tests
             Assert.Equal(new double[] { 3600, 36000, 14400 }, items.Select(i => i.span).ToArray());
         }
 
+        // Page statistics: a page's invalid count holds only its chats that were not valid
+        [Fact]
+        public void ChatPageDomain_InvalidCountHoldsOnlyInvalidChats()
+        {
+            UseFreshAccount();
+            HistoryData history = new HistoryData();
+            DateTime day = new DateTime(2024, 3, 5);
+            using (SQLiteConnection conn = new SQLiteConnection(history._ConnectionString))
+            {
+                conn.Open();
+                new SQLiteCommand("create table if not exists ChatPageInfo (Url TEXT, StartTime DATETIME, EndTime DATETIME, VisitGuid TEXT, PageCount INTEGER, ValidChat INTEGER, MsgCount INTEGER, RobMsgCount INTEGER)", conn).ExecuteNonQuery();
+                for (int i = 0; i < 3; i++)
+                {
+                    SQLiteCommand cmd = new SQLiteCommand("insert into ChatPageInfo (Url,StartTime,EndTime,VisitGuid,PageCount,ValidChat,MsgCount,RobMsgCount) values ('http://a/',@t,@t,@g,1,@v,1,0)", conn);
+                    cmd.Parameters.AddWithValue("@t", day.AddHours(9 + i));
+                    cmd.Parameters.AddWithValue("@g", "g" + i);
+                    cmd.Parameters.AddWithValue("@v", i == 0 ? 0 : 1);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            StatisticsItem item = history.GetChatPageDomainStatisticsList(day, day.AddDays(1)).Single();
+            Assert.Equal(2, item.validchat);
+            Assert.Equal(1, item.invalidcount);
+        }
+
         // A session's evaluation that cannot be written is reported as not saved
         [Fact]
         public void History_UpdateOfAnUnknownColumnIsReportedAsFailed()

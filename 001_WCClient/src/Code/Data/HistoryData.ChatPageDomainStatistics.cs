@@ -127,7 +127,7 @@ namespace WCClient.Code.Data
                                     item.scorerate = ((CheckData.Check_Double(item.scoregood + item.scoregeneral + item.scorebad) / CheckData.Check_Double(item.chatcount)) * 100).ToString("0.##") + "%";
                                 }
 
-                                sqlQuery = "select count(1) from ChatPageInfo where Url = '" + safeKey + "'";
+                                sqlQuery = "select count(1) from ChatPageInfo where Url = '" + safeKey + "' and ValidChat = 0";
                                 sqlQuery += string.IsNullOrEmpty(where) ? "" : " and " + @where + " ";
 
                                 item.invalidcount = sh.ExecuteScalar<int>(sqlQuery, parameters);
