@@ -154,14 +154,14 @@ namespace WCClient.Code.Data
                                         doingMarkCmd.Parameters.Add(new SQLiteParameter("@Updated_Time", GetDataMonth(mark)));
                                         doingMarkCmd.Parameters.Add(new SQLiteParameter("@Local_Id", GetEditLogReadLine(mark)));
                                         doingMarkCmd.Parameters.Add(new SQLiteParameter("@Max_Local_Id", GetEditLogTicks(mark)));
-                                        doingMarkCmd.CommandText = "update HistorySynMark set Updated_Time=@Updated_Time, Local_Id=@Local_Id,Max_Local_Id=@Max_Local_Id";
+                                        doingMarkCmd.CommandText = "update HistorySynMark set Updated_Time=@Updated_Time, editlogreadline=@Local_Id,editlogticks=@Max_Local_Id";
                                         // The update has no WHERE clause, so it rewrites every
                                         // row. It inserts only when the table is empty, which
                                         // keeps HistorySynMark at one row once the first import
                                         // has run.
                                         if (doingMarkCmd.ExecuteNonQuery() == 0)
                                         {
-                                            doingMarkCmd.CommandText = "insert into  HistorySynMark (Updated_Time,Local_Id,Max_Local_Id) Values(@Updated_Time,@Local_Id,@Max_Local_Id)";
+                                            doingMarkCmd.CommandText = "insert into  HistorySynMark (Updated_Time,editlogreadline,editlogticks) Values(@Updated_Time,@Local_Id,@Max_Local_Id)";
                                             doingMarkCmd.ExecuteNonQuery();
                                         }
                                         ret = true;
@@ -302,12 +302,12 @@ namespace WCClient.Code.Data
                                 doingMarkCmd.Parameters.Add(new SQLiteParameter("@Updated_Time", GetDataMonth(mark)));
                                 doingMarkCmd.Parameters.Add(new SQLiteParameter("@Local_Id", GetOperatorLogReadLine(mark)));
                                 doingMarkCmd.Parameters.Add(new SQLiteParameter("@Max_Local_Id", GetOperatorLogTicks(mark)));
-                                doingMarkCmd.CommandText = "update HistorySynMark set Updated_Time=@Updated_Time, Local_Id=@Local_Id,Max_Local_Id=@Max_Local_Id";
+                                doingMarkCmd.CommandText = "update HistorySynMark set Updated_Time=@Updated_Time, operatorlogreadline=@Local_Id,operatorlogticks=@Max_Local_Id";
                                 // The update has no WHERE clause. It inserts only when no row
                                 // exists yet, which keeps a single mark row.
                                 if (doingMarkCmd.ExecuteNonQuery() == 0)
                                 {
-                                    doingMarkCmd.CommandText = "insert into  HistorySynMark (Updated_Time,Local_Id,Max_Local_Id) Values(@Updated_Time,@Local_Id,@Max_Local_Id)";
+                                    doingMarkCmd.CommandText = "insert into  HistorySynMark (Updated_Time,operatorlogreadline,operatorlogticks) Values(@Updated_Time,@Local_Id,@Max_Local_Id)";
                                     doingMarkCmd.ExecuteNonQuery();
                                 }
                                 ret = true;
