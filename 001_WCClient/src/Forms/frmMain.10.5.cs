@@ -204,6 +204,7 @@ namespace WCClient.Forms
                             tm.LastClientID = lpt;
                             tm.InviteTime = lpt;
                             tm.AgentGroupName = o.AgentGroup;
+                            tm.SessType = o.SessType;
                             // Places each added chat one minute further below the oldest cached
                             // access time. With mint 10:00, the first missing chat gets 9:59 and
                             // the second 9:58. They therefore sort after every existing session in

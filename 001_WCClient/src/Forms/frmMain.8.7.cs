@@ -250,6 +250,8 @@ namespace WCClient.Forms
                             session.lastmsgtime = luticks;
                             session.endtime = luticks;
                             session.source = rti.source;
+                            session.unitype = rti.unitype;
+                            session.operatorid = rti.operatorid;
                             // Each added recent chat is placed one minute older than the last,
                             // below every cached session, in list order. With a base of 10:00, the
                             // first is 09:59 and the second 09:58.
