@@ -156,7 +156,7 @@ namespace WCClient.Code.WeiXin.Models
                     Thread.Sleep(Config.ReplyDelay * 1000);
                 }
                 // The status notification goes out before the message itself.
-                ChatService service = (ChatService)User.Owner;
+                ChatService service = (ChatService)GlobalService.GetService(User.Owner);
                 if (service != null)
                 {
                     service.StatusNotify(context.me.UserName, User.UserName);
@@ -222,7 +222,7 @@ namespace WCClient.Code.WeiXin.Models
                 msg2.Text = text;
                 if (msg.Kind == 1)
                 {
-                    ChatService service = (ChatService)User.Owner;
+                    ChatService service = (ChatService)GlobalService.GetService(User.Owner);
                     if (service != null)
                     {
                         service.StatusNotify(context.me.UserName, User.UserName);

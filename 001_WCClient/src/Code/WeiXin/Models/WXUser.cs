@@ -250,7 +250,7 @@ namespace WCClient.Code.WeiXin.Models
                 // is tried again on the next read.
                 if (iconImage == null)
                 {
-                    var chatService = (ChatService)Owner;
+                    var chatService = (ChatService)GlobalService.GetService(Owner);
                     if (chatService != null)
                     {
                         // Accounts ending in "@openim" use a separate icon lookup.
